@@ -1,0 +1,11 @@
+using Scene;
+
+namespace PlaybackStates
+{
+    internal class PlaybackFlags : SceneNode
+    {
+        public bool IsEnabled;
+        public bool IsVisible;
+        public bool IsLocked;
+    }
+}
