@@ -1,6 +1,6 @@
 using System;
 using CocosSharp;
-using static BriroVia.ExtensionMethods.MyExtensions;
+using static ExtensionMethods.MyExtensions;
 using AnimationPlayback;
 using App.Playback;
 using Collections2;

@@ -3,7 +3,7 @@ using App.Options;
 using CocosSharp;
 using Collections2;
 using ExtensionMethods;
-using GA20V0orrDw4Be6BR5;
+using Markers;
 using Resources;
 using Scene;
 

@@ -7,12 +7,12 @@ namespace HomeLayout.Scenes {
     using CocosSharp;
     using Easing;
     using Game.Levels;
-    using Geometry;
+    using eXrXQwzjujsitdbf7h;
     using Input2;
     using Resources;
     using Scene;
     using Scheduling;
-    using Timing;
+    using BuOT5l1Ah9xivSycQu;
     using Utilities;
     using Vehicles;
     

@@ -10,7 +10,7 @@ using Resources;
 using Scene;
 using Utilities;
 
-using BriroVia.ExtensionMethods;
+using ExtensionMethods;
 
 namespace BriroVia
 {

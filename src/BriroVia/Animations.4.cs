@@ -2,7 +2,7 @@ using System;
 using System.Numerics;
 using Android.OS;
 using CocosSharp;
-using PFW.ExtensionMethods;
+using ExtensionMethods;
 using PFW.Model;
 using PFW.View.Common;
 using PFW.View.Generic;
@@ -16,7 +16,7 @@ using Rendering;
 using Resources;
 using Scene;
 using Utilities;
-using MyExtensions = PFW.ExtensionMethods.MyExtensions;
+using MyExtensions = ExtensionMethods.MyExtensions;
 
 namespace BriroVia
 {

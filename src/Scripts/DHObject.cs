@@ -4,13 +4,13 @@ using CocosSharp;
 using App.Options;
 using BoxingTypes;
 using Collections2;
-using DateTypes;
+using BuOT5l1Ah9xivSycQu;
 using DictionaryTypes;
 using Engine;
 using ExtensionMethods;
 using Rendering;
 using Resources;
-using ValueTypes;
+using MPARgPWb8t9Jf6rCNl;
 using Vehicles;
 
 namespace BriroVia

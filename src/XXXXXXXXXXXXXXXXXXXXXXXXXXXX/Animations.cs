@@ -5,7 +5,7 @@ using App.Options;
 using AnimationPlayback;
 using Debris;
 using Effects.Drizzle;
-using BriroVia.ExtensionMethods;
+using ExtensionMethods;
 using Scene;
 using Scheduling;
 

@@ -11,7 +11,7 @@ using Hitboxes;
 using DictionaryTypes;
 using Collections2;
 using Vehicles;
-using Movement;
+using bmbwYSAGbBIqrwKjQmY;
 using BoxingTypes;
 
 namespace BriroVia

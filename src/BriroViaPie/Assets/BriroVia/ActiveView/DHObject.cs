@@ -13,7 +13,7 @@ using App.Options;
 using Utilities;
 using Resources;
 using DictionaryTypes;
-using Attributes;
+using tTultDsEs56RRMlORl;
 
 namespace BriroVia
 {

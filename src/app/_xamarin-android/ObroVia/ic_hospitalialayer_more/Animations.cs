@@ -6,7 +6,7 @@ using Collections2;
 using Easing;
 using Engine;
 using HomeLayout.Scenes;
-using BriroVia.ExtensionMethods;
+using ExtensionMethods;
 using Scene;
 using Utilities;
 

@@ -20,7 +20,7 @@ namespace Hitboxes
 	using Rendering.Points;
 	using Rendering.Commands;
 	using Engine;
-	using Serialization;
+	using HQxORLnTAv3CiHj7xh;
 
 	class RectShape : ValueBoxer
 	{

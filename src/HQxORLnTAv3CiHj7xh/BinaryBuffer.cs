@@ -1,0 +1,7 @@
+namespace HQxORLnTAv3CiHj7xh
+{
+	// The writer that ValueBoxer.ToBinary receives (plist-cil's BinaryPropertyListWriter); the game never writes binary property lists.
+	public class BinaryBuffer
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace KVkmv5iZRTY0ft3aww
+{
+	// What FrameGrabber.Decode / Feed report after taking a piece of the video.
+	public enum PlaybackState
+	{
+		Ready,
+		FrameReady,
+		Failed
+	}
+}

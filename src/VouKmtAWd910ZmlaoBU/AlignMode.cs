@@ -1,0 +1,10 @@
+namespace VouKmtAWd910ZmlaoBU
+{
+	// How TouchSprite.SetPage / PageFlipper.SetPage place the page's sprite.
+	public enum AlignMode
+	{
+		None,
+		Normal,
+		Center
+	}
+}

@@ -1,0 +1,223 @@
+// The host's device for one run of the app: launches it, runs its frames, feeds it the user's input and answers the typed commands.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using CocosSharp;
+using StandIns;
+
+namespace Host
+{
+    /// <summary>
+    /// Lives in the app's own load context (see Driver), so each Device is a fresh process of the app: its own statics,
+    /// its own StandIns clock, log and folders.
+    /// </summary>
+    internal sealed class Device
+    {
+        const float FrameTime = 1f / 60f;
+        const string Commands = "frames N | tap X Y | drag X1 Y1 X2 Y2 [STEPS] | back | pause | resume | intent ACTION [KEY=VALUE...] | install PACKAGE VERSION | dialog | dump | log | quit";
+
+        readonly string installedList;
+        readonly Dictionary<string, string> installed = new Dictionary<string, string>();
+        bool crashed;
+
+        public Device(string dataRoot, int sdkInt)
+        {
+            if (dataRoot != null)
+                HostEnvironment.DataRoot = dataRoot;
+            if (sdkInt > 0)
+                HostEnvironment.SdkInt = sdkInt;
+            Directory.CreateDirectory(HostEnvironment.DataRoot);
+            installedList = Path.Combine(HostEnvironment.DataRoot, "installed.txt");
+            if (File.Exists(installedList))
+            {
+                foreach (string line in File.ReadAllLines(installedList).Where(l => l.Length > 0))
+                {
+                    string[] parts = line.Split(' ');
+                    installed[parts[0]] = parts[1];
+                    AndroidSystem.Install(parts[0], parts[1]);
+                }
+            }
+        }
+
+        public bool HasLauncher { get; private set; }
+
+        /// <summary>Reads the app's manifest and launches its launcher activity, or says that there is none.</summary>
+        public string Start()
+        {
+            Assembly game = AssemblyLoadContext.GetLoadContext(typeof(Device).Assembly).LoadFromAssemblyName(new AssemblyName("BriroVia"));
+            AndroidSystem.LoadManifest(game);
+            HasLauncher = AndroidSystem.Launcher != null;
+            if (!HasLauncher)
+                return "The game assembly has no launcher activity yet (no class marked [Activity(MainLauncher = true)]): nothing to launch.";
+            return Guard(() =>
+            {
+                string answer = AndroidSystem.Launch();
+                CrashReports.SendPending();
+                return answer.Replace("started", "launched");
+            });
+        }
+
+        /// <summary>Runs one typed command and answers it.</summary>
+        public string Run(string command)
+        {
+            string[] words = command.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                return "commands: " + Commands;
+            string verb = words[0];
+            if (verb == "log")
+            {
+                List<string> lines = HostLog.Drain();
+                return lines.Count == 0 ? "(no new log lines)" : string.Join("\n", lines);
+            }
+            if (verb == "quit")
+                return "bye";
+            if (verb == "install")
+                return words.Length == 3 ? Install(words[1], words[2]) : "cannot read '" + command + "': " + Commands;
+            if (crashed)
+                return "the app has crashed; start the host again";
+            try
+            {
+                switch (verb)
+                {
+                    case "frames":
+                        return Guard(() => Frames(int.Parse(words[1], CultureInfo.InvariantCulture)));
+                    case "tap":
+                        return Guard(() => Tap(Number(words[1]), Number(words[2])));
+                    case "drag":
+                        return Guard(() => Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]), words.Length > 5 ? int.Parse(words[5], CultureInfo.InvariantCulture) : 10));
+                    case "back":
+                        return Guard(Back);
+                    case "pause":
+                        return Guard(AndroidSystem.LeaveApp);
+                    case "resume":
+                        return Guard(AndroidSystem.ReturnToApp);
+                    case "intent":
+                        var extras = words.Skip(2).Select(w => w.Split(new[] { '=' }, 2)).ToDictionary(kv => kv[0], kv => kv.Length > 1 ? kv[1] : "");
+                        return Guard(() => AndroidSystem.SendIntent(words[1], extras));
+                    case "dialog":
+                        return Guard(AndroidSystem.PressDialogButton);
+                    case "dump":
+                        return CCApplication.Current == null ? "no scene: the app has not started its engine" : SceneDump.Describe(CCApplication.Current);
+                }
+            }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+            {
+                return "cannot read '" + command + "': " + Commands;
+            }
+            return "unknown command '" + verb + "': " + Commands;
+        }
+
+        static float Number(string word)
+        {
+            return float.Parse(word, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Runs a call into the app; an exception that escapes it crashes the app, as on Android.</summary>
+        string Guard(Func<string> call)
+        {
+            try
+            {
+                return call();
+            }
+            catch (Exception e)
+            {
+                while (e is TargetInvocationException && e.InnerException != null)
+                    e = e.InnerException;
+                crashed = true;
+                CrashReports.Save(e);
+                HostLog.Write("the app stopped: " + e.GetType().FullName + ": " + e.Message);
+                return "the app crashed: " + e;
+            }
+        }
+
+        /// <summary>One frame of 1/60 s: the clock moves on (paused or not), the engine ticks, then Android's queued work runs.</summary>
+        void Frame()
+        {
+            HostClock.Advance(FrameTime);
+            if (CCApplication.Current != null)
+                CCApplication.Current.RunFrame(FrameTime);
+            AndroidSystem.Pump();
+            CrashReports.SendPending();
+        }
+
+        string Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Frame();
+            return "ran " + count + " frames; clock " + HostClock.Now.ToString("0.000", CultureInfo.InvariantCulture) + " s";
+        }
+
+        /// <summary>Why a touch cannot reach the game, or null. A touch on a shown dialog's outside closes it instead.</summary>
+        string TouchBlocked()
+        {
+            if (AndroidSystem.ShownDialog != null)
+                return "touched outside the dialog: " + AndroidSystem.CancelDialog();
+            if (AndroidSystem.InBackground)
+                return "the app is in the background (resume it first)";
+            if (CCApplication.Current == null)
+                return "the app shows no game screen";
+            return null;
+        }
+
+        void Touch(float x, float y, HostTouchPhase phase)
+        {
+            CCApplication.Current.Touch(0, x, y, phase);
+            AndroidSystem.Pump();
+        }
+
+        string Tap(float x, float y)
+        {
+            string blocked = TouchBlocked();
+            if (blocked != null)
+                return blocked;
+            Touch(x, y, HostTouchPhase.Began);
+            Frame();
+            Touch(x, y, HostTouchPhase.Ended);
+            return "tapped " + Point(x, y);
+        }
+
+        string Drag(float x1, float y1, float x2, float y2, int steps)
+        {
+            string blocked = TouchBlocked();
+            if (blocked != null)
+                return blocked;
+            Touch(x1, y1, HostTouchPhase.Began);
+            Frame();
+            for (int i = 1; i <= steps; i++)
+            {
+                Touch(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps, HostTouchPhase.Moved);
+                Frame();
+            }
+            Touch(x2, y2, HostTouchPhase.Ended);
+            return "dragged " + Point(x1, y1) + " to " + Point(x2, y2) + " in " + steps + " steps";
+        }
+
+        string Back()
+        {
+            if (AndroidSystem.ShownDialog != null)
+                return "back: " + AndroidSystem.CancelDialog();
+            if (AndroidSystem.InBackground)
+                return "the app is in the background (resume it first)";
+            HostInput.BackPressed = true;
+            Frame();
+            return "pressed back";
+        }
+
+        /// <summary>Installs a package (kept in the data folder's installed.txt, so it stays installed when the host starts again).</summary>
+        string Install(string package, string version)
+        {
+            installed[package] = version;
+            File.WriteAllLines(installedList, installed.Select(p => p.Key + " " + p.Value));
+            return AndroidSystem.Install(package, version);
+        }
+
+        static string Point(float x, float y)
+        {
+            return x.ToString(CultureInfo.InvariantCulture) + "," + y.ToString(CultureInfo.InvariantCulture);
+        }
+    }
+}
