@@ -21,7 +21,7 @@ namespace HomeLayout.Scenes {
         
         protected Room2 selectedFurniture;
         
-        protected MusicPlayer activePlot;
+        protected BufferedMediaExo activePlot;
         
         private bool isDragging;
         
@@ -48,7 +48,7 @@ namespace HomeLayout.Scenes {
         }
 
         [System.Runtime.CompilerServices.SpecialName()]
-        public MusicPlayer ActivePlot() {
+        public BufferedMediaExo ActivePlot() {
             return this.activePlot;
         }
 
@@ -89,11 +89,11 @@ namespace HomeLayout.Scenes {
                 return;
             }
             this.isUpdating = true;
-            AnimationPlayer.Instance().Update();
+            AnimationPlayer.Instance.Update();
             this.isUpdating = false;
         }
         
-        protected HashSet<MusicPlayer> activePlots = new HashSet<MusicPlayer>();
+        protected HashSet<BufferedMediaExo> activePlots = new HashSet<BufferedMediaExo>();
         
         public RoomLayer(BriroVia.CGRect a) : 
                 base(a) {
@@ -134,7 +134,7 @@ namespace HomeLayout.Scenes {
             
             internal void OnScrollFinished(bool finished) {
                 this.layer.SetDragging(false);
-                AnimationPlayer.Instance().Stop();
+                AnimationPlayer.Instance.Stop();
             }
         }
         
@@ -155,7 +155,7 @@ namespace HomeLayout.Scenes {
             
             internal void OnReturnFinished(bool finished) {
                 this.layer.SetDragging(false);
-                AnimationPlayer.Instance().Stop();
+                AnimationPlayer.Instance.Stop();
             }
         }
 
@@ -287,14 +287,14 @@ namespace HomeLayout.Scenes {
                 this.view.SetTouchSwallowed(false);
                 foreach (SceneNode e in this.context.layer.GetSubviewList()) {
                     if ((e is PlayLayer)) {
-                        c.Add(((PlayLayer)(e)).Level());
+                        c.Add(((PlayLayer)(e)).Level);
                     }
                 }
                 b.Add(this.context.targetItem);
                 for (int f = 0; f < this.context.layer.GetSubviewList().Count; f++) {
                     SceneNode n = this.context.layer.GetSubviewList()[f];
                     if (((n is PlayLayer) 
-                                && (b.Contains(((PlayLayer)(n)).Level()) == false))) {
+                                && (b.Contains(((PlayLayer)(n)).Level) == false))) {
                         n.RemoveFromSuperview();
                         ((CCNode)(n)).Dispose();
                         f--;
@@ -329,23 +329,23 @@ namespace HomeLayout.Scenes {
         
         private void OpenRoomInOtherApp(Room2 a) {
             DeviceReport.StartBackgroundThread();
-            DeviceReport.GetCurrentConfig().Apply();
+            DeviceReport.GetCurrentConfig().BeginTransition();
             int b = 0;
-            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetKey(), ResourceDecoder.ReadResourceString(5138))) {
+            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetRoomType(), ResourceDecoder.ReadResourceString(5138))) {
                 b = 1;
             }
-            GridPosition c = a.FindPosition(a.GetKey());
+            GridPosition c = a.FindPosition(a.GetRoomType());
             string d = "";
-            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetKey(), ResourceDecoder.ReadResourceString(7052))) {
+            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetRoomType(), ResourceDecoder.ReadResourceString(7052))) {
                 d = ResourceDecoder.ReadResourceString(7086);
             }
-            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetKey(), ResourceDecoder.ReadResourceString(6412))) {
+            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetRoomType(), ResourceDecoder.ReadResourceString(6412))) {
                 d = ResourceDecoder.ReadResourceString(7156);
             }
-            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetKey(), ResourceDecoder.ReadResourceString(5534))) {
+            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetRoomType(), ResourceDecoder.ReadResourceString(5534))) {
                 d = ResourceDecoder.ReadResourceString(7114);
             }
-            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetKey(), ResourceDecoder.ReadResourceString(5138))) {
+            if (ExtensionMethods.MyExtensions.IsEqualToString(a.GetRoomType(), ResourceDecoder.ReadResourceString(5138))) {
                 d = ResourceDecoder.ReadResourceString(7198);
             }
             if ((d == null)) {
@@ -392,8 +392,8 @@ namespace HomeLayout.Scenes {
             }
             PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(9392));
             PlatformHelper.LogMessage(string.Concat(ResourceDecoder.ReadResourceString(9482), c.targetItem.GetBackgroundName()));
-            if (((c.targetItem.GetKey() != null) 
-                        && (c.targetItem.GetKey().Equals(ResourceDecoder.ReadResourceString(5138)) == false))) {
+            if (((c.targetItem.GetRoomType() != null) 
+                        && (c.targetItem.GetRoomType().Equals(ResourceDecoder.ReadResourceString(5138)) == false))) {
                 PulseAnimator y = new PulseAnimator();
                 y.view = this.GetViewForRoom(this.selectedFurniture);
                 if ((y.view != null)) {
@@ -413,7 +413,7 @@ namespace HomeLayout.Scenes {
             TouchEvent f = new TouchEvent();
             foreach (SceneNode child in this.GetSubviewList()) {
                 if ((child is PlayLayer)) {
-                    f.Add(((PlayLayer)(child)).Level());
+                    f.Add(((PlayLayer)(child)).Level);
                 }
             }
             if (((c.targetItem.GetTheme() == null) 
@@ -436,17 +436,17 @@ namespace HomeLayout.Scenes {
                     continue;
                 }
                 PlayLayer layer = ((PlayLayer)(child));
-                if ((layer.Level() == this.selectedFurniture)) {
-                    layer.IsRunning(true);
+                if ((layer.Level == this.selectedFurniture)) {
+                    layer.IsRunning = true;
                     layer.MarkLayoutDirty();
                     c.view = layer;
                     layer.Pause();
-                    layer.SetDimming(0D);
+                    layer.SetMuteLevel(0D);
                 }
                 else {
-                    layer.IsRunning(false);
-                    layer.Unload();
-                    layer.SetDimming(0.8D);
+                    layer.IsRunning = false;
+                    layer.Resume();
+                    layer.SetMuteLevel(0.8D);
                     foreach (SceneNode descendant in layer.GetDescendants()) {
                         if ((descendant as BriroVia.ObjectView) != null) {
                             ((BriroVia.ObjectView)(descendant)).Object.PurgeStoredViews();
@@ -491,17 +491,17 @@ namespace HomeLayout.Scenes {
                         && (((x + v) > 1) 
                         || (c.sourceItem.GetDepth() != c.targetItem.GetDepth()) 
                         || ((v != 0) 
-                        && (string.Equals(this.selectedFurniture.GetKey(), ResourceDecoder.ReadResourceString(7052)) == false) 
-                        && (string.Equals(this.selectedFurniture.GetKey(), ResourceDecoder.ReadResourceString(9516)) == false) 
-                        && (string.Equals(this.selectedFurniture.GetKey(), ResourceDecoder.ReadResourceString(9548)) == false) 
+                        && (string.Equals(this.selectedFurniture.GetRoomType(), ResourceDecoder.ReadResourceString(7052)) == false) 
+                        && (string.Equals(this.selectedFurniture.GetRoomType(), ResourceDecoder.ReadResourceString(9516)) == false) 
+                        && (string.Equals(this.selectedFurniture.GetRoomType(), ResourceDecoder.ReadResourceString(9548)) == false) 
                         && (this.selectedFurniture.GetIsEnabled() == false))))) {
                 PlacementAnimator placement = new PlacementAnimator();
                 placement.context = c;
                 placement.view = this.GetViewForRoom(placement.context.sourceItem);
                 if ((placement.view != null)) {
                     CCPoint anchor = new CCPoint(((float)(((d + 1) / (e + 2D)))), 0.5F);
-                    placement.view.layoutController.SetAnchor(anchor);
-                    placement.view.SetFrame(BriroVia.CGRect.Make(((1024 * placement.context.targetItem.GetOriginX()) 
+                    placement.view.layoutController.SetPivot(anchor);
+                    placement.view.SetDisplayRect(BriroVia.CGRect.Make(((1024 * placement.context.targetItem.GetOriginX()) 
                                         - ((d - this.CurrentSlot()) * 512)), 
                                     ((-768 * placement.context.targetItem.GetOriginY()) - r - p), 
                                     ((e + 2) * 512), 768F));
@@ -512,10 +512,10 @@ namespace HomeLayout.Scenes {
                 this.SetLogicalPosition(new CCPoint(((float)((1024 * -placement.context.targetItem.GetOriginX()) - (this.CurrentSlot() * 512) + 512)), 
                                 ((float)((-768 * -placement.context.targetItem.GetOriginY()) + 384))));
                 if ((placement.view != null)) {
-                    placement.view.layoutController.SetDrawOrder(100);
+                    placement.view.layoutController.SetLayerIndex(100);
                 }
-                placement.context.view.layoutController.SetAnchor(new CCPoint(((float)(((b + 1) / (this.SlotCount() + 2D)))), 0.5F));
-                placement.context.view.SetFrame(BriroVia.CGRect.Make((1024 * placement.context.targetItem.GetOriginX()), 
+                placement.context.view.layoutController.SetPivot(new CCPoint(((float)(((b + 1) / (this.SlotCount() + 2D)))), 0.5F));
+                placement.context.view.SetDisplayRect(BriroVia.CGRect.Make((1024 * placement.context.targetItem.GetOriginX()), 
                                 ((-768 * placement.context.targetItem.GetOriginY()) - placement.context.scrollOffset - n), 
                                 ((this.SlotCount() + 2) * 512), 768F));
                 if (((placement.context.sourceItem == null) 
@@ -539,7 +539,7 @@ namespace HomeLayout.Scenes {
         public PlayLayer GetViewForRoom(Room2 a) {
             foreach (SceneNode c in this.GetSubviewList()) {
                 if (((c is PlayLayer) 
-                            && (((PlayLayer)(c)).Level() == a))) {
+                            && (((PlayLayer)(c)).Level == a))) {
                     PlayLayer d = ((PlayLayer)(c));
                     return d;
                 }
@@ -554,7 +554,7 @@ namespace HomeLayout.Scenes {
                                 + (((a.GetViewHeight() * a.GetDensity()) - a.GetViewHeight()) / 2D))), 
                             a.GetScaleFactor(), a.GetViewHeight()));
             b.ApplyUniformScale(((float)(a.GetDensity())));
-            b.IsRunning(false);
+            b.IsRunning = false;
             b.LoadLevel(a);
             this.AddSubview(b);
         }
@@ -563,7 +563,7 @@ namespace HomeLayout.Scenes {
             if ((this.activePlot == null)) {
                 return;
             }
-            MusicPlayer b = this.activePlot;
+            BufferedMediaExo b = this.activePlot;
             b.SetVolume((b.GetVolume() + 0.02F));
             if ((this.activePlot.GetVolume() >= 1F)) {
                 this.Unschedule(this.FadeInActivePlot);
@@ -571,8 +571,8 @@ namespace HomeLayout.Scenes {
         }
         
         public void UpdateGrowingPlots(float a) {
-            HashSet<MusicPlayer> b = new HashSet<MusicPlayer>();
-            foreach (MusicPlayer d in this.activePlots) {
+            HashSet<BufferedMediaExo> b = new HashSet<BufferedMediaExo>();
+            foreach (BufferedMediaExo d in this.activePlots) {
                 d.SetVolume((d.GetVolume() - 0.02F));
                 if ((d.GetVolume() <= 0F)) {
                     d.StopClip();
@@ -586,11 +586,11 @@ namespace HomeLayout.Scenes {
             }
         }
 
-        public MusicPlayer GetPlot(string a) {
+        public BufferedMediaExo GetPlot(string a) {
             return this.LoadPlot(a, false);
         }
         
-        public MusicPlayer LoadPlot(string a, bool b) {
+        public BufferedMediaExo LoadPlot(string a, bool b) {
             if ((this.plotKey != null)) {
                 this.plotProgress[this.plotKey] = this.activePlot.GetCurrentTime();
                 this.plotTimestamps[this.plotKey] = DateTime.Now;
@@ -604,7 +604,7 @@ namespace HomeLayout.Scenes {
                 this.Schedule(this.UpdateGrowingPlots, 0F);
             }
             this.plotKey = (a ?? "");
-            this.activePlot = new MusicPlayer();
+            this.activePlot = new BufferedMediaExo();
             this.activePlot.Load(a);
             this.activePlot.SetNumberOfLoops(-1F);
             this.activePlot.PlayClip();
@@ -614,7 +614,7 @@ namespace HomeLayout.Scenes {
             return this.activePlot;
         }
         
-        private void ResumeFromSavedPosition(MusicPlayer a) {
+        private void ResumeFromSavedPosition(BufferedMediaExo a) {
             if ((this.plotKey == null)) {
                 return;
             }

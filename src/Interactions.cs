@@ -47,7 +47,7 @@ namespace BriroVia
             ObjectView oldcd = stereo.RoomView.FindViewByName(stereo.Object.String(ResourceDecoder.ReadResourceString(16626)));
             oldcd.SetTouchEnabled(true);
             oldcd.SetLogicalPosition(stereo.RoomView.ConvertPointTo(oldcd.GetLogicalPosition(), stereo));
-            stereo.RoomView.AddObjectView(oldcd);
+            stereo.RoomView.AddView(oldcd);
             stereo.Object.StringValue(ResourceDecoder.ReadResourceString(16626), newcd.Object.Name);
             oldcd.Object.PlaceAt(new CCPoint(oldcd.GetLogicalPosition().X + PlatformHelper.NextRandom() % 120 - 60f, oldcd.GetLogicalPosition().Y));
             oldcd.UpdatePosition();
@@ -64,7 +64,7 @@ namespace BriroVia
             xobject.UpdateImage();
             subject.PlaySound();
             xobject.UpdatePosition();
-            xobject.layoutController.Invalidate(1);
+            xobject.layoutController.SetLayerIndex(1);
             return true;
         }
 
@@ -202,7 +202,7 @@ namespace BriroVia
                         {
                             if (food.Object.Held && food.Object.Held_by.IsType(ResourceDecoder.ReadResourceString(27986)))
                                 food.Object.Held_by.BoolValue(ResourceDecoder.ReadResourceString(28150), false);
-                            AnimationPlayer.Instance().RemoveView(food);
+                            AnimationPlayer.Instance.RemoveView(food);
                             food.SetLogicalPosition(new CCPoint(500f, 0f));
                             food.Destroy();
                         }

@@ -9,6 +9,11 @@ using Hitboxes;
 using Resources;
 using Scene;
 using Utilities;
+using GameSprites;
+using Markers;
+using Collections2;
+using DictionaryTypes;
+using BuOT5l1Ah9xivSycQu;
 
 using ExtensionMethods;
 

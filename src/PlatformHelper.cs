@@ -1,5 +1,6 @@
 using System;
 using ExtensionMethods;
+using Serilog;
 
 namespace Utilities
 {

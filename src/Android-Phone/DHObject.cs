@@ -4,6 +4,10 @@ using System.Collections.Concurrent;
 using CocosSharp;
 using ExtensionMethods;
 using App.Options;
+using BoxingTypes;
+using DictionaryTypes;
+using tTultDsEs56RRMlORl;
+using Identifiers;
 
 namespace BriroVia
 {
@@ -34,7 +38,7 @@ namespace BriroVia
             }
             else if (d[Resources.ResourceDecoder.ReadResourceString(40108)].IntValue() > 0)
             {
-                DHObject HeldBy = DeviceReport.GetObjectById(d[Resources.ResourceDecoder.ReadResourceString(40108)].IntValue());
+                DHObject HeldBy = DeviceReport.GetObjectAt(d[Resources.ResourceDecoder.ReadResourceString(40108)].IntValue());
                 if (HeldBy != null)
                 {
                     if (d["holding_id"].AsString() != null)

@@ -2,7 +2,6 @@ using System;
 using CocosSharp;
 using BoxingTypes;
 using System.Reflection;
-using BriroVia.Needs;
 using Game.Levels;
 using Collections2;
 using ExtensionMethods;
@@ -110,7 +109,7 @@ namespace BriroVia
 						{
 							ObjectView ghost = child.Ghost;
 
-							ghost.h4FTb9i65j();
+							ghost.ClearGhostState();
 							child.Ghost = null;
 
 							// Reposition ghost (to move with object)
@@ -145,14 +144,14 @@ namespace BriroVia
 			}
 
 			Object.HoldOn(thingview.Object, part);
-			thingview.layoutController.vvAgCKyEuG(0);
+			thingview.layoutController.SetLayerIndex(0);
 
 			AddSubview(thingview);
 			thingview.UpdateImage();
 
 			if (Object.HasPart(part))
 			{
-				CGRect rect = Object.GetRectFor(part).LY2GUf4EvI();
+				CGRect rect = Object.GetRectFor(part).GetRect();
 
 				if (!part.IsEqualToString(ResourceDecoder.ReadResourceString(39808)))
 				{
@@ -227,7 +226,7 @@ namespace BriroVia
 
 				SetLogicalPosition(parent.ConvertPointBetween(viewpos, GetSceneParent()));
 
-				layoutController.vvAgCKyEuG(400000);
+				layoutController.SetLayerIndex(400000);
 
 				DHObject holder = Object.held_by;
 				string move_part = Object.held_by.WhereHolding(Object);
@@ -272,7 +271,7 @@ namespace BriroVia
 
 			if (!Object.BoolValue(ResourceDecoder.ReadResourceString(8256)))
 			{
-				layoutController.vvAgCKyEuG(200000);
+				layoutController.SetLayerIndex(200000);
 			}
 		}
 
@@ -298,7 +297,7 @@ namespace BriroVia
 
 				SetLogicalPosition(parent.ConvertPointBetween(viewpos, GetSceneParent()));
 
-				layoutController.vvAgCKyEuG(400000);
+				layoutController.SetLayerIndex(400000);
 
 				DHObject holder = Object.held_by;
 
@@ -312,7 +311,7 @@ namespace BriroVia
 
 			if (!Object.BoolValue(ResourceDecoder.ReadResourceString(8256)))
 			{
-				layoutController.vvAgCKyEuG(200000);
+				layoutController.SetLayerIndex(200000);
 			}
 		}
 	}

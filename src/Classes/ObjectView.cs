@@ -37,11 +37,11 @@ namespace BriroVia
 				return;
 			}
 
-			float max_z = room_view.Level().MaxZ();
+			float max_z = room_view.Level.MaxZ();
 
-			if(!DeviceReport.AlwaysTrue() && room_view.Level().AdditionalZ() != 0)
+			if(!DeviceReport.AlwaysTrue() && room_view.Level.AdditionalZ() != 0)
 			{
-				max_z -= room_view.Level().AdditionalZ();
+				max_z -= room_view.Level.AdditionalZ();
 			}
 
 			obj_view.GetSceneParent().MoveToFront(obj_view);
@@ -50,7 +50,7 @@ namespace BriroVia
 
 			CCPoint start_position = new CCPoint(obj_view.GetLogicalPosition().X, obj_view.GetLogicalPosition().Y + obj.Height / 2f);
 
-			float step = obj_view.layoutController.GetScale() / 200;
+			float step = obj_view.layoutController.GetLayerIndex() / 200;
 
 			//do every other object
 			if (!obj_view.Object.IsType(Statics.pets))
@@ -112,7 +112,7 @@ namespace BriroVia
 				{
 					obj_view.UpdateImage();
 
-					Tuple<CCPoint, DHObject> drop_res = room_view.Level().TryDrop(obj, start_position, min_z);
+					Tuple<CCPoint, DHObject> drop_res = room_view.Level.FindSurfaceBelow(obj, start_position, min_z);
 					bool interaction_performed = false;
 
 					if (drop_res.Item2 == null)
@@ -228,7 +228,7 @@ namespace BriroVia
 
 						if (obj.Surface)
 						{
-							obj.Room.RefreshSurfaces();
+							obj.Room.ClearCaches();
 						}
 					}
 				}
@@ -264,7 +264,7 @@ namespace BriroVia
 
 				if (obj.Animator_method != null)
 				{
-					AnimationPlayer.Instance().Enqueue(obj_view, obj.Animator_method);
+					AnimationPlayer.Instance.Enqueue(obj_view, obj.Animator_method);
 				}
 			}
 			while (!valid);
@@ -325,9 +325,9 @@ namespace BriroVia
 
 		public void Destroy()
 		{
-			DeviceReport.GetCurrentConfig().DestroyObject(this);
+			DeviceReport.GetCurrentConfig().ClearObjectHighlight(this);
 
-			AnimationPlayer.Instance().RemoveView(this);
+			AnimationPlayer.Instance.RemoveView(this);
 
 			bool holding = Object.Held;
 
@@ -424,7 +424,7 @@ namespace BriroVia
 
 			if (for_fetcher)
 			{
-				CCSize size = DeviceReport.ImageSize(CurrentImage);
+				CCSize size = DeviceReport.SizeOfImage(CurrentImage);
 
 				SetContentRect(CGRect.Make(0, 0, size.Width, size.Height));
 
@@ -439,7 +439,7 @@ namespace BriroVia
 			}
 
 			CCPoint position = GetLogicalPosition();
-			ApplyFrame(GetContentRect());
+			SetDisplayRect(GetContentRect());
 			SetLogicalPosition(position);
 			EnableNeedsLayout();
 
@@ -466,7 +466,7 @@ namespace BriroVia
 						continue;
 					}
 
-					CGRect rect = Object.GetRectForFetcher(layer, for_fetcher).ToCGRect();
+					CGRect rect = Object.GetRectForFetcher(layer, for_fetcher).GetRect();
 
 					if (layer.IsEqualToString(Statics.pet))
 					{

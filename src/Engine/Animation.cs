@@ -207,7 +207,7 @@ namespace AnimationPlayback
                 }
 
                 room = layer;
-                if (!room.IsPaused())
+                if (!room.IsPaused)
                     continue;
 
 				var action = ResolveAnimation(it.Item2);
@@ -221,7 +221,7 @@ namespace AnimationPlayback
 				}
             }
 
-            if (room != null && room.IsPaused())
+            if (room != null && room.IsPaused)
             {
                 room.StepPhysics();
                 room.ProcessInteractions();

@@ -151,7 +151,7 @@ namespace GameHost
 
         void OnGameResumed()
 		{
-            var bridge = ((GameAppDelegate)application.ApplicationDelegate).Director.GetCurrentScene();
+            var bridge = ((GameAppDelegate)application.ApplicationDelegate).Director.Handler;
             if (bridge.IsReady()) {
 
                 PlatformHelper.LogMessage (ResourceDecoder.ReadResourceString (7792));

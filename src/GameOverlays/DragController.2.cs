@@ -143,7 +143,7 @@ namespace GameOverlays
 				placer.Record.Open = !placer.Record.Open;
 
 				if (placer.Record.SoundFile != null)
-					ActiveRoomView.PlayEffect(placer.Record.SoundFile + (placer.Record.Open
+					ActiveRoomView.GetSound(placer.Record.SoundFile + (placer.Record.Open
 						? ResourceDecoder.ReadResourceString(10862)
 						: ResourceDecoder.ReadResourceString(10876)), false);
 
@@ -167,7 +167,7 @@ namespace GameOverlays
 					if (transformer.Door.Object.Open)
 					{
 						transformer.Door.Object.Open = false;
-						ActiveRoomView.PlayEffect(placer.Record.SoundFile + ResourceDecoder.ReadResourceString(10876), false);
+						ActiveRoomView.GetSound(placer.Record.SoundFile + ResourceDecoder.ReadResourceString(10876), false);
 						SceneNode.RunAnimationCore(0.5, 0d, EaseType.InOut, transformer.TransformDoorPrimary, null);
 
 						var linked_name = transformer.Door.Object.StringValue(ResourceDecoder.ReadResourceString(10892));
@@ -181,8 +181,8 @@ namespace GameOverlays
 					}
 				}
 
-				placer.Record.Room.NotifyChanged();
-				ActiveRoomView.RefreshLayout();
+				placer.Record.Room.ClearCaches();
+				ActiveRoomView.MarkLayoutDirty();
 			}
 
 			if (!in_gallery)
@@ -260,9 +260,9 @@ namespace GameOverlays
 						ActiveProfile.NotifyObjectMoved(placer.Door.Object);
 						placer.Door.SetNodeTag(placer.Door.Object.Uuid);
 						placer.Door.SetLogicalPosition(ActiveRoomView.ConvertPointTo(placer.Door.GetLogicalPosition(), placer.Door.GetSceneParent()));
-						ActiveRoomView.AdoptView(placer.Door);
+						ActiveRoomView.AddView(placer.Door);
 						placer.Door.Object.Center = placer.Door.GetLogicalPosition();
-						placer.Door.layoutController.SetZOrder(402000);
+						placer.Door.layoutController.SetLayerIndex(402000);
 						placer.Door.Object.Depth = 2000f;
 
 						foreach (var node in placer.Door.CollectDescendants())
@@ -305,7 +305,7 @@ namespace GameOverlays
 							placer.Door.Object.BoolValue(ResourceDecoder.ReadResourceString(11134), true);
 					}
 
-					SceneNode.RunAnimationCore(0.1, 0d, EaseType.Out, placer.FinishDragStart, null);
+					SceneNode.RunAnimationCore(0.1, 0d, EaseType.Out, placer.ScaleForDrag, null);
 				}
 			}
 

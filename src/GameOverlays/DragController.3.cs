@@ -36,7 +36,7 @@ namespace GameOverlays
 					WeakViewRefs[i] = null;
 
 					PageFlipper flipper = new PageFlipper(CGRect.Make(0f, 0f, texture.GetContentSize().Width, texture.GetContentSize().Height));
-					flipper.CurrentPage(texture);
+					flipper.CurrentPage = texture;
 					BackgroundView.AddSubview(flipper);
 					flipper.SetSiblingIndex(i);
 					flipper.SetOpacityValue(0f);
@@ -157,7 +157,7 @@ namespace GameOverlays
 
 		private void UpdateIndicatorVisibility()
 		{
-			if (DeviceReport.GetInstance().GetAdjacentTile(ActiveProfile, -1, 0) != null || Levels.CurrentSlotIndex() > 0)
+			if (DeviceReport.GetInstance().GetAdjacentTile(ActiveProfile, -1, 0) != null || Levels.CurrentSlot() > 0)
 			{
 				PanelThree.SetOpacityValue(1f);
 				PanelThree.SetTouchable(true);
@@ -174,7 +174,7 @@ namespace GameOverlays
 
 		private void UpdateProgressIndicators()
 		{
-			if (DeviceReport.GetInstance().GetAdjacentTile(ActiveProfile, 1 + Levels.SlotCount() / 2, 0) != null || Levels.CurrentSlotIndex() < Levels.SlotCount())
+			if (DeviceReport.GetInstance().GetAdjacentTile(ActiveProfile, 1 + Levels.SlotCount() / 2, 0) != null || Levels.CurrentSlot() < Levels.SlotCount())
 			{
 				PanelFour.SetOpacityValue(1f);
 				PanelFour.SetTouchable(true);
@@ -255,7 +255,7 @@ namespace GameOverlays
 				owner.PanelOne.SetTouchable(!(owner.PanelOne.GetOpacityValue() == 0f));
 				owner.PanelTwo.SetTouchable(!(owner.PanelTwo.GetOpacityValue() == 0f));
 
-				if (DeviceReport.GetInstance().GetAdjacentTile(itemNode, 1 + owner.Levels.SlotCount() / 2, 0) != null || owner.Levels.CurrentSlotIndex() < owner.Levels.SlotCount())
+				if (DeviceReport.GetInstance().GetAdjacentTile(itemNode, 1 + owner.Levels.SlotCount() / 2, 0) != null || owner.Levels.CurrentSlot() < owner.Levels.SlotCount())
 				{
 					owner.PanelFour.SetOpacityValue(1f);
 					owner.PanelFour.SetTouchable(true);
@@ -266,7 +266,7 @@ namespace GameOverlays
 					owner.PanelFour.SetTouchable(false);
 				}
 
-				if (DeviceReport.GetInstance().GetAdjacentTile(itemNode, -1, 0) != null || owner.Levels.CurrentSlotIndex() > 0)
+				if (DeviceReport.GetInstance().GetAdjacentTile(itemNode, -1, 0) != null || owner.Levels.CurrentSlot() > 0)
 				{
 					owner.PanelThree.SetOpacityValue(1f);
 					owner.PanelThree.SetTouchable(true);

@@ -123,7 +123,7 @@ internal partial class DragController{
 		UpdateRoomObjects(ActiveRoomView);
 		Controller.SetRoomSource(null);
 		ActiveRoomView=Levels.FindViewFor(d.itemNode,b);
-		if(ActiveRoomView==null||ActiveRoomView.Level()!=d.itemNode){
+		if(ActiveRoomView==null||ActiveRoomView.Level!=d.itemNode){
 			IsLoading=false;
 			return;
 		}

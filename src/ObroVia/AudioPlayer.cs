@@ -10,10 +10,10 @@ namespace AudioPlayback
 		AssetFileDescriptor descriptor;
 
 		float volume;
-		System.Action<AQ4NBcU1UbQ9kmG0j1i.tMG5xZULdiniVdpLQnc> readyCallback;
-		AQ4NBcU1UbQ9kmG0j1i.tMG5xZULdiniVdpLQnc sound;
+		System.Action<AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo> readyCallback;
+		AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo sound;
 
-		public System.Action<AQ4NBcU1UbQ9kmG0j1i.tMG5xZULdiniVdpLQnc> readyListener
+		public System.Action<AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo> readyListener
 		{
 			set
 			{
@@ -97,7 +97,7 @@ namespace AudioPlayback
 
 		bool missingFile;
 
-		public AudioPlayer(AQ4NBcU1UbQ9kmG0j1i.tMG5xZULdiniVdpLQnc a) : base()
+		public AudioPlayer(AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo a) : base()
 		{
 			Utilities.PlatformHelper.LogMessage(Resources.ResourceDecoder.ReadResourceString(41462));
 			player = new AudioPlayback2.SoundPlayer(Android.App.Application.Context);

@@ -24,11 +24,11 @@ namespace ScrollingViews
 
 		public void SetContentSize(CCSize size)
 		{
-		    container.o23fagEnyo(new CGRect
-		    {
-		        origin = container.GetDisplayRect().origin,
-		        size = size
-		    });
+		    container.SetDisplayRect(new CGRect
+		    (
+		        container.GetDisplayRect().origin.X, container.GetDisplayRect().origin.Y,
+		        size.Width, size.Height
+		    ));
 		}
 
 		public BounceScrollView() : this(new CGRect(0, 0, 0, 0))

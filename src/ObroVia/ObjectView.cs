@@ -8,6 +8,9 @@ using Game.Levels;
 using PageGallery;
 using Resources;
 using Scene;
+using Identifiers;
+using Markers;
+using tTultDsEs56RRMlORl;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -466,7 +469,7 @@ namespace BriroVia
                                                 }
                                                 else
                                                 {
-                                                    v2.layoutController.Delay(400000);
+                                                    v2.layoutController.SetLayerIndex(400000);
                                                 }
 
                                                 v2.InteractingWithInteraction(v1, SpriteConfig.FromIdentifier(ResourceDecoder.ReadResourceString(25826)));

@@ -93,7 +93,7 @@ namespace TouchRouting
                         {
                             scroller = (BounceScrollView)node;
 
-                            if (!scroller.WIOuzGGibs(dx, dy))
+                            if (!scroller.CanScroll(dx, dy))
                                 scroller = null;
                         }
                     }

@@ -110,7 +110,7 @@ namespace PageGallery
 			panel = new PageFlipper(background);
 			AddSubview(panel);
 			SendToBack(panel);
-			panel.o23fagEnyo(CGRect.Make(1024f - background.GetContentSize().Width, 0f, background.GetContentSize().Width, background.GetContentSize().Height));
+			panel.SetDisplayRect(CGRect.Make(1024f - background.GetContentSize().Width, 0f, background.GetContentSize().Width, background.GetContentSize().Height));
 			panel.SetTouchEnabled(false);
 			if (!DeviceReport.AlwaysTrue())
 			{
@@ -153,7 +153,7 @@ namespace PageGallery
 					view.ApplyUniformScale(0.5f);
 					view.FetcherScale = 0.5f;
 
-					if (q.Room == roomSource?.Level() ||
+					if (q.Room == roomSource?.Level ||
 					    (q.IsHeld && q.held_by.IsType(ResourceDecoder.ReadResourceString(5042))))
 					{
 						view.SetOpacityValue(0f);
@@ -213,7 +213,7 @@ namespace PageGallery
 						view.SetLogicalPosition(new CCPoint((float)Math.Ceiling(x - width * scale / 2f), (float)Math.Ceiling(height * scale / 2f) + 5f));
 						view.ApplyUniformScale(scale);
 						x -= CGRect.GetWidth(view.GetContentRect()) * scale + gap;
-						if (k.Room == roomSource?.Level())
+						if (k.Room == roomSource?.Level)
 						{
 							view.SetOpacityValue(0.2f);
 						}
@@ -230,7 +230,7 @@ namespace PageGallery
 				toolbar = new TouchSprite();
 				toolbar.AddHandler(new Action(ShowNextPage), AnimationOptions.TouchUpInside);
 				toolbar.SetPage(button, AlignMode.Normal);
-				toolbar.o23fagEnyo(CGRect.Make(1024f - button.GetContentSize().Width,
+				toolbar.SetDisplayRect(CGRect.Make(1024f - button.GetContentSize().Width,
 					CGRect.GetMinY(panel.GetDisplayRect()) +
 					(DeviceReport.AlwaysTrue() ? 10 : 20), button.GetContentSize().Width,
 					button.GetContentSize().Height));
@@ -334,7 +334,7 @@ namespace PageGallery
 				}
 			}
 
-			Vehicles.Room2 sourceRoom = roomSource.Level();
+			Vehicles.Room2 sourceRoom = roomSource.Level;
 			ObjectActions.GetInstance();
 
 			foreach (DHObject e in trackedObjects)
@@ -354,11 +354,11 @@ namespace PageGallery
 					ObjectView r;
 					if (e.IsHeld && e.held_by.IsType(ResourceDecoder.ReadResourceString(10766)))
 					{
-						r = new ObjectView(e.held_by, true, p.fVsTSKHNjp());
+						r = new ObjectView(e.held_by, true, p.GetHoldContext());
 					}
 					else
 					{
-						r = new ObjectView(e, true, p.fVsTSKHNjp());
+						r = new ObjectView(e, true, p.GetHoldContext());
 					}
 
 					if (p.GetParentNode() is ObjectView &&
@@ -416,13 +416,13 @@ namespace PageGallery
 						float n = d.GetOpacityValue();
 						float e;
 						bool f = d.GetParentNode() == pageViews[0];
-						if (b.Room != roomSource.Level() && b.Room != sourceRoom &&
+						if (b.Room != roomSource.Level && b.Room != sourceRoom &&
 						    !(f && b.IsHeld && b.held_by.IsType(ResourceDecoder.ReadResourceString(5042))))
 						{
 							e = 1f;
 							d.SetTouchEnabled(true);
 						}
-						else if (b.Room == roomSource.Level() && b.OverFetcher)
+						else if (b.Room == roomSource.Level && b.OverFetcher)
 						{
 							d.SetTouchEnabled(false);
 							e = 0.7f;
@@ -487,11 +487,11 @@ namespace PageGallery
 			ObjectView f;
 			if (o.IsHeld && o.held_by.IsType(ResourceDecoder.ReadResourceString(10766)))
 			{
-				f = new ObjectView(o.held_by, true, view.fVsTSKHNjp());
+				f = new ObjectView(o.held_by, true, view.GetHoldContext());
 			}
 			else
 			{
-				f = new ObjectView(o, true, view.fVsTSKHNjp());
+				f = new ObjectView(o, true, view.GetHoldContext());
 			}
 			view.GetParentNode().AddSubview(f);
 			f.DrawRect(new CGRect(0f, 0f, 0f, 0f));

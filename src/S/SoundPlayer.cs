@@ -16,7 +16,7 @@ using RkVvGqUDc5U1Cctt0Gi;
 
 namespace SoundPlayback
 {
-    class SoundPlayer : IAudioTrack, IDisposable
+    partial class SoundPlayer : IAudioTrack, IDisposable
     {
         #region Внутренние поля
 

@@ -8,6 +8,7 @@ using Utilities;
 using Engine;
 using Actions;
 using App.Options;
+using Markers;
 namespace BriroVia
 {
 	partial class DHObject : BoxingTypes.ValueBoxer

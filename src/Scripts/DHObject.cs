@@ -283,7 +283,7 @@ namespace BriroVia
 			if (val is ManagedValue || val is TimeStamp || val is RenderNode || val is ObjectList)
 			{
 				ObjectActions.ActivateObject(this);
-				DeviceReport.RemoveFactoryDone(this);
+				DeviceReport.StoreObjectState(this);
 				DirtyValues.Add(key);
 			}
 		}

@@ -69,16 +69,16 @@ namespace BriroVia
 				properties.SetObjectForKey(interaction, ResourceDecoder.ReadResourceString(28988));
 
 				DHObject cookedEggDH = new DHObject(properties, pan.Object.Room);
-				pan.Object.Room.Add(cookedEggDH);
+				pan.Object.Room.AddObject(cookedEggDH);
 				cookedEgg.view = new ObjectView(cookedEggDH);
-				pan.RoomView.AddObjectView(cookedEgg.view);
+				pan.RoomView.AddView(cookedEgg.view);
 				pan.Hold(cookedEgg.view, ResourceDecoder.ReadResourceString(28706));
 				cookedEgg.view.SetLogicalPosition(cookedEgg.view.Object.Center);
 				cookedEgg.view.SetOpacityValue(0f);
 				SceneNode.RunAnimation(1d, cookedEgg.SetAlphaFull);
 			}
 
-			pan.RoomView.Object_removedAdded(ResourceDecoder.ReadResourceString(29004), false);
+			pan.RoomView.GetSound(ResourceDecoder.ReadResourceString(29004), false);
 			return egg.Object.Moving;
 		}
 
@@ -342,7 +342,7 @@ namespace BriroVia
 				e.SetOpacityValue(0f);
 			}
 
-			person.layoutController.SetZOrder(10);
+			person.layoutController.SetLayerIndex(10);
 			return true;
 		}
 

@@ -5,6 +5,7 @@ using Android.App;
 using Android.Media;
 using Android.OS;
 using Resources;
+using RkVvGqUDc5U1Cctt0Gi;
 using SoundListeners;
 using Utilities;
 
@@ -76,7 +77,7 @@ namespace SoundEffects
 
         protected void CreateLegacyPool()
         {
-            pool = new SoundPool(5, Stream.Music, 0);
+            pool = new SoundPool(5, Android.Media.Stream.Music, 0);
         }
 
         public float GetVolume()

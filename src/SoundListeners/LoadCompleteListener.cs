@@ -1,4 +1,5 @@
 using Android.Media;
+using RkVvGqUDc5U1Cctt0Gi;
 
 namespace SoundListeners
 {

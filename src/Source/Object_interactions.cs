@@ -64,13 +64,13 @@ namespace BriroVia
 		NewState.StringValue(ResourceDecoder.ReadResourceString(25732), box.Object.String(ResourceDecoder.ReadResourceString(25732)));
 
 		var Lift_noodle_v = new ObjectView(NewState);
-		chopsticks.RoomView.AddObjectView(Lift_noodle_v);
+		chopsticks.RoomView.AddView(Lift_noodle_v);
 		var Position = chopsticks.RoomView.ConvertPointTo(new CCPoint(8, chopsticks.Object.Height - 4), chopsticks);
 		Lift_noodle_v.SetLogicalPosition(Position);
 		chopsticks.Hold(Lift_noodle_v, ResourceDecoder.ReadResourceString(32162));
 		chopsticks.UpdateImage();
 		Lift_noodle_v.UpdatePosition();
-		box.RoomView.Say(box.Object.String(ResourceDecoder.ReadResourceString(29958)), false);
+		box.RoomView.GetSound(box.Object.String(ResourceDecoder.ReadResourceString(29958)), false);
 
 		var Positioners_2_x = int.Parse(box.Object.State.Substring(5,1));
 		++Positioners_2_x;
@@ -84,7 +84,7 @@ namespace BriroVia
 		{
 			return false;
 		}
-		if (fork.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(32162)).Count > 0)
+		if (((Collections2.ObjectList)fork.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(32162))).Count > 0)
 		{
 			return false;
 		}
@@ -208,7 +208,7 @@ namespace BriroVia
 			PageGalleryView.Current.MarkLayoutPending();
 			label.view.Object.PlaceAtMinz(label.view.GetLogicalPosition(), target.Object.Depth);
 			SceneNode.RunAnimation(0.1, new Action(label.ResetToCenter));
-			label.view.RoomView.Say(ResourceDecoder.ReadResourceString(34072), false);
+			label.view.RoomView.GetSound(ResourceDecoder.ReadResourceString(34072), false);
 		}
 	}
 

@@ -9,7 +9,7 @@ namespace CocosSharp
         static long globalOrderOfArrival;
 
         CCPoint position;
-        CCPoint anchorPoint;
+        internal CCPoint anchorPoint;
         CCSize contentSize;
         float scaleX = 1, scaleY = 1;
         float rotationX, rotationY;

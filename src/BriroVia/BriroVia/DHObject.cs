@@ -14,6 +14,8 @@ using BoxingTypes;
 using DictionaryTypes;
 using Hitboxes;
 using Rendering.Points;
+using BuOT5l1Ah9xivSycQu;
+using Markers;
 
 namespace BriroVia
 {

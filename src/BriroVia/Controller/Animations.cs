@@ -31,7 +31,7 @@ namespace BriroVia {
                 mirrorball.SetOpacityValue (1f);
                 mirrorball.StartFlipping ();
             }
-            Stereo_playmusic (objectView.Object, (RoomLayer) DeviceReport.GetCurrentConfig ().GetRootView ().GetSceneParent ());
+            Stereo_playmusic (objectView.Object, (RoomLayer) DeviceReport.GetCurrentConfig ().LoadedView.GetSceneParent ());
         }
 
         public static void Stereoinit (ObjectView objectView) {
@@ -46,13 +46,13 @@ namespace BriroVia {
                     img6 = TextureSprite.FromTextureName (ResourceDecoder.ReadResourceString (16608));
                 PageFlipper mirrorball = new PageFlipper (img);
                 mirrorball.SetLogicalPosition (new CCPoint (79f, 12f));
-                mirrorball.Pages (new List<TextureSprite>
+                mirrorball.Pages = (new List<TextureSprite>
                 {
                     img, img1, img2, img3, img4, img5, img6, img, img2, img6, img1, img,
                     img4, img3, img, img4, img6, img2, img1, img5, img, img3, img2, img6, img5, img1, img3, img4
                 });
-                mirrorball.Depth2 (-1);
-                mirrorball.FlipDuration (DeviceReport.ReturnOne () == 0 ? 60 : 3);
+                mirrorball.Depth2 = (-1);
+                mirrorball.FlipDuration = (DeviceReport.ReturnOne () == 0 ? 60 : 3);
                 mirrorball.SetTouchEnabled (false);
                 objectView.AddSubview (mirrorball);
                 if (objectView.Object.Bool (ResourceDecoder.ReadResourceString (14318)))
@@ -62,7 +62,7 @@ namespace BriroVia {
             }
             objectView.SetTouchSwallowed (true);
             //add the cone
-            ObjectView cone = objectView.RoomView.findSubviewByName (objectView.Object.String (ResourceDecoder.ReadResourceString (16626)));
+            ObjectView cone = objectView.RoomView.FindViewByName (objectView.Object.String (ResourceDecoder.ReadResourceString (16626)));
             cone.SetLogicalPosition (cone.GetParentNode ().ConvertPointBetween (cone.GetLogicalPosition (), objectView));
             objectView.AddSubview (cone);
             cone.SetTouchEnabled (false);
@@ -170,10 +170,10 @@ namespace BriroVia {
                 my.Vector_y += (float) Math.Pow (1.3, dt);
             }
 
-            if (!MyExtensions.BoolValue (my.Room.GetHouse ().GetValue (ResourceDecoder.ReadResourceString (5516)))) {
-                if (my.Center.X + my.Width / 2f >= my.Room.width ()) {
+            if (!MyExtensions.BoolValue (my.Room.GetProperties ().GetValue (ResourceDecoder.ReadResourceString (5516)))) {
+                if (my.Center.X + my.Width / 2f >= my.Room.GetScaleFactor ()) {
                     my.Vector_x = -my.Vector_x * (float) Math.Pow (factor, dt);
-                    my.Center = new CCPoint ((float) (my.Room.width () - my.Width / 2f + my.Vector_x * dt), my.Center.Y);
+                    my.Center = new CCPoint ((float) (my.Room.GetScaleFactor () - my.Width / 2f + my.Vector_x * dt), my.Center.Y);
                     test = true;
                 }
                 if (my.Center.X < 20f) {
@@ -191,7 +191,7 @@ namespace BriroVia {
                 my.Vector_x = 0f;
             my.Center = new CCPoint (my.Center.X + my.Vector_x * dt, my.Center.Y + my.Vector_y * dt);
             objectView.SetLogicalPosition (my.Center);
-            objectView.layoutController.SetZOrder ((int) my.Depth * 200);
+            objectView.layoutController.SetLayerIndex ((int) my.Depth * 200);
             if (!test)
                 return;
 
@@ -210,7 +210,7 @@ namespace BriroVia {
             objectView.SetRotationDegrees (0f);
             objectView.SetTouchEnabled (false);
             if (other != null)
-                objectView.layoutController.SetZOrder (other.layoutController.GetZOrder () + 100);
+                objectView.layoutController.SetLayerIndex (other.layoutController.GetLayerIndex () + 100);
             ((CCNode) objectView).ScheduleOnce (objectView.Destroy, 1f);
         }
     }

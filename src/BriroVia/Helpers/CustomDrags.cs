@@ -110,15 +110,15 @@ namespace BriroVia
             var slice = ov.Object.Copy();
             var sliceView = new ObjectView(slice);
 
-            sliceholder.RoomView.AddObjectView(sliceView);
-            sliceholder.RoomView.Behaviours().AddObject(slice);
+            sliceholder.RoomView.AddView(sliceView);
+            sliceholder.RoomView.Level.AddObject(slice);
 
             sliceholder.Hold(sliceView, "yo");
 
             ov.Object.State = "";
             ov.UpdateImage();
 
-            ov.RoomView.EmitFeedback("that it", false);
+            ov.RoomView.GetSound("that it", false);
 
             return false;
 		}
@@ -148,7 +148,7 @@ namespace BriroVia
                 }
                 ((CCNode)view).ScaleY = 1f;
                 view.Object.Depth = view.Object.Center.Y + view.Object.Height / 2f;
-                view.layoutController.SetDrawOrder((int)(200f * view.Object.Depth));
+                view.layoutController.SetLayerIndex((int)(200f * view.Object.Depth));
             }
         }
 

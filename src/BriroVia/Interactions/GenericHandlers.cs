@@ -5,6 +5,7 @@ using Resources;
 using Scene;
 using App.Options;
 using DictionaryTypes;
+using BuOT5l1Ah9xivSycQu;
 
 namespace BriroVia
 {
@@ -63,11 +64,11 @@ namespace BriroVia
                 holders.Dispose(); }
             if ((object)emitter == null || emitter.Stopped()) {
                 return false; }
-            person.layoutController.ScheduleActionsOnZ(fountain.layoutController.NumberOfRunningScheduledActionsOnZ() - 1);
+            person.layoutController.SetLayerIndex(fountain.layoutController.GetLayerIndex() - 1);
             return true; }
 
         public static bool Drinking_fountain_z_stop(ObjectView xobject) {
-            xobject.layoutController.ScheduleActionsOnZ(200000);
+            xobject.layoutController.SetLayerIndex(200000);
             return true; }
 
         public static bool Hairdryer(ObjectView person, ObjectView dryer) {
@@ -137,7 +138,7 @@ namespace BriroVia
             syringe.UpdateImage();
             syringe.Object.Center = new CCPoint(box.GetLogicalPosition().X, box.GetLogicalPosition().Y + 10);
             syringe.Object.Depth = box.Object.Depth - 1;
-            syringe.layoutController.ScheduleActionsOnZ((int)(syringe.Object.Depth * 200));
+            syringe.layoutController.SetLayerIndex((int)(syringe.Object.Depth * 200));
             if (syringe.Object.Width > 50)
             {
                 float scale = 50 / syringe.Object.Width;
@@ -239,14 +240,14 @@ namespace BriroVia
             sausage.Destroy();
 
             hotdog_map = DeviceReport.GetCachedObject(ResourceDecoder.ReadResourceString(31782)).Copy();
-            bun.RoomView.Level().AddMap(hotdog_map);
+            bun.RoomView.Level.AddObject(hotdog_map);
             hotdog = new ObjectView(hotdog_map);
 
             CCPoint center = bun.GetLogicalPosition();
             ObjectView holder = null;
             string position = null;
             float z = bun.Object.Depth;
-            float printOut = bun.layoutController.NumberOfRunningScheduledActionsOnZ();
+            float printOut = bun.layoutController.GetLayerIndex();
 
             var moving = bun.Object.Moving;
             var room = bun.RoomView;
@@ -265,9 +266,9 @@ namespace BriroVia
             hotdog.SetLogicalPosition(center);
             hotdog.Object.Center = center;
             hotdog_map.Depth = z;
-            hotdog.layoutController.ScheduleActionsOnZ((int)printOut);
+            hotdog.layoutController.SetLayerIndex((int)printOut);
             if (moving) {
-                hotdog.PutDown();
+                hotdog.PutDownAtMinZ(0);
             }
             return true;
         }

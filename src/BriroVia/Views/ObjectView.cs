@@ -115,7 +115,7 @@ namespace BriroVia
 			if (wearpt != null) {
 				wearpt.Center = GetSceneParent ().ConvertPointBetween (GetLogicalPosition (), RoomView);
 				wearpt.Depth = Object.Depth + 25f;
-				maxz = RoomView.Level ().GetMaxDepth ();
+				maxz = RoomView.Level.MaxZ ();
 				if (wearpt.Depth > maxz)
 					wearpt.Depth = maxz;
 				if (wearpt.StringValue ("polytype") != null)
@@ -223,10 +223,10 @@ namespace BriroVia
                         continue;
                     if (holdable || GetSceneParent().GetSceneParent() is PageGalleryView)
                         return this;
-                    if (best == null || bestOrder < fg.layoutController.GetOrder())
+                    if (best == null || bestOrder < fg.layoutController.GetLayerIndex())
                     {
                         best = (ObjectView)result;
-                        bestOrder = fg.layoutController.GetOrder();
+                        bestOrder = fg.layoutController.GetLayerIndex();
                     }
                 }
                 if (best != null)

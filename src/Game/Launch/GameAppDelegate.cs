@@ -65,7 +65,7 @@ namespace Game.Launch
 			b.RunWithScene(scene);
 			if (DeviceReport.GetCurrentConfig() != null)
 			{
-				AnimationPlayer.Instance().Stop();
+				AnimationPlayer.Instance.Stop();
 				System.GC.Collect();
 			}
 			DeviceReport.SetCurrentConfig(new DragController());
@@ -323,7 +323,7 @@ namespace Game.Launch
 
 		public void RefreshView()
 		{
-			DeviceReport.GetCurrentConfig().Refresh();
+			DeviceReport.GetCurrentConfig().RefreshTiles();
 		}
 
 		public static void ClearPendingRestart()

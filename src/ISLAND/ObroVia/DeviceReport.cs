@@ -28,10 +28,10 @@ namespace App.Options {
 				if (candidate.Bool(Resources.ResourceDecoder.ReadResourceString(5866))) {
 					continue;
 				}
-				if (ExtensionMethods.MyExtensions.IsEqualToString(candidate.GetOriginalRoom().GetName(), roomName) == false) {
+				if (ExtensionMethods.MyExtensions.IsEqualToString(candidate.GetOriginalRoom().GetRoomType(), roomName) == false) {
 					continue;
 				}
-				if (ExtensionMethods.MyExtensions.IsEqualToString(candidate.Room.GetName(), roomName)) {
+				if (ExtensionMethods.MyExtensions.IsEqualToString(candidate.Room.GetRoomType(), roomName)) {
 					continue;
 				}
 				Utilities.PlatformHelper.LogMessage(Resources.ResourceDecoder.ReadResourceString(35972) + candidate.Name + Resources.ResourceDecoder.ReadResourceString(35998) + candidate.GetOriginalRoom().GetBackgroundName());
@@ -58,7 +58,7 @@ namespace App.Options {
 			tracked = new List<DHObject>(dirtyObjects);
 			tracked.AddRange(pendingObjects);
 			foreach (DHObject item in tracked) {
-				if (ExtensionMethods.MyExtensions.IsEqualToString(item.GetOriginalRoom().GetName(), roomName) && item.ObjectId > 0) {
+				if (ExtensionMethods.MyExtensions.IsEqualToString(item.GetOriginalRoom().GetRoomType(), roomName) && item.ObjectId > 0) {
 					Utilities.PlatformHelper.LogMessage(Resources.ResourceDecoder.ReadResourceString(36084) + item.Name);
 					dirtyObjects.Remove(item);
 					pendingObjects.Remove(item);
@@ -67,13 +67,13 @@ namespace App.Options {
 			tracked = new List<DHObject>(dirtyObjects);
 			tracked.AddRange(pendingObjects);
 			foreach (DHObject item in tracked) {
-				if (ExtensionMethods.MyExtensions.IsEqualToString(item.Room.GetName(), roomName) || item.Room.GetName() == null) {
+				if (ExtensionMethods.MyExtensions.IsEqualToString(item.Room.GetRoomType(), roomName) || item.Room.GetRoomType() == null) {
 					Utilities.PlatformHelper.LogMessage(Resources.ResourceDecoder.ReadResourceString(36114) + item.Name);
 					dirtyObjects.Remove(item);
 					pendingObjects.Remove(item);
 				}
 			}
-			oiSnieF2jm = DateTime.Now.Subtract(new TimeSpan(0, 1, 0));
+			lastSaveTime = DateTime.Now.Subtract(new TimeSpan(0, 1, 0));
 			GetInstance().isReady = true;
 			GetInstance().isLoading = false;
 			SaveToDisk();

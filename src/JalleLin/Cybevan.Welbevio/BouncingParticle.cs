@@ -29,7 +29,7 @@ namespace Bounce
 		public override void Reset()
 		{
 			base.Reset();
-			this.Position = new CCPoint((float)(Utilities.PlatformHelper.NextRandom() % ((int)this.emitter.RoomView().GetGame().GetScreenWidth() + 400)), 1f);
+			this.Position = new CCPoint((float)(Utilities.PlatformHelper.NextRandom() % ((int)this.emitter.RoomView().Level.GetScaleFactor() + 400)), 1f);
 			float num = (float)(Utilities.PlatformHelper.NextRandom() % 20) / 12f;
 			num += 0.5f;
 			this.Alpha = 1f;
@@ -79,7 +79,7 @@ namespace Bounce
 			this.swayPhase += 0.1f;
 			int speedFactor = valueint ? 5 : 1;
 			this.Position = new CCPoint(this.Position.X + sway + this.vector_x * speedFactor, this.Position.Y + this.vector_y * (valueint ? 2 : 1));
-			this.Visible = (this.Position.X > 100f && this.PositionX - 100f < this.emitter.RoomView().GetGame().GetScreenWidth());
+			this.Visible = (this.Position.X > 100f && this.PositionX - 100f < this.emitter.RoomView().Level.GetScaleFactor());
 		}
 	}
 }

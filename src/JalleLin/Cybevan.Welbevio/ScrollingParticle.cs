@@ -20,9 +20,9 @@ namespace Scroll
 		public override void Reset()
 		{
 			base.Reset();
-			this.Position = new CCPoint((float)(Utilities.PlatformHelper.NextRandom() % ((int)this.emitter.RoomView().GetGame().GetScreenWidth() + 200)), 1f);
+			this.Position = new CCPoint((float)(Utilities.PlatformHelper.NextRandom() % ((int)this.emitter.RoomView().Level.GetScaleFactor() + 200)), 1f);
 			float num2;
-			if(this.Emitter.RoomView().GetGame().GetSettings()[ResourceDecoder.ReadResourceString(5516)].BoolValue())
+			if(this.Emitter.RoomView().Level.GetProperties()[ResourceDecoder.ReadResourceString(5516)].BoolValue())
 			{
 				num2 = (float)(Utilities.PlatformHelper.NextRandom() % 40) / 20f;
 			}

@@ -13,7 +13,7 @@ namespace p7XnZvUaKhQtWit601N
 		public override void Reset()
 		{
 			base.Reset();
-			this.Position = new CCPoint((float)(Utilities.PlatformHelper.NextRandom() % ((int)this.emitter.RoomView().GetGame().GetScreenWidth() + 200)), 1f);
+			this.Position = new CCPoint((float)(Utilities.PlatformHelper.NextRandom() % ((int)this.emitter.RoomView().Level.GetScaleFactor() + 200)), 1f);
 			base.Bounds = CGRect.Make(0f, 0f, base.Bounds.size.Width * 0.5f, base.Bounds.size.Height * 0.5f);
 		}
 

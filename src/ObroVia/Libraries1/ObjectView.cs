@@ -107,7 +107,7 @@ namespace BriroVia {
                     if (view != null && view.B2Body == null) {
                         var ghostView = view.CreateGhostView();
                         ghostView.ApplyUniformScale(GetScaleXValue());
-                        ghostView.layoutController.SetOpacity((int)(ghostCount * 200f));
+                        ghostView.layoutController.SetLayerIndex((int)(ghostCount * 200f));
                     }
                 }
             }
@@ -130,7 +130,7 @@ namespace BriroVia {
                 RoomView.AddView(ghost);
             }
             else {
-                DeviceReport.GetCurrentConfig().GetPlayLayer().AddView(ghost);
+                DeviceReport.GetCurrentConfig().LoadedView.AddView(ghost);
             }
             ghost.SetLogicalPosition(ghost.GetSceneParent().ConvertPointTo(GetLogicalPosition(), GetSceneParent()));
 

@@ -150,7 +150,7 @@ namespace App.Options
 				{
 					if (ExtensionMethods.MyExtensions.IntValue(v[ResourceDecoder.ReadResourceString(37130)]) > 0)
 					{
-						var potToCopy = GetObjectById(ExtensionMethods.MyExtensions.IntValue(v[ResourceDecoder.ReadResourceString(37130)]));
+						var potToCopy = GetObjectAt(ExtensionMethods.MyExtensions.IntValue(v[ResourceDecoder.ReadResourceString(37130)]));
 						if (potToCopy != null)
 						{
 							potToCopy.DiffLoad(v);
@@ -176,11 +176,11 @@ namespace App.Options
 			SetIsOnline(ExtensionMethods.MyExtensions.BoolValue(itemDict[ResourceDecoder.ReadResourceString(36652)]));
 			SetBrightness(ExtensionMethods.MyExtensions.FloatValue(itemDict[ResourceDecoder.ReadResourceString(37150)]));
 			helper.isReady = true;
-			helper.oiSnieF2jm = DateTime.Now;
+			helper.lastSaveTime = DateTime.Now;
 			return true;
 		}
 
-		private DeviceReport(HO4CdcbDyhCtqJptAZ.HostContext context)
+		private DeviceReport(Hosting.HostContext context)
 		{
 
 		}

@@ -88,8 +88,8 @@ partial class DeviceReport {
       string filePath = Path.Combine(directory, ResourceDecoder.ReadResourceString(38132));
       byte[] bytes = System.Text.Encoding.ASCII.GetBytes(content);
       using (FileStream fileStream = new FileStream(filePath, FileMode.Create)) {
-         using (GZipStream gzipStream = new GZipStream((Stream)fileStream, CompressionMode.Compress, false)) {
-            ((Stream)gzipStream).Write(bytes, 0, bytes.Length);
+         using (GZipStream gzipStream = new GZipStream((System.IO.Stream)fileStream, CompressionMode.Compress, false)) {
+            ((System.IO.Stream)gzipStream).Write(bytes, 0, bytes.Length);
          }
       }
    }

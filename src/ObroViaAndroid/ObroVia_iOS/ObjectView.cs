@@ -44,14 +44,14 @@ namespace BriroVia
 
 						if (ovw.Object.Animator_method != null)
 						{
-							AnimationPlayer.Instance().Enqueue(ovw, ovw.Object.Animator_method);
+							AnimationPlayer.Instance.Enqueue(ovw, ovw.Object.Animator_method);
 						}
 
 						foreach (SpriteConfig hk in ovw.Object.Interactions)
 						{
 							if (hk.GetIsSelected())
 							{
-								AnimationPlayer.Instance().OnPlaybackEvent(ovw, hk);
+								AnimationPlayer.Instance.OnPlaybackEvent(ovw, hk);
 							}
 						}
 					}
@@ -116,7 +116,7 @@ namespace BriroVia
 			return ObjectSyncVal != Object.ObjectSyncVal;
 		}
 
-		public AQ4NBcU1UbQ9kmG0j1i.BackgroundSoundManager PlayBackgroundSound(string file)
+		public AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo PlayBackgroundSound(string file)
 		{
 			if (file == null) return null;
 			file = System.IO.Path.GetFileNameWithoutExtension(file);
@@ -130,7 +130,7 @@ namespace BriroVia
 				}
 			}
 			BackgroundSoundFile = file;
-			BackgroundSoundManager player = new BackgroundSoundManager();
+			BufferedMediaExo player = new BufferedMediaExo();
 			player.Load(file);
 			player.SetNumberOfLoops(-1);
 			player.SetEnableRate(true);

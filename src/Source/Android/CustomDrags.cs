@@ -102,7 +102,7 @@ namespace BriroVia
                 RenderNode f = NodeSender.Object.ObjectValue(ResourceDecoder.ReadResourceString(14278)) as RenderNode;
                 f.DrawHighlightSegment(b.X, b.Y, a.X, a.Y);
 
-                NodeSender.GetSubviewList()[0].layoutController.SetTexture(f.RenderToTexture());
+                NodeSender.GetSubviewList()[0].layoutController.SetContent(f.RenderToTexture());
             }
             else if (touch.Phase() == TouchPhase.TouchPhase.Ended || touch.Phase() == TouchPhase.TouchPhase.Cancelled)
             {
@@ -112,7 +112,7 @@ namespace BriroVia
                 RenderNode f = (RenderNode)NodeSender.Object.ObjectValue(ResourceDecoder.ReadResourceString(14278));
                 f.DrawHighlightSegment(b.X, b.Y, a.X, a.Y);
 
-                NodeSender.GetSubviewList()[0].layoutController.SetTexture(f.RenderToTexture());
+                NodeSender.GetSubviewList()[0].layoutController.SetContent(f.RenderToTexture());
             }
 
             return true;
@@ -193,11 +193,11 @@ namespace BriroVia
         {
             ObjectView NodeSender = (ObjectView)touch.Target;
 
-            if (NodeSender.layoutController.GetIndex() != 0)
+            if (NodeSender.layoutController.GetLayerIndex() != 0)
             {
                 foreach (ObjectView TempNode in NodeSender.GetParentNode().GetSubviewList())
                 {
-                    if (TempNode.layoutController.GetIndex() == 0)
+                    if (TempNode.layoutController.GetLayerIndex() == 0)
                     {
                         NodeSender = TempNode;
                     }

@@ -165,8 +165,8 @@ namespace BriroVia
 				this.parentObjectView = (ObjectView)this.GetParentNode ();
 			if (this.parentObjectView != null) {
 				PlayLayer r = this.parentObjectView.RoomView;
-				if (r == null || !r.IsPaused ()) {
-					if (this.parentObjectView.RoomView == null || !DeviceReport.GetCurrentConfig().G528eJFhFU (this.parentObjectView.RoomView.Level()))
+				if (r == null || !r.IsPaused) {
+					if (this.parentObjectView.RoomView == null || !DeviceReport.GetCurrentConfig().IsRoomLoaded (this.parentObjectView.RoomView.Level))
 						this.parentObjectView = null;
 					return;
 				}
@@ -213,10 +213,10 @@ namespace BriroVia
 				ObjectViewof.PlayBackgroundSound (this.Sound);
 			if (this.Sound == null)
 				return;
-			ObjectViewof.BackgroundSound.tT2D9OrOpR ();
+			ObjectViewof.BackgroundSound.PlayClip ();
 			float f1 = (float)this.spriteBatchNode.ChildrenCount / (float)this.max_particles;
-			if (f1 != ObjectViewof.BackgroundSound.ENPDDqo1FA ())
-				ObjectViewof.BackgroundSound.zrSD0DEmLU (f1);
+			if (f1 != ObjectViewof.BackgroundSound.GetVolume ())
+				ObjectViewof.BackgroundSound.SetVolume (f1);
 		}
 
 		private void RemoveFromSuperview()

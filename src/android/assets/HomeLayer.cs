@@ -75,7 +75,7 @@ namespace Game.HomeScene
 				PlatformHelper.LogMessage ("hospital MULTIPLE IN ON TOUCHES BEGAN");
 			}
 			foreach(var tmp in touches){
-                if (DeviceReport.GetCurrentConfig().areHelpBubblesDisplayed() && DeviceReport.GetCurrentConfig().GetMainScreen().GetHelpBalloon().IsTouchEnabled())
+                if (DeviceReport.GetCurrentConfig().Handler.areHelpBubblesDisplayed() && DeviceReport.GetCurrentConfig().Handler.GetHelpBalloon().IsTouchEnabled())
                 {
                     PlatformHelper.LogMessage("Help balloon is visible, so touch is ignored.");
                 } else if (SceneNode.FindTouchHandler (tmp, TouchPhase.TouchPhase.Began) == null) {
@@ -104,7 +104,7 @@ namespace Game.HomeScene
                         {
                             if (node is BriroVia.ObjectView)
                             {
-                                DeviceReport.GetCurrentConfig().HandleObjectTouchesBegan(new TouchEvent(new ValueBoxer[] { SceneNode.FindTouchHandler(tmp, TouchPhase.TouchPhase.Began) }));
+                                DeviceReport.GetCurrentConfig().OnItemSelected(new TouchEvent(new ValueBoxer[] { SceneNode.FindTouchHandler(tmp, TouchPhase.TouchPhase.Began) }));
                             }
                             else
                             {
@@ -123,7 +123,7 @@ namespace Game.HomeScene
 				if (tmp != null) {
 					if (tmp.Target is BriroVia.ObjectView)
 					{
-						DeviceReport.GetCurrentConfig().HandleObjectTouchesMoved(new TouchEvent(new ValueBoxer[] {tmp}));
+						DeviceReport.GetCurrentConfig().OnTouchMoved(new TouchEvent(new ValueBoxer[] {tmp}));
 					}
 					else
 					{
@@ -140,7 +140,7 @@ namespace Game.HomeScene
 				if (tmp != null) {
 					if (tmp.Target is BriroVia.ObjectView)
 					{
-						DeviceReport.GetCurrentConfig().HandleObjectTouchesEnded(new TouchEvent(new ValueBoxer[]{tmp}));
+						DeviceReport.GetCurrentConfig().HandleTouchEnded(new TouchEvent(new ValueBoxer[]{tmp}));
 					}
 					else
 					{

@@ -123,7 +123,7 @@ namespace App.Options
             instance.imageCache.Clear();
             instance.sceneCache.Clear();
             instance.dataCache.Clear();
-            instance.InitWithPlist(plist);
+            instance.LoadRoomsFromDictionary(plist);
             plist.Clear();
             PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(38960) + instance.rooms.Count.ToString());
             if (instance.rooms.Count < 4)

@@ -325,7 +325,7 @@ namespace App.Options
                     maxLevel = room.Level;
                 }
             }
-            for (int i = 0; i < maxLevel; i++)
+            for (int i = 0; i <= maxLevel; i++)
             {
                 entries.Add(null);
             }

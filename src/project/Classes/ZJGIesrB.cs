@@ -23,9 +23,9 @@ namespace GameOverlays
             {
                 var etiqueta = new PageFlipper();
                 var imageView = TextureSprite.FromTextureName(ResourceDecoder.ReadResourceString(9824));
-                etiqueta.CurrentPage(imageView);
+                etiqueta.CurrentPage = imageView;
                 panelView.AddSubview(etiqueta);
-                etiqueta.SetFrame(BriroVia.CGRect.Make((float)0, (float)0, imageView.GetContentSize().Width, imageView.GetContentSize().Height));
+                etiqueta.SetDisplayRect(BriroVia.CGRect.Make((float)0, (float)0, imageView.GetContentSize().Width, imageView.GetContentSize().Height));
                 etiqueta.SetLogicalPosition(new CocosSharp.CCPoint((float)0f, (float)0f));
                 etiqueta.RunAction(new CocosSharp.CCRepeatForever(new CocosSharp.CCRotateBy(6, 90)));
             }
@@ -41,7 +41,7 @@ namespace GameOverlays
             botonCerrarView.SetPage(imageView2, VouKmtAWd910ZmlaoBU.AlignMode.Normal);
             panelView.AddSubview(botonCerrarView);
             botonCerrarView.AddSenderHandler(new Action<TouchSprite>(OnTapped), uMFro8A1vS5ZUhgNHu4.AnimationOptions.TouchUpInside);
-            botonCerrarView.SetFrame(BriroVia.CGRect.Make((float)0, (float)0, imageView2.GetContentSize().Width, imageView2.GetContentSize().Height));
+            botonCerrarView.SetDisplayRect(BriroVia.CGRect.Make((float)0, (float)0, imageView2.GetContentSize().Width, imageView2.GetContentSize().Height));
             botonCerrarView.SetContentRect(botonCerrarView.GetDisplayRect());
             botonCerrarView.SetLogicalPosition(new CocosSharp.CCPoint((float)0f, (float)3f));
 
@@ -157,7 +157,7 @@ namespace GameOverlays
             PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(10656) + ActiveProfile.GetBackgroundName());
             PlatformHelper.SetIntSetting(ResourceDecoder.ReadResourceString(6644), ActiveProfile.GetOriginX());
             PlatformHelper.SetIntSetting(ResourceDecoder.ReadResourceString(6664), ActiveProfile.GetOriginY());
-            PlatformHelper.SetIntSetting(ResourceDecoder.ReadResourceString(6680), Levels.GetCurrentIndex());
+            PlatformHelper.SetIntSetting(ResourceDecoder.ReadResourceString(6680), Levels.CurrentSlot());
         }
 
         public void OnItemSelected(TouchEvent touchEvent)

@@ -108,7 +108,7 @@ internal partial class DragController
 
         if (objectView.GetDisplayRect().size.Height > 200.0)
         {
-          objectView.Object.BoolValue(ResourceDecoder.ReadResourceString(11134), value: true);
+          objectView.Object.BoolValue(ResourceDecoder.ReadResourceString(11134), true);
         }
       }
 
@@ -146,18 +146,18 @@ internal partial class DragController
           objectView.SetLogicalPosition(objectView.Object.Center);
           if (objectView.GetDisplayRect().size.Height > 200.0)
           {
-            dhObject.BoolValue(ResourceDecoder.ReadResourceString(11134), value: true);
+            dhObject.BoolValue(ResourceDecoder.ReadResourceString(11134), true);
           }
 
           objectView.RoomView.MarkLayoutDirty();
         }
         else
         {
-          objectView.SetLogicalPosition(new CCPoint(CGRect.GetMidX(holderView.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).LY2GUf4EvI()),
-            CGRect.GetMidY(holderView.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).LY2GUf4EvI())));
+          objectView.SetLogicalPosition(new CCPoint(CGRect.GetMidX(holderView.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).GetRect()),
+            CGRect.GetMidY(holderView.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).GetRect())));
           objectView.Object.Center = objectView.GetLogicalPosition();
           objectView.SetRotationDegrees((float)((double)holderView.Object.NumberValue(ResourceDecoder.ReadResourceString(11038)) * 180.0 / Math.PI));
-          dhObject.BoolValue(ResourceDecoder.ReadResourceString(11134), value: false);
+          dhObject.BoolValue(ResourceDecoder.ReadResourceString(11134), false);
         }
 
         if (dhObject.OverFetcher)
@@ -204,7 +204,7 @@ internal partial class DragController
       dhObject.Position_state = dhObject.Drop_position_state;
       if (objectView.GhostOf != null)
       {
-        objectView.h4FTb9i65j();
+        objectView.ClearGhostState();
         objectView.SetLogicalPosition(ActiveRoomView.ConvertPointTo(objectView.GetLogicalPosition(), objectView.GetSceneParent()));
         if (dhObject.IsHeld)
         {
@@ -236,7 +236,7 @@ internal partial class DragController
           return;
         }
 
-        PlayLayer roomLayer = Levels.r1gxBMTvac(dhObject.Room);
+        PlayLayer roomLayer = Levels.GetViewForRoom(dhObject.Room);
         roomLayer?.FindViewForObject(dhObject).RemoveFromSuperview();
         if (dhObject.Room != null)
         {
@@ -267,7 +267,7 @@ internal partial class DragController
       MoveContext moveContext = new MoveContext();
       moveContext.View = objectView;
       moveContext.Data = dhObject;
-      SceneNode.RunAnimationCore(0.2, 0.0, EaseType.EaseOut, moveContext.jgRWmoatWg, null);
+      SceneNode.RunAnimationCore(0.2, 0.0, EaseType.EaseOut, moveContext.RestoreScale, null);
       PlayLayer activeLayer = ActiveRoomView;
       foreach (SceneNode subview in objectView.GetSubviewList())
       {
@@ -290,7 +290,7 @@ internal partial class DragController
             dhObject.Center = new CCPoint(dhObject.Width / 2f, dhObject.Center.Y);
           }
         }
-        else if (Levels.vi1Fgur1CJ() < Levels.SlotCount() && (double) (position.X + dhObject.Width / 4f) > 1024.0 / (double) activeLayer.Level().GetDensity() + (double) (Levels.vi1Fgur1CJ() * 512))
+        else if (Levels.CurrentSlot() < Levels.SlotCount() && (double) (position.X + dhObject.Width / 4f) > 1024.0 / (double) activeLayer.Level.GetDensity() + (double) (Levels.CurrentSlot() * 512))
         {
           dhObject.StopMoving();
                     if (objectView.MPCisLocalTouch)
@@ -307,7 +307,7 @@ internal partial class DragController
             xDir = (int) ((double) newRoom.GetScaleFactor() / 512.0) - 2;
           }
         }
-        else if (Levels.vi1Fgur1CJ() > 0 && (double) (position.X - dhObject.Width / 4f) < (double) (Levels.vi1Fgur1CJ() * 512))
+        else if (Levels.CurrentSlot() > 0 && (double) (position.X - dhObject.Width / 4f) < (double) (Levels.CurrentSlot() * 512))
         {
           dhObject.StopMoving();
                     if (objectView.MPCisLocalTouch)
@@ -316,12 +316,12 @@ internal partial class DragController
                     }
                 }
 
-        if ((double) (position.Y + dhObject.Height / 4f) > (double) activeLayer.Level().GetViewHeight())
+        if ((double) (position.Y + dhObject.Height / 4f) > (double) activeLayer.Level.GetViewHeight())
         {
-          newRoom = DeviceReport.GetInstance().GetAdjacentTile(dhObject.Room, Levels.vi1Fgur1CJ() / 2, -1);
+          newRoom = DeviceReport.GetInstance().GetAdjacentTile(dhObject.Room, Levels.CurrentSlot() / 2, -1);
           if (newRoom != null)
           {
-            dhObject.Center = new CCPoint(dhObject.Center.X - (float)(Levels.vi1Fgur1CJ() * 512), 700f - dhObject.Height / 2f);
+            dhObject.Center = new CCPoint(dhObject.Center.X - (float)(Levels.CurrentSlot() * 512), 700f - dhObject.Height / 2f);
           }
         }
 
@@ -339,7 +339,7 @@ internal partial class DragController
           if (!dhObject.BoolValue(ResourceDecoder.ReadResourceString(10802)))
           {
             dhObject.StopMoving();
-            activeLayer.Level().RestoreHeldObjects(dhObject, newRoom);
+            activeLayer.Level.RestoreHeldObjects(dhObject, newRoom);
             objectView.RemoveFromSuperview();
             if (objectView.MPCisLocalTouch)
             {
@@ -382,7 +382,7 @@ internal partial class DragController
         return;
       }
 
-      objectView.PutDown();
+      objectView.PutDownAtMinZ(0);
     }
   }
 
@@ -424,7 +424,7 @@ internal partial class DragController
       item.UnregisterTouches();
       TouchTracker tracker = new TouchTracker();
       tracker.Target = moved;
-      tracker.HQMgXL2lqo(TouchPhase.Ended);
+      tracker.SetPhase(TouchPhase.Ended);
       HandleDrag(new TouchEvent(tracker));
     }
   }
@@ -442,7 +442,7 @@ internal partial class DragController
     ActiveRoomView = null;
     Levels.ClearRoomViews();
     Controller.SetRoomSource(null);
-    AnimationPlayer.Instance().Play();
+    AnimationPlayer.Instance.Play();
     Levels.ClearActivePlot();
   }
 
@@ -459,7 +459,7 @@ internal partial class DragController
     SwitchToPage(room, PlatformHelper.GetIntSetting(ResourceDecoder.ReadResourceString(6680)), true);
     PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(11552) + ActiveProfile?.ToString());
     IsClosing2 = false;
-    AnimationPlayer.Instance().Stop();
+    AnimationPlayer.Instance.Stop();
   }
 
   private bool CanMoveObjects()
@@ -469,7 +469,7 @@ internal partial class DragController
 
   public bool IsRoomLoaded(Room2 room)
   {
-    return Levels.r1gxBMTvac(room) != null;
+    return Levels.GetViewForRoom(room) != null;
   }
 
   private void ClearState()

@@ -14,7 +14,7 @@ namespace Android.Media
         int lastStream;
         IOnLoadCompleteListener loadListener;
 
-        public SoundPool(int maxStreams, StreamType streamType, int srcQuality)
+        public SoundPool(int maxStreams, Stream streamType, int srcQuality)
         {
         }
 
@@ -140,7 +140,7 @@ namespace Android.Media
 
             public virtual SoundPool Build()
             {
-                return new SoundPool(maxStreams, StreamType.Music, 0);
+                return new SoundPool(maxStreams, Stream.Music, 0);
             }
         }
     }
@@ -174,26 +174,10 @@ namespace Android.Media
         }
     }
 
-    /// <summary>
-    /// The audio stream a sound plays on: Xamarin's Android.Media.Stream. Under that name it is ambiguous with System.IO.Stream in
-    /// the files that import both namespaces (SoundEffect2 writes Stream.Music, DeviceReport casts to Stream), so it is named
-    /// StreamType here and Stream.Music reaches it through the extension below.
-    /// </summary>
-    public enum StreamType
+    /// <summary>The audio stream a sound plays on.</summary>
+    public enum Stream
     {
         Music = 3
-    }
-
-    public static class StreamTypes
-    {
-        extension(System.IO.Stream)
-        {
-            /// <summary>Stream.Music in a file that imports System.IO and Android.Media.</summary>
-            public static StreamType Music
-            {
-                get { return StreamType.Music; }
-            }
-        }
     }
 
     public enum AudioUsageKind

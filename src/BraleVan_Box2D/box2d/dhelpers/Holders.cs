@@ -27,7 +27,7 @@ namespace BriroVia
 					number += 8;
 				}
 				view.SetLogicalPosition(holder.Center);
-				view.layoutController.SetZOrder(i * 10);
+				view.layoutController.SetLayerIndex(i * 10);
 				view.GetParentNode().MoveToFront(view);
 			}
 		}
@@ -75,7 +75,7 @@ namespace BriroVia
 				else {
 					convoy.UpdatePosition();
 				}
-				convoy.layoutController.SetZOrder(200 - (i * 10));
+				convoy.layoutController.SetLayerIndex(200 - (i * 10));
 				convoy.SetTouchEnabled(false);
 				n.State = ResourceDecoder.ReadResourceString(20064);
 				convoy.UpdateImage();
@@ -102,7 +102,7 @@ namespace BriroVia
 				trayview = trayholder.FindObjectView(p);
 				p.Center = new CCPoint(50, i * -7 - (o ? 7 : 0));
 				trayview.UpdatePosition();
-				trayview.layoutController.SetZOrder(i * 10);
+				trayview.layoutController.SetLayerIndex(i * 10);
 				trayview.SetTouchEnabled(false);
 				p.State = ResourceDecoder.ReadResourceString(20342);
 				trayview.UpdateImage();
@@ -130,7 +130,7 @@ namespace BriroVia
 					p.Center = new CCPoint(28 + (PlatformHelper.NextRandom() % 3), i * -4);
 				}
 				trayview.UpdatePosition();
-				trayview.layoutController.SetZOrder(i * 10);
+				trayview.layoutController.SetLayerIndex(i * 10);
 				trayview.SetTouchEnabled(false);
 				trayview.GetParentNode().SendToBack(trayview);
 			}
@@ -150,7 +150,7 @@ namespace BriroVia
 				trayview = cupholder.FindObjectView(f);
 				f.Center = new CCPoint(28, (i * -4));
 				trayview.UpdatePosition();
-				trayview.layoutController.SetZOrder(i * 10);
+				trayview.layoutController.SetLayerIndex(i * 10);
 				trayview.SetTouchEnabled(false);
 				trayview.GetParentNode().SendToBack(trayview);
 				trayview.SetRotationDegrees(180);
@@ -170,9 +170,9 @@ namespace BriroVia
 				DHObject f = (DHObject)trays[i];
 				trayview = cupholder.FindObjectView(f);
 				f.Center = new CCPoint(cupholder.Object.Width / 2f + (PlatformHelper.NextRandom() % 5) - 2, 25 - (PlatformHelper.NextRandom() % 7));
-				trayview.layoutController.SetAnchorPoint(new CCPoint(0.5f, 0.8f));
+				trayview.layoutController.SetPivot(new CCPoint(0.5f, 0.8f));
 				trayview.UpdatePosition();
-				trayview.layoutController.SetZOrder(i * 10);
+				trayview.layoutController.SetLayerIndex(i * 10);
 				trayview.SetRotationDegrees((PlatformHelper.NextRandom() % 30) - 15);
 			}
 			trayview.SetTouchEnabled(true);
@@ -189,7 +189,7 @@ namespace BriroVia
 				coneView = cone.FindObjectView(m);
 				m.Center = new CCPoint(12, n * 5);
 				coneView.SetLogicalPosition(m.Center);
-				coneView.layoutController.SetZOrder(200 + (n * 10));
+				coneView.layoutController.SetLayerIndex(200 + (n * 10));
 				coneView.SetTouchEnabled(false);
 				n++;
 			}
@@ -201,7 +201,7 @@ namespace BriroVia
 		public static void Conveyer(ObjectView trolley) {
 			foreach (ObjectView view in trolley.GetSubviewList()) {
 				if (view != null) {
-					view.layoutController.SetZOrder((int)(view.Object.Center.Y + (view.Object.Height / 2)));
+					view.layoutController.SetLayerIndex((int)(view.Object.Center.Y + (view.Object.Height / 2)));
 				}
 			}
 		}
@@ -215,10 +215,10 @@ namespace BriroVia
 					}
 					else {
                         if (view.GetRotationDegrees() == 0) {
-							view.layoutController.SetZOrder(0);
+							view.layoutController.SetLayerIndex(0);
 							view.SetRotationDegrees(unBlocked);
 							if (unBlocked == 1) {
-								view.layoutController.SetZOrder(10);
+								view.layoutController.SetLayerIndex(10);
                             }
 						}
 						else {
@@ -233,7 +233,7 @@ namespace BriroVia
 			foreach (ObjectView view in crib.GetSubviewList()) {
 				if (view != null) {
 					if (((ObjectList)crib.Object.Holding.GetObjectsFor(ResourceDecoder.ReadResourceString(32854))).Contains(view.Object)) {
-						view.layoutController.SetZOrder(1);
+						view.layoutController.SetLayerIndex(1);
 						view.SetLogicalPosition(new CCPoint(84, 23));
 						view.SetRotationDegrees(10);
 					}
@@ -250,7 +250,7 @@ namespace BriroVia
 				ObjectView view = mm as ObjectView;
 				if (view != null) {
 					if (((ObjectList)crib.Object.Holding.GetObjectsFor(ResourceDecoder.ReadResourceString(32878))).Contains(view.Object)) {
-						view.layoutController.SetZOrder(1);
+						view.layoutController.SetLayerIndex(1);
 						view.SetLogicalPosition(new CCPoint(84, 110));
 					}
 					else {
@@ -288,7 +288,7 @@ namespace BriroVia
 					view.Object.Center = new CCPoint(9, 47);
 					view.UpdatePosition();
 					if (view.Object.Name.IsEqualToString(ResourceDecoder.ReadResourceString(32900))) {
-						view.layoutController.SetZOrder(0);
+						view.layoutController.SetLayerIndex(0);
 						if (keepVisible) {
 							if (isCopies) {
 								view.Object.Position_state = ResourceDecoder.ReadResourceString(27620);
@@ -308,7 +308,7 @@ namespace BriroVia
 						}
 					}
 					else {
-						view.layoutController.SetZOrder(1);
+						view.layoutController.SetLayerIndex(1);
 					}
 				}
 			}
@@ -320,12 +320,12 @@ namespace BriroVia
 					if (view.Object.IsType(ResourceDecoder.ReadResourceString(31348))) {
 						view.UpdatePosition();
 						view.ApplyUniformScale(0.9f);
-						view.layoutController.SetZOrder(10);
+						view.layoutController.SetLayerIndex(10);
 					}
 					else {
 						view.UpdatePosition();
 						view.ApplyUniformScale(0.8f);
-						view.layoutController.SetZOrder(1);
+						view.layoutController.SetLayerIndex(1);
 					}
 					view.Object.Center = new CCPoint(hook.Object.Width / 2, (view.Object.Height / 2) + (hook.Object.Height / 2));
 				}
@@ -448,7 +448,7 @@ namespace BriroVia
 				if (view != null) {
 					view.Object.Center = new CCPoint(dock.Object.Width / 2, dock.Object.Height / 2);
 					view.UpdatePosition();
-					view.layoutController.SetZOrder(-100);
+					view.layoutController.SetLayerIndex(-100);
 				}
 			}
         }
@@ -600,7 +600,7 @@ namespace BriroVia
 			foreach (SceneNode maniac7 in surface.GetSubviewList()) {
 				ObjectView view = maniac7 as ObjectView;
 				if (view != null) {
-					view.layoutController.SetZOrder(7);
+					view.layoutController.SetLayerIndex(7);
 					view.Object.Center = new CCPoint(surface.Object.Width - 15 - (view.GetDisplayRect().size.Width / 2), view.Object.Center.Y);
 					view.Object.Center = new CCPoint(view.Object.Center.X, view.GetDisplayRect().size.Height / 2 + (PlatformHelper.NextRandom() % 5));
 					CCPoint v = surface.ConvertPointTo(view.GetLogicalPosition(), view.GetParentNode());
@@ -633,7 +633,7 @@ namespace BriroVia
 				if (view == null) {
 					continue;
 				}
-				view.layoutController.SetZOrder(7);
+				view.layoutController.SetLayerIndex(7);
 				view.Object.Center = new CCPoint(view.Object.Center.X, surface.Object.Height - ((view.Object.Height * 0.8f) / 2) + view.Object.Value(ResourceDecoder.ReadResourceString(5072)));
 				view.Object.Center = new CCPoint(surface.Object.Width - view.GetDisplayRect().Size.Width / 2, view.Object.Center.Y);
 				view.UpdatePosition();
@@ -692,7 +692,7 @@ namespace BriroVia
 				return;
 			}
 			bandage.ApplyUniformScale(1);
-			bandage.layoutController.SetZOrder(0);
+			bandage.layoutController.SetLayerIndex(0);
 			bandage.GetSceneParent().SendToBack(bandage);
 			CCPoint center = bandage.Object.Center;
 			string positionOriginal = bandage.Object.Position_state.Copy();
@@ -702,7 +702,7 @@ namespace BriroVia
 			}
 			DHObject holder = bandage.Object.held_by;
 			if (bandage.Object.String(ResourceDecoder.ReadResourceString(33060)).IsEqualToString(ResourceDecoder.ReadResourceString(17668))) {
-				bandage.Object.Center = new CCPoint(CGRect.GetMidX(holder.GetRectFor(ResourceDecoder.ReadResourceString(17668)).ToRect()) + 3, CGRect.GetMidY(holder.GetRectFor(ResourceDecoder.ReadResourceString(17668)).ToRect()) + 30);
+				bandage.Object.Center = new CCPoint(CGRect.GetMidX(holder.GetRectFor(ResourceDecoder.ReadResourceString(17668)).GetRect()) + 3, CGRect.GetMidY(holder.GetRectFor(ResourceDecoder.ReadResourceString(17668)).GetRect()) + 30);
 				bandage.Object.Position_state = ResourceDecoder.ReadResourceString(33082);
 				bandage.SetLogicalPosition(bandage.Object.Center);
 				bandage.UpdateImage();
@@ -902,13 +902,13 @@ namespace BriroVia
 					view.SetRotationDegrees(-90);
 				}
 				if (view.Object.IsType(ResourceDecoder.ReadResourceString(16964))) {
-					view.layoutController.SetZOrder(10);
+					view.layoutController.SetLayerIndex(10);
 				}
 				else if (view.Object.IsType(ResourceDecoder.ReadResourceString(13504))) {
-					view.layoutController.SetZOrder(100);
+					view.layoutController.SetLayerIndex(100);
 				}
 				else {
-					view.layoutController.SetZOrder(1000);
+					view.layoutController.SetLayerIndex(1000);
 				}
 				view.UpdateImage();
 				view.Object.Position_state = "";
@@ -918,25 +918,25 @@ namespace BriroVia
 		public static void Food1(ObjectView tray) {
 			ObjectList a = (ObjectList)tray.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(29972));
 			if (a.Count > 0) {
-				tray.FindObjectView((DHObject)a[0]).layoutController.SetZOrder(10);
+				tray.FindObjectView((DHObject)a[0]).layoutController.SetLayerIndex(10);
 			}
 			a = (ObjectList)tray.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(28666));
 			if (a.Count > 0) {
 				ObjectView burger = tray.FindObjectView((DHObject)a[0]);
-				burger.layoutController.SetZOrder(0);
+				burger.layoutController.SetLayerIndex(0);
 			}
 			a = (ObjectList)tray.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(30014));
 			if (a.Count > 0) {
 				ObjectView burger = tray.FindObjectView((DHObject)a[0]);
-				burger.layoutController.SetZOrder(1);
+				burger.layoutController.SetLayerIndex(1);
 			}
 
 			foreach (ObjectView view in tray.GetSubviewList()) {
 				if (view.Object.Movable) {
-					view.layoutController.SetZOrder(15);
+					view.layoutController.SetLayerIndex(15);
 				}
 				else {
-					view.layoutController.SetZOrder(5);
+					view.layoutController.SetLayerIndex(5);
 				}
 			}
 		}
@@ -964,7 +964,7 @@ namespace BriroVia
 		public static void Trolley(ObjectView trolley) {
 			foreach (ObjectView view in trolley.GetSubviewList()) {
 				if (view != null) {
-					view.layoutController.SetZOrder((int)view.Object.Center.Y - 105 + (int)(view.Object.Height / 2));
+					view.layoutController.SetLayerIndex((int)view.Object.Center.Y - 105 + (int)(view.Object.Height / 2));
 				}
 			}
 		}
@@ -1010,10 +1010,10 @@ namespace BriroVia
 			foreach (ObjectView view in toaster.GetSubviewList()) {
 				if (view != null) {
 					if (view.Object.Name.IsEqualToString(ResourceDecoder.ReadResourceString(33340))) {
-						view.layoutController.SetZOrder(-20);
+						view.layoutController.SetLayerIndex(-20);
 					}
 					else if (!view.Object.Name.IsEqualToString(ResourceDecoder.ReadResourceString(33370))) {
-						view.layoutController.SetZOrder(view.Object.Center.X > 26 ? -30 : -10);
+						view.layoutController.SetLayerIndex(view.Object.Center.X > 26 ? -30 : -10);
 						if (view.Object.Center.Y > 10) {
 							view.SetTouchEnabled(false);
 						}
@@ -1031,7 +1031,7 @@ namespace BriroVia
 				if (view != null) {
 					view.SetLogicalPosition(view.Object.Center);
 					view.Object.Position_state = "";
-					view.layoutController.SetZOrder(10);
+					view.layoutController.SetLayerIndex(10);
 					view.SetRotationDegrees(5);
 					view.ApplyUniformScale(0.9f);
 					view.UpdateImage();
@@ -1048,7 +1048,7 @@ namespace BriroVia
 			b.Object.Center = new CCPoint(cup.Object.Width / 2, 10);
 			b.UpdatePosition();
 			cup.SendToBack(b);
-			b.layoutController.SetZOrder(-100);
+			b.layoutController.SetLayerIndex(-100);
         }
 
 		public static void Straws(ObjectView cup) {
@@ -1063,7 +1063,7 @@ namespace BriroVia
 				}
 				ObjectView d = cup.FindObjectView(b);
 				d.SetLogicalPosition(new CCPoint(cup.Object.Width / 2, cup.Object.Height / 2));
-				d.layoutController.SetZOrder(-100);
+				d.layoutController.SetLayerIndex(-100);
 			}
         }
 
@@ -1156,7 +1156,7 @@ namespace BriroVia
 			foreach (ObjectView rider in a) {
 				if (rider.Object.Moving) continue;
 				float offs = -rider.GetLogicalPosition().X;
-				rider.layoutController.SetZOrder((int)offs);
+				rider.layoutController.SetLayerIndex((int)offs);
 				rider.Object.Position_state = ResourceDecoder.ReadResourceString(8238);
 				rider.Object.StringValue(ResourceDecoder.ReadResourceString(10754), ResourceDecoder.ReadResourceString(33464));
 				rider.UpdateImage();
@@ -1164,8 +1164,8 @@ namespace BriroVia
 
 			int b = a.Count;
 			a.Sort((v1, v2) => {
-				float f1 = v1.layoutController.GetDepth();
-				float f2 = v2.layoutController.GetDepth();
+				float f1 = v1.layoutController.GetLayerIndex();
+				float f2 = v2.layoutController.GetLayerIndex();
 				if (f1 < f2) return 1;
 				if (f1 > f2) return -1;
 				return 0;
@@ -1177,14 +1177,14 @@ namespace BriroVia
 				}
 				if (rail.Object.Bool(ResourceDecoder.ReadResourceString(33490))) {
 					rail.AddSubview(m);
-					m.layoutController.SetZOrder(0);
+					m.layoutController.SetLayerIndex(0);
 				}
 				else {
 					rail.InsertSubviewAt(m, 0);
-					m.layoutController.SetZOrder(b * 200);
+					m.layoutController.SetLayerIndex(b * 200);
 					b--;
 				}
-				m.layoutController.SetAnchorPoint(new CCPoint(0.5f, 0));
+				m.layoutController.SetPivot(new CCPoint(0.5f, 0));
 				m.Object.SetPositionOnRail();
 				m.ApplyUniformScale(m.Object.Value(ResourceDecoder.ReadResourceString(8224)));
 				m.UpdatePosition();
@@ -1202,7 +1202,7 @@ namespace BriroVia
 
 		public static void Surface(ObjectView surface) {
 			foreach (ObjectView view in surface.GetSubviewList()) {
-				view.layoutController.SetZOrder((int)(100 + CGRect.GetMaxY(view.GetDisplayRect()) + view.Object.Value(ResourceDecoder.ReadResourceString(8208))));
+				view.layoutController.SetLayerIndex((int)(100 + CGRect.GetMaxY(view.GetDisplayRect()) + view.Object.Value(ResourceDecoder.ReadResourceString(8208))));
 			}
 		}
 	}

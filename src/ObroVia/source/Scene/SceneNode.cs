@@ -736,6 +736,20 @@ namespace Scene {
             return point;
         }
 
+        public CCPoint ConvertFromNodeSpace(CCPoint point) {
+            point.X = point.X - GetSceneParent().contentRect.size.Width * GetSceneParent().AnchorPoint.X;
+            point.Y = point.Y - GetSceneParent().contentRect.size.Height * GetSceneParent().AnchorPoint.Y;
+            CocosSharp.CCAffineTransform transform = AffineLocalTransform;
+            float x = point.X - transform.Tx;
+            float y = point.Y - transform.Ty;
+            float determinant = transform.A * transform.D - transform.B * transform.C;
+            point.X = (transform.D * x - transform.C * y) / determinant;
+            point.Y = (transform.A * y - transform.B * x) / determinant;
+            point.X = point.X + GetContentRect().size.Width * AnchorPoint.X;
+            point.Y = point.Y + GetContentRect().size.Height * AnchorPoint.Y;
+            return point;
+        }
+
         public CCPoint ConvertPointTo(CCPoint point, SceneNode target) {
             if (target == null) {
                 return new CocosSharp.CCPoint(0, 0);
@@ -844,7 +858,7 @@ namespace Scene {
                     App.Input.TouchTracker tracker = new App.Input.TouchTracker() {Target = handler};
                     tracker.SetPhase(phase);
                     tracker.SetTouch(touch);
-                    tracker.SetLocation(touch.Location);
+                    tracker.SetStartLocation(touch.Location);
                     tracker.SetPreviousLocation(touch.PreviousLocation);
                     return tracker;
                 }
@@ -1158,7 +1172,7 @@ namespace Scene {
                 return;
             }
 
-            if (AnimationPlayback.AnimationPlayer.Instance().IsActive) {
+            if (AnimationPlayback.AnimationPlayer.Instance.IsActive) {
                 return;
             }
 

@@ -14,14 +14,14 @@ namespace ExoPlayback
         private Com.Google.Android.Exoplayer2.Upstream.IDataSourceFactory mediaDataSourceFactory;
         private Com.Google.Android.Exoplayer2.Trackselection.FixedTrackSelection.Factory trackSelector;
         private Com.Google.Android.Exoplayer2.Trackselection.DefaultTrackSelector trackSelectorFactory;
-        private AudioPlayer xnaAudioPlayer;
-        private Action<AudioPlayer> _readyListener;
+        private BufferedMediaExo xnaAudioPlayer;
+        private Action<BufferedMediaExo> _readyListener;
 
         private float _volume;
         private bool loaded;
         private float numberOfLoops;
         private bool defaultConfigTrack = true;
-        public Action<AudioPlayer> readyListener { set => this._readyListener = value; }
+        public Action<BufferedMediaExo> readyListener { set => this._readyListener = value; }
         public float Volume
 		{
 			get => this._volume;
@@ -54,7 +54,7 @@ namespace ExoPlayback
 
         public bool IsPlaying => player.PlayWhenReady || _volume == 0;
 
-        public ExoPlayerWrapper(AudioPlayer xnaAudioPlayer)
+        public ExoPlayerWrapper(BufferedMediaExo xnaAudioPlayer)
 		{
 			PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(39148));
 			this.mediaDataSourceFactory = new Com.Google.Android.Exoplayer2.Upstream.DefaultDataSourceFactory(DeviceReport.CurrentActivity, Com.Google.Android.Exoplayer2.Util.Util.GetUserAgent(DeviceReport.CurrentActivity, ResourceDecoder.ReadResourceString(39224)));

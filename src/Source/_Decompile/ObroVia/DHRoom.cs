@@ -20,7 +20,7 @@ using Utilities;
 
 namespace Vehicles
 {
-	internal class Room2 : ValueBoxer
+	internal partial class Room2 : ValueBoxer
 	{
 		protected List<DHObject> allObjects;
 

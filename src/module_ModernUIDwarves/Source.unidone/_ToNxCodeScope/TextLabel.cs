@@ -108,7 +108,7 @@ namespace LabelControls
 		public TextLabel(BriroVia.CGRect a)
 			: this()
 		{
-			o23fagEnyo(a);
+			SetDisplayRect(a);
 		}
 
 		public void SetText(string a)

@@ -2,6 +2,8 @@ using App.Options;
 using Engine;
 using Hitboxes;
 using Resources;
+using Markers;
+using tTultDsEs56RRMlORl;
 using static ExtensionMethods.MyExtensions;
 
 namespace BriroVia

@@ -10,7 +10,7 @@ namespace App.Audio
 {
 	internal class AudioPlayer : IAudioPlayer
 	{
-		public Action<Sound> readyListener
+		public Action<BufferedMediaExo> readyListener
 		{
 			set
 			{
@@ -80,7 +80,7 @@ namespace App.Audio
 			}
 		}
 
-		public AudioPlayer(Sound sound)
+		public AudioPlayer(BufferedMediaExo sound)
 		{
 			PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(41546));
 			player = new PlaybackPlayer();
@@ -118,7 +118,7 @@ namespace App.Audio
 			{
 				if (!isSilent)
 				{
-					return player.GetDuration() / 1000f;
+					return player.Duration;
 				}
 				return 1f;
 			}
@@ -168,9 +168,9 @@ namespace App.Audio
 
 		private float volume;
 
-		private Action<Sound> onReady;
+		private Action<BufferedMediaExo> onReady;
 
-		private Sound sound;
+		private BufferedMediaExo sound;
 
 		private bool isSilent;
 

@@ -12,14 +12,14 @@ namespace MediaPlayback
 		MediaPlayer player = new MediaPlayer();
 		Android.Content.Res.AssetFileDescriptor fd;
 		private float _volume;
-		private Action<AudioPlayer> _readyListener;
-		private AudioPlayer xnaAudioPlayer;
+		private Action<BufferedMediaExo> _readyListener;
+		private BufferedMediaExo xnaAudioPlayer;
 		private bool loaded = false;
 		private bool isPlaying = false;
 		private string assetFileName;
 
 
-        public Action<AudioPlayer> readyListener
+        public Action<BufferedMediaExo> readyListener
         {
             set {
 				if (IsPlaying)
@@ -104,7 +104,7 @@ namespace MediaPlayback
             }
         }
 
-        public MediaPlayerWrapper(AudioPlayer xnaAudioPlayer)
+        public MediaPlayerWrapper(BufferedMediaExo xnaAudioPlayer)
 		{
 			PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(39340));
 			this._volume = 1;

@@ -19,102 +19,102 @@ namespace App.Options
 			List<List<DHObject>> list = new List<List<DHObject>>(5);
 			List<DHObject> item = new List<DHObject>(5)
 			{
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(36438)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37218)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37234)]
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(36438)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37218)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37234)]
 			};
 			list.Add(item);
-			if (this.IsFlagSet(ResourceDecoder.ReadResourceString(5534)))
+			if (IsFlagSet(ResourceDecoder.ReadResourceString(5534)))
 			{
 				item = new List<DHObject>(5)
 				{
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37250)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37266)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37282)]
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37250)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37266)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37282)]
 				};
 				list.Add(item);
 			}
 			item = new List<DHObject>(5)
 			{
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(36454)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37298)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37314)]
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(36454)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37298)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37314)]
 			};
 			list.Add(item);
-			if (this.IsFlagSet(ResourceDecoder.ReadResourceString(5534)))
+			if (IsFlagSet(ResourceDecoder.ReadResourceString(5534)))
 			{
 				item = new List<DHObject>(5)
 				{
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37330)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37346)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37362)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37378)]
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37330)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37346)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37362)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37378)]
 				};
 				list.Add(item);
 			}
-			if (this.IsFlagSet(ResourceDecoder.ReadResourceString(5138)))
+			if (IsFlagSet(ResourceDecoder.ReadResourceString(5138)))
 			{
 				item = new List<DHObject>(5)
 				{
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37394)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37410)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37426)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37442)]
-				};
-				list.Add(item);
-			}
-			item = new List<DHObject>(5)
-			{
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(36470)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37458)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37472)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37486)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37500)]
-			};
-			list.Add(item);
-			item = new List<DHObject>(5)
-			{
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(36484)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37514)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37526)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37538)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37550)]
-			};
-			list.Add(item);
-			if (this.IsFlagSet(ResourceDecoder.ReadResourceString(9516)))
-			{
-				item = new List<DHObject>(5)
-				{
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37562)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37582)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37602)],
-					this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37622)]
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37394)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37410)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37426)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37442)]
 				};
 				list.Add(item);
 			}
 			item = new List<DHObject>(5)
 			{
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37642)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37656)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37670)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(36496)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37684)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37698)]
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(36470)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37458)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37472)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37486)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37500)]
+			};
+			list.Add(item);
+			item = new List<DHObject>(5)
+			{
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(36484)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37514)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37526)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37538)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37550)]
+			};
+			list.Add(item);
+			if (IsFlagSet(ResourceDecoder.ReadResourceString(9516)))
+			{
+				item = new List<DHObject>(5)
+				{
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37562)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37582)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37602)],
+					GetObjectsByName()[ResourceDecoder.ReadResourceString(37622)]
+				};
+				list.Add(item);
+			}
+			item = new List<DHObject>(5)
+			{
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37642)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37656)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37670)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(36496)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37684)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37698)]
 			};
 			list.Add(item);
 			item = new List<DHObject>(6)
 			{
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37712)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37734)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37754)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37776)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37796)],
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37818)]
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37712)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37734)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37754)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37776)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37796)],
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37818)]
 			};
 			list.Add(item);
 			item = new List<DHObject>(1)
 			{
-				this.GetObjectsByName()[ResourceDecoder.ReadResourceString(37838)]
+				GetObjectsByName()[ResourceDecoder.ReadResourceString(37838)]
 			};
 			list.Add(item);
 			return list;
@@ -133,16 +133,16 @@ namespace App.Options
 				ResourceDecoder.ReadResourceString(37940),
 				ResourceDecoder.ReadResourceString(37968)
 			};
-			if (this.IsFlagSet(ResourceDecoder.ReadResourceString(5534)))
+			if (IsFlagSet(ResourceDecoder.ReadResourceString(5534)))
 			{
 				list.Insert(1, ResourceDecoder.ReadResourceString(37866));
 				list.Insert(3, ResourceDecoder.ReadResourceString(37882));
 			}
-			if (this.IsFlagSet(ResourceDecoder.ReadResourceString(5138)))
+			if (IsFlagSet(ResourceDecoder.ReadResourceString(5138)))
 			{
 				list.Insert(list.Count - 5, ResourceDecoder.ReadResourceString(37866));
 			}
-			if (this.IsFlagSet(ResourceDecoder.ReadResourceString(5138)))
+			if (IsFlagSet(ResourceDecoder.ReadResourceString(5138)))
 			{
 				list.Insert(list.Count - 3, ResourceDecoder.ReadResourceString(37866));
 			}

@@ -54,24 +54,24 @@ namespace GameOverlays
 			PanelTwo.SetOpacityValue(0f);
 			PanelTwo.SetSiblingIndex(23);
 
-			PfuYHeJybs=new SceneNode();
-			a.AddSubview(PfuYHeJybs);
-			PfuYHeJybs.SetLogicalPosition(new CCPoint(230f,37f));
+			PendingView=new SceneNode();
+			a.AddSubview(PendingView);
+			PendingView.SetLogicalPosition(new CCPoint(230f,37f));
 
-			biDYAqdxAt=BuildHintBubble(true,false,false);
-			PfuYHeJybs.AddSubview(biDYAqdxAt);
-			wAcYUhk1ug=BuildHintBubble(true,true,false);
-			PfuYHeJybs.AddSubview(wAcYUhk1ug);
-			zesYq0h8B2=BuildHintBubble(true,false,true);
-			PfuYHeJybs.AddSubview(zesYq0h8B2);
-			grkYibCYc5=BuildHintBubble(false,false,false);
-			PfuYHeJybs.AddSubview(grkYibCYc5);
-			G3EYh0iYSl=BuildHintBubble(false,true,false);
-			PfuYHeJybs.AddSubview(G3EYh0iYSl);
-			RvLYM2902c=BuildHintBubble(false,false,true);
-			PfuYHeJybs.AddSubview(RvLYM2902c);
-			i5vYGTPvlo=new List<PlaybackFlags>(new PlaybackFlags[]{biDYAqdxAt,wAcYUhk1ug,zesYq0h8B2});
-			yjPYTs5kHD=new List<PlaybackFlags>(new PlaybackFlags[]{grkYibCYc5,G3EYh0iYSl,RvLYM2902c});
+			PageSlotOne=BuildHintBubble(true,false,false);
+			PendingView.AddSubview(PageSlotOne);
+			PageSlotTwo=BuildHintBubble(true,true,false);
+			PendingView.AddSubview(PageSlotTwo);
+			PageSlotThree=BuildHintBubble(true,false,true);
+			PendingView.AddSubview(PageSlotThree);
+			PageSlotFour=BuildHintBubble(false,false,false);
+			PendingView.AddSubview(PageSlotFour);
+			PageSlotFive=BuildHintBubble(false,true,false);
+			PendingView.AddSubview(PageSlotFive);
+			PageSlotSix=BuildHintBubble(false,false,true);
+			PendingView.AddSubview(PageSlotSix);
+			ActiveSlots=new List<PlaybackFlags>(new PlaybackFlags[]{PageSlotOne,PageSlotTwo,PageSlotThree});
+			PendingSlots=new List<PlaybackFlags>(new PlaybackFlags[]{PageSlotFour,PageSlotFive,PageSlotSix});
 			RefreshTiles();
 
 			PanelFive=new TouchSprite();
@@ -83,21 +83,21 @@ namespace GameOverlays
 
 			if(ShouldAnimate())
 			{
-				PanelThree.SetFrame(BriroVia.CGRect.Make(-10f,260f,79f,80f));
-				PanelFour.SetFrame(BriroVia.CGRect.Make(954f,260f,79f,80f));
-				PanelOne.SetFrame(BriroVia.CGRect.Make(452f,0f,79f,80f));
-				PanelTwo.SetFrame(BriroVia.CGRect.Make(452f,689f,e.GetContentSize().Width,e.GetContentSize().Height));
-				PanelFive.SetFrame(BriroVia.CGRect.Make(0f,0f,f.GetContentSize().Width,f.GetContentSize().Height));
+				PanelThree.SetDisplayRect(BriroVia.CGRect.Make(-10f,260f,79f,80f));
+				PanelFour.SetDisplayRect(BriroVia.CGRect.Make(954f,260f,79f,80f));
+				PanelOne.SetDisplayRect(BriroVia.CGRect.Make(452f,0f,79f,80f));
+				PanelTwo.SetDisplayRect(BriroVia.CGRect.Make(452f,689f,e.GetContentSize().Width,e.GetContentSize().Height));
+				PanelFive.SetDisplayRect(BriroVia.CGRect.Make(0f,0f,f.GetContentSize().Width,f.GetContentSize().Height));
 			}
 			else
 			{
-				PanelThree.SetFrame(BriroVia.CGRect.Make(-5f,110f,40f,40f));
-				PanelFour.SetFrame(BriroVia.CGRect.Make(445f,110f,40f,40f));
-				PanelOne.SetFrame(BriroVia.CGRect.Make(212f,0f,40f,40f));
-				PanelTwo.SetFrame(BriroVia.CGRect.Make(212f,280f,e.GetContentSize().Width/2f,e.GetContentSize().Height/2f));
-				PfuYHeJybs.SetLogicalPosition(new CCPoint(80f,14f));
-				PfuYHeJybs.ApplyUniformScale(0.5f);
-				PanelFive.SetFrame(BriroVia.CGRect.Make(0f,0f,f.GetContentSize().Width*0.3f,f.GetContentSize().Height*0.3f));
+				PanelThree.SetDisplayRect(BriroVia.CGRect.Make(-5f,110f,40f,40f));
+				PanelFour.SetDisplayRect(BriroVia.CGRect.Make(445f,110f,40f,40f));
+				PanelOne.SetDisplayRect(BriroVia.CGRect.Make(212f,0f,40f,40f));
+				PanelTwo.SetDisplayRect(BriroVia.CGRect.Make(212f,280f,e.GetContentSize().Width/2f,e.GetContentSize().Height/2f));
+				PendingView.SetLogicalPosition(new CCPoint(80f,14f));
+				PendingView.ApplyUniformScale(0.5f);
+				PanelFive.SetDisplayRect(BriroVia.CGRect.Make(0f,0f,f.GetContentSize().Width*0.3f,f.GetContentSize().Height*0.3f));
 			}
 
 			if(RootView.GetScaleXValue()>1f)
@@ -108,8 +108,8 @@ namespace GameOverlays
 				PanelTwo.SetLogicalPosition(new CCPoint(PanelTwo.GetLogicalPosition().X,PanelTwo.GetLogicalPosition().Y-25f));
 				PanelFive.SetLogicalPosition(new CCPoint(PanelFive.GetLogicalPosition().X,PanelFive.GetLogicalPosition().Y+n.Y));
 				Controller.SetLogicalPosition(new CCPoint(Controller.GetLogicalPosition().X,Controller.GetLogicalPosition().Y-5f+n.Y));
-				if(PfuYHeJybs!=null)
-					PfuYHeJybs.SetLogicalPosition(new CCPoint(PfuYHeJybs.GetLogicalPosition().X,PfuYHeJybs.GetLogicalPosition().Y+3f+n.Y));
+				if(PendingView!=null)
+					PendingView.SetLogicalPosition(new CCPoint(PendingView.GetLogicalPosition().X,PendingView.GetLogicalPosition().Y+3f+n.Y));
 				Controller.AnchorPoint=new CCPoint(1f,0f);
 				Controller.SetLogicalPosition(new CCPoint(1024f,(768f-DeviceReport.GetDefaultZoom())/2f));
 				Controller.ApplyUniformScale(DeviceReport.GetDefaultZoom()/768f);
@@ -158,7 +158,7 @@ namespace GameOverlays
 			if(!ShouldAnimate())
 			{
 				ScrollOffset=0.46875;
-				Controller.SetFrame(BriroVia.CGRect.Make(0f,35f,1024f,768f));
+				Controller.SetDisplayRect(BriroVia.CGRect.Make(0f,35f,1024f,768f));
 			}
 
 			CreateControls();
@@ -186,17 +186,17 @@ namespace GameOverlays
 
 			if(DeviceReport.GetIsDebugMode())
 			{
-				closure.targetEntry=DeviceReport.GetIsFullscreen()?wAcYUhk1ug:DeviceReport.GetIsOnline()?zesYq0h8B2:biDYAqdxAt;
-				i5vYGTPvlo.Remove(closure.targetEntry);
-				i5vYGTPvlo.Insert(0,closure.targetEntry);
-				MoveMatchesToEnd(yjPYTs5kHD,i5vYGTPvlo);
+				closure.targetEntry=DeviceReport.GetIsFullscreen()?PageSlotTwo:DeviceReport.GetIsOnline()?PageSlotThree:PageSlotOne;
+				ActiveSlots.Remove(closure.targetEntry);
+				ActiveSlots.Insert(0,closure.targetEntry);
+				MoveMatchesToEnd(PendingSlots,ActiveSlots);
 			}
 			else
 			{
-				closure.targetEntry=DeviceReport.GetIsFullscreen()?G3EYh0iYSl:DeviceReport.GetIsOnline()?RvLYM2902c:grkYibCYc5;
-				yjPYTs5kHD.Remove(closure.targetEntry);
-				yjPYTs5kHD.Insert(0,closure.targetEntry);
-				MoveMatchesToEnd(i5vYGTPvlo,yjPYTs5kHD);
+				closure.targetEntry=DeviceReport.GetIsFullscreen()?PageSlotFive:DeviceReport.GetIsOnline()?PageSlotSix:PageSlotFour;
+				PendingSlots.Remove(closure.targetEntry);
+				PendingSlots.Insert(0,closure.targetEntry);
+				MoveMatchesToEnd(ActiveSlots,PendingSlots);
 			}
 
 			SceneNode.RunAnimation(0.5,new Action(closure.RunFadeSequence));

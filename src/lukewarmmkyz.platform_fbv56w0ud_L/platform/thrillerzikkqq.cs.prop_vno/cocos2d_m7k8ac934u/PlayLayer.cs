@@ -30,7 +30,7 @@ namespace Game.Levels
 		protected Room2 CurrentLevel;
 		protected bool RunningFlag;
 		protected Dictionary<string, AudioPlayer> SoundEffects = new Dictionary<string, AudioPlayer>();
-		protected MusicTrack BackgroundTrack;
+		protected BufferedMediaExo BackgroundTrack;
 		protected bool PausedFlag = false;
 		protected double MuteFactor;
 		protected bool LayoutDirty;
@@ -330,9 +330,9 @@ namespace Game.Levels
 			base.AddSubview(v);
 		}
 
-		public MusicTrack LoadMusic(string track)
+		public BufferedMediaExo LoadMusic(string track)
 		{
-			MusicTrack md = new MusicTrack();
+			BufferedMediaExo md = new BufferedMediaExo();
 			md.Load(track);
 			md.SetNumberOfLoops(-1);
 			md.PlayClip();
@@ -342,7 +342,7 @@ namespace Game.Levels
 
 		public void StopMusic()
 		{
-			MusicTrack md = BackgroundTrack;
+			BufferedMediaExo md = BackgroundTrack;
 			if (md != null)
 			{
 				md.StopClip();
@@ -681,18 +681,18 @@ namespace Game.Levels
 
 				var collider = view.InteractingWith;
 				var collided = view;
-				if (view.InteractingWithAction.IsInitiator())
+				if (view.InteractingWithAction.GetIsVisible())
 				{
 					collider = view;
 					collided = view.InteractingWith;
 				}
 
 				Func<ObjectView, ObjectView, bool> d = null;
-				if (!Interactions.DelegateCache.TryGetValue(view.InteractingWithAction.GetName(), out d))
+				if (!Interactions.DelegateCache.TryGetValue(view.InteractingWithAction.GetIdentifier(), out d))
 				{
 					MethodInfo method = typeof(Interactions).GetMethod(
-								  view.InteractingWithAction.GetName().Substring(0, 1).ToUpper() +
-								  view.InteractingWithAction.GetName().Substring(1), new Type[]
+								  view.InteractingWithAction.GetIdentifier().Substring(0, 1).ToUpper() +
+								  view.InteractingWithAction.GetIdentifier().Substring(1), new Type[]
 								  {
 												typeof(ObjectView),
 												typeof(ObjectView)
@@ -702,7 +702,7 @@ namespace Game.Levels
 					{
 						d = (Func<ObjectView, ObjectView, bool>)Delegate.CreateDelegate(typeof(Func<ObjectView, ObjectView, bool>), method);
 					}
-					Interactions.DelegateCache[view.InteractingWithAction.GetName()] = d;
+					Interactions.DelegateCache[view.InteractingWithAction.GetIdentifier()] = d;
 				}
 
 				if (d != null)
@@ -764,7 +764,7 @@ namespace Game.Levels
 				{
 					foreach (var c in GetSubviewList())
 					{
-						AnimationPlayer.Instance().RemoveViewTree((ObjectView)c);
+						AnimationPlayer.Instance.RemoveViewTree((ObjectView)c);
 						((ObjectView)c).StopSound();
 						((CCNode)c).Dispose();
 					}
@@ -794,7 +794,7 @@ namespace Game.Levels
 				base.Visit(ref parentTransform);
 				return;
 			}
-			int center = sec.GetScrollPage() * 512;
+			int center = sec.CurrentSlot() * 512;
 			int rightEdge = center + 1024;
 			if (transformIsDirty)
 			{

@@ -69,7 +69,7 @@ namespace GameOverlays
 				if (wasOverFetcher != view.Object.OverFetcher)
 				{
 					Controller.MarkLayoutPending();
-					Controller.SyncObject(view.Object);
+					Controller.TrackObject(view.Object);
 				}
 			}
 
@@ -109,54 +109,54 @@ namespace GameOverlays
 				else if (view.Object.IsHeld && view.Object.held_by.BoolValue(ResourceDecoder.ReadResourceString(10940)))
 				{
 					DragFrame frame = new DragFrame();
-					frame.Context2 = context;
-					ObjectView holder = (ObjectView)frame.Context2.ObjectView.GetSceneParent();
-					holder.SwingToPoint(tracker.ConvertLocation(frame.Context2.ObjectView.RoomView));
+					frame.Clearer = context;
+					ObjectView holder = (ObjectView)frame.Clearer.ObjectView.GetSceneParent();
+					holder.SwingToPoint(tracker.ConvertLocation(frame.Clearer.ObjectView.RoomView));
 					bool flipped = view.Object.BoolValue(ResourceDecoder.ReadResourceString(10736));
 					if ((flipped && !(Math.Abs(holder.Object.NumberValue(ResourceDecoder.ReadResourceString(11002))) < 0.02))
-						|| CGRect.ContainsPoint(holder.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).ToRect(), tracker.ConvertLocation(holder)))
+						|| CGRect.ContainsPoint(holder.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).GetRect(), tracker.ConvertLocation(holder)))
 					{
-						frame.Rotation = (float)holder.Object.NumberValue(ResourceDecoder.ReadResourceString(11038)) - 0.2f;
-						frame.TargetPoint = new CCPoint(CGRect.GetMidX(holder.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).ToRect()), CGRect.GetMidY(holder.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).ToRect()));
+						frame.AngleRadians = (float)holder.Object.NumberValue(ResourceDecoder.ReadResourceString(11038)) - 0.2f;
+						frame.Position = new CCPoint(CGRect.GetMidX(holder.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).GetRect()), CGRect.GetMidY(holder.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).GetRect()));
 						view.Object.BoolValue(ResourceDecoder.ReadResourceString(10736), true);
 						if (!(view.GetDisplayRect().size.Height > 200f))
 						{
-							view.layoutController.SetZOrder(402000);
+							view.layoutController.SetLayerIndex(402000);
 						}
 						else
 						{
-							view.layoutController.SetZOrder(1);
+							view.layoutController.SetLayerIndex(1);
 						}
 					}
 					else
 					{
-						frame.TargetPoint = tracker.ConvertLocation(view.GetSceneParent());
-						frame.Rotation = (float)(-holder.Object.NumberValue(ResourceDecoder.ReadResourceString(10988)));
+						frame.Position = tracker.ConvertLocation(view.GetSceneParent());
+						frame.AngleRadians = (float)(-holder.Object.NumberValue(ResourceDecoder.ReadResourceString(10988)));
 						view.Object.BoolValue(ResourceDecoder.ReadResourceString(10736), false);
-						view.layoutController.SetZOrder(400200);
+						view.layoutController.SetLayerIndex(400200);
 					}
 
 					if (view.Object.BoolValue(ResourceDecoder.ReadResourceString(11268)))
 					{
 						if (view.Object.BoolValue(ResourceDecoder.ReadResourceString(10736)) == flipped)
 						{
-							view.SetLogicalPosition(frame.TargetPoint);
+							view.SetLogicalPosition(frame.Position);
 						}
 					}
 					else if (view.Object.BoolValue(ResourceDecoder.ReadResourceString(10736)) == flipped)
 					{
-						view.SetRotationDegrees((float)(frame.Rotation * 180f / Math.PI) % 360f);
-						view.SetLogicalPosition(frame.TargetPoint);
+						view.SetRotationDegrees((float)(frame.AngleRadians * 180f / Math.PI) % 360f);
+						view.SetLogicalPosition(frame.Position);
 					}
 					else
 					{
 						view.Object.BoolValue(ResourceDecoder.ReadResourceString(11268), true);
-						SceneNode.RunAnimationCore(0.3, 0d, EaseType.EaseInOut, new Action(frame.ApplyRotation), new Action<bool>(frame.Context2.ClearBoolValue));
+						SceneNode.RunAnimationCore(0.3, 0d, EaseType.EaseInOut, new Action(frame.ApplyRotation), new Action<bool>(frame.Clearer.ClearBoolValue));
 					}
 
 					if (view.GetDisplayRect().size.Height < 200f)
 					{
-						view.layoutController.SetZOrder(402000);
+						view.layoutController.SetLayerIndex(402000);
 					}
 					view.Object.Center = view.GetLogicalPosition();
 					return;
@@ -185,9 +185,9 @@ namespace GameOverlays
 					float x = position.X + deltaX;
 					if (!view.Object.IsHeld && !view.ForFetcher)
 					{
-						if (x > view.Object.Room.GetWidth())
+						if (x > view.Object.Room.GetScaleFactor())
 						{
-							x = view.Object.Room.GetWidth();
+							x = view.Object.Room.GetScaleFactor();
 						}
 						if (x < 0f)
 						{
@@ -228,12 +228,12 @@ namespace GameOverlays
 					view.Object.Vector_y = y - view.GetLogicalPosition().Y;
 					if (view.Object.StringValue(ResourceDecoder.ReadResourceString(11338)) != null)
 					{
-						ObjectView linked = view.RoomView.FindObjectView(view.Object.StringValue(ResourceDecoder.ReadResourceString(11338)));
+						ObjectView linked = view.RoomView.FindViewByName(view.Object.StringValue(ResourceDecoder.ReadResourceString(11338)));
 						linked.Object.Center = new CCPoint(linked.Object.Center.X + view.Object.Vector_x, linked.Object.Center.Y + view.Object.Vector_y);
 						linked.SetLogicalPosition(linked.Object.Center);
 						if (linked.Object.Surface)
 						{
-							linked.Object.Room.RefreshObject(linked.Object);
+							linked.Object.Room.PositionHeldObject(linked.Object);
 						}
 					}
 
@@ -246,19 +246,19 @@ namespace GameOverlays
 					if (view.Object.Surface)
 					{
 						view.Object.Center = view.GetLogicalPosition();
-						view.Object.Room.RefreshObject(view.Object);
+						view.Object.Room.PositionHeldObject(view.Object);
 					}
 					DHObject below = view.Object.GetObjectOn(ResourceDecoder.ReadResourceString(11360));
 					if (below != null && below.Surface)
 					{
 						view.Object.Center = view.GetLogicalPosition();
-						view.Object.Room.RefreshObject(view.Object.GetObjectOn(ResourceDecoder.ReadResourceString(11360)));
+						view.Object.Room.PositionHeldObject(view.Object.GetObjectOn(ResourceDecoder.ReadResourceString(11360)));
 					}
 					DHObject above = view.Object.GetObjectOn(ResourceDecoder.ReadResourceString(11380));
 					if (above != null && above.Surface)
 					{
 						view.Object.Center = view.GetLogicalPosition();
-						view.Object.Room.RefreshObject(view.Object.GetObjectOn(ResourceDecoder.ReadResourceString(11380)));
+						view.Object.Room.PositionHeldObject(view.Object.GetObjectOn(ResourceDecoder.ReadResourceString(11380)));
 					}
 
 					foreach (SceneNode child in view.GetSubviewList())

@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using Host;
+
+namespace BriroVia.Tests
+{
+	/// <summary>A run of the app through the host's driver, on a device storage folder of its own.</summary>
+	internal static class AppRun
+	{
+		internal static string NewDataFolder()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "brirovia-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+
+		/// <summary>Starts the app on the given device folder (a fresh one if none) and runs its first frames.</summary>
+		internal static Driver Start(string dataFolder = null, int frames = 120)
+		{
+			var driver = new Driver(dataFolder ?? NewDataFolder());
+			driver.Start();
+			driver.Run("frames " + frames);
+			return driver;
+		}
+	}
+}
