@@ -48,7 +48,7 @@ namespace BriroVia
 
 		public static void Lightswitch_back_init(ObjectView objectView)
 		{
-			ObjectView lightswitch = objectView.RoomView.GetFirstObjectView(Strings.Lightswitch);
+			ObjectView lightswitch = objectView.RoomView.FindViewByName(Strings.Lightswitch);
 			objectView.SetOpacityValue(0f);
 			if (lightswitch.Object.Bool(Strings.Off))
 			{
@@ -64,9 +64,9 @@ namespace BriroVia
 
 		public static void Lightswitch_back(ObjectView objectView)
 		{
-			ObjectView lightswitch = objectView.RoomView.GetFirstObjectView(Strings.Lightswitch);
+			ObjectView lightswitch = objectView.RoomView.FindViewByName(Strings.Lightswitch);
 			lightswitch.Object.BoolValue(Strings.Off, !lightswitch.Object.Bool(Strings.Off));
-			ObjectView light = objectView.RoomView.GetFirstObjectView(Strings.Light);
+			ObjectView light = objectView.RoomView.FindViewByName(Strings.Light);
 			if (lightswitch.Object.Bool(Strings.Off))
 			{
 				objectView.SetOpacityValue(1f);
@@ -79,7 +79,7 @@ namespace BriroVia
 				if ((light != null) && light.Object.Bool(Strings.Off))
 					lightswitch.Object.State = Strings.Light;
 			}
-			foreach (DHObject item in objectView.RoomView.GetRoom().GetObjects(Strings.Boolob))
+			foreach (DHObject item in objectView.RoomView.Level.FindObjectsByType(Strings.Boolob))
 			{
 				if (lightswitch.Object.Bool(Strings.Off))
 				{
@@ -90,14 +90,14 @@ namespace BriroVia
 					item.State = "";
 				}
 
-				objectView.RoomView.GetObjectView(item).UpdateImage();
+				objectView.RoomView.FindViewForObject(item).UpdateImage();
 			}
 			lightswitch.UpdateImage();
 		}
 
 		public static void Lightswitch_back2(ObjectView objectView)
 		{
-			Lightswitch_back(objectView.RoomView.GetFirstObjectView(Strings.Lightswitch2));
+			Lightswitch_back(objectView.RoomView.FindViewByName(Strings.Lightswitch2));
 		}
 
 		public static void Ship_wheel(ObjectView objectView)

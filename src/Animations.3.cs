@@ -5,7 +5,6 @@ using Easing;
 using ExtensionMethods;
 using LabelControls;
 using NamedValues;
-using BriroVia.RoomHelpers;
 using Scene;
 using System;
 using System.Collections.Generic;
@@ -17,7 +16,7 @@ namespace BriroVia
     {
         public static void Mouse_init(ObjectView mouseView)
         {
-            List<DHObject> cheeses = mouseView.RoomView.DHObjects.FindObjects_NoCamera("Cheese");
+            List<DHObject> cheeses = mouseView.RoomView.Level.FindObjectsByName("Cheese");
             foreach (DHObject find in new List<DHObject>(cheeses))
             {
                 if (find.OnSurface != null)
@@ -50,14 +49,14 @@ namespace BriroVia
                 goTo.State = "Lock";
             }
 
-            mouseView.RoomView.GetOView(goTo).UpdateImage();
+            mouseView.RoomView.FindViewForObject(goTo).UpdateImage();
 
             mouseView.Object.Center = new CCPoint((int)(goTo.Center.X + mouseView.Object.Width / 2f) + .5f, goTo.Center.Y + 8);
 
             mouseView.Object.Depth = goTo.Depth + 1;
             mouseView.SetLogicalPosition(mouseView.Object.Center);
 
-            mouseView.layoutController.SetZOrder((int)mouseView.Object.Depth * 200);
+            mouseView.layoutController.SetLayerIndex((int)mouseView.Object.Depth * 200);
             mouseView.SetHidden(false);
         }
 
@@ -98,11 +97,11 @@ namespace BriroVia
         {
             if (mouseView.Object.Name.IsEqualToString("ObjectToSpawn"))
             {
-                mouseView.RoomView.AddLabel("I'm scared!",false);
+                mouseView.RoomView.GetSound("I'm scared!",false);
             }
 
             mouseView.SetTouchEnabled(false);
-            mouseView.layoutController.SetZOrder(140000);
+            mouseView.layoutController.SetLayerIndex(140000);
 
             mouseView.Object.State = "Scared";
             mouseView.UpdateImage();
@@ -125,7 +124,7 @@ namespace BriroVia
         {
             if (door.Object.Open) return;
 
-            ObjectView bell = door.RoomView.VComponentForName("FsDoorbell");
+            ObjectView bell = door.RoomView.FindViewByName("FsDoorbell");
             if (bell == null)
             {
                 return;
@@ -140,13 +139,13 @@ namespace BriroVia
             }
 
             CCPoint c = new CCPoint(.5f, .5f);
-            if (c.Equals(bell.layoutController.GetAnchorPoint()))
+            if (c.Equals(bell.layoutController.GetEffectiveAnchor()))
             {
                 bell.AwaitingPlacing = false;
 
                 bell.SetLogicalPosition(new CCPoint(bell.GetLogicalPosition().X, bell.GetLogicalPosition().Y - bell.Object.Height / 2f));
 
-                bell.layoutController.SetAnchorPoint(new CCPoint(.99f, 0f));
+                bell.layoutController.SetPivot(new CCPoint(.99f, 0f));
             }
 
             bell.Object.BoolValue("is_set_animation", true);
@@ -186,11 +185,11 @@ namespace BriroVia
         public static void Fs_scales_init(ObjectView scales)
         {
             TextLabel label1 = new TextLabel(CGRect.Make(40, 137, 37, 12));
-            label1.SetWordWrap(false);
-            label1.SetFont(NamedFloat.Create("arial", 12f));
+            label1.SetSelected(false);
+            label1.SetData(NamedFloat.Create("arial", 12f));
             label1.SetTextColor(Colors.Red());
             label1.SetFillColor(CCColor4B.Transparent);
-            label1.SetTextAlignment(CCTextAlignment.Right);
+            label1.SetAlignment(CCTextAlignment.Right);
             label1.SetText($"000");
             scales.AddSubview(label1);
 
@@ -198,31 +197,31 @@ namespace BriroVia
             scalesObject.TempObject("n_label", label1);
 
             TextLabel label2 = new TextLabel(CGRect.Make(24, 37, 22, 6));
-            label2.SetWordWrap(false);
-            label2.SetFont(NamedFloat.Create("arial", 6f));
+            label2.SetSelected(false);
+            label2.SetData(NamedFloat.Create("arial", 6f));
             label2.SetTextColor(Colors.Red());
             label2.SetFillColor(CCColor4B.Transparent);
-            label2.SetTextAlignment(CCTextAlignment.Left);
+            label2.SetAlignment(CCTextAlignment.Left);
             label2.SetText($"Co2:99999");
             scales.AddSubview(label2);
 
             scalesObject.TempObject("n_label_2", label2);
 
             TextLabel label3 = new TextLabel(CGRect.Make(23, 15, 17, 6));
-            label3.SetWordWrap(false);
-            label3.SetFont(NamedFloat.Create("arial", 6f));
+            label3.SetSelected(false);
+            label3.SetData(NamedFloat.Create("arial", 6f));
             label3.SetTextColor(Colors.Red());
             label3.SetFillColor(CCColor4B.Transparent);
-            label3.SetTextAlignment(CCTextAlignment.Left);
+            label3.SetAlignment(CCTextAlignment.Left);
             label3.SetText($"02:999");
             scales.AddSubview(label3);
 
             TextLabel label4 = new TextLabel(CGRect.Make(23, 26, 17, 6));
-            label4.SetWordWrap(false);
-            label4.SetFont(NamedFloat.Create("arial", 6f));
+            label4.SetSelected(false);
+            label4.SetData(NamedFloat.Create("arial", 6f));
             label4.SetTextColor(Colors.Red());
             label4.SetFillColor(CCColor4B.Transparent);
-            label4.SetTextAlignment(CCTextAlignment.Left);
+            label4.SetAlignment(CCTextAlignment.Left);
             label4.SetText($"B:999");
             scales.AddSubview(label4);
             scalesObject.TempObject("b_label", label4);

@@ -39,12 +39,12 @@ namespace BriroVia
 				definition.SetValueForKey (1L, "Stackable");
 				DHObject a_chemicalIngredient = new DHObject(definition, view.Object.Room);
 				view.Object.Room.AddObject (a_chemicalIngredient);
-				view.RoomView.UpdateObjects ();
+				view.RoomView.SyncViewsWithLevel ();
 				return;
             }
 			view.Object.Room.AddObject (oxigen);	
 
-			view.RoomView.UpdateObjects ();
+			view.RoomView.SyncViewsWithLevel ();
 		}
 
 		public static void Beaker_create_emitter(ObjectView view){
@@ -78,7 +78,7 @@ namespace BriroVia
 				} else {
 					smoke_emitter.Stop ();
 				}
-				ObjectView beaker = view.RoomView.ObjectForName("Potassium");
+				ObjectView beaker = view.RoomView.FindViewByName("Potassium");
 				CCPoint v = smoke_emitter.ConvertPointTo(beaker.GetLogicalPosition(), beaker.GetParentNode());
 				smoke_emitter.Source(v);
 				if (oxigen.Bool (ResourceDecoder.ReadResourceString (14152))) {
@@ -91,10 +91,10 @@ namespace BriroVia
 			} else {
 				smoke_emitter.Stop ();
 				a_emitter.Stop ();
-				if (smoke_emitter.layoutController.GetRunningActions().Count != 0) {
+				if (smoke_emitter.layoutController.NumberOfRunningActions != 0) {
 					return;
 				}
-				if (a_emitter.layoutController.GetRunningActions().Count != 0) {
+				if (a_emitter.layoutController.NumberOfRunningActions != 0) {
 					return;
 				}
 				view.Destroy ();
@@ -113,11 +113,11 @@ namespace BriroVia
 
 		public static void Ps_atm_init(ObjectView atm){
 			TextLabel a_atm_field = new TextLabel (CGRect.Make (28, 65, 30, 12));
-			a_atm_field.Editable (false);
-			a_atm_field.Font (NamedFloat.Create (ResourceDecoder.ReadResourceString (7858), 11f));
-			a_atm_field.Color(Colors.Green ());
+			a_atm_field.SetSelected (false);
+			a_atm_field.SetData (NamedFloat.Create (ResourceDecoder.ReadResourceString (7858), 11f));
+			a_atm_field.SetTextColor(Colors.Green ());
 			a_atm_field.SetFillColor (Colors.Transparent ());
-			a_atm_field.Align(CCTextAlignment.Center);
+			a_atm_field.SetAlignment(CCTextAlignment.Center);
 			a_atm_field.SetText ("0");
 			atm.AddSubview (a_atm_field);
 			atm.Object.ValueValue ("atm", 0d);
@@ -140,7 +140,7 @@ namespace BriroVia
 			if (a < 5) {
 				a++;
 				atm.Object.ValueValue ("atm", (double)a);
-				atm.RoomView.DisableObject ("Movable_switch", false );
+				atm.RoomView.GetSound ("Movable_switch", false );
 				switch (a) {
 				case 1:
 					{
@@ -176,11 +176,11 @@ namespace BriroVia
 			}
 			atm.Object.ValueValue ("atm", 0d);
 			atm.PlaySound();
-			atm.RoomView.DisableObject ("Movable_switch", false );
+			atm.RoomView.GetSound ("Movable_switch", false );
 			ObjectList numbers = (atm.Object.Holding.ObjectsFor ("A_number") as ObjectList);
 			state.target = ((DHObject)numbers[0]).Copy ();
 			state.view = new ObjectView (state.target);
-			atm.RoomView.AddObjectView (state.view);
+			atm.RoomView.AddView (state.view);
 			state.view.SetLogicalPosition (new CCPoint (140, 400));
 			atm.Hold( state.view, "Holder"); 
 			state.target.Position_state = "Hold";
@@ -240,10 +240,10 @@ namespace BriroVia
 				chair.Vector_y += (float)Math.Pow (1.3, t_deltaTime);
 			}
 
-			if (chair.Center.X + chair.Width / 2f >= chair.Room.GetWidth())
+			if (chair.Center.X + chair.Width / 2f >= chair.Room.GetScaleFactor())
 			{
 				chair.Vector_x = -chair.Vector_x * (float)Math.Pow(bounce, t_deltaTime);
-				chair.Center = new CCPoint(chair.Room.GetWidth() - chair.Width / 2f + chair.Vector_x * t_deltaTime, chair.Center.Y);
+				chair.Center = new CCPoint(chair.Room.GetScaleFactor() - chair.Width / 2f + chair.Vector_x * t_deltaTime, chair.Center.Y);
 				moved = true;
 			}
 			if (chair.Center.X < chair.Width / 2f)
@@ -273,7 +273,7 @@ namespace BriroVia
 			objectView.SetLogicalPosition(chair.Center);
 
 			chair.Depth = chair.Center.Y + chair.Height / 2f;
-			objectView.layoutController.SetZOrder((int)chair.Depth * 200);
+			objectView.layoutController.SetLayerIndex((int)chair.Depth * 200);
 
 			if (moved)
 			{
@@ -289,7 +289,7 @@ namespace BriroVia
 				return;
 			}
 
-			chair.Room.ObjectMoved(chair);
+			chair.Room.NotifyObjectMoved(chair);
 		}
 	}
 }

@@ -34,11 +34,11 @@ namespace BriroVia
 
 			RenderNode machine = view.Object.ObjectValue(ResourceDecoder.ReadResourceString(14278)) as RenderNode;
 
-			ObjectView sprite = view.RoomView.ObjectViewByName(view.Object.String(ResourceDecoder.ReadResourceString(15684)));
+			ObjectView sprite = view.RoomView.FindViewByName(view.Object.String(ResourceDecoder.ReadResourceString(15684)));
 			DHObject cable = sprite.Object.GetObjectOn(ResourceDecoder.ReadResourceString(24388));
 			int period = (int)sprite.Object.Value(ResourceDecoder.ReadResourceString(24554));
 
-			ObjectView pulse = view.RoomView.ObjectViewByName(view.Object.String(ResourceDecoder.ReadResourceString(24582)));
+			ObjectView pulse = view.RoomView.FindViewByName(view.Object.String(ResourceDecoder.ReadResourceString(24582)));
 			float[] yPoints = view.Object.TempObject(ResourceDecoder.ReadResourceString(24484)) as float[];
 
 			for (int i = 0; i < steps; ++i)
@@ -96,7 +96,7 @@ namespace BriroVia
 				machine.SetDrawColorFromBytes(Colors.White());
 				machine.DrawLineWidth((j - 1) / 4, previous / 4f, j / 4, y / 4f, 1f);
 			}
-			view.GetSubviewList()[0].layoutController.SetTexture(machine.RenderToTexture());
+			view.GetSubviewList()[0].layoutController.SetContent(machine.RenderToTexture());
 		}
 		public static bool _return_to_mask_holderHolder(ObjectView mask, string holder)
 		{
@@ -129,7 +129,7 @@ namespace BriroVia
 				mask.Object.Held_by.Drop(mask.Object);
 			}
 
-			mask.RoomView.ObjectViewByName(holder).Hold(mask, ResourceDecoder.ReadResourceString(23390));
+			mask.RoomView.FindViewByName(holder).Hold(mask, ResourceDecoder.ReadResourceString(23390));
 			return false;
 		}
 		public static void Return_to_mask_holder(ObjectView mask)
@@ -144,14 +144,14 @@ namespace BriroVia
 		{
 			if (scope.Object.Held) { return; }
 			if (scope.Object.Moving) { return; }
-			scope.RoomView.ObjectViewByName(ResourceDecoder.ReadResourceString(24746)).Hold(scope, ResourceDecoder.ReadResourceString(23390));
+			scope.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(24746)).Hold(scope, ResourceDecoder.ReadResourceString(23390));
 		}
 		public static void Xray_bed(ObjectView bed)
 		{
 			ObjectView sprite = bed.FindObjectView((DHObject)((ObjectList)bed.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(15732)))[0]);
-			ObjectView screen = bed.RoomView.ObjectViewByName(ResourceDecoder.ReadResourceString(12508));
-			ObjectView indicator = bed.RoomView.ObjectViewByName(ResourceDecoder.ReadResourceString(24790));
-			ObjectView glow = bed.RoomView.ObjectViewByName(ResourceDecoder.ReadResourceString(24818));
+			ObjectView screen = bed.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(12508));
+			ObjectView indicator = bed.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(24790));
+			ObjectView glow = bed.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(24818));
 			ObjectList holders = bed.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24840)) as ObjectList;
 			DHObject holder = null;
 			if (holders != null)
@@ -170,16 +170,16 @@ namespace BriroVia
 					screen.SetOpacityValue(screen.GetOpacityValue() - 0.01f);
 				}
 				indicator.SetHidden(true);
-				sprite.layoutController.SetZOrder(1);
+				sprite.layoutController.SetLayerIndex(1);
 				if (holder != null)
 				{
-					bed.FindObjectView(holder).layoutController.SetZOrder(1000);
+					bed.FindObjectView(holder).layoutController.SetLayerIndex(1000);
 				}
 				glow.SetOpacityValue(0f);
 			}
 			else
 			{
-				sprite.layoutController.SetZOrder(1000);
+				sprite.layoutController.SetLayerIndex(1000);
 				if (holder.PersonType.IsEqualToString(ResourceDecoder.ReadResourceString(13390))
 					|| holder.PersonType.IsEqualToString(ResourceDecoder.ReadResourceString(13400)))
 				{
@@ -214,7 +214,7 @@ namespace BriroVia
 					glow.SetOpacityValue(0f);
 				}
 
-				if (((ObjectList)bed.RoomView.ObjectViewByName(ResourceDecoder.ReadResourceString(23308)).Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24872))).Count > 0)
+				if (((ObjectList)bed.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(23308)).Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24872))).Count > 0)
 				{
 					indicator.SetHidden(true);
 				}
@@ -259,8 +259,8 @@ namespace BriroVia
 
 		public static void Xray_machine_init(ObjectView camera)
 		{
-			ObjectView bed = camera.RoomView.ObjectViewByName(ResourceDecoder.ReadResourceString(24934));
-			ObjectView xray = camera.RoomView.ObjectViewByName(ResourceDecoder.ReadResourceString(24968));
+			ObjectView bed = camera.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(24934));
+			ObjectView xray = camera.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(24968));
 
 			camera.Object.TempObject(ResourceDecoder.ReadResourceString(25008), bed);
 			camera.Object.TempObject(ResourceDecoder.ReadResourceString(25024), xray);

@@ -36,7 +36,7 @@ namespace BriroVia
 					car.ApplyUniformScale(1f);
 				}
 			}
-			car.RoomView.XaK6kxEp8R(ResourceDecoder.ReadResourceString(12706), true).b0YY76lZuU(0f);
+			car.RoomView.GetSound(ResourceDecoder.ReadResourceString(12706), true).Volume = 0f;
 
 			ObjectView frame = null;
 			float offsetX = -20f;
@@ -69,7 +69,7 @@ namespace BriroVia
 				}
 				car.Object.TempObject(ResourceDecoder.ReadResourceString(keyId), part);
 				part.ApplyUniformScale(scale);
-				part.layoutController.vvAgCKyEuG(order);
+				part.layoutController.SetLayerIndex(order);
 			}
 
 			foreach (SceneNode node in new List<SceneNode>(car.CollectDescendants()))
@@ -109,14 +109,14 @@ namespace BriroVia
 					part.SetLogicalPosition(part.Object.Center);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15148), part);
 					part.ApplyUniformScale(1.15f);
-					part.layoutController.vvAgCKyEuG(800000);
+					part.layoutController.SetLayerIndex(800000);
 				}
 				else if (part.Object.Name.IsEqualToString(ResourceDecoder.ReadResourceString(15164)))
 				{
 					part.Object.Center = new CCPoint(505f, 334f);
 					part.SetLogicalPosition(part.Object.Center);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15190), part);
-					part.layoutController.vvAgCKyEuG(800000);
+					part.layoutController.SetLayerIndex(800000);
 				}
 				else if (part.Object.Name.IsEqualToString(ResourceDecoder.ReadResourceString(15228)))
 				{
@@ -139,14 +139,14 @@ namespace BriroVia
 
 			void SwapPlacement(ObjectView first, ObjectView second)
 			{
-				int order = first.layoutController.PDxgkmGNqD();
+				int order = first.layoutController.GetLayerIndex();
 				CCPoint position = first.GetLogicalPosition();
 				float scale = first.GetScaleXValue();
 				first.SetLogicalPosition(second.GetLogicalPosition());
 				first.ApplyUniformScale(second.GetScaleXValue());
-				first.layoutController.vvAgCKyEuG(second.layoutController.PDxgkmGNqD());
+				first.layoutController.SetLayerIndex(second.layoutController.GetLayerIndex());
 				second.SetLogicalPosition(position);
-				second.layoutController.vvAgCKyEuG(order);
+				second.layoutController.SetLayerIndex(order);
 				second.ApplyUniformScale(scale);
 			}
 

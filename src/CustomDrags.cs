@@ -127,9 +127,9 @@ namespace BriroVia
                         if ( objView.Object.Value( "3Dy" ) + objView.Object.Height / 2f - objView.GetLogicalPosition().Y > 40f )
                         {
                             objView.Object.StartMoving();
-                            objView.layoutController.SetZOrder( 200000 );
+                            objView.layoutController.SetLayerIndex( 200000 );
 
-                            SceneNode.RunAnimationCore( 0.2, 0d, Easing.EaseType.EaseOut, context.MoveUp, null );
+                            SceneNode.RunAnimationCore( 0.2, 0d, Easing.EaseType.EaseOut, context.MoveAboveOffset, null );
 
                             objView.Object.StringValue( ResourceDecoder.ReadResourceString( 10754 ), null );
                             objView.Object.StringValue( ResourceDecoder.ReadResourceString( 11402 ), null );
@@ -167,8 +167,8 @@ namespace BriroVia
         static public bool Pick_flower( TouchTracker touch )
         {
             LabelOffsetter offsetter = new LabelOffsetter();
-            offsetter.target = (ObjectView)touch.Target;
-            ObjectView objView = offsetter.target;
+            offsetter.labelView = (ObjectView)touch.Target;
+            ObjectView objView = offsetter.labelView;
             var roomView = objView.RoomView;
 
             switch ( touch.Phase() )
@@ -191,8 +191,8 @@ namespace BriroVia
                         if ( objView.Object.Value( "3Dy" ) + objView.Object.Height / 2f - objView.GetLogicalPosition().Y > 15f )
                         {
                             objView.Object.StartMoving();
-                            objView.layoutController.SetZOrder( 200000 );
-                            objView.layoutController.SetAnchorPoint( new CCPoint( 0.5f, 0.5f ) );
+                            objView.layoutController.SetLayerIndex( 200000 );
+                            objView.layoutController.SetPivot( new CCPoint( 0.5f, 0.5f ) );
 
                             SceneNode.RunAnimationCore( 0.2, 0d, Easing.EaseType.EaseOut, offsetter.OffsetLabelUp, null );
 

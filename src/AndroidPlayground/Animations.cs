@@ -96,15 +96,15 @@ namespace BriroVia
                     throw_view.Object.Center = new CCPoint((float)objectView.Object.NumberValue("mid_x"), throw_view.Object.Center.Y);
                     throw_view.SetLogicalPosition(throw_view.Object.Center);
                     throw_view.UpdateImage();
-                    throw_view.layoutController.PerformZChange(0);
+                    throw_view.layoutController.SetLayerIndex(0);
                 }
                 objectView.UpdateImage();
                 throw_arms_view.SetLogicalPosition(throw_arms_view.Object.Center);
                 throw_bottom_arm.SetLogicalPosition(throw_bottom_arm.Object.Center);
 
                 throw_bottom_arm.ApplyUniformScale(0.85f);
-                throw_bottom_arm.layoutController.PerformZChange(-10);
-                throw_arms_view.layoutController.PerformZChange(1000);
+                throw_bottom_arm.layoutController.SetLayerIndex(-10);
+                throw_arms_view.layoutController.SetLayerIndex(1000);
 
                 foreach (ObjectView view in objectView.GetSceneParent().GetSubviewList())
                 {
@@ -208,7 +208,7 @@ namespace BriroVia
                 return;
             }
             float new_sy = 1f;
-            int effective_sy = objectView.RoomView.GetEffectiveScaleY(objectView.GetLogicalPosition());
+            int effective_sy = objectView.RoomView.GetDepthAt(objectView.GetLogicalPosition());
 
             if (objectView.Object.BoolValue("is_being_held"))
             {
@@ -230,7 +230,7 @@ namespace BriroVia
                 surface = objectView.Object.Center.Y + 3;
                 objectView.Object.Depth = effective_sy + 2;
 
-                objectView.layoutController.PerformZChange((int)(objectView.Object.Depth * 200));
+                objectView.layoutController.SetLayerIndex((int)(objectView.Object.Depth * 200));
             }
 
             if (surface_under != null && surface_under.NumberValue("scale_y") != 0)
@@ -278,7 +278,7 @@ namespace BriroVia
                     objectView.Object.Vector_y = -objectView.Object.Vector_y * bounce;
                     objectView.Object.Vector_x = PlatformHelper.NextRandom() % 10 - 5;
                     //if fallen off desk, play fall sound
-                    AudioPlayer audio = objectView.RoomView.PlayAudio("Thud2", false);
+                    AudioPlayer audio = objectView.RoomView.GetSound("Thud2", false);
                     audio.Volume = (float)Math.Sqrt(objectView.Object.Vector_squared) / 50;
                     audio.Position = 0.85f + (float)((PlatformHelper.NextRandom() % 10) / 200.0);
                     foreach (SpriteConfig interaction in surface_under.Interactions)
@@ -290,7 +290,7 @@ namespace BriroVia
                                 interaction.GetIdentifier().Substring(1));
                             if (method != null)
                             {
-                                object[] parameters = new object[] { objectView, objectView.RoomView.GetViewForObject(surface_under) };
+                                object[] parameters = new object[] { objectView, objectView.RoomView.FindViewForObject(surface_under) };
                                 method.Invoke(null, parameters);
                             }
                         }
@@ -320,14 +320,14 @@ namespace BriroVia
                                                      interaction.GetIdentifier().Substring(1));
                                     if (method != null)
                                     {
-                                        object[] parameters = new object[] { objectView, objectView.RoomView.GetViewForObject(surface_under) };
+                                        object[] parameters = new object[] { objectView, objectView.RoomView.FindViewForObject(surface_under) };
                                         if ((bool)method.Invoke(null, parameters))
                                         {
                                             if (objectView.Object.IsHeld)
                                             {
                                                 if (objectView.Object.Surface)
                                                 {
-                                                    objectView.Object.Room.RemoveGroundObject(objectView.Object);
+                                                    objectView.Object.Room.NotifyObjectMoved(objectView.Object);
                                                 }
                                                 return;
                                             }
@@ -360,21 +360,21 @@ namespace BriroVia
                 objectView.Object.BoolValue("is_being_held", false);
                 objectView.Object.OnSurface = null;
             }
-            if (objectView.Object.Center.X + (objectView.Object.Width / 2) > objectView.Object.Room.Width())
+            if (objectView.Object.Center.X + (objectView.Object.Width / 2) > objectView.Object.Room.GetScaleFactor())
             {
                 if (pushed_by_top)
                 {
-                    if (objectView.Object.Vector_x > 0 && DeviceReport.GetInstance().GetAdjacentTile(objectView.Object.Room, (int)(objectView.Object.Room.Width() / 1024), 0) != null)
+                    if (objectView.Object.Vector_x > 0 && DeviceReport.GetInstance().GetAdjacentTile(objectView.Object.Room, (int)(objectView.Object.Room.GetScaleFactor() / 1024), 0) != null)
                     {
                         objectView.SetTouchEnabled(false);
-                        AnimationPlayer.Instance().RemoveView(objectView);
+                        AnimationPlayer.Instance.RemoveView(objectView);
                         SceneNode.RunAnimationCore(1, 0, EaseType.Linear, new Action(pair.SlideIn), new Action<bool>(pair.RemoveView));
-                        objectView.Object.Room.PutObject(objectView.Object, DeviceReport.GetInstance().GetAdjacentTile(objectView.Object.Room, (int)(objectView.Object.Room.Width() / 1024), 0));
+                        objectView.Object.Room.RestoreHeldObjects(objectView.Object, DeviceReport.GetInstance().GetAdjacentTile(objectView.Object.Room, (int)(objectView.Object.Room.GetScaleFactor() / 1024), 0));
                         objectView.Object.Center = new CCPoint(objectView.Object.Width, objectView.Object.Center.Y);
                         return;
                     }
                 }
-                if (objectView.Object.Center.X > objectView.Object.Room.Width() + 1)
+                if (objectView.Object.Center.X > objectView.Object.Room.GetScaleFactor() + 1)
                 {
                     objectView.Object.Vector_x -= 3;
                 }
@@ -386,10 +386,10 @@ namespace BriroVia
                     if (objectView.Object.Vector_x < 0 && DeviceReport.GetInstance().GetAdjacentTile(objectView.Object.Room, -1, 0) != null)
                     {
                         objectView.SetTouchEnabled(false);
-                        AnimationPlayer.Instance().RemoveView(objectView);
+                        AnimationPlayer.Instance.RemoveView(objectView);
                         SceneNode.RunAnimationCore(1, 0, EaseType.Linear, new Action(pair.SlideOut), new Action<bool>(pair.RemoveAfterSlide));
-                        objectView.Object.Room.PutObject(objectView.Object, DeviceReport.GetInstance().GetAdjacentTile(objectView.Object.Room, -1, 0));
-                        objectView.Object.Center = new CCPoint(objectView.Object.Room.Width() - objectView.Object.Width, objectView.Object.Center.Y);
+                        objectView.Object.Room.RestoreHeldObjects(objectView.Object, DeviceReport.GetInstance().GetAdjacentTile(objectView.Object.Room, -1, 0));
+                        objectView.Object.Center = new CCPoint(objectView.Object.Room.GetScaleFactor() - objectView.Object.Width, objectView.Object.Center.Y);
                         return;
                     }
                 }
@@ -399,7 +399,7 @@ namespace BriroVia
                 }
             }
 
-            if (objectView.Object.Center.Y > objectView.Object.Room.Height())
+            if (objectView.Object.Center.Y > objectView.Object.Room.GetViewHeight())
             {
                 objectView.Object.Vector_y -= 2;
             }
@@ -448,7 +448,7 @@ namespace BriroVia
             }
             if (!heldObjectMoving)
             {
-                objectView.layoutController.PerformZChange((int)(objectView.Object.Depth * 200));
+                objectView.layoutController.SetLayerIndex((int)(objectView.Object.Depth * 200));
             }
             objectView.SetLogicalPosition(new CCPoint(objectView.Object.Center.X, objectView.Object.Center.Y + objectView.Object.Value("actual_height")));
             if (!objectView.Object.Center.Equals(old_center))
@@ -457,21 +457,21 @@ namespace BriroVia
                 {
                     if (objectView.Object.Surface)
                     {
-                        objectView.Object.Room.RemoveGroundObject(objectView.Object);
+                        objectView.Object.Room.NotifyObjectMoved(objectView.Object);
                     }
                 }
                 if (objectView.Object.GetObjectOn("bottom") != null)
                 {
                     if (objectView.Object.GetObjectOn("bottom").Surface)
                     {
-                        objectView.Object.Room.RemoveGroundObject(objectView.Object.GetObjectOn("bottom"));
+                        objectView.Object.Room.NotifyObjectMoved(objectView.Object.GetObjectOn("bottom"));
                     }
                 }
                 if (objectView.Object.GetObjectOn("middle") != null)
                 {
                     if (objectView.Object.GetObjectOn("middle").Surface)
                     {
-                        objectView.Object.Room.RemoveGroundObject(objectView.Object.GetObjectOn("middle"));
+                        objectView.Object.Room.NotifyObjectMoved(objectView.Object.GetObjectOn("middle"));
                     }
                 }
             }
@@ -486,7 +486,7 @@ namespace BriroVia
             }
             view.AddSubview(object_view);
             object_view.SetLogicalPosition(new CCPoint(view.GetContentRect().size.Width - object_view.GetDisplayRect().size.Width / 2, view.GetContentRect().size.Height / 2));
-            view.layoutController.SetAnchorPoint(new CCPoint(0.5f, 1));
+            view.layoutController.SetPivot(new CCPoint(0.5f, 1));
             view.SetLogicalPosition(new CCPoint(view.GetLogicalPosition().X, view.GetLogicalPosition().Y + view.GetContentRect().size.Height / 2));
         }
 
@@ -499,7 +499,7 @@ namespace BriroVia
             }
             view.AddSubview(object_view);
             object_view.SetLogicalPosition(new CCPoint(view.GetContentRect().size.Width - object_view.GetDisplayRect().size.Width / 2, view.GetContentRect().size.Height / 2));
-            view.layoutController.SetAnchorPoint(new CCPoint(0.5f, 1));
+            view.layoutController.SetPivot(new CCPoint(0.5f, 1));
             view.SetLogicalPosition(new CCPoint(view.GetLogicalPosition().X, view.GetLogicalPosition().Y + view.GetContentRect().size.Height / 2));
         }
     }

@@ -13,8 +13,8 @@ namespace BriroVia
 		{
 			ParticleEmitter toiletEmitter = null;
 			ParticleEmitter drainEmitter = null;
-			ObjectView toilet = view.RoomView.getRoomObject("Toilet");
-			ObjectView draindrop = view.RoomView.getRoomObject("Draindrop");
+			ObjectView toilet = view.RoomView.FindViewByName("Toilet");
+			ObjectView draindrop = view.RoomView.FindViewByName("Draindrop");
 			if (toilet == null) return;
 			foreach (var item in toilet.GetSubviewList())
 			{
@@ -36,7 +36,7 @@ namespace BriroVia
 				toilet.Object.BoolValue("on", true);
 				toiletEmitter.Start();
 				drainEmitter.Start();
-				view.RoomView.setBackgroundColor(new CCColor3B(51, 102, 102), false);
+				view.RoomView.SetFillColor(new CCColor4B(51, 102, 102, 255));
 			}
 			else
 			{
@@ -80,7 +80,7 @@ namespace BriroVia
 
 		public static void Scare_fish(ObjectView objectView)
 		{
-			ObjectView aquarium = objectView.RoomView.getRoomObject("aquarium");
+			ObjectView aquarium = objectView.RoomView.FindViewByName("aquarium");
 			if (aquarium.Object.Value("traction") == 0)
 			{
 				aquarium.Object.ValueValue("traction", 400);
@@ -98,7 +98,7 @@ namespace BriroVia
 			{
 				steamEmitter.StartAtParticle(new CCPoint(1024, 768), typeof(ExpandingRing), 25, 0.01f);
 			}
-			DHObject bath = view.RoomView.getRoomObject().Object("Bath");
+			DHObject bath = view.RoomView.Level.FindObjectByName("Bath");
 			if (bath == null) return;
 			if (bath.Bool("on"))
 			{

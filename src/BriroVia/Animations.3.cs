@@ -2,7 +2,6 @@ using System;
 using CocosSharp;
 using System.Collections.Generic;
 using ExtensionMethods;
-using DialogTree;
 
 namespace BriroVia
 {
@@ -10,7 +9,7 @@ namespace BriroVia
 	{
 		public static void Photocopier_init(ObjectView view)
 		{
-			var printouts = view.RoomView.GetNamedView("Printouts");
+			var printouts = view.RoomView.FindViewByName("Printouts");
 
 			printouts.SetHidden(true);
 
@@ -36,7 +35,7 @@ namespace BriroVia
 		public static void Photocopier(ObjectView view)
 		{
 			var state = new PhotocopierState ();
-			state.View = view.RoomView.GetNamedView ("Printouts");
+			state.View = view.RoomView.FindViewByName ("Printouts");
 
 			if (view.SoundPlaying)
 				return;
@@ -47,7 +46,7 @@ namespace BriroVia
 			state.View.SetHidden (false);
 			state.View.SetOpacityValue (0);
 
-			var paper_view = view.Object.GetObjectsOn ("Paper") [0] as DHObject;
+			var paper_view = ((Collections2.ObjectList)view.Object.GetObjectsOn ("Paper")) [0] as DHObject;
 
 			state.Reference = paper_view.Copy ();
 
@@ -73,21 +72,21 @@ namespace BriroVia
 
 		public static void Clock_init(ObjectView clock)
 		{
-			var hour_hand = clock.RoomView.GetObjectView ("Hour_hand");
+			var hour_hand = clock.RoomView.FindViewByName ("Hour_hand");
 
 			if (hour_hand != null) {
 				clock.AddSubview (hour_hand);
 				hour_hand.initialiseAnimators ();
 			}
 
-			var minute_hand = clock.RoomView.GetObjectView ("Minute_hand");
+			var minute_hand = clock.RoomView.FindViewByName ("Minute_hand");
 
 			if (minute_hand != null) {
 				clock.AddSubview (minute_hand);
 				minute_hand.initialiseAnimators ();
 			}
 
-			var second_hand = clock.RoomView.GetObjectView ("Second_hand");
+			var second_hand = clock.RoomView.FindViewByName ("Second_hand");
 
 			if (second_hand != null) {
 				clock.AddSubview (second_hand);
@@ -97,7 +96,7 @@ namespace BriroVia
 
 		public static void Hour_hand(ObjectView hand)
 		{
-			hand.layoutController.SetAnchorPoint (new CCPoint (0.5f, 0.9f));
+			hand.layoutController.SetPivot (new CCPoint (0.5f, 0.9f));
 			hand.SetLogicalPosition (new CCPoint (hand.GetParentNode().GetContentRect().Size.Width / 2, hand.GetParentNode().GetContentRect().Size.Height / 2));
 
 			hand.SetRotationDegrees ((float)(30 * ((System.DateTime.UtcNow.ToLocalTime ().Hour % 12) + System.DateTime.UtcNow.ToLocalTime ().Minute / 60d)));
@@ -105,7 +104,7 @@ namespace BriroVia
 
 		public static void Minute_hand(ObjectView hand)
 		{
-			hand.layoutController.SetAnchorPoint (new CCPoint (0.5f, 0.9f));
+			hand.layoutController.SetPivot (new CCPoint (0.5f, 0.9f));
 			hand.SetLogicalPosition (new CCPoint (hand.GetParentNode().GetContentRect().Size.Width / 2, hand.GetParentNode().GetContentRect().Size.Height / 2));
 
 			hand.SetRotationDegrees (6 * System.DateTime.UtcNow.ToLocalTime ().Minute);
@@ -113,7 +112,7 @@ namespace BriroVia
 
 		public static void Second_hand(ObjectView hand)
 		{
-			hand.layoutController.SetAnchorPoint (new CCPoint (0.5f, 0.7f));
+			hand.layoutController.SetPivot (new CCPoint (0.5f, 0.7f));
 			hand.SetLogicalPosition (new CCPoint (hand.GetParentNode().GetContentRect().Size.Width / 2, hand.GetParentNode().GetContentRect().Size.Height / 2));
 
 			hand.SetRotationDegrees (6 * System.DateTime.UtcNow.ToLocalTime ().Second);
@@ -296,7 +295,7 @@ namespace BriroVia
             if (!parent.Object.Name.IsEqualToString("Fork_stack"))
                 return;
 
-            fork.layoutController.SetAnchorPoint (new CCPoint (0.5f, 0.5f));
+            fork.layoutController.SetPivot (new CCPoint (0.5f, 0.5f));
             fork.RoomView.SetViewVisible("Fork_stack_room_view", false);
 
             var _fork = parent.Object;

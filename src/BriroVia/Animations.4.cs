@@ -3,11 +3,6 @@ using System.Numerics;
 using Android.OS;
 using CocosSharp;
 using ExtensionMethods;
-using PFW.Model;
-using PFW.View.Common;
-using PFW.View.Generic;
-using PFW.View;
-using PFW;
 using Assets;
 using ColorPalette;
 using Display;
@@ -25,7 +20,7 @@ namespace BriroVia
         public static void Vend_coffee_foodprep(ObjectView view)
         {
             var food = new FoodPrepContext();
-            food.View = view.RoomView.get_by_id(ResourceDecoder.ReadResourceString(24262) + view.Object.String(ResourceDecoder.ReadResourceString(24118)));
+            food.View = view.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(24262) + view.Object.String(ResourceDecoder.ReadResourceString(24118)));
 
             if (food.View.Object.Bool(ResourceDecoder.ReadResourceString(23886)))
                 return;
@@ -56,7 +51,7 @@ namespace BriroVia
 
             view.SetTouchSwallowed(true);
 
-            var dripObj = view.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24288))[0] as DHObject;
+            var dripObj = ((Collections2.ObjectList)view.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24288)))[0] as DHObject;
             view.FindObjectView(dripObj).SetHidden(true);
 
             ParticleEmitter steam = null;
@@ -68,18 +63,18 @@ namespace BriroVia
 
             steam.ApplyUniformScale(0.5f);
 
-            steam.layoutController.SetDepth(200);
+            steam.layoutController.SetLayerIndex(200);
         }
 
         public static void Vend_coffee(ObjectView view)
         {
             var coffee = new FadeSequence();
-            coffee.Host = view.RoomView.get_by_id(ResourceDecoder.ReadResourceString(24262));
+            coffee.Host = view.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(24262));
 
             if (coffee.Host.Object.Bool(ResourceDecoder.ReadResourceString(23886)))
                 return;
 
-            if (coffee.Host.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24298)).Count > 0)
+            if (((Collections2.ObjectList)coffee.Host.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24298))).Count > 0)
                 return;
 
             coffee.Host.Object.BoolValue(ResourceDecoder.ReadResourceString(23886), true);
@@ -93,7 +88,7 @@ namespace BriroVia
 
             coffee.Emitter.Max_particles = 10;
 
-            var coffeeObject = coffee.Host.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24288))[0] as DHObject;
+            var coffeeObject = ((Collections2.ObjectList)coffee.Host.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24288)))[0] as DHObject;
 
             coffee.Target = coffeeObject.Copy();
             coffee.View = new ObjectView(coffee.Target);
@@ -103,10 +98,10 @@ namespace BriroVia
 
             coffee.Target.Center = new CCPoint(coffee.Host.Object.Width / 2f, coffee.Host.Object.Height / 2f);
             coffee.View.SetLogicalPosition(new CCPoint(coffee.Host.Object.Width / 2f, -coffee.Target.Height));
-            coffee.View.layoutController.SetDepth(100);
+            coffee.View.layoutController.SetLayerIndex(100);
             coffee.View.SetTouchEnabled(false);
 
-            view.RoomView.SetVisibleById(ResourceDecoder.ReadResourceString(24318), false);
+            view.RoomView.SetViewVisible(ResourceDecoder.ReadResourceString(24318), false);
 
             SceneNode.RunAnimationCore(0.25, 0.15, EaseType.Linear, coffee.MoveToCenter, coffee.Start2);
         }
@@ -125,10 +120,10 @@ namespace BriroVia
 
             var UIBase = bag.RoomView;
             var pump_obj = bag.Object.Held_by.Held_by.String(ResourceDecoder.ReadResourceString(15684));
-            if (pump_obj==null || UIBase.get_by_id(pump_obj)==null)
+            if (pump_obj==null || UIBase.FindViewByName(pump_obj)==null)
                 return;
 
-            var dh = UIBase.get_by_id(pump_obj);
+            var dh = UIBase.FindViewByName(pump_obj);
 
             if(dh.Object.GetObjectOn(ResourceDecoder.ReadResourceString(24388))==null)
                 return;
@@ -154,7 +149,7 @@ namespace BriroVia
             if (bag_pos == null)
                 return;
 
-            var bag = drop.RoomView.get_by_id(bag_pos);
+            var bag = drop.RoomView.FindViewByName(bag_pos);
             if (bag == null)
                 return;
 
@@ -165,7 +160,7 @@ namespace BriroVia
             if (bottle_pos == null)
                 return;
 
-            var bot = drop.RoomView.get_by_id(bottle_pos);
+            var bot = drop.RoomView.FindViewByName(bottle_pos);
             if (bot == null)
                 return;
 
@@ -198,7 +193,7 @@ namespace BriroVia
         {
             if (bag.Object.Position_state == null || ExtensionMethods.MyExtensions.IsEqualToString(bag.Object.Position_state, ""))
             {
-                if (bag.Object.Center.X < bag.Object.Room.GetWidth() / 2f)
+                if (bag.Object.Center.X < bag.Object.Room.GetScaleFactor() / 2f)
                 {
                     bag.SkewX = -0.425f;
                     bag.ScaleY = 0.6f;
@@ -239,7 +234,7 @@ namespace BriroVia
         }
         public static void Hospital_bed(ObjectView bed)
         {
-            if(bed.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24388)).Count > 0)
+            if(((Collections2.ObjectList)bed.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(24388))).Count > 0)
             {
                 bed.Object.State = ResourceDecoder.ReadResourceString(24464);
             }
@@ -290,7 +285,7 @@ namespace BriroVia
         public static void Ecg_toggle(ObjectView view)
         {
             view.Object.BoolValue(ResourceDecoder.ReadResourceString(24498), !view.Object.Bool(ResourceDecoder.ReadResourceString(24498)));
-            view.RoomView.SetVisibleById(ResourceDecoder.ReadResourceString(19492), false);
+            view.RoomView.SetViewVisible(ResourceDecoder.ReadResourceString(19492), false);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using CocosSharp;
 using ExtensionMethods;
+using BuOT5l1Ah9xivSycQu;
 
 namespace BriroVia
 {
@@ -11,7 +12,7 @@ namespace BriroVia
 			double num = DateTime.UtcNow.Ticks / 10000000.0;
 			num -= Math.Floor(num);
 			CCPoint center = dog.Object.Center;
-			bool flag = dog.Object.Room.GetSettings().GetSetting(Resources.ResourceDecoder.ReadResourceString(5516)).BoolValue();
+			bool flag = dog.Object.Room.GetProperties().GetValue(Resources.ResourceDecoder.ReadResourceString(5516)).BoolValue();
 			if (flag)
 			{
 				dog.Object.ValueValue(Resources.ResourceDecoder.ReadResourceString(25928), 100.0);
@@ -306,7 +307,7 @@ namespace BriroVia
 									if (flag45)
 									{
 										Utilities.PlatformHelper.LogMessage(Resources.ResourceDecoder.ReadResourceString(26238));
-										bool flag46 = Interactions.Eat(dog, dog.RoomView.GetViewForObject(@object));
+										bool flag46 = Interactions.Eat(dog, dog.RoomView.FindViewForObject(@object));
 										if (flag46)
 										{
 											dog.Object.Position_state = Resources.ResourceDecoder.ReadResourceString(25958);
@@ -376,7 +377,7 @@ namespace BriroVia
 									if (flag53)
 									{
 										float num6 = dog.Object.Center.X + num13;
-										num6 = Math.Min(dog.Object.Room.GetWidth() - 100f, num6);
+										num6 = Math.Min(dog.Object.Room.GetScaleFactor() - 100f, num6);
 										dog.Object.ValueValue(Resources.ResourceDecoder.ReadResourceString(26266), (double)num6);
 									}
 									else

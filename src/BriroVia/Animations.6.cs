@@ -85,7 +85,7 @@ namespace BriroVia
 
                 obv.Object.Center = cp;
                 obv.SetLogicalPosition(cp);
-                obv.layoutController.SetZOrder(time);
+                obv.layoutController.SetLayerIndex(time);
                 time = time - 100;
                 cp = new CCPoint(cp.X + 7, cp.Y - 14);
                 obv.ApplyUniformScale(0.9f);
@@ -128,7 +128,7 @@ namespace BriroVia
                     continue;
 
                 vv.SetLogicalPosition(cp);
-                vv.layoutController.SetZOrder((int)cp.Y);
+                vv.layoutController.SetLayerIndex((int)cp.Y);
                 cp = new CCPoint(cp.X + 30, cp.Y);
                 if (c++ > 3)
                 {
@@ -172,7 +172,7 @@ namespace BriroVia
                 tv.View = null;
                 for (int mmk = 1; mmk < 6; mmk++)
                 {
-                    var v = tv.Holder.View.RoomView.FindView("obscr" + ov + ResourceDecoder.ReadResourceString(5028) + mmk);
+                    var v = tv.Holder.View.RoomView.FindViewByName("obscr" + ov + ResourceDecoder.ReadResourceString(5028) + mmk);
 
                     if (v == null)
                         continue;
@@ -197,12 +197,12 @@ namespace BriroVia
                 if (ooo != null)
                 {
                     ooo.SetOpacityValue(1f);
-                    ooo.layoutController.SetZOrder(20000);
-                    ooo.Object.ValueValue("obscreen", (double)ooo.layoutController.GetZOrder());
+                    ooo.layoutController.SetLayerIndex(20000);
+                    ooo.Object.ValueValue("obscreen", (double)ooo.layoutController.GetLayerIndex());
                 }
 
-                fs.Holder.View.layoutController.SetZOrder(22000);
-                fs.Holder.View.Object.ValueValue("obscreen", (double)fs.Holder.View.layoutController.GetZOrder());
+                fs.Holder.View.layoutController.SetLayerIndex(22000);
+                fs.Holder.View.Object.ValueValue("obscreen", (double)fs.Holder.View.layoutController.GetLayerIndex());
                 fs.Holder.View.ApplyUniformScale(0.5f);
                 fs.Text = "obstate" + ov;
 
@@ -220,7 +220,7 @@ namespace BriroVia
             {
                 if (TouchedView.MPCisLocalTouch)
                 {
-                    DeviceReport.GetCurrentConfig().SetItemValue(ItemKey, (int)TouchedView.Object.NumberValue(ResourceDecoder.ReadResourceString(27758)), false);
+                    DeviceReport.GetCurrentConfig().SwitchToPage(ItemKey, (int)TouchedView.Object.NumberValue(ResourceDecoder.ReadResourceString(27758)), false);
                 }
                 else if (HighlightView != null)
                 {

@@ -11,6 +11,8 @@ using ColorPalette;
 using Display;
 using Drawing;
 using Imaging.FrameGrabbing;
+using KVkmv5iZRTY0ft3aww;
+using BuOT5l1Ah9xivSycQu;
 using Resources;
 using Scene;
 using Scroll;
@@ -32,7 +34,7 @@ namespace BriroVia
                 transparency = DeviceReport.GetMasterVolume();
                 Do_light_source(objectView);
                 objectView.SetOpacityValue(transparency);
-                var tShader = objectView.RoomView.FindObject(ResourceDecoder.ReadResourceString(12574));
+                var tShader = objectView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(12574));
                 if (tShader != null)
                 {
                     tShader.SetOpacityValue(transparency);
@@ -119,7 +121,7 @@ namespace BriroVia
 
             ParticleEmitter parChild = new ParticleEmitter(new CGRect(0, 0, window.Object.Width + 200, window.Object.Height));
             group.AddSubview(parChild);
-            parChild.StartAtParticle(new CCPoint(512, 20), typeof(p7XnZvUaKhQtWit601N.ParticleSpriteRain), 40, 5, null);
+            parChild.StartAtParticle(new CCPoint(512, 20), typeof(Effects.Drizzle.RainDrop), 40, 5, null);
             window.Object.TempObject(ResourceDecoder.ReadResourceString(12600), parChild);
 
             if (!DeviceReport.GetIsFullscreen())
@@ -131,9 +133,9 @@ namespace BriroVia
         public static void Do_light_source(ObjectView objectView)
         {
 
-            ObjectView lamp = objectView != null ? objectView.RoomView.FindObject(ResourceDecoder.ReadResourceString(12706)) : null;
-            ObjectView lampStanding = objectView?.RoomView.FindObject(ResourceDecoder.ReadResourceString(12716));
-            ObjectView lampStandingNaked = objectView != null ? objectView.RoomView.FindObject(ResourceDecoder.ReadResourceString(12556)) : null;
+            ObjectView lamp = objectView != null ? objectView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(12706)) : null;
+            ObjectView lampStanding = objectView?.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(12716));
+            ObjectView lampStandingNaked = objectView != null ? objectView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(12556)) : null;
             if (DeviceReport.ReturnOne() > 1)
             {
                 if (lamp != null || lampStanding != null)

@@ -70,9 +70,9 @@ namespace BriroVia
                         rail_view.GetLogicalPosition().Y + rail_view.Object.Height / 2));
                     rail_view.Object.Held_by.DropFrom(rail_view.Object, "hanger_rail");
                     rail_view.Object.StartMoving();
-                    rail_view.RoomView.bring(rail_view);
-                    rail_view.layoutController.SetZOrder(200000);
-                    rail_view.layoutController.SetAnchorPoint(new CCPoint(0.5f, 0.5f));
+                    rail_view.RoomView.AddView(rail_view);
+                    rail_view.layoutController.SetLayerIndex(200000);
+                    rail_view.layoutController.SetPivot(new CCPoint(0.5f, 0.5f));
                     rail_view.Object.Center = rail_view.GetParentNode().ConvertPointTo(
                         new CCPoint(touch_location.X, touch_location.Y - 30), room);
                     rail_view.SetLogicalPosition(rail_view.Object.Center);
@@ -81,7 +81,7 @@ namespace BriroVia
 
                     rail_view.Object.StringValue("Held_by", null);
                     rail_view.Object.StringValue(ReadResourceString(11402), null);
-                    rail_view.RoomView.TriggerEvent(ReadResourceString(31384), true);
+                    rail_view.RoomView.GetSound(ReadResourceString(31384), true);
                 }
             }
             if (touch.Phase() == TouchPhase.TouchPhase.Ended || touch.Phase() == TouchPhase.TouchPhase.Cancelled)
@@ -129,12 +129,12 @@ namespace BriroVia
             added.ObjectValue(ReadResourceString(12386), DateTime.UtcNow);
 
             ObjectView added_view = new ObjectView(added);
-            hanger.RoomView.bring(added_view);
-            hanger.RoomView.GetBackroom().AddObject(added);
+            hanger.RoomView.AddView(added_view);
+            hanger.RoomView.Level.AddObject(added);
             hanger.Hold(added_view, ".");
             hanger.PlaySound();
 
-            List<DHObject> toilet_papers_on_the_same_hanger = view.RoomView.GetBackroom().FindObjectsByName(view.Object.Name);
+            List<DHObject> toilet_papers_on_the_same_hanger = view.RoomView.Level.FindObjectsByName(view.Object.Name);
             toilet_papers_on_the_same_hanger.Sort(DateValueComparer.Default.CompareDHObjects);
             if (toilet_papers_on_the_same_hanger.Count > 7)
             {
@@ -239,7 +239,7 @@ namespace BriroVia
                 }
 
                 view.UpdateImage();
-                view.layoutController.SetZOrder((int)(200 * view.Object.Depth));
+                view.layoutController.SetLayerIndex((int)(200 * view.Object.Depth));
                 return true;
             }
             return false;

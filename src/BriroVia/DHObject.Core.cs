@@ -25,6 +25,8 @@ namespace BriroVia
 			tempvalues = new Dictionary<string, object>();
 			positionTrail = new List<ObjectList>();
 			positionTrailVector = new MovingVector();
+			// no position state to take when dropped yet (Reset clears it the same way)
+			drop_position_state = "";
 
 			name = StringValue(ResourceDecoder.ReadResourceString(14230));
 			if (name != null && !DeviceReport.GetObjectsByName().ContainsKey(name))

@@ -86,7 +86,7 @@ namespace BriroVia
 					item.Object.Center = new CCPoint(item.Object.Width / 2f + (flag ? 10 : 20), 0f);
 				}
 			}
-			item.RoomView.TriggerEvent(ResourceDecoder.ReadResourceString(27682), false);
+			item.RoomView.GetSound(ResourceDecoder.ReadResourceString(27682), false);
 			if (flag)
 			{
 				item.Object.Center = new CCPoint(item.Object.Center.X, item.Object.Height / 2f + PlatformHelper.NextRandom() % 4 - 4f);
@@ -104,7 +104,7 @@ namespace BriroVia
 				item.Object.Center = new CCPoint(item.Object.Center.X, bag.Object.Height - 10f - item.Object.Height * ((CCNode)item).ScaleY / 2f);
 			}
 			item.UpdatePosition();
-			if (bag.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(27642)).Count >= bag.Object.Value(ResourceDecoder.ReadResourceString(27702)))
+			if (((Collections2.ObjectList)bag.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(27642))).Count >= bag.Object.Value(ResourceDecoder.ReadResourceString(27702)))
 			{
 				if (bag.Object.Moving)
 				{
@@ -115,7 +115,7 @@ namespace BriroVia
 					DropContext dropContext = new DropContext();
 					dropContext.label = floatingLabel;
 					dropContext.label.view.SetTouchEnabled(false);
-					dropContext.target = dropContext.label.view.RoomView.GetViewForObject(dropContext.label.view.Object.held_by);
+					dropContext.target = dropContext.label.view.RoomView.FindViewForObject(dropContext.label.view.Object.held_by);
 					SceneNode.RunAnimationCore(1.5, 0.0, EaseType.CurveEaseIn | EaseType.AllowUserInteraction, new Action(dropContext.label.RaiseAboveTarget), new Action<bool>(dropContext.PlaceAndDrop));
 				}
 			}
@@ -140,7 +140,7 @@ namespace BriroVia
 			{
 				return false;
 			}
-			DHObject doorObject = door.RoomView.GetRoom().FindObjectByName(door.Object.String(ResourceDecoder.ReadResourceString(11916)));
+			DHObject doorObject = door.RoomView.Level.FindObjectByName(door.Object.String(ResourceDecoder.ReadResourceString(11916)));
 			if (doorObject != null && !doorObject.Open)
 			{
 				return false;
@@ -175,17 +175,17 @@ namespace BriroVia
 				num3 = num5 - door.Object.Room.GetOriginX();
 			}
 			Room2 targetRoom = obj.GetAdjacentTile(door.Object.Room, num3, num2);
-			if (targetRoom.GetUnlockKey() != null && !DeviceReport.GetFlag(targetRoom.GetUnlockKey(), true))
+			if (targetRoom.GetRoomType() != null && !DeviceReport.GetFlag(targetRoom.GetRoomType(), true))
 			{
-				PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(27724) + targetRoom.GetUnlockKey());
+				PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(27724) + targetRoom.GetRoomType());
 				return false;
 			}
 			int num4 = (int)door.Object.Value(ResourceDecoder.ReadResourceString(27758)) * 512;
-			if (targetRoom.GetScaleFactor() == person.RoomView.GetRoom().GetScaleFactor())
+			if (targetRoom.GetScaleFactor() == person.RoomView.Level.GetScaleFactor())
 			{
 				num4 = 0;
 			}
-			person.RoomView.GetRoom().RestoreHeldObjects(person.Object, targetRoom);
+			person.RoomView.Level.RestoreHeldObjects(person.Object, targetRoom);
 			person.Object.Center = new CCPoint(person.Object.Center.X + num4 + PlatformHelper.NextRandom() % 100 - 50f, 650 + PlatformHelper.NextRandom() % 100 - person.Object.Height / 2f);
 			if (person.Object.IsType(ResourceDecoder.ReadResourceString(12706)))
 			{
@@ -194,7 +194,7 @@ namespace BriroVia
 			person.Object.Depth = person.Object.Center.Y + person.Object.Height / 2f;
 			if (person.MPCisLocalTouch)
 			{
-				DeviceReport.GetCurrentConfig().GoToRoom(targetRoom, (int)door.Object.Value(ResourceDecoder.ReadResourceString(27758)), false);
+				DeviceReport.GetCurrentConfig().SwitchToPage(targetRoom, (int)door.Object.Value(ResourceDecoder.ReadResourceString(27758)), false);
 				SceneNode.RunAnimationWithCallback(0.3, new Action(remover.SetAlphaZero), new Action<bool>(remover.RemoveView));
 				return true;
 			}
@@ -221,7 +221,7 @@ namespace BriroVia
 		{
 			CCPoint ccpoint = person.GetLogicalPosition();
 			CCPoint point = person.GetParentNode().ConvertPointBetween(ccpoint, swing);
-			if (!CGRect.ContainsPoint(swing.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).ToCGRect(), point))
+			if (!CGRect.ContainsPoint(swing.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).GetRect(), point))
 			{
 				return false;
 			}
@@ -233,7 +233,7 @@ namespace BriroVia
 			}
 			swing.Hold(person, ResourceDecoder.ReadResourceString(10790));
 			person.Object.BoolValue(ResourceDecoder.ReadResourceString(10736), true);
-			CGRect ccpoint2 = swing.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).ToCGRect();
+			CGRect ccpoint2 = swing.Object.GetRectFor(ResourceDecoder.ReadResourceString(10790)).GetRect();
 			person.SetLogicalPosition(new CCPoint(CGRect.GetMidX(ccpoint2), CGRect.GetMidY(ccpoint2)));
 			person.Object.Center = person.GetLogicalPosition();
 			swing.Object.StopMoving();

@@ -68,7 +68,7 @@ namespace BriroVia
                 return false;
             }
 
-            AnimationPlayer.Instance().RemoveView(Object);
+            AnimationPlayer.Instance.RemoveView(Object);
 
             Object.Object.Center = bin.GetLogicalPosition();
             Object.Object.Depth = bin.Object.Depth - 1;
@@ -104,11 +104,11 @@ namespace BriroVia
             ObjectView stove;
             if (MyExtensions.IsEqualToString(subject.Object.Name, ResourceDecoder.ReadResourceString(28520)))
             {
-                stove = Object.RoomView.cVY65qynr9(ResourceDecoder.ReadResourceString(28554));
+                stove = Object.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(28554));
             }
             else
             {
-                stove = Object.RoomView.cVY65qynr9(ResourceDecoder.ReadResourceString(28570));
+                stove = Object.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(28570));
             }
 
             if (MyExtensions.IsEqualToString(Object.Object.Name, ResourceDecoder.ReadResourceString(28586)))
@@ -280,7 +280,7 @@ namespace BriroVia
             {
                 plate.Object.GetHolderOfType(ResourceDecoder.ReadResourceString(5042)).NeedsFetcherUpdate = true;
             }
-            plate.RoomView.XaK6kxEp8R(ResourceDecoder.ReadResourceString(28684), false);
+            plate.RoomView.GetSound(ResourceDecoder.ReadResourceString(28684), false);
 
             pan.Object.StringValue(ResourceDecoder.ReadResourceString(13826), ResourceDecoder.ReadResourceString(19674));
             pan.StopBackgroundSound();

@@ -122,8 +122,8 @@ namespace BriroVia
                         o.Vector_x = (other.GetLogicalPosition().X - objectView.GetLogicalPosition().X) / 10f;
                         o.Vector_y += (1f - o.Vector_y) / 2f;
                         o.Depth = 600f;
-                        ObjectView springView = objectView.RoomView.FindView(ResourceDecoder.ReadResourceString(16410));
-                        springView.layoutController.SetAnchorPoint(new CCPoint(0.5f, 0f));
+                        ObjectView springView = objectView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(16410));
+                        springView.layoutController.SetPivot(new CCPoint(0.5f, 0f));
                         springView.SetLogicalPosition(new CCPoint(springView.GetLogicalPosition().X, springView.Object.Center.Y - springView.Object.Height / 2f));
                         if (o.Center.Y > other.GetLogicalPosition().Y)
                         {
@@ -134,7 +134,7 @@ namespace BriroVia
                     else if (other.Object.Bool(ResourceDecoder.ReadResourceString(16442)))
                     {
                         BounceState bounce = new BounceState();
-                        bounce.View = objectView.RoomView.FindView(ResourceDecoder.ReadResourceString(16410));
+                        bounce.View = objectView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(16410));
                         other.Object.BoolValue(ResourceDecoder.ReadResourceString(16442), false);
                         SceneNode.RunAnimation(0.1, new Action(bounce.ResetScaleY));
                     }
@@ -203,7 +203,7 @@ namespace BriroVia
                             System.Reflection.MethodInfo method = typeof(Interactions).GetMethod(i.GetIdentifier().Substring(0, 1).ToUpper() + i.GetIdentifier().Substring(1));
                             if (method != null)
                             {
-                                object[] parameters = new[] { objectView, objectView.RoomView.ViewOf(restingSurface) };
+                                object[] parameters = new[] { objectView, objectView.RoomView.FindViewForObject(restingSurface) };
                                 method.Invoke(null, parameters);
                             }
                         }
@@ -225,10 +225,10 @@ namespace BriroVia
                 o.Vector_y += (float)Math.Pow(1.3, dT);
             }
 
-            if (o.Center.X + o.Width / 2f >= o.Room.GetWidth())
+            if (o.Center.X + o.Width / 2f >= o.Room.GetScaleFactor())
             {
                 o.Vector_x = -o.Vector_x * (float)Math.Pow((double)bouncespeed, dT);
-                o.Center = new CCPoint(o.Room.GetWidth() - o.Width / 2f + o.Vector_x * (float)dT, o.Center.Y);
+                o.Center = new CCPoint(o.Room.GetScaleFactor() - o.Width / 2f + o.Vector_x * (float)dT, o.Center.Y);
                 doCollision = true;
             }
 
@@ -258,11 +258,11 @@ namespace BriroVia
 
             o.Center = new CCPoint(o.Center.X + o.Vector_x * (float)dT, o.Center.Y + o.Vector_y * (float)dT);
             objectView.SetLogicalPosition(o.Center);
-            objectView.layoutController.SetZOrder((int)o.Depth * 200);
+            objectView.layoutController.SetLayerIndex((int)o.Depth * 200);
 
             if (doCollision)
             {
-                objectView.PlaySound().Play((float)Math.Sqrt((double)o.Vector_squared) / 50f);
+                objectView.PlaySound().Volume = ((float)Math.Sqrt((double)o.Vector_squared) / 50f);
             }
         }
     }

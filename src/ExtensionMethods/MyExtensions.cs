@@ -114,7 +114,9 @@ namespace ExtensionMethods
 
 		public static void AddEntriesFromDictionary(this PlistDictionary dictionary, PlistDictionary other)
 		{
-			dictionary.AddEntriesFromDictionary(other);
+			// a missing dictionary (someone who wears nothing) takes nothing
+			if (dictionary != null)
+				dictionary.AddEntriesFromDictionary(other);
 		}
 
 		public static void RemoveAllObjects(this PlistDictionary dictionary)
@@ -124,7 +126,7 @@ namespace ExtensionMethods
 
 		public static PlistDictionary Copy(this PlistDictionary dictionary)
 		{
-			return dictionary.Copy();
+			return dictionary == null ? null : dictionary.Copy();
 		}
 		#endregion
 	}

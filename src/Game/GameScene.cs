@@ -115,6 +115,27 @@ namespace Game
 			this.StopProgress();
 			this.contentLayer.SetOpacityValue(1f);
 			this.isReady = true;
+			// A link to a room came to the running app (ProcessLaunchExtra saved its place and set IsEnabled): once the room
+			// that the app came back to stands, the director enters the linked one as after a load (UpdateStatus).
+			if (this.director.IsEnabled)
+			{
+				this.rootLayer.Schedule(this.EnterLinkedRoom);
+			}
+		}
+
+		private void EnterLinkedRoom(float dt)
+		{
+			DeviceReport report = DeviceReport.GetInstance();
+			// CanNavigate is true while the director switches rooms or a room view moves
+			if (!report.GetIsReady() || report.GetIsLoading() || this.director.CanNavigate())
+			{
+				return;
+			}
+			this.rootLayer.Unschedule(this.EnterLinkedRoom);
+			if (this.director.IsEnabled)
+			{
+				this.director.UpdateStatus();
+			}
 		}
 
 		// Play: the menu goes and the world fills the screen.

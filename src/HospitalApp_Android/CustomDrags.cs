@@ -89,14 +89,14 @@ namespace BriroVia
 
 			if (!scoop.Object.Bool(ResourceDecoder.ReadResourceString(28150)) && offset.X < 500 && offset.Y < 451 && (desiredContainer == null || MyExtensions.IsEqualToString(containerInWater, desiredContainer)))
 			{
-				scoop.Object.Z = 621f;
+				scoop.Object.Depth = 621f;
 				aboveHole = true;
 			}
 			else
 			{
-				scoop.Object.Z = 2000f;
+				scoop.Object.Depth = 2000f;
 			}
-			scoop.layoutController.SetZOrder((int)scoop.Object.Z * 200);
+			scoop.layoutController.SetLayerIndex((int)scoop.Object.Depth * 200);
 
 			if (touch.Phase() == TouchPhase.Began)
 			{
@@ -198,7 +198,7 @@ namespace BriroVia
 			{
 				objectInBag = ResourceDecoder.ReadResourceString(27642);
 			}
-			number = bag.Object.GetObjectsOn(objectInBag).Count;
+			number = ((Collections2.ObjectList)bag.Object.GetObjectsOn(objectInBag)).Count;
 			capacity = (int)bag.Object.Value(ResourceDecoder.ReadResourceString(33402));
 			maximumObjectsCount = (int)bag.Object.Value(ResourceDecoder.ReadResourceString(27702));
 
@@ -219,7 +219,7 @@ namespace BriroVia
 				}
 				bag.SetLogicalPosition(new CCPoint(bag.GetLogicalPosition().X + vectorX, bag.GetLogicalPosition().Y + vectorY));
 				bag.Object.Center = bag.GetLogicalPosition();
-				bag.Object.Room.RefreshObject(bag.Object);
+				bag.Object.Room.PositionHeldObject(bag.Object);
 				return true;
 			}
 
@@ -227,7 +227,7 @@ namespace BriroVia
 			{
 				return false;
 			}
-			if (bag.Object.GetObjectsOn(objectInBag).Count < maximumObjectsCount)
+			if (((Collections2.ObjectList)bag.Object.GetObjectsOn(objectInBag)).Count < maximumObjectsCount)
 			{
 				return false;
 			}
@@ -305,7 +305,7 @@ namespace BriroVia
 
 			cart.SetLogicalPosition(new CCPoint(actualOffset.X, cart.Object.Center.Y));
 
-			cart.layoutController.SetZOrder(200 * (int)(cart.Object.Center.Y + cart.Object.Height / 2f));
+			cart.layoutController.SetLayerIndex(200 * (int)(cart.Object.Center.Y + cart.Object.Height / 2f));
 			return true;
 		}
 	}

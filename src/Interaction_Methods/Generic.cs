@@ -107,7 +107,7 @@ namespace BriroVia
 			}
 
 			spatula.Object.BoolValue ("right_tool_size", false);
-			plate.RoomView.SetAnimationState ("anim_right_tool", false);
+			plate.RoomView.GetSound ("anim_right_tool", false);
 
 			return true;
 		}
@@ -357,7 +357,7 @@ namespace BriroVia
 
 			if (z != 0) 
 			{
-				thing.layoutController.SetZIndex (z * 200);
+				thing.layoutController.SetLayerIndex(z * 200);
 			}
 
 			thing.PutDownAtMinZ (z);

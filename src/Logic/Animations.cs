@@ -10,7 +10,7 @@ namespace BriroVia;
 partial class Animations {
     public static void Flush(ObjectView view) {
         if (!view.Object.Name.IsEqualToString("particle")) {
-            Flush(view.RoomView.FindObjectView("particle"));
+            Flush(view.RoomView.FindViewByName("particle"));
             return;
         }
         if (view.SoundPlaying) return;
@@ -31,7 +31,7 @@ partial class Animations {
     }
 
     public static void Oven_door(ObjectView door) {
-        ObjectView view = door.RoomView.FindObjectView("oven");
+        ObjectView view = door.RoomView.FindViewByName("oven");
         bool covered = false;
         foreach (var o in door.RoomView.GetSubviewList()) {
             if (door == o) continue;
@@ -52,11 +52,11 @@ partial class Animations {
 
     public static void Microwave_door(ObjectView view) {
         if (!view.Object.Open) {
-            view.RoomView.FindObjectView("cooking_timer").StopSound();
+            view.RoomView.FindViewByName("cooking_timer").StopSound();
             if (view.Object.State.IsEqualToString("op")) {
                 view.Object.State = "";
                 //microwave contains the lightning...
-                ObjectView inner = view.RoomView.FindObjectView("microwave");
+                ObjectView inner = view.RoomView.FindViewByName("microwave");
                 CreateSmokePuff(inner).Vector_y /= 2;
                 CreateSmokePuff(inner).Vector_y /= 2;
                 CreateSmokePuff(inner).Vector_y /= 2;
@@ -79,7 +79,7 @@ partial class Animations {
         mixer.Object.BoolValue("op", b);
         if (b) return;
         mixer.BackgroundSound.SetVolume(0);
-        mixer.RoomView.SetCompleted("bother_dog", false);
+        mixer.RoomView.GetSound("bother_dog", false);
     }
 
     public static void Mixer(ObjectView mixer) {
@@ -121,7 +121,7 @@ partial class Animations {
         ObjectView light;
         light = dark.Object.TempObject("fridgelight") as ObjectView;
         if (light == null) {
-            light = dark.RoomView.FindObjectView("fridgelight");
+            light = dark.RoomView.FindViewByName("fridgelight");
             dark.Object.TempObject("fridgelight", light);
         }
 
@@ -168,7 +168,7 @@ partial class Animations {
         anim.ThirdObject = toaster.Object.GetObjectOn(ResourceDecoder.ReadResourceString(18954));
         anim.ThirdView = toaster.FindObjectView(anim.ThirdObject);
 
-        toaster.RoomView.SetCompleted("oventimeout", false);
+        toaster.RoomView.GetSound("oventimeout", false);
 
         anim.ThirdObject.Center = new CCPoint(anim.ThirdObject.Center.X, anim.ThirdObject.Center.Y + 13);
 

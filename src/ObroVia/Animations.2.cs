@@ -224,7 +224,7 @@ namespace BriroVia
 			SceneNode.RunAnimationCore(0.05, 0d, EaseType.EaseOut,
 			                           state.ScaleAndFadeIn, state.DestroyOnFinish);
 
-			var sound = state.View.RoomView.NameForViewGetItem(ResourceDecoder.ReadResourceString(17642), true);
+			var sound = state.View.RoomView.GetSound(ResourceDecoder.ReadResourceString(17642), true);
 
 			if (state.View.Object.ObjectValue("time").UtcDateTimeValue() < DateTime.UtcNow)
 			{
@@ -304,7 +304,7 @@ namespace BriroVia
 				{
 					if (o.Center.X - o.Width / 2 == o.Value("leftmost_x") ||
 					    o.Center.X - o.Width / 2 == o.Value("rightmost_x"))
-						objectView.RoomView.NameForViewGetItem("latch tink", false).Volume = sound.Volume;
+						objectView.RoomView.GetSound("latch tink", false).Volume = sound.Volume;
 				}
 
 				sound.Volume = Math.Abs(o.Vector_x) / 3.0f;
@@ -347,7 +347,7 @@ namespace BriroVia
 
 			if (playsound)
 			{
-				objectView.RoomView.NameForViewGetItem("latch tink", false);
+				objectView.RoomView.GetSound("latch tink", false);
 
 				if (Math.Abs(o.Vector_x) < 3.0f)
 					o.Vector_x = 0;

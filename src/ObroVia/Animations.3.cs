@@ -41,9 +41,9 @@ namespace BriroVia
 			if (!((ObjectView)item.GetParentNode()).Object.IsType("garbage_on_basket"))
 				return;
 			item.Object.StartMoving();
-			item.RoomView.HandleNamedEvent(item.Object.String(ResourceDecoder.ReadResourceString(20232)), false);
+			item.RoomView.GetSound(item.Object.String(ResourceDecoder.ReadResourceString(20232)), false);
 			Fs_init_basket((ObjectView)item.GetParentNode());
-			List<DHObject> trash = item.RoomView.GetRoom().FindObjectsByName(item.Object.Name).OrderBy (SortKeyCache.Default.ReadSeventhState).ToList ();
+			List<DHObject> trash = item.RoomView.Level.FindObjectsByName(item.Object.Name).OrderBy (SortKeyCache.Default.ReadSeventhState).ToList ();
 			if (item.Object.IsType("fs_basket"))
 			{
 				foreach (DHObject go in new List<DHObject>(trash)) {
@@ -56,7 +56,7 @@ namespace BriroVia
 			{
 				var removal = new FadeOutAndRemove();
 				var garbage = trash [0];
-				removal.view = item.RoomView.GetObjectView(garbage);
+				removal.view = item.RoomView.FindViewForObject(garbage);
 				if (removal.view != null)
 					SceneNode.RunAnimationWithCallback(0.5, removal.FadeOutAndRemoveView, removal.RemoveView);
 				else
@@ -72,7 +72,7 @@ namespace BriroVia
 				toggle.StringValue ("state", "pointerup");
 			else
 				toggle.StringValue ("state", "pointerdown");
-			Roomsound (v.RoomView.GetObjectView (toggle));
+			Roomsound (v.RoomView.FindViewForObject (toggle));
 		}
 
 		public static void Fs_juicer_init(ObjectView view)
@@ -113,7 +113,7 @@ namespace BriroVia
 		}
 
 		public static void Sm_open_door_init(ObjectView door) {
-			door.Object.TempObject ("light", value: door.RoomView.FindViewByName ("light"));
+			door.Object.TempObject ("light", val: door.RoomView.FindViewByName ("light"));
 		}
 
 		public static void Sm_open_door(ObjectView door)
@@ -147,7 +147,7 @@ namespace BriroVia
 				if (hingeX >= edgeX)
 				{
 					hingeX = edgeX;
-					door.RoomView.GetObjectView(light).StopSound();
+					door.RoomView.FindViewForObject(light).StopSound();
 					door.PlaySound();
 				}
 			}
@@ -201,7 +201,7 @@ namespace BriroVia
 		public static void Sm_conveyer_init(ObjectView objectView) {
 			DHObject info = objectView.Object;
 			ObjectView light = objectView.RoomView.FindViewByName ("conveyerlight");
-			info.TempObject ("red light", value: light);
+			info.TempObject ("red light", val: light);
 			light.SetOpacityValue (0.5f);
 			light.Object.ValueValue ("speed", 0);
 		}

@@ -24,7 +24,7 @@ namespace BriroVia
             }
 
             float blocked_length = 0f;
-            offsetData.Degrees = 4f;
+            offsetData.Offset = 4f;
 
             DHObject rollers = objectView.Object;
             float left = 0f, right = rollers.Width;
@@ -51,13 +51,13 @@ namespace BriroVia
                     item.Object.Center = new CCPoint(item.Object.Center.X + item.Object.Vector_x, item.Object.Center.Y + 0.002f * item.Object.Center.X);
                     blocked_length += item.Object.Vector_x;
                     item.SetLogicalPosition(item.Object.Center);
-                    item.SetRotationDegrees(offsetData.Degrees);
+                    item.SetRotationDegrees(offsetData.Offset);
                 }
                 else if (item.Object.Vector_x > 0.5)
                 {
                     sound.SetVolume(sound.GetVolume() * 0.5f);
                     objectView.PlaySound();
-                    SceneNode.RunAnimationCore(0.1, 0d, EaseType.SineInOut, new Action(pulse.PulseUp), new Action<bool>(pulse.PulseCompleted));
+                    SceneNode.RunAnimationCore(0.1, 0d, EaseType.SineInOut, new Action(pulse.PulseUp), new Action<bool>(pulse.ReturnToOffset));
                     item.Object.Vector_x = 0f;
                 }
             }
@@ -133,10 +133,10 @@ namespace BriroVia
                 trolley.Vector_y += (float)Math.Pow(1.3, PH);
             }
 
-            if (trolley.Center.X + trolley.Width / 2f >= trolley.Room.GetWidth())
+            if (trolley.Center.X + trolley.Width / 2f >= trolley.Room.GetScaleFactor())
             {
                 trolley.Vector_x = -trolley.Vector_x * (float)Math.Pow(scroll, PH);
-                trolley.Center = new CCPoint(trolley.Room.GetWidth() - trolley.Width / 2f + trolley.Vector_x * PH, trolley.Center.Y);
+                trolley.Center = new CCPoint(trolley.Room.GetScaleFactor() - trolley.Width / 2f + trolley.Vector_x * PH, trolley.Center.Y);
                 bumped = true;
             }
 
@@ -251,18 +251,18 @@ namespace BriroVia
             objectView.SetLogicalPosition(trolley.Center);
 
             trolley.Depth = trolley.Center.Y + trolley.Height / 2f;
-            objectView.layoutController.SetZOrder((int)trolley.Depth * 200);
+            objectView.layoutController.SetLayerIndex((int)trolley.Depth * 200);
 
             if (bumped)
             {
-                objectView.PlaySound().SetLoudness(Math.Abs(trolley.Vector_x - startVelocity) / 40f);
+                objectView.PlaySound().Volume = Math.Abs(trolley.Vector_x - startVelocity) / 40f;
             }
 
             if (start.Equals(trolley.Center))
             {
                 return;
             }
-            trolley.Room.UpdateObject(trolley);
+            trolley.Room.PositionHeldObject(trolley);
         }
 
         public static void Wilter(ObjectView flowersview)

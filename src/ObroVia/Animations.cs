@@ -31,8 +31,8 @@ namespace BriroVia {
 				co.Vector_x = ((PlatformHelper.NextRandom()% 10 - 5)/10f);
 				co.Vector_y = -1f * (PlatformHelper.NextRandom() % 10)/10f - 0.5f;
 				
-				subject.RoomView.AddBeforFirstFrameByScene();
-				subject.RoomView.CreateObjectWithPropertiyObject(co).SetOpacityValue(0.35f);
+				subject.RoomView.MarkLayoutDirty();
+				subject.RoomView.AddObject(co).SetOpacityValue(0.35f);
 				return co;
 			}
 			return null;
@@ -57,7 +57,7 @@ namespace BriroVia {
 			
 			co.Center = new CCPoint(co.Center.X + co.Vector_x, co.Center.Y + co.Vector_y);
 			
-			smoke.layoutController.SetZOrder((int)(co.Depth*200f));
+			smoke.layoutController.SetLayerIndex((int)(co.Depth*200f));
 			
 			smoke.SetLogicalPosition(co.Center);
 		}
@@ -65,7 +65,7 @@ namespace BriroVia {
 		public static void Blackboard_init(ObjectView board){
 			
 			for (int i = 1; i < 4; i++) {					
-				board.RoomView.AddNamedObject(ResourceDecoder.ReadResourceString(14264) + i, false).AddToParent();
+				board.RoomView.LoadSound(ResourceDecoder.ReadResourceString(14264) + i, false).TryPrepare();
 			}
 			
 			var obj = (RenderNode)(board.Object.ObjectValue(ResourceDecoder.ReadResourceString(14278)));
@@ -79,7 +79,7 @@ namespace BriroVia {
 			board.AddSubview(canvas);
 			
 			canvas.ScaleY = -1f;
-			canvas.layoutController.SetTexture(obj.RenderToTexture());
+			canvas.layoutController.SetContent(obj.RenderToTexture());
 			
 			board.AnchorPoint =  board.AnchorPoint ;
 			
@@ -93,7 +93,7 @@ namespace BriroVia {
 		public static void MPC_board_update(ObjectView board){
 			var k = ((RenderNode)(board.Object.ObjectValue(ResourceDecoder.ReadResourceString(14278))));
 			if(k.GetIsDirty()){
-				board.GetSubviewList()[0].layoutController.SetTexture(k.RenderToTexture());
+				board.GetSubviewList()[0].layoutController.SetContent(k.RenderToTexture());
 			}
 		}
 		
@@ -172,7 +172,7 @@ namespace BriroVia {
 				p1 = p2;
 			}
 			
-			view.GetSubviewList()[0].layoutController.SetTexture(k2.RenderToTexture());
+			view.GetSubviewList()[0].layoutController.SetContent(k2.RenderToTexture());
 		}
 		
 		public static void Housemusic(ObjectView v){			
@@ -251,7 +251,7 @@ namespace BriroVia {
 				if (sink.Stopped()) {		
 					view.Object.BoolValue(ResourceDecoder.ReadResourceString(12150), true);						
 					sink.Start();
-					view.RoomView.AddNamedObject(ResourceDecoder.ReadResourceString(14424), false);
+					view.RoomView.LoadSound(ResourceDecoder.ReadResourceString(14424), false);
 				}else{
 					sink.Stop();
 					view.Object.BoolValue(ResourceDecoder.ReadResourceString(12150), false);	
@@ -265,7 +265,7 @@ namespace BriroVia {
 			var canvas = new SceneNode(objectView.GetContentRect());
 			objectView.AddSubview(canvas);
 			
-			var way = objectView.RoomView.CreateNamedObjectView(ResourceDecoder.ReadResourceString(14448));
+			var way = objectView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(14448));
 			way.SetLogicalPosition(new CCPoint(-way.Object.Width / 2f, way.Object.Height / 2f));
 			canvas.AddSubview(way);
 

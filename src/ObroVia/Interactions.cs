@@ -53,7 +53,7 @@ namespace BriroVia
 				item.Object.Center = new CCPoint(item.Object.Width / 2f + 10f, 0);
 			}
 
-			item.RoomView.XaK6kxEp8R("schrank1_gbln", false);
+			item.RoomView.GetSound("schrank1_gbln", false);
 
 			item.Object.Center = new CCPoint(item.Object.Center.X, item.Object.Height * 0.6f / 2f - 32f + PlatformHelper.NextRandom() % 6);
 			item.UpdateImage();
@@ -77,7 +77,7 @@ namespace BriroVia
 
 						bag.SetTouchEnabled(false);
 
-						item_state.PoxcHECx9V = bag.RoomView.Hvc6pxW9No(bag.Object.Held_by);
+						item_state.item = bag.RoomView.FindViewForObject(bag.Object.Held_by);
 
 						SceneNode.RunAnimationCore(1.5, 0, EaseType.SineInOut, bag_state.RaiseNameplate, item_state.OccupySeat);
 					}
@@ -162,7 +162,7 @@ namespace BriroVia
 			fruit.Animating = true;
 			fruit.Object.Depth = 0;
 			fruit.Object.Position_state = "fruit";
-			fruit.layoutController.vvAgCKyEuG(0);
+			fruit.layoutController.SetLayerIndex(0);
 
 			SceneNode.RunAnimationCore(0.15, 0, EaseType.CubicInOut, juicer_state.ApplyAnchor, juicer_state.DriftUp);
 		
@@ -195,11 +195,11 @@ namespace BriroVia
 
 			DHObject set = DeviceReport.GetObjectsByName()["beep"];
 
-			scan.scanner = item.RoomView.Hvc6pxW9No(set);
+			scan.scanner = item.RoomView.FindViewForObject(set);
 			scan.scanner.StopAllActions();
 			scan.scanner.SetOpacityValue(1f);
 
-			SceneNode.RunAnimationCore(0.2, 0, EaseType.LinearInOut, scan.bN6cf3anfn, scan.StartScan);
+			SceneNode.RunAnimationCore(0.2, 0, EaseType.LinearInOut, scan.DimScanner, scan.StartScan);
 
 			beep.PlaySound();
 
@@ -326,12 +326,12 @@ namespace BriroVia
 
 			item.PlayDropSound();
 
-			item.RoomView.XaK6kxEp8R(bag.Object.String(ResourceDecoder.ReadResourceString(13664)), false).b0YY76lZuU(0.6f);
+			item.RoomView.GetSound(bag.Object.String(ResourceDecoder.ReadResourceString(13664)), false).Volume = 0.6f;
 
 			float rand = PlatformHelper.NextRandom() % 21;
 
 			item.Object.Center = new CCPoint(item.Object.Center.X, -item.Object.Height / 2f + 105f + rand);
-			item.layoutController.vvAgCKyEuG((int)rand);
+			item.layoutController.SetLayerIndex((int)rand);
 			item.UpdatePosition();
 
 			return true;
@@ -404,7 +404,7 @@ namespace BriroVia
 			float rand = PlatformHelper.NextRandom() % 20;
 			item.Object.Center = new CCPoint(item.Object.Center.X, -item.Object.Height / 2f + rand);
 			item.UpdatePosition();
-			item.layoutController.vvAgCKyEuG((int)rand);
+			item.layoutController.SetLayerIndex((int)rand);
 
 			return true;
 		}

@@ -141,7 +141,7 @@ partial class Interactions
 			if (((Collections2.ObjectList)holder.Object.GetObjectsOn ("saucer")).Count <= 2) 
 				tray.PlayDropSound ();
 			else
-				tray.RoomView.SetItemVisible("saucer", false);
+				tray.RoomView.GetSound ("saucer", false);
 			
 			return true;
 		}
@@ -159,7 +159,7 @@ partial class Interactions
 
 			plateView.Hold (thing, "saucer");
 			if (thing.Object.IsType ("hashi") || thing.Object.IsType ("teabag")) {
-				thing.RoomView.SetItemVisible("saucer", false);
+				thing.RoomView.GetSound ("saucer", false);
 				return true;
 			}
 
@@ -239,7 +239,7 @@ partial class Interactions
 				spatula.Object.BoolValue ("noodle", false);
 				box.Object.State = "full";
 				box.UpdateImage ();
-				box.RoomView.SetItemVisible("noodleholder", false);
+				box.RoomView.GetSound ("noodleholder", false);
 				return true;
 			}
 
@@ -255,7 +255,7 @@ partial class Interactions
 
 			if (!sushi.Object.Bool ("sushi_in_soy")) {
 				sushi.Object.BoolValue ("sushi_in_soy", true);
-				sushi.RoomView.SetItemVisible ("soy", true);
+				sushi.RoomView.GetSound ("soy", true);
 			}
 
 			return true;

@@ -43,7 +43,7 @@ namespace BriroVia
             person.SetTouchEnabled(false);
             person.Object.Position_state = @"Slide";
             person.UpdateImage();
-            person.layoutController.SetZOrder((int)slide.Object.Depth * 200);
+            person.layoutController.SetLayerIndex((int)slide.Object.Depth * 200);
             slide.PlaySound();
 
             // Add acceleration
@@ -90,7 +90,7 @@ namespace BriroVia
             person.UpdateImage();
 
             person.ApplyUniformScale(0.8f);
-            person.layoutController.SetZOrder(19800);
+            person.layoutController.SetLayerIndex(19800);
             person.SetRotationDegrees(65);
             person.SetLogicalPosition(new CCPoint(person.GetLogicalPosition().X, 215 - (person.GetLogicalPosition().X - slide.GetLogicalPosition().X) / 2));
             return true;
@@ -107,7 +107,7 @@ namespace BriroVia
             person.Object.Position_state = @"";
             person.UpdateImage();
 
-            person.layoutController.SetZOrder(200000);
+            person.layoutController.SetLayerIndex(200000);
             person.SetRotationDegrees(0);
             if (person.Object.Held)
             {
@@ -150,12 +150,12 @@ namespace BriroVia
             person.UpdateImage();
             slide.PlaySound();
 
-            person.layoutController.SetZOrder(19800);
+            person.layoutController.SetLayerIndex(19800);
             person.SetRotationDegrees(65);
             person.ApplyUniformScale(0.8f);
             person.SetLogicalPosition(new CCPoint(person.GetLogicalPosition().X, 215 - ((person.GetLogicalPosition().X - slide.GetLogicalPosition().X) / 2.0f)));
 
-            SceneNode.RunAnimationCore(0.7, 0, EaseType.EaseInOut, new Action(cue.PrepareAnimation), new Action<bool>(cue.StartPhasedAnimation));
+            SceneNode.RunAnimationCore(0.7, 0, EaseType.EaseInOut, new Action(cue.MoveToRestPoint), new Action<bool>(cue.StartPhasedAnimation));
 
             return false;
 		}
@@ -173,7 +173,7 @@ namespace BriroVia
                     ObjectView item = Object.GetSubviewList()[0] as ObjectView;
                     Object.Drop(item);
                     item.SetLogicalPosition(Object.GetLogicalPosition());
-                    item.PutDown();
+                    item.PutDownAtMinZ(0);
                 }
             }
                 
@@ -193,7 +193,7 @@ namespace BriroVia
             if (CGRect.ContainsPoint(bucket.GetContentRect(), NSR))
             {
                 bucket.Hold(mop, @"Mop");
-                bucket.RoomView.SetSoundPlaying(@"Running_water", false);
+                bucket.RoomView.GetSound(@"Running_water", false);
                 return true;
             }
             else

@@ -199,7 +199,7 @@ namespace BriroVia {
 
             view.Object.BoolValue(ResourceDecoder.ReadResourceString(12150), true);
             emitter.Start();
-            view.RoomView.PlaySound(ResourceDecoder.ReadResourceString(12190), false);
+            view.RoomView.GetSound(ResourceDecoder.ReadResourceString(12190), false);
         }
 
         public static void Meat_cook(ObjectView meat) {

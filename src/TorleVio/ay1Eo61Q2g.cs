@@ -87,7 +87,7 @@ namespace BriroVia {
             {
                 counter = 30;
                 if (sound.GetVolume() == 0f)
-                    camera.RoomView.PlayEffect("xray_machine_start", true).SetFade(0.5f);
+                    camera.RoomView.GetSound("xray_machine_start", true).Volume = 0.5f;
 
                 sound.SetVolume(sound.GetVolume() + 0.02f);
 
@@ -102,7 +102,7 @@ namespace BriroVia {
                 if (counter == 0 && sound.GetVolume() > 0f)
                 {
                     sound.SetVolume(0.0f);
-                    camera.RoomView.PlayEffect("xray_machine_stop", true).SetFade(0.5f);
+                    camera.RoomView.GetSound("xray_machine_stop", true).Volume = 0.5f;
                 }
             }
 
@@ -127,10 +127,10 @@ namespace BriroVia {
 
             xray.SkewY = xray.SkewY * xray.Object.Height / 2f;
 
-            var screen = xray.RoomView.FindObjectView("xray_screen1");
+            var screen = xray.RoomView.FindViewByName("xray_screen1");
             xray.Object.TempObject("screen0", screen);
 
-            screen = xray.RoomView.FindObjectView("xray_screen2");
+            screen = xray.RoomView.FindViewByName("xray_screen2");
             xray.Object.TempObject("screen1", screen);
         }
 
@@ -209,7 +209,7 @@ namespace BriroVia {
 
             sprite = new PageFlipper(TextureSprite.FromTextureName(img));
             screen.GetSubviewList()[0].AddSubview(sprite);
-            sprite.layoutController.SetZOrder(10);
+            sprite.layoutController.SetLayerIndex(10);
             screen.Object.TempObject("back", sprite);
         }
 
@@ -218,12 +218,12 @@ namespace BriroVia {
             var sequence = new CenterSequence();
             sequence.FirstView = view;
 
-            var bed = sequence.FirstView.RoomView.FindObjectView("xray_screen2");
+            var bed = sequence.FirstView.RoomView.FindViewByName("xray_screen2");
             object onBed = bed.Object.GetObjectsOn("xray_positions");
             if (((ObjectList)onBed).Count == 0)
                 return;
 
-            var mv = sequence.FirstView.RoomView.FindObjectView("xray_machine_result_machine");
+            var mv = sequence.FirstView.RoomView.FindViewByName("xray_machine_result_machine");
             if (mv.SoundPlaying)
                 return;
 
@@ -233,7 +233,7 @@ namespace BriroVia {
                 && ExtensionMethods.MyExtensions.IsEqualToString((xray[0] as DHObject).PersonType, "doctor"))
                 return;
 
-            sequence.FirstView.RoomView.PlayEffect("xray_machine_result_paper", false);
+            sequence.FirstView.RoomView.GetSound("xray_machine_result_paper", false);
             mv.PlaySound();
 
             var xray_result = (mv.GetSubviewList()[0] as ObjectView).Object.Copy();
@@ -241,9 +241,9 @@ namespace BriroVia {
             mv.AddSubview(sequence.SecondView);
             sequence.SecondView.SetLogicalPosition(new CCPoint(20f, 10f));
 
-            var screen = sequence.SecondView.RoomView.FindObjectView("xray_screen1");
+            var screen = sequence.SecondView.RoomView.FindViewByName("xray_screen1");
 
-            var background_name = sequence.SecondView.RoomView.FindObjectView("xray_machine_result_mouse").Object.String("img");
+            var background_name = sequence.SecondView.RoomView.FindViewByName("xray_machine_result_mouse").Object.String("img");
             background_name = background_name.Replace(".ui.monitor_", ".ui.print_");
             sequence.SecondView.Object.StringValue("back", background_name);
 
@@ -265,7 +265,7 @@ namespace BriroVia {
             sequence.SecondView.Object.Position_state = "xray_machine_result_machine";
             sequence.SecondView.SetLogicalPosition(new CCPoint(20f, 10f));
 
-            SceneNode.RunAnimationCore(4d, 3.5, EaseType.Linear, sequence.Animate, sequence.OnDone);
+            SceneNode.RunAnimationCore(4d, 3.5, EaseType.Linear, sequence.ShowAtOffset, sequence.OnDone);
         }
     }
 }

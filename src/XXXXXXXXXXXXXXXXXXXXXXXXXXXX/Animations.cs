@@ -22,7 +22,7 @@ namespace BriroVia
             item.Object.StartMoving();
             item.RoomView.GetSound(item.Object.String("Animation sound"), false);
             Init_lollipops((ObjectView)item.GetParentNode());
-            List<DHObject> lollipops = item.RoomView.Level().FindObjects("Lollipop").OrderBy<DHObject, object>(SortKeyCache.Default.ReadFourthState).ToList();
+            List<DHObject> lollipops = item.RoomView.Level.FindObjectsByName("Lollipop").OrderBy<DHObject, object>(SortKeyCache.Default.ReadFourthState).ToList();
             while(lollipops.Count > 15)
             {
                 var fade = new FadeOutAndDestroy();
@@ -134,7 +134,7 @@ namespace BriroVia
                             };
                             method.Invoke(null, parameters);
                         }
-                        marker.ValueValue("Surface depth", destination.Z);
+                        marker.ValueValue("Surface depth", destination.Depth);
                     }
                 }
                 else
@@ -148,7 +148,7 @@ namespace BriroVia
                 if(destination != null)
                 {
                     marker.Center = new CocosSharp.CCPoint(marker.Center.X, ground);
-                    marker.ValueValue("Surface depth", destination.Z);
+                    marker.ValueValue("Surface depth", destination.Depth);
                 }
             }
             else
@@ -156,10 +156,10 @@ namespace BriroVia
                 marker.Vector_y += (float)Math.Pow(1.3, delta);
             }
 
-            if(marker.Center.X + marker.Width / 2 >= marker.Room.GetRight())
+            if(marker.Center.X + marker.Width / 2 >= marker.Room.GetScaleFactor())
             {
                 marker.Vector_x = -marker.Vector_x * (float)Math.Pow(deceleration, delta);
-                marker.Center = new CocosSharp.CCPoint(marker.Room.GetRight() - marker.Width / 2 + marker.Vector_x * delta, marker.Center.Y);
+                marker.Center = new CocosSharp.CCPoint(marker.Room.GetScaleFactor() - marker.Width / 2 + marker.Vector_x * delta, marker.Center.Y);
                 bounced = true;
             }
             if(marker.Center.X < 20)
@@ -185,10 +185,10 @@ namespace BriroVia
 
             marker.Center = new CocosSharp.CCPoint(marker.Center.X + marker.Vector_x * delta, marker.Center.Y + marker.Vector_y * delta);
             objectView.SetLogicalPosition(marker.Center);
-            objectView.layoutController.SetZOrder((int)marker.Z * 200);
+            objectView.layoutController.SetLayerIndex((int)marker.Depth * 200);
             if(bounced)
             {
-                objectView.PlaySound().SetVolume((float)Math.Sqrt(marker.Vector_squared) / 50f);
+                objectView.PlaySound().Volume = (float)Math.Sqrt(marker.Vector_squared) / 50f;
             }
         }
         public static void Fountain_init(ObjectView view)
@@ -209,7 +209,7 @@ namespace BriroVia
                 var person = other;
                 if(person.Object.IsType("Person") == false)
                     continue;
-                if(person.layoutController.GetZOrder() / 200 > shower.Object.Z
+                if(person.layoutController.GetLayerIndex() / 200 > shower.Object.Depth
                     || !CGRect.ContainsPoint(shower.GetContentRect(), shower.ConvertPointTo(new CocosSharp.CCPoint(person.
                     Object.Width / 2, person.Object.Height), person)))
                     continue;

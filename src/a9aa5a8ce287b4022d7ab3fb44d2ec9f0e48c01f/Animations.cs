@@ -59,20 +59,20 @@ namespace BriroVia
             {
                 ActionContext context = new ActionContext();
                 context.Interaction = state;
-                context.FadeInView = context.Interaction.TouchedView.RoomView.FindObjectView(ResourceDecoder.ReadResourceString(11900));
+                context.FadeInView = context.Interaction.TouchedView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(11900));
                 context.FadeInView.SetHidden(false);
                 context.FadeInView.SetOpacityValue(0f);
                 SceneNode.RunAnimation(0.4, new Action(context.CrossFade));
                 return;
             }
 
-            var room = state.TouchedView.RoomView.GetHouse().FindRoom(state.TouchedView.Object.StringValue(ResourceDecoder.ReadResourceString(11916)));
+            var room = state.TouchedView.RoomView.Level.FindObjectByName(state.TouchedView.Object.StringValue(ResourceDecoder.ReadResourceString(11916)));
             if (room != null && !room.Open)
             {
                 return;
             }
 
-            state.HighlightView = state.TouchedView.RoomView.FindObjectView(ResourceDecoder.ReadResourceString(11946));
+            state.HighlightView = state.TouchedView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(11946));
             if (state.HighlightView != null)
             {
                 state.HighlightView.SetOpacityValue(0.5f);
@@ -136,7 +136,7 @@ namespace BriroVia
         public static void Bunsen(ObjectView bunsen)
         {
             AudioPlayer player = bunsen.PlaySound();
-            ObjectView objectView = bunsen.RoomView.FindObjectView(ResourceDecoder.ReadResourceString(12176));
+            ObjectView objectView = bunsen.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(12176));
             if (objectView.Object.BoolValue(ResourceDecoder.ReadResourceString(12150)))
             {
                 objectView.Object.BoolValue(ResourceDecoder.ReadResourceString(12150), false);
@@ -148,7 +148,7 @@ namespace BriroVia
             objectView.Object.BoolValue(ResourceDecoder.ReadResourceString(12150), true);
             player.Looping = true;
             player.Volume = 1f;
-            bunsen.RoomView.SetObjectState(ResourceDecoder.ReadResourceString(12190), false);
+            bunsen.RoomView.GetSound(ResourceDecoder.ReadResourceString(12190), false);
         }
 
         public static void Bunsen_flame(ObjectView flame)
@@ -159,7 +159,7 @@ namespace BriroVia
                 return;
             }
 
-            flame.layoutController.SetAnchorPoint(new CCPoint(0.5f, 1f));
+            flame.layoutController.SetPivot(new CCPoint(0.5f, 1f));
             flame.SetOpacityValue(0.5f + (PlatformHelper.NextRandom() % 5) / 10.0f);
             flame.ScaleY = 0.75f + (PlatformHelper.NextRandom() % 5) / 10.0f;
             flame.ScaleX = 1f + (PlatformHelper.NextRandom() % 5) / 20.0f;
@@ -168,17 +168,17 @@ namespace BriroVia
 
         public static void Newtons_cradle_init(ObjectView cradle)
         {
-            List<DHObject> list = cradle.Object.Room.FindObjects(ResourceDecoder.ReadResourceString(12214));
-            List<DHObject> list2 = cradle.Object.Room.FindObjects(ResourceDecoder.ReadResourceString(12244));
-            cradle.RoomView.PreparePhysics(cradle);
+            List<DHObject> list = cradle.Object.Room.FindObjectsByName(ResourceDecoder.ReadResourceString(12214));
+            List<DHObject> list2 = cradle.Object.Room.FindObjectsByName(ResourceDecoder.ReadResourceString(12244));
+            cradle.RoomView.CreateBody(cradle);
             cradle.B2Body.SetType(b2BodyType.b2_staticBody);
             b2Vec2 position = cradle.B2Body.Position;
             float num = 18.35f;
             for (int i = 0; i < list.Count; i++)
             {
                 float num2 = (-(cradle.Object.Width / 2f) + i * num) / 90f;
-                ObjectView ball = cradle.RoomView.GetObjectView(list2[i]);
-                ObjectView objectView = cradle.RoomView.GetObjectView(list[i]);
+                ObjectView ball = cradle.RoomView.FindViewForObject(list2[i]);
+                ObjectView objectView = cradle.RoomView.FindViewForObject(list[i]);
                 Newtons_cradle_create(cradle, ball, objectView);
                 objectView.B2Body.SetTransform(new b2Vec2(num2 + position.x, position.y), 0f);
                 ball.B2Body.SetTransform(new b2Vec2(num2 + position.x, position.y - 1f), 0f);
@@ -197,12 +197,12 @@ namespace BriroVia
 
         public static void MPC_newtons_cradle(ObjectView cradle)
         {
-            List<DHObject> list = cradle.Object.Room.FindObjects(ResourceDecoder.ReadResourceString(12214));
-            List<DHObject> list2 = cradle.Object.Room.FindObjects(ResourceDecoder.ReadResourceString(12244));
+            List<DHObject> list = cradle.Object.Room.FindObjectsByName(ResourceDecoder.ReadResourceString(12214));
+            List<DHObject> list2 = cradle.Object.Room.FindObjectsByName(ResourceDecoder.ReadResourceString(12244));
             for (int i = 0; i < list.Count; i++)
             {
-                ObjectView objectView = cradle.RoomView.GetObjectView(list[i]);
-                ObjectView objectView2 = cradle.RoomView.GetObjectView(list2[i]);
+                ObjectView objectView = cradle.RoomView.FindViewForObject(list[i]);
+                ObjectView objectView2 = cradle.RoomView.FindViewForObject(list2[i]);
                 objectView.B2Body.SetType(b2BodyType.b2_staticBody);
                 objectView2.B2Body.SetType(b2BodyType.b2_staticBody);
             }
@@ -210,12 +210,12 @@ namespace BriroVia
 
         public static void Newtons_cradle(ObjectView cradle)
         {
-            List<DHObject> list = cradle.Object.Room.FindObjects(ResourceDecoder.ReadResourceString(12214));
-            List<DHObject> list2 = cradle.Object.Room.FindObjects(ResourceDecoder.ReadResourceString(12244));
+            List<DHObject> list = cradle.Object.Room.FindObjectsByName(ResourceDecoder.ReadResourceString(12214));
+            List<DHObject> list2 = cradle.Object.Room.FindObjectsByName(ResourceDecoder.ReadResourceString(12244));
             for (int i = 0; i < list.Count; i++)
             {
-                ObjectView objectView = cradle.RoomView.GetObjectView(list[i]);
-                ObjectView objectView2 = cradle.RoomView.GetObjectView(list2[i]);
+                ObjectView objectView = cradle.RoomView.FindViewForObject(list[i]);
+                ObjectView objectView2 = cradle.RoomView.FindViewForObject(list2[i]);
                 objectView.B2Body.SetType(b2BodyType.b2_dynamicBody);
                 objectView2.B2Body.SetType(b2BodyType.b2_dynamicBody);
             }
@@ -223,11 +223,11 @@ namespace BriroVia
 
         public static ObjectView Newtons_cradle_create(ObjectView cradle, ObjectView ball, ObjectView String)
         {
-            cradle.RoomView.PreparePhysics(String);
+            cradle.RoomView.CreateBody(String);
             b2BodyDef b2BodyDef = new b2BodyDef();
             b2BodyDef.type = b2BodyType.b2_dynamicBody;
             CCPoint cCPoint = ball.GetLogicalPosition();
-            b2BodyDef.position.Set(cCPoint.X / 90f, (cradle.Object.Room.GetHeight() - cCPoint.Y) / 90f);
+            b2BodyDef.position.Set(cCPoint.X / 90f, (cradle.Object.Room.GetViewHeight() - cCPoint.Y) / 90f);
             b2BodyDef.userData = ball;
             b2Body b2Body = String.B2Body.World.CreateBody(b2BodyDef);
             b2CircleShape b2CircleShape = new b2CircleShape();
@@ -250,8 +250,8 @@ namespace BriroVia
             String.B2Body.World.CreateJoint(b2WeldJointDef);
             ball.Object.Depth = 311f;
             String.Object.Depth = 310f;
-            ball.layoutController.SetZOrder(62200);
-            String.layoutController.SetZOrder(62000);
+            ball.layoutController.SetLayerIndex(62200);
+            String.layoutController.SetLayerIndex(62000);
             return String;
         }
 

@@ -16,9 +16,9 @@ namespace BriroVia
     {
         public static void Dial(ObjectView view)
         {
-            ObjectView symbol = view.RoomView.OBJECT(view.Object.String("visible_symbol"));
+            ObjectView symbol = view.RoomView.FindViewByName(view.Object.String("visible_symbol"));
             symbol.StopSound();
-            view.RoomView.OBJECT(ResourceDecoder.ReadResourceString(23656), false).SlowlyShow(0.2f);
+            view.RoomView.GetSound(ResourceDecoder.ReadResourceString(23656), false).Volume = 0.2f;
             DHObject holder = symbol.Object.Held_by;
             if (holder != null && holder.IsType(ResourceDecoder.ReadResourceString(23680)))
             {
@@ -26,12 +26,12 @@ namespace BriroVia
             }
             var numbers = new List<string>() { "-", "1", "2", "3", "4" };
             string next_number = "pe_number_" + numbers[PlatformHelper.NextRandom() % numbers.Count];
-            view.RoomView.OBJECT(next_number, false).SlowlyShow(0.1f);
+            view.RoomView.GetSound(next_number, false).Volume = 0.1f;
             int count = (int)symbol.Object.Value("temp") + 1;
             symbol.Object.ValueValue("temp", (double)count);
             if (count == 8)
             {
-                view.RoomView.OBJECT(ResourceDecoder.ReadResourceString(23754), true);
+                view.RoomView.GetSound(ResourceDecoder.ReadResourceString(23754), true);
             }
         }
 
@@ -55,7 +55,7 @@ namespace BriroVia
         public static void Printer(ObjectView view)
         {
             var cc = new CenterAndHide();
-            cc.labelView = view.RoomView.OBJECT("pe_printer_move");
+            cc.labelView = view.RoomView.FindViewByName("pe_printer_move");
             if (cc.labelView.SoundPlaying) return;
             cc.labelView.PlaySound();
             DHObject printer = ((ObjectList)view.Object.GetObjectsOn("pe_printer"))[0] as DHObject;
@@ -101,7 +101,7 @@ namespace BriroVia
             {
                 return;
             }
-            view.RoomView.OBJECT("pe_vend_display", false);
+            view.RoomView.GetSound("pe_vend_display", false);
             view.Object.ValueValue("power", 1.1);
             sign.Object.BoolValue("siva", true);
             view.Object.BoolValue("siva", true);
@@ -118,7 +118,7 @@ namespace BriroVia
             view.Object.BoolValue("siva", true);
             Vend_anim(view);
             view.Object.BoolValue("siva", false);
-            ObjectView a = view.RoomView.OBJECT("pe_vend_sign");
+            ObjectView a = view.RoomView.FindViewByName("pe_vend_sign");
             view.Object.TempObject("sign", (object)a);
             a.Object.BoolValue("siva", false);
         }
@@ -155,7 +155,7 @@ namespace BriroVia
 
             drop.target = bottle.Object.Copy();
             drop.view = new ObjectView(drop.target);
-            ObjectView tray = hint.view.RoomView.OBJECT(ResourceDecoder.ReadResourceString(24006));
+            ObjectView tray = hint.view.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(24006));
             tray.AddSubview(drop.view);
             drop.view.SetLogicalPosition(tray.ConvertPointTo(bottle.GetLogicalPosition(), bottle.GetParentNode()));
             tray.Object.HoldOn(drop.target, ResourceDecoder.ReadResourceString(24032));
@@ -176,7 +176,7 @@ namespace BriroVia
             ObjectView coffeer = view.Object.TempObject("Object_holding") as ObjectView;
             if (coffeer == null)
             {
-                coffeer = view.RoomView.OBJECT("obj_counter_coffee_beans_" + view.Object.String("objectIndex"));
+                coffeer = view.RoomView.FindViewByName("obj_counter_coffee_beans_" + view.Object.String("objectIndex"));
                 view.Object.TempObject("Object_holding", (object)coffeer);
             }
             ParticleEmitter particles = view.GetSubviewList()[0] as ParticleEmitter;
@@ -207,13 +207,13 @@ namespace BriroVia
 
             if (held.IsType(ResourceDecoder.ReadResourceString(24240)))
             {
-                view.layoutController.SetMaxRate(200);
+                view.layoutController.SetLayerIndex(200);
                 Offset_y = 43;
                 imp = 0;
             }
             else
             {
-                view.layoutController.SetMaxRate((int)view.Object.Depth * 200);
+                view.layoutController.SetLayerIndex((int)view.Object.Depth * 200);
             }
 
             if (!particles.Stopped() && particles.Max_particles > 1)
@@ -221,7 +221,7 @@ namespace BriroVia
                 Ic_slurpee_fillFrom(coffeer.FindObjectView(held), view);
             }
 
-            if (view.RoomView.GetViewState().GetName().IsEqualToString("state4"))
+            if (view.RoomView.Level.GetRoomType().IsEqualToString("state4"))
             {
                 Offset_y -= 4;
             }
@@ -238,8 +238,8 @@ namespace BriroVia
             var particles = new ParticleEmitter(CGRect.Make(0, 0, view.Object.Width, 50));
             view.AddSubview(particles);
             particles.StartAtParticle(new CCPoint(view.Object.Width / 2 - 5, 4), typeof(EmitterDropParticle), 10, 1, null);
-            particles.layoutController.SetMaxRate(82000);
-            view.RoomView.OBJECT("obj_counter_coffee_beans_" + view.Object.String("objectIndex")).Object.Bool("siva", false);
+            particles.layoutController.SetLayerIndex(82000);
+            view.RoomView.FindViewByName("obj_counter_coffee_beans_" + view.Object.String("objectIndex")).Object.Bool("siva", false);
         }
     }
 }

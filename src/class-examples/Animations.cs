@@ -14,7 +14,7 @@ namespace BriroVia
 	{
 		static public void Cot_mobile_animal(ObjectView horse)
 		{
-			DHObject variables = horse.RoomView.GetRoom().FindObject(ResourceDecoder.ReadResourceString(21628));
+			DHObject variables = horse.RoomView.Level.FindObjectByName(ResourceDecoder.ReadResourceString(21628));
 
 			float a = (variables.Value(ResourceDecoder.ReadResourceString(10988)) + horse.Object.Value(ResourceDecoder.ReadResourceString(21652))) % 360f;
 
@@ -32,7 +32,7 @@ namespace BriroVia
 			float scalex = sin_a / 10f + 0.7f;
 
 			horse.Object.Depth = sin_a * 50f + 51f;
-			horse.layoutController.SetZOrder((int) horse.Object.Depth * 200);
+			horse.layoutController.SetLayerIndex((int) horse.Object.Depth * 200);
 
 			float header_add = a;
 			float header_a = 10f;
@@ -66,7 +66,7 @@ namespace BriroVia
 		static public void Toggle_mobile(ObjectView v)
 		{
 			DHObject cached = DeviceReport.GetCachedObject(ResourceDecoder.ReadResourceString(21678));
-			DHObject variables = v.Object.Room.FindObject(ResourceDecoder.ReadResourceString(21628));
+			DHObject variables = v.Object.Room.FindObjectByName(ResourceDecoder.ReadResourceString(21628));
 
 			if (!variables.Bool(ResourceDecoder.ReadResourceString(12150)))
 			{
@@ -79,7 +79,7 @@ namespace BriroVia
 				cached.StringValue(ResourceDecoder.ReadResourceString(14380), ResourceDecoder.ReadResourceString(19674));
 			}
 			
-			Roomsound(v.RoomView.FindObjectView(cached));
+			Roomsound(v.RoomView.FindViewForObject(cached));
 		}
 
 		static public void Ic_swirl(SceneNode view)
@@ -142,7 +142,7 @@ namespace BriroVia
 				below.SetTouchEnabled(true);
 			}
 
-			List<DHObject> straws = (from el in straw.RoomView.GetRoom().FindObjects(straw.Object.Name)
+			List<DHObject> straws = (from el in straw.RoomView.Level.FindObjectsByName(straw.Object.Name)
 									 orderby el.Name
 									 select el).ToList();
 			
@@ -152,7 +152,7 @@ namespace BriroVia
 
 				DHObject fitem = straws[0];
 
-				action.view = straw.RoomView.FindObjectView(fitem);
+				action.view = straw.RoomView.FindViewForObject(fitem);
 
 				if (action.view != null)
 				{
@@ -191,7 +191,7 @@ namespace BriroVia
 				name = ResourceDecoder.ReadResourceString(21768);
 			}
 
-			me.view = me.targetView.RoomView.FindObjectView(name);
+			me.view = me.targetView.RoomView.FindViewByName(name);
 
 			if (me.view == null) return;
 
@@ -206,7 +206,7 @@ namespace BriroVia
 			{
 				me.view.Object.Center = new CCPoint(me.view.Object.Center.X + me.targetView.Object.Value(ResourceDecoder.ReadResourceString(21794)), me.view.Object.Center.Y + me.targetView.Object.Value(ResourceDecoder.ReadResourceString(21808)));
 
-				me.targetView.RoomView.PlaySound(ResourceDecoder.ReadResourceString(21822), false);
+				me.targetView.RoomView.GetSound(ResourceDecoder.ReadResourceString(21822), false);
 
 				SceneNode.RunAnimationCore(1d, 0d, Easing.EaseType.SineInOut, new Action(me.CenterView), new Action<bool>(me.HideFlag));
 			}
@@ -214,15 +214,15 @@ namespace BriroVia
 			{
 				me.view.Object.Center = new CCPoint(me.view.Object.Center.X - me.targetView.Object.Value(ResourceDecoder.ReadResourceString(21794)), me.view.Object.Center.Y - me.targetView.Object.Value(ResourceDecoder.ReadResourceString(21808)));
 
-				me.targetView.RoomView.PlaySound(ResourceDecoder.ReadResourceString(21844), false);
+				me.targetView.RoomView.GetSound(ResourceDecoder.ReadResourceString(21844), false);
 
-				SceneNode.RunAnimationCore(0.6, 0d, Easing.EaseType.SineInOut, new Action(me.CenterViewNow), new Action<bool>(me.HideFlagNow));
+				SceneNode.RunAnimationCore(0.6, 0d, Easing.EaseType.SineInOut, new Action(me.CenterViewNow), new Action<bool>(me.ClearFlag));
 			}
 		}
 
 		static public void Storesdaynight(ObjectView darkness)
 		{
-			ObjectView darknessview = darkness.RoomView.FindObjectView(ResourceDecoder.ReadResourceString(19492));
+			ObjectView darknessview = darkness.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(19492));
 
 			float opacity = DeviceReport.GetMasterVolume();
 
@@ -251,7 +251,7 @@ namespace BriroVia
 
 		static public void Flourescentswitch(ObjectView objectView)
 		{
-			ObjectView broken = objectView.RoomView.FindObjectView(ResourceDecoder.ReadResourceString(19492));
+			ObjectView broken = objectView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(19492));
 
 			broken.Object.BoolValue(ResourceDecoder.ReadResourceString(12150), !broken.Object.Bool(ResourceDecoder.ReadResourceString(12150)));
 
@@ -297,7 +297,7 @@ namespace BriroVia
 
 			DeviceReport.SetMasterVolume(opacity);
 
-			v = objectView.RoomView.FindObjectView(ResourceDecoder.ReadResourceString(12508));
+			v = objectView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(12508));
 
 			if (v == null) return;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using CocosSharp;
 
 using App.Options;
+using BuOT5l1Ah9xivSycQu;
 using Resources;
 using Scene;
 using Utilities;
@@ -14,7 +15,7 @@ namespace BriroVia
   {
     public static void Xray_printer_light(ObjectView view)
     {
-      if (view.RoomView.GetView("light").Object.GetObjectsOn("xray_irradiated_object").Count > 0)
+      if ((view.RoomView.FindViewByName("light").Object.GetObjectsOn("xray_irradiated_object") as Collections2.ObjectList).Count > 0)
       {
         if (view.Object.Bool("SKRCNcBCPWxOXudfdIEyF"))
         {
@@ -80,11 +81,11 @@ namespace BriroVia
         if (nearest == null) {
           nearest = f;
           float xx = nearest.GetLogicalPosition().X - pet.GetLogicalPosition().X;
-          float zz = nearest.Object.Z - pet.Object.Z;
+          float zz = nearest.Object.Depth - pet.Object.Depth;
           dist2 = xx*xx + zz*zz;
         } else {
           float x = f.GetLogicalPosition().X - pet.GetLogicalPosition().X;
-          float z = f.Object.Z - pet.Object.Z;
+          float z = f.Object.Depth - pet.Object.Depth;
           if (x*x+z*z < dist2) {
             nearest = f;
             dist2 = x*x + z*z;
@@ -102,7 +103,7 @@ namespace BriroVia
 
     public static void Bother_dog(ObjectView obj)
     {
-      foreach (DHObject p in obj.Object.Room.GetObjectsOn("selected"))
+      foreach (DHObject p in obj.Object.Room.FindObjectsByType("selected"))
       {
         if (!p.Moving && !p.Position_state.Contains(ResourceDecoder.ReadResourceString(25774)))
         {

@@ -5,7 +5,6 @@ namespace uMFro8A1vS5ZUhgNHu4
 	{
 		TouchDown,
 		TouchUpInside,
-		TouchUpOutside,
-		Click
+		TouchUpOutside
 	}
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CocosSharp;
 using BriroVia;
-using BriroVia.Helpers;
 using Utilities;
 using Shapes;
 using App.Options;
@@ -197,7 +196,7 @@ namespace BriroVia
 
 		private static void RemoveOldestObjectsMax(ObjectView thing, int max)
 		{
-			List<DHObject> list = thing.RoomView.Level().FindObjectsByName(thing.Object.Name)
+			List<DHObject> list = thing.RoomView.Level.FindObjectsByName(thing.Object.Name)
 				.OrderBy<DHObject, object>(SortKeyCache.Default.ReadEighthState)
 				.ToList<DHObject>();
 

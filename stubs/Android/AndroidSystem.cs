@@ -342,7 +342,8 @@ namespace StandIns
             return "started " + Describe(activity);
         }
 
-        /// <summary>Pauses and removes the activity, gives its result to the activity that started it for one, and resumes the one now on top.</summary>
+        /// <summary>Pauses and removes the activity, gives its result to the activity that started it for one (or records the result an
+        /// intent from outside gets), and resumes the one now on top.</summary>
         static void FinishNow(Activity activity)
         {
             if (!stack.Contains(activity))
@@ -355,6 +356,8 @@ namespace StandIns
             Activity caller = activity.Caller;
             if (caller != null && activity.RequestCode >= 0 && stack.Contains(caller))
                 Call(caller, () => caller.PerformActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData));
+            else if (caller == null && activity.ResultData != null)
+                HostLog.Write("result for the app that sent the intent: " + activity.ResultCode + ", data " + activity.ResultData.DataString);
             Activity top = Top;
             if (top == null)
                 HostLog.Write("the app closed");

@@ -568,6 +568,12 @@ namespace CocosSharp
                 StopAction(state);
         }
 
+        /// <summary>How many actions run on this node (started and not yet finished or stopped).</summary>
+        public int NumberOfRunningActions
+        {
+            get { return actions.Count; }
+        }
+
         internal void ActionFinished(CCActionState state)
         {
             StopAction(state);

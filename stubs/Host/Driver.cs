@@ -12,13 +12,15 @@ namespace Host
     /// One run of the app, as a user has it: <c>new Driver(folder).Start()</c> launches it, <c>Run("tap 512 384")</c> answers a
     /// command (the commands of the host program). The app, the stand-ins and the device are loaded afresh for each Driver
     /// (its own AssemblyLoadContext), so several drivers in one process are separate runs; the data folder (default
-    /// StandIns.HostEnvironment.DataRoot) is the device's storage and outlives the run.
+    /// StandIns.HostEnvironment.DataRoot) is the device's storage and outlives the run. The first Driver of a process starts the
+    /// install-report stand-in (StandIns.ReportServer) on this machine.
     /// </summary>
     public sealed class Driver
     {
         static int runs;
 
         readonly object device;
+        readonly MethodInfo hostLogWrite;
 
         public Driver(string dataRoot = null, int sdkInt = 0)
         {
@@ -26,6 +28,8 @@ namespace Host
             var context = new AppLoadContext(dir);
             Type type = context.LoadFromAssemblyPath(Path.Combine(dir, "Host.dll")).GetType("Host.Device", true);
             device = Activator.CreateInstance(type, dataRoot, sdkInt);
+            hostLogWrite = context.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("StandIns.HostLog", true).GetMethod("Write");
+            StandIns.ReportServer.Start();
         }
 
         /// <summary>False when the game assembly has no [Activity(MainLauncher = true)] class (known after Start).</summary>
@@ -37,6 +41,8 @@ namespace Host
         /// <summary>Launches the app; answers what was launched, or that there is nothing to launch.</summary>
         public string Start()
         {
+            // the install-report stand-in records what it receives in the host log of the run started last
+            StandIns.ReportServer.Receiver = line => hostLogWrite.Invoke(null, new object[] { line });
             return (string)Call("Start");
         }
 

@@ -19,6 +19,11 @@ namespace NativeInterop
             public uint CropLeft, CropWidth, CropTop, CropHeight;
             public IntPtr Argb, Yuv;
             public int ArgbPixels, YuvBytes;
+            // The last sequence parameter set read; it becomes the stream's size at the first slice after it.
+            public bool SpsRead;
+            public uint SpsWidthInMbs, SpsHeightInMbs;
+            public bool SpsCropping;
+            public uint SpsCropLeft, SpsCropWidth, SpsCropTop, SpsCropHeight;
         }
 
         static Decoder Of(IntPtr handle)
@@ -38,6 +43,217 @@ namespace NativeInterop
             d.WidthInMbs = d.HeightInMbs = 0;
             d.Cropping = false;
             d.CropLeft = d.CropWidth = d.CropTop = d.CropHeight = 0;
+            d.SpsRead = false;
+        }
+
+        /// <summary>
+        /// Reads the next NAL unit of an Annex B byte stream (after its 00 00 01 start code) and returns, as h264bsdDecode:
+        /// 0 (the unit is read, nothing to show: a parameter set, SEI, a further slice of the same picture), 1 (a picture is out:
+        /// the first slice of a picture), 2 (the headers are ready: the first slice after a sequence parameter set, which is not
+        /// taken, so the next call reads it), 3 (an error: nothing to read, a slice before any sequence parameter set, or a
+        /// sequence parameter set that can't be read). readBytes is how many bytes were taken, up to the next start code.
+        /// </summary>
+        public static uint Decode(IntPtr decoder, IntPtr byteStrm, uint len, uint picId, out uint readBytes)
+        {
+            Decoder d = Of(decoder);
+            readBytes = 0;
+            if (len == 0)
+                return 3;
+            byte[] b = new byte[len];
+            Marshal.Copy(byteStrm, b, 0, (int)len);
+
+            int start = StartCodeEnd(b, 0);
+            if (start < 0)
+                start = 0;
+            int next = StartCodeEnd(b, start);
+            int end = next < 0 ? b.Length : next - 3;
+            while (next >= 0 && end > start && b[end - 1] == 0)
+                end--;
+            uint taken = (uint)(next < 0 ? b.Length : end);
+            if (start >= end)
+            {
+                readBytes = taken;
+                return 0;
+            }
+
+            int type = b[start] & 0x1F;
+            BitReader r = new BitReader(b, start + 1, end);
+            if (type == 7)
+            {
+                readBytes = taken;
+                return ReadSps(d, r) ? 0u : 3u;
+            }
+            if (type == 1 || type == 5)
+            {
+                if (d.SpsRead && (d.WidthInMbs != d.SpsWidthInMbs || d.HeightInMbs != d.SpsHeightInMbs || d.WidthInMbs == 0))
+                {
+                    d.WidthInMbs = d.SpsWidthInMbs;
+                    d.HeightInMbs = d.SpsHeightInMbs;
+                    d.Cropping = d.SpsCropping;
+                    d.CropLeft = d.SpsCropLeft;
+                    d.CropWidth = d.SpsCropWidth;
+                    d.CropTop = d.SpsCropTop;
+                    d.CropHeight = d.SpsCropHeight;
+                    return 2;
+                }
+                readBytes = taken;
+                if (d.WidthInMbs == 0)
+                    return 3;
+                return r.Ue() == 0 ? 1u : 0u;
+            }
+            readBytes = taken;
+            return 0;
+        }
+
+        // The index just past the next 00 00 01 at or after from; -1 when there is none.
+        static int StartCodeEnd(byte[] b, int from)
+        {
+            for (int i = from; i + 2 < b.Length; i++)
+            {
+                if (b[i] == 0 && b[i + 1] == 0 && b[i + 2] == 1)
+                    return i + 3;
+            }
+            return -1;
+        }
+
+        // seq_parameter_set_rbsp (H.264 7.3.2.1.1) up to the frame cropping; 4:2:0 crop units.
+        static bool ReadSps(Decoder d, BitReader r)
+        {
+            int profile = r.Bits(8);
+            r.Bits(16);
+            r.Ue();
+            if (profile == 100 || profile == 110 || profile == 122 || profile == 244 || profile == 44 || profile == 83
+                || profile == 86 || profile == 118 || profile == 128 || profile == 138 || profile == 139 || profile == 134 || profile == 135)
+            {
+                int chroma = r.Ue();
+                if (chroma == 3)
+                    r.Bits(1);
+                r.Ue();
+                r.Ue();
+                r.Bits(1);
+                if (r.Bits(1) == 1)
+                {
+                    for (int i = 0; i < (chroma == 3 ? 12 : 8); i++)
+                    {
+                        if (r.Bits(1) == 0)
+                            continue;
+                        int last = 8, next = 8;
+                        for (int j = 0; j < (i < 6 ? 16 : 64) && next != 0; j++)
+                        {
+                            next = (last + r.Se() + 256) % 256;
+                            if (next != 0)
+                                last = next;
+                        }
+                    }
+                }
+            }
+            r.Ue();
+            int pocType = r.Ue();
+            if (pocType == 0)
+            {
+                r.Ue();
+            }
+            else if (pocType == 1)
+            {
+                r.Bits(1);
+                r.Se();
+                r.Se();
+                int n = r.Ue();
+                for (int i = 0; i < n; i++)
+                    r.Se();
+            }
+            r.Ue();
+            r.Bits(1);
+            int widthInMbs = r.Ue() + 1;
+            int heightInMapUnits = r.Ue() + 1;
+            int frameMbsOnly = r.Bits(1);
+            if (frameMbsOnly == 0)
+                r.Bits(1);
+            r.Bits(1);
+            bool cropping = r.Bits(1) == 1;
+            int left = 0, right = 0, top = 0, bottom = 0;
+            if (cropping)
+            {
+                left = r.Ue();
+                right = r.Ue();
+                top = r.Ue();
+                bottom = r.Ue();
+            }
+            if (r.Overrun)
+                return false;
+            int heightInMbs = heightInMapUnits * (2 - frameMbsOnly);
+            d.SpsRead = true;
+            d.SpsWidthInMbs = (uint)widthInMbs;
+            d.SpsHeightInMbs = (uint)heightInMbs;
+            d.SpsCropping = cropping;
+            d.SpsCropLeft = (uint)(2 * left);
+            d.SpsCropWidth = (uint)(16 * widthInMbs - 2 * (left + right));
+            d.SpsCropTop = (uint)(2 * (2 - frameMbsOnly) * top);
+            d.SpsCropHeight = (uint)(16 * heightInMbs - 2 * (2 - frameMbsOnly) * (top + bottom));
+            return true;
+        }
+
+        // Reads the bits of a NAL unit's payload, skipping its emulation prevention bytes (00 00 03).
+        class BitReader
+        {
+            readonly byte[] b;
+            readonly int end;
+            int pos, bit, zeros;
+            public bool Overrun;
+
+            public BitReader(byte[] b, int start, int end)
+            {
+                this.b = b;
+                this.pos = start;
+                this.end = end;
+            }
+
+            int Bit()
+            {
+                if (bit == 0)
+                {
+                    if (zeros >= 2 && pos < end && b[pos] == 3)
+                    {
+                        pos++;
+                        zeros = 0;
+                    }
+                    if (pos >= end)
+                    {
+                        Overrun = true;
+                        return 0;
+                    }
+                    zeros = b[pos] == 0 ? zeros + 1 : 0;
+                }
+                int v = (b[pos] >> (7 - bit)) & 1;
+                if (++bit == 8)
+                {
+                    bit = 0;
+                    pos++;
+                }
+                return v;
+            }
+
+            public int Bits(int n)
+            {
+                int v = 0;
+                for (int i = 0; i < n; i++)
+                    v = (v << 1) | Bit();
+                return v;
+            }
+
+            public int Ue()
+            {
+                int zeroBits = 0;
+                while (Bit() == 0 && !Overrun && zeroBits < 32)
+                    zeroBits++;
+                return (int)((1u << zeroBits) - 1 + (uint)Bits(zeroBits));
+            }
+
+            public int Se()
+            {
+                int k = Ue();
+                return (k & 1) == 1 ? (k + 1) / 2 : -(k / 2);
+            }
         }
 
         public static uint GetWidthInBlocks(IntPtr decoder)

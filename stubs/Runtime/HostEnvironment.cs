@@ -60,8 +60,17 @@ namespace StandIns
         /// <summary>Build.VERSION.SdkInt.</summary>
         public static int SdkInt = 28;
 
-        /// <summary>The package that the running activity belongs to (a sibling's name when the host runs this app under it).</summary>
-        public static string CurrentPackage = AppPackage;
+        /// <summary>
+        /// The package that the running activity belongs to (a sibling's name when the host runs this app under it). A thread
+        /// that the app starts keeps the package of the call that started it, as an app's threads stay in its own process.
+        /// </summary>
+        public static string CurrentPackage
+        {
+            get { return currentPackage.Value ?? AppPackage; }
+            set { currentPackage.Value = value; }
+        }
+
+        static readonly System.Threading.AsyncLocal<string> currentPackage = new System.Threading.AsyncLocal<string>();
 
         /// <summary>Installed packages and their version codes: the app itself and any sibling that `install` adds.</summary>
         public static readonly Dictionary<string, int> InstalledPackages = new Dictionary<string, int> { { AppPackage, 1 } };

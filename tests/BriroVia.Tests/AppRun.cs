@@ -14,12 +14,21 @@ namespace BriroVia.Tests
 			return dir;
 		}
 
-		/// <summary>Starts the app on the given device folder (a fresh one if none) and runs its first frames.</summary>
+		/// <summary>
+		/// Starts the app on the given device folder (a fresh one if none) and runs its first frames; then, as the house loads on
+		/// the app's own thread in real time, more frames until a room's layer stands in the world (for at most 30 s).
+		/// </summary>
 		internal static Driver Start(string dataFolder = null, int frames = 120)
 		{
 			var driver = new Driver(dataFolder ?? NewDataFolder());
 			driver.Start();
 			driver.Run("frames " + frames);
+			var watch = System.Diagnostics.Stopwatch.StartNew();
+			while (!driver.Run("dump").Contains("Game.Levels.PlayLayer") && watch.Elapsed.TotalSeconds < 30)
+			{
+				System.Threading.Thread.Sleep(10);
+				driver.Run("frames 6");
+			}
 			return driver;
 		}
 	}

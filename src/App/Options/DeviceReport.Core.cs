@@ -332,6 +332,33 @@ namespace App.Options
             return 0d;
         }
 
+        // The microphone that the oscilloscope and the announcement mic show; no recorder is opened in this version
+        // (CreateAudioRecorder has no caller), so nothing records: no samples, and silence.
+        public bool GetIsRecording()
+        {
+            return false;
+        }
+
+        public float[] GetSamples()
+        {
+            return null;
+        }
+
+        public int GetSampleLength()
+        {
+            return 0;
+        }
+
+        public int GetChannels()
+        {
+            return 0;
+        }
+
+        public float GetAmplitude()
+        {
+            return 0f;
+        }
+
         public static bool AlwaysTrue()
         {
             return true;

@@ -18,7 +18,7 @@ namespace BriroVia
             {
                 if (item.Object.Moving)
                     continue;
-                CGRect rect = objectView.Object.GetRectForFetcher("hat_position", false).CCValue();
+                CGRect rect = objectView.Object.GetRectForFetcher("hat_position", false).GetRect();
                 item.Object.Center = new CCPoint(CGRect.GetMidX(rect), CGRect.GetMinY(rect));
                 item.SetLogicalPosition(item.Object.Center);
                 item.Object.Position_state = "";
@@ -28,7 +28,7 @@ namespace BriroVia
 
 		public static void Bed_light(ObjectView objectView)
 		{
-			var view = objectView.RoomView.ObjectViewFor("bed1");
+			var view = objectView.RoomView.FindViewByName("bed1");
 			view.Object.BoolValue("on", !view.Object.Bool("on"));
 			if (!view.Object.Bool("on"))
 				view.Object.State = "";
@@ -46,10 +46,10 @@ namespace BriroVia
 		public static void Alarm_toggle(ObjectView view) {
 			if (view.BackgroundSound == null) {
                 view.PlayBackgroundSound("alarm_clock_2.ogg");
-			} else if (view.BackgroundSound.IsPlaying()) {
-				view.BackgroundSound.Stop();
+			} else if (view.BackgroundSound.GetIsPlaying()) {
+				view.BackgroundSound.StopClip();
 			} else {
-				view.BackgroundSound.Play();
+				view.BackgroundSound.PlayClip();
 			}
 			Bother_dog(view);
 		}
@@ -66,7 +66,7 @@ namespace BriroVia
 
 		public static void Blanket_init(ObjectView view)
 		{
-			var blanket = view.RoomView.ObjectViewFor("blanket");
+			var blanket = view.RoomView.FindViewByName("blanket");
 			if (blanket == null)
 				return;
 			view.AddSubview(blanket);
@@ -75,15 +75,15 @@ namespace BriroVia
 
 		public static void Shaver(ObjectView shaver)
 		{
-			if (shaver.BackgroundSound != null && shaver.BackgroundSound.IsPlaying())
+			if (shaver.BackgroundSound != null && shaver.BackgroundSound.GetIsPlaying())
 			{
 				if (!shaver.Object.Moving)
-					shaver.BackgroundSound.Stop();
+					shaver.BackgroundSound.StopClip();
 				return;
 			}
 			if (!shaver.Object.Moving)
 				return;
-			shaver.PlayBackgroundSound("m170_shaver_m_start.ogg").Volume(1f);
+			shaver.PlayBackgroundSound("m170_shaver_m_start.ogg").SetVolume(1f);
 		}
 
 		public static void Fireplace(ObjectView fire)
@@ -97,7 +97,7 @@ namespace BriroVia
 				return;
 			}
 			fire.PlayBackgroundSound("fire.ogg");
-			fire.BackgroundSound.Volume(0.47f);
+			fire.BackgroundSound.SetVolume(0.47f);
 			fire.SetHidden(false);
 			if (fire.Object.Value("time_to_change") < 1f)
 			{
@@ -116,19 +116,19 @@ namespace BriroVia
 
 		public static void Toggle_fireplace(ObjectView fireView) {
 			fireView.Object.BoolValue("on", !fireView.Object.Bool("on"));
-			var bed = fireView.RoomView.ObjectViewFor("bed1");
+			var bed = fireView.RoomView.FindViewByName("bed1");
 			bed.Object.BoolValue("on", !bed.Object.Bool("on"));
-			Lightswitch_back(fireView.RoomView.ObjectViewFor("lightswitch_back"));
+			Lightswitch_back(fireView.RoomView.FindViewByName("lightswitch_back"));
 		}
 
 		public static void Tv_switch(ObjectView s) {
-			var tv = s.RoomView.ObjectViewFor("tv");
+			var tv = s.RoomView.FindViewByName("tv");
 			tv.ToggleVideo();
 			Tv(tv);
 		}
 
 		public static void Lightswitch_parents(ObjectView objectView) {
-			var b = objectView.RoomView.ObjectViewFor("bed1");
+			var b = objectView.RoomView.FindViewByName("bed1");
 			ObjectView sw = objectView;
 			b.Object.BoolValue("on", !b.Object.Bool("on"));
 			if (b.Object.Bool("on"))
@@ -143,7 +143,7 @@ namespace BriroVia
 			}
 			sw.UpdateImage();
 			b.UpdateImage();
-			var p = sw.RoomView.ObjectViewFor(sw.Object.Name.IsEqualToString("lightswitch_back") ? "lightswitch" : "lightswitch_back");
+			var p = sw.RoomView.FindViewByName(sw.Object.Name.IsEqualToString("lightswitch_back") ? "lightswitch" : "lightswitch_back");
 			p.Object.State = sw.Object.State;
 			p.UpdateImage();
 		}

@@ -14,7 +14,7 @@ namespace BriroVia
 	{
 		public static void Sm_touch_door(ObjectView door)
 		{
-			door.RoomView.Object("Object974").Object.ObjectValue("Reservet", DateTime.UtcNow);
+			door.RoomView.FindViewByName("Object974").Object.ObjectValue("Reservet", DateTime.UtcNow);
 		}
 
 		public static void Sm_magic_door_mat_init(ObjectView mat)
@@ -128,12 +128,12 @@ namespace BriroVia
 			state.parentView.Hold(state.view, "Gumball2");
 			state.view.SetTouchEnabled(false);
 			state.view.SetLogicalPosition(new CCPoint(32f, 100f));
-			state.view.layoutController.SetOrder(1);
+			state.view.layoutController.SetLayerIndex(1);
 			state.view.ApplyUniformScale(0.5f);
 			state.view.Object.Center = new CCPoint(32f, 168f);
 			state.view.SetHidden(true);
 			state.parentView.PlaySound();
-			SceneNode.RunAnimationCore(0.85, 1.6, Easing.EaseType.EaseOutBounce, new Action(state.AnimateDrop), new Action<bool>(state.UpdateDrop));
+			SceneNode.RunAnimationCore(0.85, 1.6, Easing.EaseType.EaseOutBounce, new Action(state.ShowAtStart), new Action<bool>(state.UpdateDrop));
 		}
 
 		public static void Ic_cone_fall(ObjectView cone)
@@ -243,7 +243,7 @@ namespace BriroVia
 			SceneNode.RunAnimation(0.2, new Action(state.RaiseLabelPosition));
 			((ObjectView)cup.GetParentNode()).PlaySound();
 
-			List<DHObject> sameCups = cup.RoomView.GetRoom().GetObjectsNamed(cup.Object.Name).OrderBy<DHObject, object>(SortKeyCache.Default.ReadSixthState).ToList();
+			List<DHObject> sameCups = cup.RoomView.Level.FindObjectsByName(cup.Object.Name).OrderBy<DHObject, object>(SortKeyCache.Default.ReadSixthState).ToList();
 			foreach (DHObject sameCup in new List<DHObject>(sameCups))
 			{
 				if (sameCup.Value("lockValue") > 1f)
@@ -255,14 +255,14 @@ namespace BriroVia
 			{
 				CupFillState fillState = new CupFillState();
 				DHObject oldestCup = sameCups[0];
-				fillState.view = cup.RoomView.FindObjectView(oldestCup);
+				fillState.view = cup.RoomView.FindViewForObject(oldestCup);
 				if (fillState.view == null)
 				{
 					oldestCup.Destroy();
 				}
 				else
 				{
-					SceneNode.RunAnimationWithCallback(0.5, new Action(fillState.FadeOutAndDestroy), new Action<bool>(fillState.OnFadeCompleted));
+					SceneNode.RunAnimationWithCallback(0.5, new Action(fillState.FadeOutAndDestroy), new Action<bool>(fillState.DestroyView));
 				}
 				sameCups.RemoveAt(0);
 			}
@@ -272,7 +272,7 @@ namespace BriroVia
 		{
 			if (ride.Object.GetObjectOn("Audio") == null || ride.SoundPlaying)
 			{
-				ride.RoomView.SetSoundState(ride.Object.String(ResourceDecoder.ReadResourceString(22068)), false);
+				ride.RoomView.GetSound(ride.Object.String(ResourceDecoder.ReadResourceString(22068)), false);
 				return;
 			}
 			if (ride.Object.Bool(ResourceDecoder.ReadResourceString(22080)))
@@ -322,7 +322,7 @@ namespace BriroVia
 			{
 				dhobject.StringValue("Play_state", "off");
 			}
-			Roomsound(v.RoomView.FindObjectView(dhobject));
+			Roomsound(v.RoomView.FindViewForObject(dhobject));
 		}
 	}
 }

@@ -71,7 +71,7 @@ namespace BriroVia
 
             internal void ShowRoomAndRemove(bool finished)
             {
-                View.RoomView.RepostItem(ResourceDecoder.ReadResourceString(15520));
+                View.RoomView.StopSound(ResourceDecoder.ReadResourceString(15520));
                 View.RemoveFromSuperview();
             }
 
@@ -83,7 +83,7 @@ namespace BriroVia
 
             internal void RemoveRoomOnDone(bool finished)
             {
-                View.RoomView.RepostItem(ResourceDecoder.ReadResourceString(15520));
+                View.RoomView.StopSound(ResourceDecoder.ReadResourceString(15520));
                 View.RemoveFromSuperview();
             }
         }

@@ -107,8 +107,8 @@ namespace BriroVia
 
             o.UpdateImage();
             view.Object.StringValue("blanket_top_bunk", o.Object.CurrentImageFile());
-            Images.TextureSprite texture = Images.TextureSprite.FromTextureName(o.Object.CurrentImageFile());
-            Drawing2.SpriteNode sprite = new Drawing2.SpriteNode();
+            Assets.TextureSprite texture = Assets.TextureSprite.FromTextureName(o.Object.CurrentImageFile());
+            Drawing.SpriteNode sprite = new Drawing.SpriteNode();
             sprite.SetFrame(CGRect.Make(0f, 0f, texture.GetContentSize().Width, texture.GetContentSize().Height));
             sprite.SetContent(texture.GetSprite());
             view.layoutController.SetLinkedNode(sprite);

@@ -132,7 +132,7 @@ namespace BriroVia
             internal void SitOnNearestSeat(bool f)
             {
                 if (seat.RoomView == null) return;
-                var chair = seat.RoomView.Find(DeviceReport.GetCachedObject(ResourceDecoder.ReadResourceString(42412)));
+                var chair = seat.RoomView.FindViewForObject(DeviceReport.GetCachedObject(ResourceDecoder.ReadResourceString(42412)));
                 anchor.Sit(chair);
             }
 
@@ -155,7 +155,7 @@ namespace BriroVia
                 }
 
                 if (seat.RoomView == null) return;
-                var chair = seat.RoomView.Find(DeviceReport.GetCachedObject(ResourceDecoder.ReadResourceString(42412)));
+                var chair = seat.RoomView.FindViewForObject(DeviceReport.GetCachedObject(ResourceDecoder.ReadResourceString(42412)));
                 seat.Sit(chair);
                 seat.Object.ValueValue(ResourceDecoder.ReadResourceString(8224), 1d);
             }
@@ -201,7 +201,7 @@ namespace BriroVia
                 }
 
                 if (subject.RoomView == null) return;
-                var chair = subject.RoomView.Find(DeviceReport.GetCachedObject(ResourceDecoder.ReadResourceString(42448)));
+                var chair = subject.RoomView.FindViewForObject(DeviceReport.GetCachedObject(ResourceDecoder.ReadResourceString(42448)));
                 subject.Sit(chair);
                 subject.Object.ValueValue(ResourceDecoder.ReadResourceString(8224), 1d);
             }
@@ -233,7 +233,7 @@ namespace BriroVia
             internal void StartCountdown(bool f)
             {
                 Animations.Ps_till(fadeTarget);
-                primaryView.layoutController.SetZOrder(anchorView.layoutController.GetZOrder() + 1);
+                primaryView.layoutController.SetLayerIndex(anchorView.layoutController.GetLayerIndex() + 1);
                 SceneNode.RunAnimationCore(1d, 0d, Easing.EaseType.Quadratic, OnCountdownTick, OnCountdownEnd);
             }
 
@@ -345,9 +345,9 @@ namespace BriroVia
                 item.Drop(nameplate);
                 PageGalleryView.Current.TrackObject(item.Object);
                 PageGalleryView.Current.MarkLayoutPending();
-                nameplate.Object.PlaceAtMinz(nameplate.GetLogicalPosition(), item.Object.Z);
+                nameplate.Object.PlaceAtMinz(nameplate.GetLogicalPosition(), item.Object.Depth);
                 SceneNode.RunAnimation(0.1, nameplateController.ResetNameplate);
-                nameplate.RoomView.SetFlag(ResourceDecoder.ReadResourceString(34072), false);
+                nameplate.RoomView.GetSound(ResourceDecoder.ReadResourceString(34072), false);
             }
         }
 

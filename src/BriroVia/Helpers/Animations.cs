@@ -194,7 +194,7 @@ namespace BriroVia
 			{
 				if (View == null || View.RoomView == null || Node == null)
 					return;
-				View.RoomView.PlaySoundEffect(ResourceDecoder.ReadResourceString(42394) + (PlatformHelper.NextRandom() % 2 + 1).ToString(), false);
+				View.RoomView.GetSound(ResourceDecoder.ReadResourceString(42394) + (PlatformHelper.NextRandom() % 2 + 1).ToString(), false);
 				Node.SetFillColor(new CCColor4F(0.33f, 0.33f, 0.33f, 1f));
 			}
 		}

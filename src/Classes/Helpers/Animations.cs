@@ -2,13 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CocosSharp;
-using GameController;
-using GameController.Models;
-using BriroVia.CocosSharp;
-using BriroVia.CocosSharp.Views;
 using ExtensionMethods;
-using Interfaces;
-using Models;
 using App.Options;
 using Scene;
 
@@ -39,7 +33,7 @@ namespace BriroVia
 			sequence.Reference = toaster.Object.GetObjectOn("toast2");
 			sequence.SecondView = toaster.FindObjectView(sequence.Reference);
 
-			var toasted = toaster.Object.ObjectValue("held_by") as DateTime?;
+			var toasted = toaster.Object.ObjectValue("held_by")?.Unbox() as DateTime?;
 
 			var temp = DateTime.UtcNow;
 
@@ -59,7 +53,7 @@ namespace BriroVia
 					ObjectView butter_ov = new ObjectView(butter_obj);
 					butter_ov.SetLogicalPosition(butter_ov.Object.Center);
 					toaster.AddSubview(butter_ov);
-					butter_ov.layoutController.UpdateCH(sequence.FirstView.layoutController.getConvexHull());
+					butter_ov.layoutController.SetLinkedNode(sequence.FirstView.layoutController.GetLinkedNode());
 
 					sequence.FirstView.Destroy();
 					sequence.FirstView = butter_ov;
@@ -77,7 +71,7 @@ namespace BriroVia
 					ObjectView slat_view = new ObjectView(rubber_obj);
 					slat_view.SetLogicalPosition(slat_view.Object.Center);
 					toaster.AddSubview(slat_view);
-					slat_view.layoutController.UpdateCH(sequence.ThirdView.layoutController.getConvexHull());
+					slat_view.layoutController.SetLinkedNode(sequence.ThirdView.layoutController.GetLinkedNode());
 
 					sequence.ThirdView.Destroy();
 					sequence.ThirdView = slat_view;
@@ -116,13 +110,13 @@ namespace BriroVia
 			toaster.Object.State = "";
 
 			toaster.UpdateImage();
-			toaster.RoomView.SetFlag("bread", false);
+			toaster.RoomView.GetSound("bread", false);
 			Bother_dog(toaster);
 		}
 
 		public static void Bread_packet(ObjectView packet)
 		{
-			if (packet.RoomView.GetRoom().GetName().IsEqualToString("bbq"))
+			if (packet.RoomView.Level.GetRoomType().IsEqualToString("bbq"))
 			{
 				packet.Object.Position_state = "Packet";
 			}
@@ -191,7 +185,7 @@ namespace BriroVia
 				if (flag)
 				{
 					fade.Target.SetOpacityValue(0f);
-					SceneNode.RunAnimation(3.0, fade.FadeIn);
+					SceneNode.RunAnimation(3.0, fade.ShowTarget);
 				}
 			}
 			else
@@ -207,7 +201,7 @@ namespace BriroVia
 			{
 				return;
 			}
-			ObjectView objectView = view.RoomView.GetObjectView("knob");
+			ObjectView objectView = view.RoomView.FindViewByName("knob");
 			if (objectView.Object.Open)
 			{
 				return;
@@ -253,7 +247,7 @@ namespace BriroVia
 			{
 				particleEmitter.StartAtParticle(new CCPoint(1024f, 768f), typeof(Effects.Orbs.GlowOrb), 15, 0.01f, null);
 			}
-			if (view.RoomView.GetRoom().FindObject("ae7f9406-b9f9-4d0c-9583-00aa6a82a57d").Bool("down"))
+			if (view.RoomView.Level.FindObjectByName("ae7f9406-b9f9-4d0c-9583-00aa6a82a57d").Bool("down"))
 			{
 				particleEmitter.Start();
 			}
@@ -294,7 +288,7 @@ namespace BriroVia
 			}
 
 			ParticleEmitter particleEmitter2 = null;
-			foreach (CCNode ccnode2 in bbq.RoomView.GetObjectView("ae7f9406-b9f9-4d0c-9583-00aa6a82a57d").GetSubviewList())
+			foreach (CCNode ccnode2 in bbq.RoomView.FindViewByName("ae7f9406-b9f9-4d0c-9583-00aa6a82a57d").GetSubviewList())
 			{
 				if (ccnode2 is ParticleEmitter)
 				{
@@ -338,13 +332,13 @@ namespace BriroVia
 				Init_pencil_box(pencil.GetParentNode() as ObjectView);
 
 
-				List<DHObject> pencils = pencil.RoomView.GetRoom().FindObjectsByName(pencil.Object.Name).OrderBy<DHObject, object>(SortKeyCache.Default.ReadFirstState).ToList();
+				List<DHObject> pencils = pencil.RoomView.Level.FindObjectsByName(pencil.Object.Name).OrderBy<DHObject, object>(SortKeyCache.Default.ReadFirstState).ToList();
 
 				while (pencils.Count > 10)
 				{
 					var pencil_state = new PencilState();
 					DHObject pencil_data = pencils[0];
-					pencil_state.View = pencil.RoomView.FindObjectView(pencil_data);
+					pencil_state.View = pencil.RoomView.FindViewForObject(pencil_data);
 
 					if (pencil_state.View == null)
 					{

@@ -8,6 +8,8 @@ using CocosSharp;
 
 namespace BriroVia
 {
+	using TouchPhase;
+
 	partial class CustomDrags
 	{
 		public static bool Stethoscope_end(TouchTracker touch)
@@ -53,8 +55,8 @@ namespace BriroVia
 				body.SetFixedRotation(false);
 				objView.Object.StopMoving();
 
-				var endRect = objView.Object.Held_by.Held_by.GetRectFor("held_end").ToCGRect();
-				var startRect = objView.Object.Held_by.Held_by.GetRectFor("Cjg4s5OcA6").ToCGRect();
+				var endRect = objView.Object.Held_by.Held_by.GetRectFor("held_end").GetRect();
+				var startRect = objView.Object.Held_by.Held_by.GetRectFor("Cjg4s5OcA6").GetRect();
 				CCPoint stethoscopePos = touch.ConvertLocation(objView.GetParentNode().GetParentNode());
 				float distToEnd = (float)Math.Pow(stethoscopePos.X - CGRect.GetMidX(endRect), 2) + (float)Math.Pow(stethoscopePos.Y - CGRect.GetMidY(endRect), 2);
 				float distToStart = (float)Math.Pow(stethoscopePos.X - CGRect.GetMidX(startRect), 2) + (float)Math.Pow(stethoscopePos.Y - CGRect.GetMidY(startRect), 2);
@@ -174,11 +176,11 @@ namespace BriroVia
 				if (objView.GetLogicalPosition().Y < 500f)
 				{
 					string key = objView.Object.Name + "pop_up_props";
-					var list = objView.Object.Room.GetObjectList(key);
+					var list = objView.Object.Room.FindObjectsByName(key);
 					list.Add(objView.Object);
 					foreach (var element in list)
 					{
-						var obj = objView.RoomView.ViewForObject(element);
+						var obj = objView.RoomView.FindViewForObject(element);
 						var fixture = obj.B2Body.FixtureList;
 
 						while (fixture != null)
@@ -189,7 +191,7 @@ namespace BriroVia
 						}
 
 						element.Depth = 450;
-						obj.layoutController.SetZIndex(200 * (int)element.Depth);
+						obj.layoutController.SetLayerIndex(200 * (int)element.Depth);
 					}
 				}
 
@@ -242,8 +244,8 @@ namespace BriroVia
 
 				if (objView.Object.Value("power_button") > 0)
 				{
-					var overlay = objView.RoomView.FindView("overlay", true);
-					overlay.SetOpacity(.5f);
+					var overlay = objView.RoomView.FindViewByName("overlay");
+					overlay.SetOpacityValue(.5f);
 				}
 
 				objView.Object.ValueValue("power_button", 0);
@@ -259,14 +261,14 @@ namespace BriroVia
 
 			if (touch.Phase() == TouchPhase.Began)
 			{
-				var animatedDevice = button.RoomView.ViewForObject("animated_xray_bed");
+				var animatedDevice = button.RoomView.FindViewByName("animated_xray_bed");
 				animatedDevice.Object.BoolValue("lit", true);
 
 				animatedDevice.Object.BoolValue("lit", !animatedDevice.Object.Bool("lit"));
 			}
 			else if (touch.Phase() == TouchPhase.Ended || touch.Phase() == TouchPhase.Cancelled)
 			{
-				button.RoomView.ViewForObject("animated_xray_bed").Object.BoolValue("lit", false);
+				button.RoomView.FindViewByName("animated_xray_bed").Object.BoolValue("lit", false);
 			}
 			return true;
 

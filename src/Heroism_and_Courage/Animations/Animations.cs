@@ -102,7 +102,7 @@ internal partial class Animations
 	{
 		var advert = new AdvertHolder();
 		advert.secondView = ad;
-		advert.firstView = advert.secondView.RoomView.FindObjectView( "BackSideOfAd_button" );
+		advert.firstView = advert.secondView.RoomView.FindViewByName( "BackSideOfAd_button" );
 
 		SceneNode.RunAnimationWithCallback( 0.3, //  seconds
 			advert.RunSequence,
@@ -111,7 +111,7 @@ internal partial class Animations
 
 	public static void Arrow_to_house( ObjectView arrow )
 	{
-		var house = arrow.RoomView.FindObjectView( "HouseButton" );
+		var house = arrow.RoomView.FindViewByName( "HouseButton" );
 
 		if ( house != null )
 		{
@@ -127,14 +127,14 @@ internal partial class Animations
 
 			arrow.Object.State = "NoTurn";
 
-			if ( arrow.Object.Room.GetRoomKind() == 3 )
+			if ( arrow.Object.Room.GetLayoutMode() == 3 )
 			{
-				arrow.RoomView.GetSceneLayer().SetEnabled( false );
+				arrow.RoomView.Level.SetIsEnabled( false );
 			}
 		}
 		else
 		{
-			arrow.RoomView.GetSceneLayer().SetEnabled( true );
+			arrow.RoomView.Level.SetIsEnabled( true );
 
 			if ( !DeviceReport.GetFlag( "IsFirstTimeToHouse", false ) )
 			{
@@ -171,21 +171,21 @@ internal partial class Animations
 
 	public static void Arrow_to_street( ObjectView arrow )
 	{
-		if ( arrow.RoomView.GetSceneLayer().GetStreetLevel() >= arrow.GetLogicalPosition().Y )
+		if ( arrow.RoomView.Level.MaxZ() >= arrow.GetLogicalPosition().Y )
 		{
 			return;
 		}
 
-		var scene = arrow.RoomView.GetSceneLayer();
-		arrow.SetLogicalPosition( new CCPoint( arrow.GetLogicalPosition().X, ( float )scene.GetStreetLevel() ) );
+		var scene = arrow.RoomView.Level;
+		arrow.SetLogicalPosition( new CCPoint( arrow.GetLogicalPosition().X, ( float )scene.MaxZ() ) );
 
-		arrow.Object.Z = arrow.GetLogicalPosition().Y;
-		arrow.layoutController.SetLayerIndex( ( int )arrow.Object.Z * 200 );
+		arrow.Object.Depth = arrow.GetLogicalPosition().Y;
+		arrow.layoutController.SetLayerIndex( ( int )arrow.Object.Depth * 200 );
 	}
 
 	public static void Arrow_to_stores( ObjectView arrow )
 	{
-		var newly = arrow.RoomView.FindObjectView( "HouseButton" );
+		var newly = arrow.RoomView.FindViewByName( "HouseButton" );
 
 		if ( newly != null )
 		{
@@ -229,7 +229,7 @@ internal partial class Animations
 
 	public static void Arrow_to_school( ObjectView arrow )
 	{
-		var school = arrow.RoomView.FindObjectView( "HouseButton" );
+		var school = arrow.RoomView.FindViewByName( "HouseButton" );
 
 		if ( school != null )
 		{
@@ -273,7 +273,7 @@ internal partial class Animations
 
 	public static void Arrow_to_hospital( ObjectView arrow )
 	{
-		var hospital = arrow.RoomView.FindObjectView( "HouseButton" );
+		var hospital = arrow.RoomView.FindViewByName( "HouseButton" );
 
 		if ( hospital != null )
 		{
@@ -317,7 +317,7 @@ internal partial class Animations
 
 	public static void Arrow_to_mall( ObjectView arrow )
 	{
-		var mall = arrow.RoomView.FindObjectView( "HouseButton" );
+		var mall = arrow.RoomView.FindViewByName( "HouseButton" );
 
 		if ( mall != null )
 		{

@@ -52,7 +52,7 @@ namespace BriroVia
 				if (!engineOn)
 				{
 					car.Object.BoolValue(ResourceDecoder.ReadResourceString(12150), true);
-					car.RoomView.PlaySound(ResourceDecoder.ReadResourceString(15364), true);
+					car.RoomView.GetSound(ResourceDecoder.ReadResourceString(15364), true);
 				}
 				float shake = PlatformHelper.NextRandom() % 2 / 2.5f;
 				car.SetLogicalPosition(new CCPoint(car.GetLogicalPosition().X, car.Object.Center.Y + shake));
@@ -140,7 +140,7 @@ namespace BriroVia
 					distance += MyExtensions.IntValue(history[i - 1]) - MyExtensions.IntValue(history[i]);
 			}
 			
-			AudioPlayer engine = car.RoomView.PlaySound(ResourceDecoder.ReadResourceString(12706), true);
+			AudioPlayer engine = car.RoomView.GetSound(ResourceDecoder.ReadResourceString(12706), true);
 			float pitch = car.Object.Value(ResourceDecoder.ReadResourceString(15350));
 			engine.Looping = true;
 			float target = Math.Abs(distance) / 50f + 1f;
@@ -171,8 +171,8 @@ namespace BriroVia
 			if (car.Object.Moving)
 				return;
 			
-			car.Object.Z = car.Object.Center.Y + car.Object.Height * ((CCNode)car).ScaleY / 2f;
-			car.layoutController.SetZOrder(200 * (int)car.Object.Z);
+			car.Object.Depth = car.Object.Center.Y + car.Object.Height * ((CCNode)car).ScaleY / 2f;
+			car.layoutController.SetLayerIndex(200 * (int)car.Object.Depth);
 			
 			double frames = AnimationPlayer.ComputeFrameDelta() / 0.02;
 			float damping = 0.95f;
@@ -191,7 +191,7 @@ namespace BriroVia
 					car.Object.Vector_x = 6f;
 			}
 			
-			if (car.Object.Center.X > car.Object.Room.GetWidth())
+			if (car.Object.Center.X > car.Object.Room.GetScaleFactor())
 			{
 				if (DeviceReport.GetInstance().GetAdjacentTile(car.Object.Room, 1, 0) == null)
 				{

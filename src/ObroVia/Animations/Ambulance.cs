@@ -81,7 +81,7 @@ namespace BriroVia
                 {
                     car.Object.BoolValue("reverse", true);
                     car.Object.BoolValue("progress.ambulance", true);
-                    car.RoomView.PlaySound("ambulance_start", true);
+                    car.RoomView.GetSound("ambulance_start", true);
                 }
 
                 float _delta = PlatformHelper.NextRandom() % 2 / 2.5f;
@@ -165,7 +165,7 @@ namespace BriroVia
                 }
             }
 
-            AudioPlayer _light = car.RoomView.PlaySound("progress.ambulance", true); 
+            AudioPlayer _light = car.RoomView.GetSound("progress.ambulance", true); 
 
             float _last_angle = car.Object.Value("light angle");
             _light.Looping = true;
@@ -208,7 +208,7 @@ namespace BriroVia
             {
                 car.Object.Depth = car.Object.Center.Y + car.Object.Height * (float)car.ScaleY / 2;
 
-                car.layoutController.SetDepth(200 * (int)car.Object.Depth);
+                car.layoutController.SetLayerIndex(200 * (int)car.Object.Depth);
 
                 double _time = AnimationPlayer.ComputeFrameDelta() / 0.02;
                 float _gip = 0.95f;
@@ -295,7 +295,7 @@ namespace BriroVia
             {
                 car.Center = new CCPoint(700, 300);
                 car.Room.RestoreHeldObjects(car, view.Object.Room);
-                view.RoomView.RefreshFill();
+                view.RoomView.MarkLayoutDirty();
                 PageGalleryView.Current.MarkLayoutPending();
                 car.ValueValue("scale", 0.3);
 
@@ -308,7 +308,7 @@ namespace BriroVia
             {
                 car.Center = new CCPoint(600, 700);
                 car.Room.RestoreHeldObjects(car, view.Object.Room);
-                view.RoomView.RefreshFill();
+                view.RoomView.MarkLayoutDirty();
                 PageGalleryView.Current.MarkLayoutPending();
                 car.ValueValue("scale", 1d);
 
@@ -332,7 +332,7 @@ namespace BriroVia
                     car.Center = new CCPoint(car.Center.X, 820 - car.Height / 2f);
                 }
                 _left.RestoreHeldObjects(car, view.Object.Room);
-                view.RoomView.RefreshFill();
+                view.RoomView.MarkLayoutDirty();
                 PageGalleryView.Current.MarkLayoutPending();
 
                 return;
@@ -354,7 +354,7 @@ namespace BriroVia
                 car.Center = new CCPoint(car.Center.X, 820 - car.Height / 2f);
             }
             _right.RestoreHeldObjects(car, view.Object.Room);
-            view.RoomView.RefreshFill();
+            view.RoomView.MarkLayoutDirty();
             PageGalleryView.Current.MarkLayoutPending();
         }
     }

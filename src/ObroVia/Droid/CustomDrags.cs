@@ -10,7 +10,7 @@ namespace BriroVia
 {
     internal partial class CustomDrags
     {
-		public static bool HandleDrag(TouchSystem.TouchTracker touch)
+		public static bool HandleDrag(App.Input.TouchTracker touch)
 		{
 			var state = new DragState();
 			state.view = (ObjectView)touch.Target;
@@ -21,11 +21,11 @@ namespace BriroVia
 			}
 
 			CCNode node = objView;
-			var room = (GameObjects.RoomLayer)objView.RoomView.GetParentNode();
+			var room = (HomeLayout.Scenes.RoomLayer)objView.RoomView.GetParentNode();
 
 			var isIntersecting = false;
 			CGRect sensor = CGRect.Make(CGRect.GetMinX(objView.GetDisplayRect()), CGRect.GetMinY(objView.GetDisplayRect()) + objView.GetDisplayRect().Size.Height - 50f, objView.GetDisplayRect().Size.Width, 50f);
-			var targetrooms = objView.Object.Room.FindTopLevelObjectsByType(Strings.ResourceDecoder.ReadResourceString(33530));
+			var targetrooms = objView.Object.Room.FindTopLevelObjectsByType(Resources.ResourceDecoder.ReadResourceString(33530));
 			foreach (var targetroom in targetrooms)
 			{
 				if (CGRect.IntersectsRect(targetroom.Rect, sensor))
@@ -56,7 +56,7 @@ namespace BriroVia
 
 				var isOnTarget = false;
 				var isAtEntrance = false;
-				if (objView.InteractingWith != null && objView.InteractingWith.Object.Name.IsEqualToString(Strings.ResourceDecoder.ReadResourceString(33572)))
+				if (objView.InteractingWith != null && objView.InteractingWith.Object.Name.IsEqualToString(Resources.ResourceDecoder.ReadResourceString(33572)))
 				{
 					isOnTarget = true;
 				}
@@ -106,7 +106,7 @@ namespace BriroVia
 					}
 				}
 
-				objView.Object.BoolValue(Strings.ResourceDecoder.ReadResourceString(33610), false);
+				objView.Object.BoolValue(Resources.ResourceDecoder.ReadResourceString(33610), false);
 
 				if (isOnTarget)
 				{
@@ -148,7 +148,7 @@ namespace BriroVia
 							{
 								objView.SetLogicalPosition(new CCPoint(objView.GetLogicalPosition().X - vSpeedx, objView.GetLogicalPosition().Y));
 							}
-							objView.Object.BoolValue(Strings.ResourceDecoder.ReadResourceString(33610), true);
+							objView.Object.BoolValue(Resources.ResourceDecoder.ReadResourceString(33610), true);
 						}
 						else
 						{
@@ -161,7 +161,7 @@ namespace BriroVia
 				}
 
 				objView.Object.Depth = (int)(objView.Object.Center.Y + objView.Object.Height * node.ScaleY / 2d);
-				objView.layoutController.SetZOrder((int)(200f * objView.Object.Depth));
+				objView.layoutController.SetLayerIndex((int)(200f * objView.Object.Depth));
 				objView.Object.Center = objView.GetLogicalPosition();
 
 				if (objView.Object.Bool("Left"))
@@ -187,7 +187,7 @@ namespace BriroVia
 				}
 				else if (objView.GetLogicalPosition().Y + objView.Object.Height / 2f < 820f || objView.GetLogicalPosition().Y + objView.Object.Height / 2f > 880f)
 				{
-					ObjectView entrance = objView.RoomView.FindObjectView(Strings.ResourceDecoder.ReadResourceString(33622));
+					ObjectView entrance = objView.RoomView.FindViewByName(Resources.ResourceDecoder.ReadResourceString(33622));
 					if (entrance != null && CGRect.ContainsPoint(entrance.GetDisplayRect(), objView.GetLogicalPosition()) && Interactions.Entrance(objView, entrance))
 					{
 						return true;
@@ -199,7 +199,7 @@ namespace BriroVia
 						{
 							node.ScaleX = -Math.Abs(node.ScaleX);
 						}
-						ActionUtil.SceneNode.RunAnimation(0.3, new Action(state.ApplyFlip));
+						Scene.SceneNode.RunAnimation(0.3, new Action(state.ApplyFlip));
 						objView.Object.ValueValue("scale", 1);
 					}
 				}
@@ -220,7 +220,7 @@ namespace BriroVia
 				var reach = objView.Object.Width / 2f * (objView.Object.Vector_x / 50f);
 				if (objView.GetLogicalPosition().X > objView.Object.Room.GetScaleFactor() - reach)
 				{
-					room_to_set = ActionLibrary.DeviceReport.GetInstance().GetAdjacentTile(objView.Object.Room, 1, 0);
+					room_to_set = App.Options.DeviceReport.GetInstance().GetAdjacentTile(objView.Object.Room, 1, 0);
 					if (room_to_set != null)
 					{
 						objView.Object.Center = new CCPoint(objView.Object.Center.X - objView.Object.Room.GetScaleFactor() - 7f * objView.Object.Vector_x, objView.Object.Center.Y);
@@ -229,7 +229,7 @@ namespace BriroVia
 				}
 				else if (objView.GetLogicalPosition().X < -reach && node.ScaleY > 0.9)
 				{
-					room_to_set = ActionLibrary.DeviceReport.GetInstance().GetAdjacentTile(objView.Object.Room, -1, 0);
+					room_to_set = App.Options.DeviceReport.GetInstance().GetAdjacentTile(objView.Object.Room, -1, 0);
 					if (room_to_set != null)
 					{
 						objView.Object.Center = new CCPoint(room_to_set.GetScaleFactor() + objView.Object.Center.X - 7f * objView.Object.Vector_x, objView.Object.Center.Y);
@@ -238,13 +238,13 @@ namespace BriroVia
 
 				if (room_to_set != null)
 				{
-					if (objView.Object.Name.IsEqualToString(Strings.ResourceDecoder.ReadResourceString(12706)))
+					if (objView.Object.Name.IsEqualToString(Resources.ResourceDecoder.ReadResourceString(12706)))
 					{
-						objView.RoomView.HandleEvent(Strings.ResourceDecoder.ReadResourceString(12706));
+						objView.RoomView.StopSound(Resources.ResourceDecoder.ReadResourceString(12706));
 					}
 					else
 					{
-						objView.RoomView.HandleEvent(Strings.ResourceDecoder.ReadResourceString(15520));
+						objView.RoomView.StopSound(Resources.ResourceDecoder.ReadResourceString(15520));
 					}
 
 					objView.Object.Room.RestoreHeldObjects(objView.Object, room_to_set);
@@ -258,7 +258,7 @@ namespace BriroVia
 
 					if (objView.MPCisLocalTouch)
 					{
-						ActionLibrary.DeviceReport.GetCurrentConfig().ShowRoom(room_to_set, 0, false);
+						App.Options.DeviceReport.GetCurrentConfig().SwitchToPage(room_to_set, 0, false);
 					}
 				}
 
@@ -271,14 +271,14 @@ namespace BriroVia
 				{
 					if (objView.MPCisLocalTouch)
 					{
-						ActionLibrary.DeviceReport.GetCurrentConfig().ScrollLeft();
+						App.Options.DeviceReport.GetCurrentConfig().RebuildViews();
 					}
 				}
 				else if (room.CurrentSlot() < room.SlotCount() && objView.GetLogicalPosition().X > 1024 + room.CurrentSlot() * 512)
 				{
 					if (objView.MPCisLocalTouch)
 					{
-						ActionLibrary.DeviceReport.GetCurrentConfig().ScrollRight();
+						App.Options.DeviceReport.GetCurrentConfig().ShowNextPage();
 					}
 				}
 			}

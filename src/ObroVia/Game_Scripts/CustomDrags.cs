@@ -53,11 +53,11 @@ namespace BriroVia
             b2body.SetFixedRotation(false);
             if (touch_object.GetLogicalPosition().Y < 500)
             {
-                var objects = touch_object.Object.Room.ContainersOrTool(touch_object.Object.Name + "to_secondary");
+                var objects = touch_object.Object.Room.FindObjectsByName(touch_object.Object.Name + "to_secondary");
                 objects.Add(touch_object.Object);
                 foreach (var obj2 in objects)
                 {
-                    ObjectView obj2view = touch_object.RoomView.ViewForObject(obj2);
+                    ObjectView obj2view = touch_object.RoomView.FindViewForObject(obj2);
                     var f = obj2view.B2Body.FixtureList;
                     while (f != null)
                     {
@@ -65,7 +65,7 @@ namespace BriroVia
                         f = f.Next;
                     }
                     obj2.Depth = 450;
-                    obj2view.layoutController.MoveToSurface(200 * (int)obj2.Depth);
+                    obj2view.layoutController.SetLayerIndex(200 * (int)obj2.Depth);
                 }
             }
             touch_object.Object.StopMoving();
@@ -93,7 +93,7 @@ namespace BriroVia
             ucObj.Object.Vector_x = x_diff;
             ucObj.Object.Vector_y = y_diff;
             if (ucObj.Object.Bool("attached_to_wheelchair"))
-                ucObj.layoutController.MoveToSurface(400000);
+                ucObj.layoutController.SetLayerIndex(400000);
             else
             {
                 ucObj.Object.MoveToSurface(0);
@@ -110,7 +110,7 @@ namespace BriroVia
                             obj.SetRotationDegrees((int)ucObj.GetLogicalPosition().X % 360);
                     }
                 }
-                ucObj.layoutController.MoveToSurface(200 * (int)(ucObj.Object.Center.Y + ucObj.Object.Height / 2));
+                ucObj.layoutController.SetLayerIndex(200 * (int)(ucObj.Object.Center.Y + ucObj.Object.Height / 2));
             }
             ucObj.Object.Center = ucObj.GetLogicalPosition();
             return true;
@@ -128,7 +128,7 @@ namespace BriroVia
                 touch_object.Object.StartMoving();
                 if (touch_object.Object.Held)
                     touch_object.StartMoving();
-                var holder_object = touch_object.RoomView.ObjectForName(touch_object.Object.String("parent_object"));
+                var holder_object = touch_object.RoomView.FindViewByName(touch_object.Object.String("parent_object"));
                 if (holder_object != null && holder_object.Object.Held)
                 {
                     ((b2MouseJoint)holder_object.Object.TempObject("mouse_joint")).SetMaxForce(4400);
@@ -158,8 +158,8 @@ namespace BriroVia
 
             ((b2MouseJoint)touch_object.Object.TempObject("mouse_joint")).SetMaxForce(0);
             touch_object.Object.BoolValue("is_moving_or_held", true);
-            var released_holder = touch_object.RoomView.ObjectForName(touch_object.Object.String("parent_object"));
-            released_holder.RoomView.PlaySound("balloon_balloon");
+            var released_holder = touch_object.RoomView.FindViewByName(touch_object.Object.String("parent_object"));
+            released_holder.RoomView.GetSound("balloon_balloon", false);
             released_holder.Object.ValueValue("arm1down_f1Sound", 0);
             b2body.SetFixedRotation(false);
             touch_object.Object.StopMoving();
@@ -219,7 +219,7 @@ namespace BriroVia
             if (touch.Phase() == TouchPhase.TouchPhase.Began)
             {
                 touch_object.Object.StartMoving();
-                touch_object.RoomView.ObjectForName(touch_object.Object.String("parent_object"));
+                touch_object.RoomView.FindViewByName(touch_object.Object.String("parent_object"));
                 b2body.SetAwake(true);
                 var m_joint = (b2MouseJoint)touch_object.Object.TempObject("mouse_joint");
                 m_joint.SetMaxForce(200);
@@ -243,18 +243,18 @@ namespace BriroVia
 
             ((b2MouseJoint)touch_object.Object.TempObject("mouse_joint")).SetMaxForce(0);
             touch_object.Object.BoolValue("is_moving_or_held", true);
-            var holder_object = touch_object.RoomView.ObjectForName(touch_object.Object.String("parent_object"));
+            var holder_object = touch_object.RoomView.FindViewByName(touch_object.Object.String("parent_object"));
             if (holder_object != null)
             {
-                holder_object.RoomView.PlaySound("stetho_stethoscope");
+                holder_object.RoomView.GetSound("stetho_stethoscope", false);
                 holder_object.Object.ValueValue("arm1down_f1Sound", 0);
             }
             touch_object.Object.StopMoving();
 
             if (!touch_object.Object.held_by.IsHeld)
                 return false;
-            var disc_mid = touch_object.Object.Held_by.Held_by.GetRectFor("disc").Normalized();
-            var diaph_mid = touch_object.Object.Held_by.Held_by.GetRectFor("diaph").Normalized();
+            var disc_mid = touch_object.Object.Held_by.Held_by.GetRectFor("disc").GetRect();
+            var diaph_mid = touch_object.Object.Held_by.Held_by.GetRectFor("diaph").GetRect();
             var targetTempLoca = touch.ConvertLocation(touch_object.GetParentNode().GetParentNode());
             float discDist = (float)System.Math.Pow(targetTempLoca.X - CGRect.GetMidX(disc_mid), 2)
                     + (float)System.Math.Pow(targetTempLoca.Y - CGRect.GetMidY(disc_mid), 2);

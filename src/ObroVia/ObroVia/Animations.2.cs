@@ -57,18 +57,18 @@ namespace BriroVia
 		if ( emt==null) {
 			ObjectActions.GetInstance();
 			int particles = 150;
-			PolygonNode rain = new PolygonNode(new CGRect(0,0,view.RoomView.GetSize().GetWidth(),768));
+			PolygonNode rain = new PolygonNode(new CGRect(0,0,view.RoomView.Level.GetScaleFactor(),768));
 			var carr = new CCPoint[] { new CCPoint(-rain.GetContentRect().size.Width/2,-rain.GetContentRect().size.Height/2), new CCPoint(rain.GetContentRect().size.Width/2,-rain.GetContentRect().size.Height/2), new CCPoint(rain.GetContentRect().size.Width/2,rain.GetContentRect().size.Height/2), new CCPoint(-rain.GetContentRect().size.Width/2,rain.GetContentRect().size.Height/2)};
 			rain.SetFillColor(new CCColor4F(0.33f,0.33f,0.33f,1f));
 			rain.SetOpacityValue(0.4f);
 			rain.SetPoints(carr);
 			view.AddSubview(rain);
-			emt = new ParticleEmitter(new CGRect(0,0,view.RoomView.GetSize().GetWidth()+200,768));
+			emt = new ParticleEmitter(new CGRect(0,0,view.RoomView.Level.GetScaleFactor()+200,768));
 			view.AddSubview(emt);
 			emt.StartAtParticle(new CCPoint(512,20),typeof(ScrollingParticle),particles,5,null);
 			view.Object.TempObject(ResourceDecoder.ReadResourceString(26484),emt);
 
-			emtRain = new ParticleEmitter(new CGRect(-100,0,view.RoomView.GetSize().GetWidth()+200,768));
+			emtRain = new ParticleEmitter(new CGRect(-100,0,view.RoomView.Level.GetScaleFactor()+200,768));
 			view.AddSubview(emtRain);
 			emtRain.StartAtParticle(new CCPoint(512,20),typeof(BouncingParticle),particles+50,5,null);
 			view.Object.TempObject(ResourceDecoder.ReadResourceString(12600),emtRain);

@@ -59,7 +59,7 @@ namespace BriroVia
             }
             else
             {
-                parentView = view.RoomView.GetRoomObject("");
+                parentView = view.RoomView.FindViewByName("");
             }
             if (parentView.Object.State.IsEqualToString(""))
             {
@@ -88,9 +88,9 @@ namespace BriroVia
         {
             var liftController = DeviceReport.GetCachedObject(view.Object.String(""));
             view.Object.Value("");
-            var liftView = view.RoomView.GetRoomObject("");
-            var doorLeft = view.RoomView.GetRoomObject("");
-            var doorRight = view.RoomView.GetRoomObject("");
+            var liftView = view.RoomView.FindViewByName("");
+            var doorLeft = view.RoomView.FindViewByName("");
+            var doorRight = view.RoomView.FindViewByName("");
             liftView.AddSubview(doorLeft);
             liftView.AddSubview(doorRight);
             doorLeft.Object.Center = new CocosSharp.CCPoint(doorLeft.Object.Width / 2, doorLeft.Object.Height / 2);
@@ -100,7 +100,7 @@ namespace BriroVia
             {
                 var liftFloor = (int)liftController.Value("");
                 var floor = DeviceReport.GetInstance().FindRoomByPosition((int)liftController.Value(""), (int)liftController.Value(""));
-                var currentFloor = view.RoomView.GetCurrentFloor() == floor ? 0 : 1;
+                var currentFloor = view.RoomView.Level == floor ? 0 : 1;
                 if (liftFloor != currentFloor)
                 {
                     open = false;
@@ -130,8 +130,8 @@ namespace BriroVia
                 liftController.BoolValue("", false);
                 if (!liftController.Bool(""))
                 {
-                    cv.RoomView.Show("", false);
-                    var liftView = cv.RoomView.GetRoomObject("");
+                    cv.RoomView.GetSound("", false);
+                    var liftView = cv.RoomView.FindViewByName("");
                     liftView.StopSound();
                     liftView.PlaySound();
                 }
@@ -162,18 +162,18 @@ namespace BriroVia
         {
             var liftController = DeviceReport.GetCachedObject(v.Object.String(""));
             var move = liftController.Bool("");
-            var liftDoors = v.RoomView.GetRoomObject("");
+            var liftDoors = v.RoomView.FindViewByName("");
             if (move)
             {
                 var liftFloor = (int)liftController.Value("");
                 var floor = DeviceReport.GetInstance().FindRoomByPosition((int)liftController.Value(""), (int)liftController.Value(""));
-                var currentFloor = v.RoomView.GetCurrentFloor() == floor ? 0 : 1;
+                var currentFloor = v.RoomView.Level == floor ? 0 : 1;
                 if (liftFloor != currentFloor)
                 {
                     move = false;
                 }
             }
-            var liftDoor = v.RoomView.GetRoomObject("");
+            var liftDoor = v.RoomView.FindViewByName("");
             var goalPos = 0f;
             if (move)
             {
@@ -196,7 +196,7 @@ namespace BriroVia
             liftDoor.Object.Center = new CocosSharp.CCPoint(currentPos, liftDoor.Object.Center.Y);
             liftDoor.SetLogicalPosition(liftDoor.Object.Center);
 
-            var otherDoor = liftDoor.RoomView.GetRoomObject("");
+            var otherDoor = liftDoor.RoomView.FindViewByName("");
             if (move)
             {
                 goalPos = liftDoor.Object.Width + 1.5f * otherDoor.Object.Width;
@@ -237,7 +237,7 @@ namespace BriroVia
             }
             liftController.BoolValue("", button.MPCisLocalTouch);
             new DelayedInvoker<DHObject>(Lift_move, liftController, 4);
-            var liftView = button.RoomView.GetRoomObject("");
+            var liftView = button.RoomView.FindViewByName("");
             liftView.StopSound();
             liftView.PlaySound();
         }
@@ -269,15 +269,15 @@ namespace BriroVia
                     doors.RestoreHeldObjects(roomObject, target);
                 }
             }
-            if (DeviceReport.GetCurrentConfig().GetRoomView().GetCurrentFloor() == target)
+            if (DeviceReport.GetCurrentConfig().LoadedView.Level == target)
             {
-                DeviceReport.GetCurrentConfig().GetRoomView().ResetVisibles();
+                DeviceReport.GetCurrentConfig().LoadedView.MarkLayoutDirty();
                 PageGalleryView.Current.MarkLayoutPending();
             }
-            if (DeviceReport.GetCurrentConfig().GetRoomView().GetCurrentFloor() == doors)
+            if (DeviceReport.GetCurrentConfig().LoadedView.Level == doors)
             {
                 ObjectActions.GetInstance();
-                DeviceReport.GetCurrentConfig().ShowFloor(target, 0, false);
+                DeviceReport.GetCurrentConfig().SwitchToPage(target, 0, false);
             }
             liftController.BoolValue("", false);
             new DelayedInvoker<DHObject>(Lift_open_door, liftController, 2);
@@ -289,8 +289,8 @@ namespace BriroVia
             liftController.BoolValue("", true);
             liftController.StringValue("", "");
             liftController.BoolValue("", false);
-            DeviceReport.GetCurrentConfig().GetRoomView().Show("", false);
-            var liftView = DeviceReport.GetCurrentConfig().GetRoomView().GetRoomObject("");
+            DeviceReport.GetCurrentConfig().LoadedView.GetSound("", false);
+            var liftView = DeviceReport.GetCurrentConfig().LoadedView.FindViewByName("");
             if (liftView == null)
             {
                 return;

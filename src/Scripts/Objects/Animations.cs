@@ -11,7 +11,7 @@ namespace BriroVia
 
         public static void Lamp(ObjectView objectView)
         {
-            var v = objectView.RoomView.ChildWithType("Swing");
+            var v = objectView.RoomView.FindViewByName("Swing");
 
             v.Object.BoolValue("off", !v.Object.Bool("off"));
 

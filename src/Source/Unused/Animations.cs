@@ -1,8 +1,10 @@
 namespace BriroVia;
 
 using App.Options;
+using BuOT5l1Ah9xivSycQu;
 using CocosSharp;
 using ExtensionMethods;
+using Markers;
 using Resources;
 using Scene;
 using System;
@@ -94,7 +96,7 @@ partial class Animations {
             ghostMirror.SetLogicalPosition(new CCPoint(x, onTopOfMirror.GetLogicalPosition().Y - mirror.GetDisplayRect().origin.Y));
             ((CCNode)ghostMirror).ScaleX = -0.9f * onTopOfMirror.GetScaleXValue();
             ((CCNode)ghostMirror).ScaleY = onTopOfMirror.GetScaleXValue();
-            ghostMirror.layoutController.ApplyLayout(onTopOfMirror.layoutController.GetLayout());
+            ghostMirror.layoutController.SetLayerIndex(onTopOfMirror.layoutController.GetLayerIndex());
 
             foreach (ObjectView ghostPart in ghostMirror.GetSubviewList()) {
                 if (ghostPart == null) {
@@ -167,7 +169,7 @@ partial class Animations {
         if (!plant.Object.BoolValue(ResourceDecoder.ReadResourceString(12420))) {
             return;
         }
-        plant.layoutController.SetAnchorPoint(new CCPoint(0.5f, 1));
+        plant.layoutController.SetPivot(new CCPoint(0.5f, 1));
         if (DeviceReport.ReturnOne() <= 0) {
             return;
         }
@@ -179,7 +181,7 @@ partial class Animations {
     }
 
     public static void Parent_curtain_init(ObjectView view) {
-        ObjectView curtain = view.RoomView.GetObjectViewByName(ResourceDecoder.ReadResourceString(12442));
+        ObjectView curtain = view.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12442));
         if (curtain == null) return;
         view.AddSubview(curtain);
     }
@@ -192,12 +194,12 @@ partial class Animations {
     }
 
     public static void Curtain_parents_darkness(ObjectView objectView) {
-        ObjectView darkness = objectView.RoomView.GetObjectViewByName(ResourceDecoder.ReadResourceString(12508));
+        ObjectView darkness = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12508));
         if (darkness == null) {
             return;
         }
-        ObjectView curtainBack = objectView.RoomView.GetObjectViewByName(ResourceDecoder.ReadResourceString(12528));
-        ObjectView curtainFront = objectView.RoomView.GetObjectViewByName(ResourceDecoder.ReadResourceString(12442));
+        ObjectView curtainBack = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12528));
+        ObjectView curtainFront = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12442));
 
         float? vector1 = curtainBack?.Object.GetPercentageClosed();
         float? vector2 = curtainFront?.Object.GetPercentageClosed();
@@ -207,7 +209,7 @@ partial class Animations {
         }
 
         float percentageClosed = DeviceReport.GetMasterVolume()/1.2f;
-        ObjectView modelParent = objectView.RoomView.GetObjectViewByName(ResourceDecoder.ReadResourceString(12556));
+        ObjectView modelParent = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12556));
         if (percentageClosed > finalVector) {
             darkness.SetOpacityValue(percentageClosed);
             modelParent.SetOpacityValue(percentageClosed);
@@ -225,9 +227,9 @@ partial class Animations {
     }
 
     public static void CurtainDarkness(ObjectView objectView) {
-        ObjectView darkness = objectView.RoomView.GetObjectViewByName(ResourceDecoder.ReadResourceString(12508));
-        ObjectView curtainBack = objectView.RoomView.GetObjectViewByName(ResourceDecoder.ReadResourceString(12528));
-        ObjectView curtainFront = objectView.RoomView.GetObjectViewByName(ResourceDecoder.ReadResourceString(12442));
+        ObjectView darkness = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12508));
+        ObjectView curtainBack = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12528));
+        ObjectView curtainFront = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12442));
         if (curtainFront is null) {
             return;
         }
@@ -256,9 +258,9 @@ partial class Animations {
         if (objectView.Object.Name.Equals(ResourceDecoder.ReadResourceString(12508))) {
             blindFront = objectView;
         } else {
-            blindFront = objectView.RoomView?.GetObjectViewByName(ResourceDecoder.ReadResourceString(12508));
+            blindFront = objectView.RoomView?.GetViewByName(ResourceDecoder.ReadResourceString(12508));
         }
-        ObjectView blindBack = blindFront?.RoomView?.GetObjectViewByName(ResourceDecoder.ReadResourceString(12574));
+        ObjectView blindBack = blindFront?.RoomView?.GetViewByName(ResourceDecoder.ReadResourceString(12574));
 
         Do_light_source(blindFront);
 

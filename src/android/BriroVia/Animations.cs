@@ -6,6 +6,8 @@ using Drawing;
 using Assets;
 using Engine;
 using App.Options;
+using BuOT5l1Ah9xivSycQu;
+using Collections2;
 using Resources;
 using static ExtensionMethods.MyExtensions;
 
@@ -19,12 +21,12 @@ namespace BriroVia
 				return;
 			if(v.Object.GetObjectOn("hand") != null)
 				return;
-			if(v.Object.Room.GetObject("pizzascreen").GetObjectOn("pizza") != null)
+			if(v.Object.Room.FindObjectByName("pizzascreen").GetObjectOn("pizza") != null)
 				return;
 			List<string> slices = new List<string>() {"pizza_raw_1","pizza_raw_2","pizza_raw_3"};
 			bool can_add = false;
 			foreach (string slice in slices){
-				DHObject slicedo = v.Object.Room.GetObject(slice).GetObjectOn("box");
+				DHObject slicedo = v.Object.Room.FindObjectByName(slice).GetObjectOn("box");
 				if(slicedo == null)
 					continue;
 				if(slicedo.Value("in_box") != 0f)
@@ -33,7 +35,7 @@ namespace BriroVia
 			}
 			if(!can_add)
 				return;
-			foreach (DHObject other in v.RoomView.GetRoom().FindObjects(ResourceDecoder.ReadResourceString(26870)))
+			foreach (DHObject other in v.RoomView.Level.FindObjectsByName(ResourceDecoder.ReadResourceString(26870)))
 			{
 				if(other.Moving)
 					return;
@@ -42,7 +44,7 @@ namespace BriroVia
 			DHObject peeled = v.Object.GetObjectOn("box").Copy();
 			peeled.BoolValue(ResourceDecoder.ReadResourceString(26924), false);
 			peeled_v.View = new ObjectView(peeled);
-			v.RoomView.Add(peeled_v.View);
+			v.RoomView.AddView(peeled_v.View);
 			v.Hold(peeled_v.View,"hand");
 			peeled_v.View.SetOpacityValue(0f);
 			peeled_v.View.SetLogicalPosition(new CCPoint(peeled_v.View.GetLogicalPosition().X -10f,peeled_v.View.GetLogicalPosition().Y - 10f));

@@ -10,7 +10,7 @@ using Utilities;
 
 namespace BriroVia
 {
-	class ParticleEmitter : SceneNode
+	partial class ParticleEmitter : SceneNode
 	{
 		protected int max_particles;
 		protected float rate;

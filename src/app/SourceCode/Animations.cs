@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AnimationPlayback;
+using Collections2;
 using ExtensionMethods;
 using Resources;
 using Scene;
@@ -22,10 +23,10 @@ namespace BriroVia
                 return;
             }
             item.Object.StartMoving();
-            item.RoomView.XaK6kxEp8R(item.Object.String(ResourceDecoder.ReadResourceString(20232)), false);
+            item.RoomView.GetSound(item.Object.String(ResourceDecoder.ReadResourceString(20232)), false);
             Canteen_init_basket(item.GetParentNode() as ObjectView);
-            List<DHObject> objectlist = item.RoomView.ygkXKOrO6c().rTYhXgNEBi(item.Object.Name);
-            objectlist = objectlist.OrderBy(x => (x.Name, x.Conversations.GermanSorting())).ToList();
+            List<DHObject> objectlist = item.RoomView.Level.FindObjectsByName(item.Object.Name);
+            objectlist = objectlist.OrderBy(x => (x.Name, x.ObjectValue(ResourceDecoder.ReadResourceString(12386)).GetSortKey())).ToList();
             if (item.Object.IsType(ResourceDecoder.ReadResourceString(19108)))
             {
                 foreach (DHObject basket in new List<DHObject>(objectlist))
@@ -40,10 +41,10 @@ namespace BriroVia
             {
                 DHObject destroy = objectlist[0];
 
-                ObjectView change = item.RoomView.Hvc6pxW9No(destroy);
+                ObjectView change = item.RoomView.FindViewForObject(destroy);
                 if (change != null)
                 {
-                    SceneNode.RunAnimationWithCallback(0.5, () => change.Object.select_new_object(), (b) => change.Object.Destroy());
+                    SceneNode.RunAnimationWithCallback(0.5, () => change.Object.Destroyed = true, (b) => change.Object.Destroy());
                 }
                 else
                 {
@@ -261,14 +262,14 @@ namespace BriroVia
             {
                 nextCup.SetTouchEnabled(true);
             }
-            AnimationPlayer.Instance().Enqueue(cup, cup.Object.Animator_method);
+            AnimationPlayer.Instance.Enqueue(cup, cup.Object.Animator_method);
         }
         public static void Setup_finished_tray(ObjectView holder)
         {
             ObjectView tray;
 
-            tray = holder.RoomView.cVY65qynr9(ResourceDecoder.ReadResourceString(20428));
-            ObjectView onTray = holder.RoomView.cVY65qynr9(ResourceDecoder.ReadResourceString(20442));
+            tray = holder.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(20428));
+            ObjectView onTray = holder.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(20442));
             if (tray == null)
             {
                 return;
@@ -280,16 +281,16 @@ namespace BriroVia
 #pragma warning disable CS0618
             if (tray.Object.Held)
             {
-                tray = holder.RoomView.cVY65qynr9(ResourceDecoder.ReadResourceString(20476));
-                onTray = holder.RoomView.cVY65qynr9(ResourceDecoder.ReadResourceString(20490));
+                tray = holder.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(20476));
+                onTray = holder.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(20490));
                 if (tray == null || tray.Object.Held)
                 {
-                    tray = holder.RoomView.cVY65qynr9(ResourceDecoder.ReadResourceString(20524));
-                    onTray = holder.RoomView.cVY65qynr9(ResourceDecoder.ReadResourceString(20538));
+                    tray = holder.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(20524));
+                    onTray = holder.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(20538));
                 }
                 else
                 {
-                    Interactions.Hold_on_tray(holder.RoomView.cVY65qynr9(ResourceDecoder.ReadResourceString(20572)), tray);
+                    Interactions.Hold_on_tray(holder.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(20572)), tray);
                 }
             }
             Interactions.Hold_on_tray(onTray, tray);

@@ -132,7 +132,7 @@ namespace BriroVia
                 pot.PlaySound();
                 pot.Hold(food, "pot");
                 food.Object.Center = new CCPoint(18f, (float)pot.Object.Height - (float)food.Object.Height / 4f);
-                SceneNode.RunAnimationCore(0.3, 0.0, Easing.EaseType.EaseOut, sequence.CenterAndScale, sequence.Finish);
+                SceneNode.RunAnimationCore(0.3, 0.0, Easing.EaseType.EaseOut, sequence.CenterAndScale, sequence.ResetOrDestroy);
                 return true;
             }
             else
@@ -143,7 +143,7 @@ namespace BriroVia
 
         public static bool Garden_splash(ObjectView v1, ObjectView v2)
         {
-            v1.RoomView.Play("bug_splash", false);
+            v1.RoomView.GetSound("bug_splash", false);
             return false;
         }
 
@@ -156,12 +156,12 @@ namespace BriroVia
             {
                 return false;
             }
-            if (toaster.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(18916)).Count > 0
-                && toaster.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(18934)).Count > 0)
+            if (((Collections2.ObjectList)toaster.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(18916))).Count > 0
+                && ((Collections2.ObjectList)toaster.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(18934))).Count > 0)
             {
                 return false;
             }
-            if (toaster.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(18916)).Count <= 0)
+            if (((Collections2.ObjectList)toaster.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(18916))).Count <= 0)
             {
                 text = ResourceDecoder.ReadResourceString(18916);
                 queryLocalPoint = new CCPoint(26f, 7f);
@@ -181,7 +181,7 @@ namespace BriroVia
 
             bread.SetLogicalPosition(queryLocalPoint);
             bread.Object.Center = queryLocalPoint;
-            bread.layoutController.SetZOrder((int)offsetX);
+            bread.layoutController.SetLayerIndex((int)offsetX);
             bread.SetTouchEnabled(true);
 
             return true;
@@ -214,7 +214,7 @@ namespace BriroVia
             pencil.UpdateImage();
             pencil.Object.Center = new CCPoint(box.GetLogicalPosition().X, box.GetLogicalPosition().Y);
             pencil.Object.Depth = box.Object.Depth - 1;
-            pencil.layoutController.SetZOrder((int)(pencil.Object.Depth * 200f));
+            pencil.layoutController.SetLayerIndex((int)(pencil.Object.Depth * 200f));
             if (pencil.Object.Width > 50f)
             {
                 float ratio = 50f / pencil.Object.Width;
@@ -273,11 +273,11 @@ namespace BriroVia
             float scale = 1f;
             if (surface == null || surface.Value("top_persp") == 0f)
             {
-                person.layoutController.SetZOrder(400000);
+                person.layoutController.SetLayerIndex(400000);
             }
             else
             {
-                int floorIndex = person.RoomView.IndexOf(person.GetLogicalPosition());
+                int floorIndex = person.RoomView.GetDepthAt(person.GetLogicalPosition());
                 if (floorIndex != 0 && dhobject.Depth < floorIndex)
                 {
                     dhobject.Depth = floorIndex + 1;
@@ -292,7 +292,7 @@ namespace BriroVia
                     dhobject.Depth = floorIndex + 1;
                     scale = topPersp + (dhobject.Depth - surfaceTop) / surface.Height * (bottomPersp - topPersp);
                 }
-                person.layoutController.SetZOrder((int)(dhobject.Depth * 200f));
+                person.layoutController.SetLayerIndex((int)(dhobject.Depth * 200f));
             }
             person.ApplyUniformScale(scale);
             dhobject.ValueValue("object_persp", scale);

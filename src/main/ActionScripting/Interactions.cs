@@ -1,5 +1,4 @@
 using ExtensionMethods;
-using BriroVia.Objects;
 using System;
 
 using CocosSharp;
@@ -56,7 +55,7 @@ namespace BriroVia
             if (person.Object.IsType("left_adult_1")) { return false; }
             var v = person.ConvertPointTo(mask.GetLogicalPosition(), mask.GetParentNode());
 
-            var v2 = person.Object.GetRectFor("mask").ToRect();
+            var v2 = person.Object.GetRectFor("mask").GetRect();
 
 
             if (Math.Abs(CGRect.GetMidY(v2) - v.Y) > 20)
@@ -179,7 +178,7 @@ namespace BriroVia
             }
 
             if (stamp.Object.Vector_y < 5) { return false; }
-            stamp.RoomView.BoolValue("stamped", true);
+            stamp.RoomView.GetSound("stamped", true);
 
             paper.Object.State = "stamped";
             paper.UpdateImage();
@@ -280,7 +279,7 @@ namespace BriroVia
 
             hook.Hold(Object, "saline");
 
-            hook.RoomView.BoolValue("baby_tube", false);
+            hook.RoomView.GetSound("baby_tube", false);
 
             return true;
         }

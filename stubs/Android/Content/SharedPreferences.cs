@@ -29,7 +29,7 @@ namespace Android.Content
     }
 
     /// <summary>
-    /// One preferences file, read once per process and written on every Apply, in Android's format:
+    /// One preferences file, read once per process and written (whole, by a rename) on every Apply, in Android's format:
     /// &lt;map&gt;&lt;boolean name=".." value=".."/&gt;&lt;int name=".." value=".."/&gt;&lt;string name=".."&gt;..&lt;/string&gt;&lt;/map&gt;.
     /// </summary>
     internal sealed class SharedPreferences : ISharedPreferences
@@ -112,7 +112,9 @@ namespace Android.Content
                     : v.Value is int ? new XElement("int", new XAttribute("name", v.Key), new XAttribute("value", v.Value))
                     : new XElement("string", new XAttribute("name", v.Key), (string)v.Value)));
                 Directory.CreateDirectory(Path.GetDirectoryName(file));
-                new XDocument(map).Save(file);
+                // written whole or not at all, as Android does: an app stopped during a write keeps the settings it had
+                new XDocument(map).Save(file + ".new");
+                File.Move(file + ".new", file, true);
             }
         }
 

@@ -96,7 +96,7 @@ namespace BriroVia
             { return; }
             if (scope.Object.Moving)
             { return; }
-            ObjectView page = scope.RoomView.cVY65qynr9("pnpage");
+            ObjectView page = scope.RoomView.FindViewByName("pnpage");
             page.Hold(scope, "otoscope");
             return;
         }
@@ -139,11 +139,11 @@ namespace BriroVia
                     CGRect r;
                     if (stethoscope.Object.Bool("active"))
                     {
-                        r = stethoscope.Object.Held_by.GetRectFor("active").LY2GUf4EvI();
+                        r = stethoscope.Object.Held_by.GetRectFor("active").GetRect();
                     }
                     else
                     {
-                        r = stethoscope.Object.Held_by.GetRectFor("sound").LY2GUf4EvI();
+                        r = stethoscope.Object.Held_by.GetRectFor("sound").GetRect();
                     }
                     CCPoint center1 = new CCPoint(CGRect.GetMidX(r), CGRect.GetMidY(r));
                     center1 = stethoscope.ConvertPointTo(center1, stethoscope.GetParentNode());
@@ -162,13 +162,13 @@ namespace BriroVia
             DHObject balloon = App.Options.DeviceReport.GetCachedObject(holder.Object.String("balloon_name"));
             if (balloon.Room != holder.Object.Room)
             {
-                balloon.Room.vc1hFQ4NBc(balloon, holder.Object.Room);
+                balloon.Room.RestoreHeldObjects(balloon, holder.Object.Room);
                 if (!holder.Object.Held)
                 {
                     holder.Object.Center = new CCPoint(holder.Object.Center.X, 600);
                 }
                 balloon.Center = holder.GetParentNode().ConvertPointBetween(new CCPoint(holder.Object.Center.X, holder.Object.Center.Y - 150), holder.RoomView);
-                holder.RoomView.bMF6NA8mHD();
+                holder.RoomView.SyncViewsWithLevel();
             }
             balloon.ValueValue("life", 30);
         }
@@ -177,13 +177,13 @@ namespace BriroVia
             DHObject balloonData = App.Options.DeviceReport.GetCachedObject(balloon.Object.String("name"));
             if (balloonData.Room != balloon.Object.Room)
             {
-                balloon.Object.Room.vc1hFQ4NBc(balloon.Object, balloonData.Room);
+                balloon.Object.Room.RestoreHeldObjects(balloon.Object, balloonData.Room);
                 balloon.RemoveFromSuperview();
                 return;
             }
-            ObjectView needle = balloon.RoomView.cVY65qynr9(balloon.Object.String("name"));
+            ObjectView needle = balloon.RoomView.FindViewByName(balloon.Object.String("name"));
             if (needle == null) { return; }
-            needle.RoomView.sd06VwAmYe("needle_balloon_joint");
+            needle.RoomView.FindViewByName("needle_balloon_joint");
 
             if (needle.B2Body == null)
             {
@@ -262,13 +262,13 @@ namespace BriroVia
 
             balloon.B2Body.ApplyForce(new Box2D.Common.b2Vec2(0, p), balloon.B2Body.WorldCenter);
 
-            bool t = balloon.Object.Room.QUWMiScJuV().lvJUN4pOGG("layout_allow_outside_env").BoolValue();
+            bool t = balloon.Object.Room.GetProperties().lvJUN4pOGG("layout_allow_outside_env").BoolValue();
             if (!needle.Object.Held)
             {
                 if (balloon.GetLogicalPosition().Y < 0 && !t)
                 {
                     balloon.Object.Center = new CCPoint(balloon.GetLogicalPosition().X, 100);
-                    balloon.B2Body.SetTransform(new Box2D.Common.b2Vec2(balloon.GetLogicalPosition().X / 90, (balloon.Object.Room.kR9hJolnX0() - 100) / 90), 0);
+                    balloon.B2Body.SetTransform(new Box2D.Common.b2Vec2(balloon.GetLogicalPosition().X / 90, (balloon.Object.Room.GetViewHeight() - 100) / 90), 0);
                 }
                 if (needle.GetLogicalPosition().Y < 0 && t)
                 {
@@ -286,7 +286,7 @@ namespace BriroVia
                 {
                     balloon.B2Body.ApplyForce(new Box2D.Common.b2Vec2(12, 0), balloon.B2Body.WorldCenter);
                 }
-                if (balloon.GetLogicalPosition().X > balloon.Object.Room.aawh7NfQxC() - 60)
+                if (balloon.GetLogicalPosition().X > balloon.Object.Room.GetScaleFactor() - 60)
                 {
                     balloon.B2Body.ApplyForce(new Box2D.Common.b2Vec2(-12, 0), balloon.B2Body.WorldCenter);
                 }

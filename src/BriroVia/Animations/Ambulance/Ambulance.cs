@@ -4,6 +4,7 @@ using App.Options;
 using App.Playback;
 using CocosSharp;
 using ExtensionMethods;
+using Markers;
 using BriroVia;
 using Resources;
 using Scene;
@@ -37,7 +38,7 @@ namespace BriroVia
 					car.ApplyUniformScale(1f);
 				}
 			}
-			car.RoomView.GetAudioPlayer(ResourceDecoder.ReadResourceString(15520), true).Volume = 0f;
+			car.RoomView.GetSound(ResourceDecoder.ReadResourceString(15520), true).Volume = 0f;
 			ObjectView container = null;
 			foreach (SceneNode node in car.GetSubviewList())
 			{
@@ -68,7 +69,7 @@ namespace BriroVia
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(14804), objectView4);
 					objectView4.ApplyUniformScale(0.9f);
-					objectView4.layoutController.SetZOrder(190);
+					objectView4.layoutController.SetLayerIndex(190);
 					container.AddSubview(objectView4);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15602)))
@@ -77,7 +78,7 @@ namespace BriroVia
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(14936), objectView4);
 					objectView4.ApplyUniformScale(0.8f);
-					objectView4.layoutController.SetZOrder(170);
+					objectView4.layoutController.SetLayerIndex(170);
 					container.AddSubview(objectView4);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15638)))
@@ -87,14 +88,14 @@ namespace BriroVia
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15684), objectView4);
 					((CCNode)objectView4).ScaleY = 0.7f;
 					((CCNode)objectView4).ScaleX = -0.7f;
-					objectView4.layoutController.SetZOrder(170);
+					objectView4.layoutController.SetLayerIndex(170);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15694)))
 				{
 					objectView4.Object.Center = new CCPoint(222f, 160f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15732), objectView4);
-					objectView4.layoutController.SetZOrder(180);
+					objectView4.layoutController.SetLayerIndex(180);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15750)))
 				{
@@ -102,27 +103,27 @@ namespace BriroVia
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15104), objectView4);
 					objectView4.ApplyUniformScale(0.85f);
-					objectView4.layoutController.SetZOrder(181);
+					objectView4.layoutController.SetLayerIndex(181);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15782)))
 				{
 					objectView4.Object.Center = new CCPoint(98f, 301f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15148), objectView4);
-					objectView4.layoutController.SetZOrder(800000);
+					objectView4.layoutController.SetLayerIndex(800000);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15820)))
 				{
 					objectView4.Object.Center = new CCPoint(440f, 305f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15190), objectView4);
-					objectView4.layoutController.SetZOrder(800000);
+					objectView4.layoutController.SetLayerIndex(800000);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15206)))
 				{
 					objectView4.Object.Center = new CCPoint(65f, 127f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800000);
+					objectView4.layoutController.SetLayerIndex(800000);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15228)))
 				{
@@ -133,14 +134,14 @@ namespace BriroVia
 				{
 					objectView4.Object.Center = new CCPoint(34f, 110f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800000);
+					objectView4.layoutController.SetLayerIndex(800000);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15274), objectView4);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15858)))
 				{
 					objectView4.Object.Center = new CCPoint(375f, 41f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800200);
+					objectView4.layoutController.SetLayerIndex(800200);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15858), objectView4);
 					objectView4.ApplyUniformScale(1.5f);
 				}
@@ -148,7 +149,7 @@ namespace BriroVia
 				{
 					objectView4.Object.Center = new CCPoint(406f, 21f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800000);
+					objectView4.layoutController.SetLayerIndex(800000);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15874), objectView4);
 					objectView4.ApplyUniformScale(1.5f);
 				}
@@ -156,21 +157,21 @@ namespace BriroVia
 				{
 					objectView4.Object.Center = new CCPoint(128f, 41f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800000);
+					objectView4.layoutController.SetLayerIndex(800000);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15890), objectView4);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15906)))
 				{
 					objectView4.Object.Center = new CCPoint(315f, 39f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800000);
+					objectView4.layoutController.SetLayerIndex(800000);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15906), objectView4);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15922)))
 				{
 					objectView4.Object.Center = new CCPoint(410f, 60f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800400);
+					objectView4.layoutController.SetLayerIndex(800400);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15922), objectView4);
 					objectView4.ApplyUniformScale(0.8f);
 				}
@@ -178,7 +179,7 @@ namespace BriroVia
 				{
 					objectView4.Object.Center = new CCPoint(426f, 46f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800200);
+					objectView4.layoutController.SetLayerIndex(800200);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15938), objectView4);
 					objectView4.ApplyUniformScale(0.8f);
 				}
@@ -186,41 +187,41 @@ namespace BriroVia
 				{
 					objectView4.Object.Center = new CCPoint(156f, 38f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800200);
+					objectView4.layoutController.SetLayerIndex(800200);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15954), objectView4);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15970)))
 				{
 					objectView4.Object.Center = new CCPoint(294f, 40f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800200);
+					objectView4.layoutController.SetLayerIndex(800200);
 					car.Object.TempObject(ResourceDecoder.ReadResourceString(15970), objectView4);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(15986)))
 				{
 					objectView4.Object.Center = new CCPoint(345f, 40f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800800);
+					objectView4.layoutController.SetLayerIndex(800800);
 				}
 				else if (MyExtensions.IsEqualToString(name, ResourceDecoder.ReadResourceString(16026)))
 				{
 					objectView4.Object.Center = new CCPoint(140f, 40f);
 					objectView4.SetLogicalPosition(objectView4.Object.Center);
-					objectView4.layoutController.SetZOrder(800800);
+					objectView4.layoutController.SetLayerIndex(800800);
 				}
 			}
 			if (car.Object.Bool(ResourceDecoder.ReadResourceString(13320)))
 			{
 				ObjectView objectView2 = (ObjectView)car.Object.TempObject(ResourceDecoder.ReadResourceString(14804));
 				ObjectView objectView3 = (ObjectView)car.Object.TempObject(ResourceDecoder.ReadResourceString(14936));
-				float zOrder = objectView2.layoutController.GetZOrder();
+				float zOrder = objectView2.layoutController.GetLayerIndex();
 				CCPoint center = objectView2.GetLogicalPosition();
 				float scale = objectView2.GetScaleXValue();
 				objectView2.SetLogicalPosition(objectView3.GetLogicalPosition());
 				objectView2.ApplyUniformScale(objectView3.GetScaleXValue());
-				objectView2.layoutController.SetZOrder(objectView3.layoutController.GetZOrder());
+				objectView2.layoutController.SetLayerIndex(objectView3.layoutController.GetLayerIndex());
 				objectView3.SetLogicalPosition(center);
-				objectView3.layoutController.SetZOrder((int)zOrder);
+				objectView3.layoutController.SetLayerIndex((int)zOrder);
 				objectView3.ApplyUniformScale(scale);
 			}
 		}
@@ -233,7 +234,7 @@ namespace BriroVia
 
 		public static void MPC_ambulanceXXX(ObjectView car)
 		{
-			AudioPlayer player = car.RoomView.GetAudioPlayer(ResourceDecoder.ReadResourceString(15520), true);
+			AudioPlayer player = car.RoomView.GetSound(ResourceDecoder.ReadResourceString(15520), true);
 			player.Position = car.Object.Value(ResourceDecoder.ReadResourceString(15350));
 			player.Looping = true;
 			float val = player.Volume;

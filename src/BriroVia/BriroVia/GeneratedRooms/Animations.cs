@@ -36,12 +36,12 @@ namespace BriroVia
             }
             find.SetTouchEnabled(true);
 
-            var chopsticks = straw.RoomView.GetAllInRoom().Withnondef(straw.Object.Name).OrderBy(v => v.Center.Y).ToList();
+            var chopsticks = straw.RoomView.Level.FindObjectsByName(straw.Object.Name).OrderBy(v => v.Center.Y).ToList();
             while (chopsticks.Count > 20)
             {
                 var state = new ChopstickState();
                 DHObject first = chopsticks[0];
-                state.View = straw.RoomView.FindObjectView(first);
+                state.View = straw.RoomView.FindViewForObject(first);
                 if (state.View == null)
                     first.Destroy();
                 else
@@ -93,7 +93,7 @@ namespace BriroVia
                 sushi.UpdateImage();
                 sushi.SetLogicalPosition(new CCPoint((sclone / 2 * 24 + ((sclone % 2 > 0) ? 0 : 9)), ((sclone % 2 > 0) ? (-6f) : (-14f))));
                 sushi.Object.Center = sushi.GetLogicalPosition();
-                sushi.layoutController.SetZIndex((sclone % 2 > 0) ? 40 : 20);
+                sushi.layoutController.SetLayerIndex((sclone % 2 > 0) ? 40 : 20);
             }
         }
         public static void Restock_sushi(ObjectView view)
@@ -206,7 +206,7 @@ namespace BriroVia
             d = DateTime.UtcNow;
             arrtime = new TimeStamp(d.AddSeconds(11));
             view.Object.ObjectValue("Array", arrtime);
-            List<DHObject> burgers = view.RoomView.GetAllInRoom().Withnondef("Burgers");
+            List<DHObject> burgers = view.RoomView.Level.FindObjectsByName("Burgers");
             uint num = (uint)burgers.Count;
             if (num <= 1)
                 return;
@@ -221,7 +221,7 @@ namespace BriroVia
             }
 
             foreach (var c in burgers)
-                if (Addburgertochute(view.RoomView.FindObjectView(c)))
+                if (Addburgertochute(view.RoomView.FindViewForObject(c)))
                     break;
         }
 
@@ -243,7 +243,7 @@ namespace BriroVia
             state.View.SetOpacityValue(0f);
             SceneNode.RunAnimation(0.3, state.ApplyFullScale);
             state.Step = 4 - num;
-            state.View.layoutController.SetZIndex(1000 - num * 100);
+            state.View.layoutController.SetLayerIndex(1000 - num * 100);
             SceneNode.RunAnimationCore(0.3 * state.Step, 0d, Easing.EaseType.CurveEaseIn, state.OffsetView, null);
 
             return true;

@@ -72,7 +72,7 @@ namespace BriroVia
 				food.State = ResourceDecoder.ReadResourceString(22026);
 				fork.Object.Room.AddObject(food);
 				ObjectView Object = new ObjectView(food);
-				fork.RoomView.AddObjectView(Object);
+				fork.RoomView.AddView(Object);
 				Object.SetLogicalPosition(fork.RoomView.ConvertPointTo(new CocosSharp.CCPoint(8f, fork.Object.Height - 4f), fork));
 				fork.Hold(Object, ResourceDecoder.ReadResourceString(27940));
 			}
@@ -107,7 +107,7 @@ namespace BriroVia
 			{
 				return false;
 			}
-			fork.RoomView.PlaySound(ResourceDecoder.ReadResourceString(29852), false);
+			fork.RoomView.GetSound(ResourceDecoder.ReadResourceString(29852), false);
 			holder.Hold(fork, ResourceDecoder.ReadResourceString(20082));
 			return true;
 		}
@@ -121,12 +121,12 @@ namespace BriroVia
 			}
 			holder.Hold(tray, ResourceDecoder.ReadResourceString(20020));
 			tray.Object.Center = tray.GetLogicalPosition();
-			if (holder.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(20020)).Count<ObjectView>() <= 2)
+			if (((Collections2.ObjectList)holder.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(20020))).Count() <= 2)
 			{
 				tray.PlayDropSound();
 				return true;
 			}
-			tray.RoomView.PlaySound(ResourceDecoder.ReadResourceString(20020), false);
+			tray.RoomView.GetSound(ResourceDecoder.ReadResourceString(20020), false);
 			return true;
 		}
 
@@ -168,7 +168,7 @@ namespace BriroVia
 
 			Object.SetLogicalPosition(new CocosSharp.CCPoint(Object.GetLogicalPosition().X, Object.GetLogicalPosition().Y + PlatformHelper.NextRandom() % 5));
 			Object.SetRotationDegrees(PlatformHelper.NextRandom() % 10);
-			subject.RoomView.PlaySound(ResourceDecoder.ReadResourceString(29900), false);
+			subject.RoomView.GetSound(ResourceDecoder.ReadResourceString(29900), false);
 			Object.UpdateImage();
 			return true;
 		}
@@ -233,13 +233,13 @@ namespace BriroVia
 			spatula.Object.Room.AddObject(property);
 			property.StringValue(ResourceDecoder.ReadResourceString(25732), subject.Object.String(ResourceDecoder.ReadResourceString(25732)));
 			ObjectView Object = new ObjectView(property);
-			spatula.RoomView.AddObjectView(Object);
+			spatula.RoomView.AddView(Object);
 			Object.SetLogicalPosition(spatula.RoomView.ConvertPointTo(new CocosSharp.CCPoint(8f, spatula.Object.Height - 4f), spatula));
 			spatula.Hold(Object, ResourceDecoder.ReadResourceString(10790));
 			spatula.UpdateImage();
 			Object.UpdatePosition();
 			spatula.Object.BoolValue(ResourceDecoder.ReadResourceString(29940), true);
-			subject.RoomView.PlaySound(subject.Object.String(ResourceDecoder.ReadResourceString(29958)), false);
+			subject.RoomView.GetSound(subject.Object.String(ResourceDecoder.ReadResourceString(29958)), false);
 			return true;
 		}
     }

@@ -1,7 +1,6 @@
 using CocosSharp;
 using System;
 using System.Linq;
-using BriroViaHospital.Droid;
 using ExtensionMethods;
 using AnimationPlayback;
 using App.Options;
@@ -79,10 +78,10 @@ namespace BriroVia
         {
             int NightLimit = 20;
             ObjectView blinds, autoBlinds;
-            blinds = view.RoomView.FindViewNamed("MPC_prop_blinds");
+            blinds = view.RoomView.FindViewByName("MPC_prop_blinds");
             if (blinds == null) return;
             float darkness;
-            autoBlinds = view.RoomView.FindViewNamed("MPC_prop_blinds_autoclose");
+            autoBlinds = view.RoomView.FindViewByName("MPC_prop_blinds_autoclose");
             if (autoBlinds == null) return;
             darkness = (blinds.GetLogicalPosition().Y - NightLimit) / (blinds.GetParentNode().GetContentRect().Size.Height - NightLimit);
             darkness = (darkness + (autoBlinds.GetLogicalPosition().Y - NightLimit) / (autoBlinds.GetParentNode().GetContentRect().Size.Height - NightLimit)) / 2f;
@@ -104,7 +103,7 @@ namespace BriroVia
                 blinds2_name = "MPC_prop_blinds_autoclose";
             }
 
-            ObjectView blinds = view.RoomView.FindViewNamed(blinds2_name);
+            ObjectView blinds = view.RoomView.FindViewByName(blinds2_name);
             if (blinds == null || blinds.Object.IsHeld)
             {
                 Blinds(view);
@@ -130,7 +129,7 @@ namespace BriroVia
                     blinds.ScaleX = -1;
                 }
             }
-            blinds.layoutController.SetZOrder(0);
+            blinds.layoutController.SetLayerIndex(0);
 
             for (int i = 0; i < 11; i++)
             {
@@ -142,7 +141,7 @@ namespace BriroVia
                 {
                     blinder.ScaleX = -1;
                 }
-                blinder.layoutController.SetZOrder(2);
+                blinder.layoutController.SetLayerIndex(2);
             }
             Blinds(view);
         }
@@ -157,7 +156,7 @@ namespace BriroVia
 
             foreach (ObjectView copy in blinds.GetSubviewList())
             {
-                if (copy.layoutController.GetZOrder() == 0)
+                if (copy.layoutController.GetLayerIndex() == 0)
                 {
                     lowestPart = copy;
                 }
@@ -176,7 +175,7 @@ namespace BriroVia
                 if (view4 != lowestPart)
                 {
                     view4.SetLogicalPosition(new CCPoint(blinds.GetContentRect().Size.Width / 2f, lowestPart.GetLogicalPosition().Y / numSlats * r));
-                    view4.layoutController.SetZOrder((int)(100 - r));
+                    view4.layoutController.SetLayerIndex((int)(100 - r));
                     r++;
                 }
                 else
@@ -291,11 +290,11 @@ namespace BriroVia
             {
                 if (chain.GetDisplayRect().Size.Height > 200)
                 {
-                    chain.layoutController.SetZOrder(1);
+                    chain.layoutController.SetLayerIndex(1);
                 }
                 else
                 {
-                    chain.layoutController.SetZOrder(400000);
+                    chain.layoutController.SetLayerIndex(400000);
                 }
             }
             timeSince = (Math.Round(AnimationPlayer.ComputeFrameDelta() / 0.02));
@@ -335,13 +334,13 @@ namespace BriroVia
             data.ValueValue("z_speed", speed);
             data.ValueValue("MPC_deck_angle", acceleration);
 
-            objectView.layoutController.SetAnchorPoint(new CCPoint(0.5f, 0));
+            objectView.layoutController.SetPivot(new CCPoint(0.5f, 0));
             objectView.SetRotationDegrees((float)(angle * 180 / Math.PI));
             objectView.SetLogicalPosition(new CCPoint(data.Center.X, data.Center.Y - CGRect.GetHeight((data.Rect)) / 2f));
 
             if ((lastAcceleration < 0 && acceleration >= 0) || (lastAcceleration > 0 && acceleration <= 0))
             {
-                objectView.PlaySound().SetLoudness((float)(Math.Abs(speed) * 10));
+                objectView.PlaySound().Volume = ((float)(Math.Abs(speed) * 10));
             }
         }
     }

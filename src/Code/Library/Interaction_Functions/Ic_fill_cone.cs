@@ -80,7 +80,7 @@ namespace BriroVia
 
             if (scoop != null)
             {
-                if (scoop.GetObjectsOn("bfx_icecream_cone").Count > 0)
+                if (((Collections2.ObjectList)scoop.GetObjectsOn("bfx_icecream_cone")).Count > 0)
                 {
                     return false;
                 }

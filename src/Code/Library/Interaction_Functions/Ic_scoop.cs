@@ -53,11 +53,11 @@ namespace BriroVia
             ExtensionMethods.MyExtensions.SetObjectForKey(scoopData, offsets, ResourceDecoder.ReadResourceString(30706));
 
             DHObject scoop = new DHObject(scoopData, Object.Object.Room);
-            Object.Object.Room.G1ihYBPjAy(scoop);
+            Object.Object.Room.AddObject(scoop);
             scoop.StringValue("FlavorName", subject.Object.String("FlavorName"));
 
             ObjectView vi = new ObjectView(scoop);
-            Object.RoomView.aaq6STyfF4(vi);
+            Object.RoomView.AddView(vi);
             vi.SetLogicalPosition(Object.RoomView.ConvertPointTo(new CCPoint(0, Object.Object.Height - 4), Object));
 
             Object.Hold(vi, "icecream_scoop");
@@ -66,7 +66,7 @@ namespace BriroVia
             vi.UpdatePosition();
 
             Object.Object.BoolValue(ResourceDecoder.ReadResourceString(29940), true);
-            Object.RoomView.XaK6kxEp8R(ResourceDecoder.ReadResourceString(30734), false);
+            Object.RoomView.GetSound(ResourceDecoder.ReadResourceString(30734), false);
 
             return true;
         }

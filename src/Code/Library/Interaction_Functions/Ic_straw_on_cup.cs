@@ -9,7 +9,7 @@ namespace BriroVia
         {
             if (ExtensionMethods.MyExtensions.IsEqualToString(straw.Object.Name, "glass_item_straw"))
             {
-                if (cup.Object.GetObjectsOn("glass_item_straw").Count > 0)
+                if (((Collections2.ObjectList)cup.Object.GetObjectsOn("glass_item_straw")).Count > 0)
                     return false;
 
                 Ic_straw_in_cup(cup, straw);

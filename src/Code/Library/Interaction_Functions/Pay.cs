@@ -13,7 +13,7 @@ namespace BriroVia
             controller.fadeTarget = till;
 
             controller.primaryView.Object.Depth = controller.fadeTarget.Object.Depth + 5f;
-            controller.anchorView = controller.fadeTarget.RoomView.cVY65qynr9("target");
+            controller.anchorView = controller.fadeTarget.RoomView.FindViewByName("target");
 
             if (controller.fadeTarget.Object.Bool("player_stop") == false)
             {

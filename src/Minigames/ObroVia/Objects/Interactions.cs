@@ -41,7 +41,7 @@ namespace BriroVia
             {
                 item.Object.Center = new CCPoint(item.Object.Width / 2 + 10, 0);
             }
-            item.RoomView.PlaySound(ResourceDecoder.ReadResourceString(27682), false);
+            item.RoomView.GetSound(ResourceDecoder.ReadResourceString(27682), false);
             item.Object.Center = new CCPoint(item.Object.Center.X, 25 - item.Object.Height / 2 + PlatformHelper.NextRandom() % 6);
             if (item.Object.Center.Y - item.Object.Height / 2 < -15)
             {
@@ -67,7 +67,7 @@ namespace BriroVia
                 var state = new BagCallbackState();
                 state.Dragged = holder;
                 subject.SetTouchEnabled(false);
-                state.TargetView = subject.RoomView.GetView(subject.Object.Held_by);
+                state.TargetView = subject.RoomView.FindViewForObject(subject.Object.Held_by);
                 SceneNode.RunAnimationCore(1.5, 0, Easing.EaseType.Shake, holder.RaiseLabel, state.Execute);
             }
             return true;
@@ -97,7 +97,7 @@ namespace BriroVia
                 flower.UpdateImage();
                 flower.UpdatePosition();
                 bucket.PlaySound();
-                flower.layoutController.SetZOrder(1);
+                flower.layoutController.SetLayerIndex(1);
 
                 return true;
             }
@@ -137,7 +137,7 @@ namespace BriroVia
             var subject = (ObjectView) scales;
 
             subject.Hold(item,"scales");
-            item.RoomView.PlaySound(ResourceDecoder.ReadResourceString(30952), false);
+            item.RoomView.GetSound(ResourceDecoder.ReadResourceString(30952), false);
             item.Object.Center = new CCPoint(item.Object.Center.X, 18 - item.Object.Height / 2);
             item.Object.Position_state = "";
             item.UpdateImage();
@@ -178,7 +178,7 @@ namespace BriroVia
             holder.Hold(xray,"xray_holder");
 
 
-            subject.RoomView.PlaySound(ResourceDecoder.ReadResourceString(30996), false);
+            subject.RoomView.GetSound(ResourceDecoder.ReadResourceString(30996), false);
             subject.Object.BoolValue("cleanable", false);
 
             if (subject.Object.Center.X < subject.Object.Width/2 - 3)
@@ -202,9 +202,9 @@ namespace BriroVia
 
         public static bool Return_phone(ObjectView phone, ObjectView view)
         {
-            view.RoomView.GetRoomContainer(ResourceDecoder.ReadResourceString(23680)).Hold(phone, ResourceDecoder.ReadResourceString(31016));
+            view.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(23680)).Hold(phone, ResourceDecoder.ReadResourceString(31016));
 
-            view.RoomView.PlaySound(ResourceDecoder.ReadResourceString(31044), false);
+            view.RoomView.GetSound(ResourceDecoder.ReadResourceString(31044), false);
             phone.StopSound();
             view.RoomView.StopSound(ResourceDecoder.ReadResourceString(23754));
             return true;
@@ -214,7 +214,7 @@ namespace BriroVia
         {
             holder.Hold(phone, "payphone_holder");
 
-            phone.RoomView.PlaySound(ResourceDecoder.ReadResourceString(31092), false);
+            phone.RoomView.GetSound(ResourceDecoder.ReadResourceString(31092), false);
             phone.StopSound();
             phone.RoomView.StopSound(ResourceDecoder.ReadResourceString(23754));
 
@@ -230,7 +230,7 @@ namespace BriroVia
 
             if (balloon.Object.IsType("partyhat"))
             {
-                holder.Hold(balloon.RoomView.GetRoomContainer(balloon.Object.String("family")), "balloons");
+                holder.Hold(balloon.RoomView.FindViewByName(balloon.Object.String("family")), "balloons");
                 return true;
             }
 
@@ -264,7 +264,7 @@ namespace BriroVia
             {
                 replace.SetLogicalPosition(holder.GetLogicalPosition());
                 replace.Object.Center = replace.GetLogicalPosition();
-                replace.PutDown();
+                replace.PutDownAtMinZ(0);
             }
 
             return true;
@@ -282,7 +282,7 @@ namespace BriroVia
 
             if (CGRect.ContainsPoint(CGRect.Make((person.Object.Width / 2) - 20, 90, 40, 40), bp))
             {
-                stethoscope.RoomView.PlaySound(ResourceDecoder.ReadResourceString(31162), true);
+                stethoscope.RoomView.GetSound(ResourceDecoder.ReadResourceString(31162), true);
                 return true;
             }
 
@@ -291,7 +291,7 @@ namespace BriroVia
             {
                 if (CGRect.ContainsPoint(CGRect.Make((person.Object.Width / 2) - 20, 120, 40, 40), bp))
                 {
-                    stethoscope.RoomView.PlaySound(ResourceDecoder.ReadResourceString(31162), true);
+                    stethoscope.RoomView.GetSound(ResourceDecoder.ReadResourceString(31162), true);
                     return true;
                 }
             }
@@ -301,7 +301,7 @@ namespace BriroVia
 
         public static void Stethoscope_stop(ObjectView stethoscope)
         {
-            stethoscope.RoomView.PlaySound(ResourceDecoder.ReadResourceString(31162), true).Stop();
+            stethoscope.RoomView.GetSound(ResourceDecoder.ReadResourceString(31162), true).Stop();
             return;
         }
 
@@ -326,7 +326,7 @@ namespace BriroVia
             syringe.UpdateImage();
             syringe.Object.Center = new CCPoint(box.GetLogicalPosition().X, box.GetLogicalPosition().Y + 10);
             syringe.Object.Depth = box.Object.Depth - 1;
-            syringe.layoutController.SetZOrder((int)syringe.Object.Depth * 200);
+            syringe.layoutController.SetLayerIndex((int)syringe.Object.Depth * 200);
 
             if (syringe.Object.Width > 50)
             {

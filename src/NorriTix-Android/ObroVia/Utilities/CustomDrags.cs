@@ -23,11 +23,11 @@ namespace BriroVia
         public static bool Po_drawer(TouchTracker touch)
         {
             ObjectView poDrawer =  (ObjectView)touch.Target; 
-            if (poDrawer.layoutController.GetDepth() != 0)
+            if (poDrawer.layoutController.GetLayerIndex() != 0)
             {
                 foreach (ObjectView v in poDrawer.GetParentNode().GetSubviewList())
                 {
-                    if (v.layoutController.GetDepth() != 0)
+                    if (v.layoutController.GetLayerIndex() != 0)
                         continue;
                      poDrawer = v;
                 } 
@@ -93,7 +93,7 @@ namespace BriroVia
         {
             ObjectView poDrawer = (ObjectView)touch.Target;
               ParticleEmitter water = null;
-              foreach (SceneNode pe in poDrawer.RoomView.GetChildByName("water.particles").GetSubviewList())
+              foreach (SceneNode pe in poDrawer.RoomView.FindViewByName("water.particles").GetSubviewList())
               {
                  if (pe is ParticleEmitter)
                      water = (ParticleEmitter)pe;
@@ -127,7 +127,7 @@ namespace BriroVia
             }
             b2Body seesawBody = balance.B2Body;
             b2World continueWorld = seesawBody.World;
-            mover.point = touch.ConvertLocation(thisSeesaw.RoomView);
+            mover.targetPoint = touch.ConvertLocation(thisSeesaw.RoomView);
             if (touch.Phase() == TouchPhase.TouchPhase.Began)
             {
                 thisSeesaw.Object.StartMoving();
@@ -138,7 +138,7 @@ namespace BriroVia
                 b2MouseJointDef md = new b2MouseJointDef();
                 md.BodyA = ground;
                 md.BodyB = seesawBody;
-                md.target.Set(mover.point.X / 90f, (thisSeesaw.RoomView.GetContentRect().Size.Height - mover.point.Y) / 90f);
+                md.target.Set(mover.targetPoint.X / 90f, (thisSeesaw.RoomView.GetContentRect().Size.Height - mover.targetPoint.Y) / 90f);
                 md.maxForce = 350f;
                 md.frequencyHz = 60f;
                 b2MouseJoint touchJoint = (b2MouseJoint)continueWorld.CreateJoint(md);
@@ -148,19 +148,19 @@ namespace BriroVia
             else if (touch.Phase() == TouchPhase.TouchPhase.Moved)
             {
                 b2MouseJoint touchJoint = (b2MouseJoint)thisSeesaw.Object.TempObject("touchJoint");
-                b2Vec2 touchLocation = new b2Vec2(mover.point.X / 90f, (thisSeesaw.RoomView.GetContentRect().Size.Height - mover.point.Y) / 90f);
+                b2Vec2 touchLocation = new b2Vec2(mover.targetPoint.X / 90f, (thisSeesaw.RoomView.GetContentRect().Size.Height - mover.targetPoint.Y) / 90f);
                 touchJoint.SetTarget(touchLocation);
                 CCPoint update = thisSeesaw.GetParentNode().ConvertPointBetween(thisSeesaw.GetLogicalPosition(), thisSeesaw.RoomView);
-                float distanceX = update.X - mover.point.X;
-                float distanceY = update.Y - mover.point.Y;
+                float distanceX = update.X - mover.targetPoint.X;
+                float distanceY = update.Y - mover.targetPoint.Y;
                 if (distanceX * distanceX + distanceY * distanceY > 20000f)
                 {
                     continueWorld.DestroyJoint(touchJoint);
                     thisSeesaw.Object.Held_by.Drop(thisSeesaw.Object);
                     thisSeesaw.Object.StartMoving();
                     thisSeesaw.SetLogicalPosition(thisSeesaw.RoomView.ConvertPointTo(thisSeesaw.GetLogicalPosition(), thisSeesaw.GetParentNode()));
-                    thisSeesaw.RoomView.BeginTouchOfChild(thisSeesaw);
-                    thisSeesaw.layoutController.SetDepth(200000);
+                    thisSeesaw.RoomView.AddView(thisSeesaw);
+                    thisSeesaw.layoutController.SetLayerIndex(200000);
                     SceneNode.RunAnimation(0.3, mover.MovePoint);
                     thisSeesaw.Object.Drop_position_state = "";
                     thisSeesaw.Object.ObjectValue("touchJoint", null);
@@ -208,8 +208,8 @@ namespace BriroVia
                 {
                     tray.Object.Held_by.Drop(tray.Object);
                     tray.SetLogicalPosition(tray.RoomView.ConvertPointTo(tray.GetLogicalPosition(), tray.GetParentNode()));
-                    tray.RoomView.BeginTouchOfChild(tray);
-                    tray.layoutController.SetDepth(200000);
+                    tray.RoomView.AddView(tray);
+                    tray.layoutController.SetLayerIndex(200000);
                     SceneNode.RunAnimation(0.3, pulser.MoveAndPulse);
                     return false;
                 }

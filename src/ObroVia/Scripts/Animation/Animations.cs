@@ -13,7 +13,7 @@ namespace BriroVia
 	{
 		public static void Rope(ObjectView rope_start)
 		{
-			ObjectView bstart = rope_start.RoomView.FindView(rope_start.Object.String(Keys.ropeb));
+			ObjectView bstart = rope_start.RoomView.FindViewByName(rope_start.Object.String(Keys.ropeb));
 			if (bstart == null)
 				return;
 			if (bstart.B2Body == null && !Rope_init(rope_start, bstart))
@@ -26,7 +26,7 @@ namespace BriroVia
 			{
 				var point = rope_start.RoomView.ConvertPointTo(rope_start.Object.Center, rope_start.GetParentNode());
 				var targetx = point.X / 90f;
-				var targety = (bstart.Object.Room.GetHeight() - point.Y) / 90f;
+				var targety = (bstart.Object.Room.GetViewHeight() - point.Y) / 90f;
 				rope_start.B2Body.SetTransform(new b2Vec2(targetx, targety), rope_start.GetParentNode().GetParentNode().GetRotationDegrees());
 			}
 			bool focus_obs = rope_start.Object.Bool(ResourceDecoder.ReadResourceString(17942));
@@ -44,7 +44,7 @@ namespace BriroVia
 				if (mouseJoint != null)
 				{
 					var targetx = point.X / 90f;
-					var targety = (bstart.Object.Room.GetHeight() - point.Y) / 90f;
+					var targety = (bstart.Object.Room.GetViewHeight() - point.Y) / 90f;
 					mouseJoint.SetTarget(new b2Vec2(targetx, targety));
 					if (mouseJoint.GetMaxForce() < 300f)
 						mouseJoint.SetMaxForce(300f);
@@ -63,7 +63,7 @@ namespace BriroVia
 					{
 						strain++;
 						if (strain > 5f && strain <= 30f)
-							bstart.RoomView.PlaySound(ResourceDecoder.ReadResourceString(18104), true);
+							bstart.RoomView.GetSound(ResourceDecoder.ReadResourceString(18104), true);
 						if (strain > 30f)
 						{
 							bstart.RoomView.StopSound(ResourceDecoder.ReadResourceString(18104));
@@ -101,7 +101,7 @@ namespace BriroVia
 				{
 					sensor = true;
 					var targetx = point.X / 90f;
-					var targety = (bstart.Object.Room.GetHeight() - (bstart.Object.Value(ResourceDecoder.ReadResourceString(18144)) - 100f)) / 90f;
+					var targety = (bstart.Object.Room.GetViewHeight() - (bstart.Object.Value(ResourceDecoder.ReadResourceString(18144)) - 100f)) / 90f;
 					mouseJoint.SetTarget(new b2Vec2(targetx, targety));
 					mouseJoint.SetMaxForce(60f);
 				}
@@ -136,10 +136,10 @@ namespace BriroVia
 					{
 						if (bstart.Object.Held)
 						{
-							top = bstart.Object.Z - 5f;
+							top = bstart.Object.Depth - 5f;
 							if (bstart.Object.Held_by.Bool(ResourceDecoder.ReadResourceString(18192)) || rope_start.Object.Bool(ResourceDecoder.ReadResourceString(18192)))
 							{
-								top = bstart.Object.Z + 5f;
+								top = bstart.Object.Depth + 5f;
 								if (bstart.Object.Held_by.Moving)
 									top = bstart.GetParentNode().layoutController.GetLayerIndex() / 200 + 1;
 							}
@@ -150,7 +150,7 @@ namespace BriroVia
 						}
 						else
 						{
-							top = rope_start.Object.Z;
+							top = rope_start.Object.Depth;
 						}
 
 						var minZ = rope_start.Object.Value(ResourceDecoder.ReadResourceString(16322));
@@ -160,12 +160,12 @@ namespace BriroVia
 						if (maxZ > 0f && top > maxZ)
 							top = maxZ;
 					}
-					current.Object.Z = top;
+					current.Object.Depth = top;
 					if (current == bstart && bstart.Object.Moving)
-						current.Object.Z = 1050f;
+						current.Object.Depth = 1050f;
 				}
 
-				current.layoutController.SetLayerIndex((int)(200f * current.Object.Z + layer));
+				current.layoutController.SetLayerIndex((int)(200f * current.Object.Depth + layer));
 				layer++;
 				if (current == rope_start)
 				{

@@ -71,7 +71,7 @@ namespace BriroVia
                         view.Object.NumberValue(ResourceDecoder.ReadResourceString(13958), 200d);
                         for (int i = 0; i < 5; i++)
                             CreateSmokePuff(view);
-                        view.RoomView.EnableRoomButtons(ResourceDecoder.ReadResourceString(14110), false);
+                        view.RoomView.GetSound(ResourceDecoder.ReadResourceString(14110), false);
                     }
                 }
                 else if (stage == 0)
@@ -103,7 +103,7 @@ namespace BriroVia
                         view.Object.NumberValue(ResourceDecoder.ReadResourceString(13958), 200d);
                         for (int i = 0; i < 5; i++)
                             CreateSmokePuff(view);
-                        view.RoomView.EnableRoomButtons(ResourceDecoder.ReadResourceString(14110), false);
+                        view.RoomView.GetSound(ResourceDecoder.ReadResourceString(14110), false);
                     }
                 }
                 else if (stage == 0)
@@ -134,7 +134,7 @@ namespace BriroVia
                         view.Object.NumberValue(ResourceDecoder.ReadResourceString(13958), 1000d);
                         for (int i = 0; i < 10; i++)
                             CreateSmokePuff(view);
-                        view.RoomView.EnableRoomButtons(ResourceDecoder.ReadResourceString(14110), false);
+                        view.RoomView.GetSound(ResourceDecoder.ReadResourceString(14110), false);
                     }
                 }
                 else if (stage == 0)
@@ -166,7 +166,7 @@ namespace BriroVia
                         view.Object.NumberValue(ResourceDecoder.ReadResourceString(13958), 200d);
                         for (int i = 0; i < 3; i++)
                             CreateSmokePuff(view);
-                        view.RoomView.EnableRoomButtons(ResourceDecoder.ReadResourceString(14110), false);
+                        view.RoomView.GetSound(ResourceDecoder.ReadResourceString(14110), false);
                     }
                 }
                 else if (stage == 0)
@@ -210,7 +210,7 @@ namespace BriroVia
                         view.Object.NumberValue(ResourceDecoder.ReadResourceString(13958), 200d);
                         for (int i = 0; i < 3; i++)
                             CreateSmokePuff(view);
-                        view.RoomView.EnableRoomButtons(ResourceDecoder.ReadResourceString(14110), false);
+                        view.RoomView.GetSound(ResourceDecoder.ReadResourceString(14110), false);
                     }
                 }
                 else if (stage == 0)

@@ -183,7 +183,7 @@ partial class Interactions
         beaker.SetRotationDegrees(-(90f - (float)level));
         if (level - num < 1)
 			return true;
-        beaker.RoomView.RunEffect("Effect_Pour_stop", true);
+        beaker.RoomView.GetSound("Effect_Pour_stop", true);
         var beakerValue = (PlistDictionary)beaker.Object.ObjectValue("liquid_colors");
         foreach (string color in new List<string>(beakerValue.Keys))
         {
@@ -205,7 +205,7 @@ partial class Interactions
 
     public static bool Erase(ObjectView boardView, ObjectView eraser)
     {
-	    ObjectView value = boardView.RoomView.FindObjectViewByName("board");
+	    ObjectView value = boardView.RoomView.FindViewByName("board");
 		if (value != null)
 			value.Object.NumberValue("Erasing_state", 10.0);
 		var canvas = (RenderNode)boardView.Object.ObjectValue(ResourceDecoder.ReadResourceString(14278));
@@ -218,7 +218,7 @@ partial class Interactions
 			lastPoint = point;
 		canvas.DrawShadowSegment(lastPoint.Value.X, lastPoint.Value.Y, point.X, point.Y);
 		eraser.Object.TempObject("retreat_loc", point);
-		boardView.GetSubviewList()[0].layoutController.SetTexture(canvas.RenderToTexture());
+		boardView.GetSubviewList()[0].layoutController.SetContent(canvas.RenderToTexture());
 		if (eraser.Object.Name.IsEqualToString("eraser"))
 			return true;
 		eraser.Object.Position_state = "retreating";

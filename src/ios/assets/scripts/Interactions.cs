@@ -24,7 +24,7 @@ namespace BriroVia
             {
                 return false;
             }
-            ObjectView subject2 = subject.RoomView.FindObjectViewByName("Table");
+            ObjectView subject2 = subject.RoomView.FindViewByName("Table");
             ObjectList objectsOn = subject2.Object.GetObjectsOn("stand") as ObjectList;
             if (objectsOn != null && objectsOn.Count > 0)
             {
@@ -64,7 +64,7 @@ namespace BriroVia
                     enumerator.Current.SetOpacityValue(0);
                 }
             }
-            person.layoutController.SetZOrder(10);
+            person.layoutController.SetLayerIndex(10);
             return true;
         }
 
@@ -145,7 +145,7 @@ namespace BriroVia
                         });
                         ((ObjectView)current).UpdatePosition();
                         ((ObjectView)current).UpdateImage();
-                        current.layoutController.SetZOrder((int)(((ObjectView)current).Object.Depth * 200 + ((ObjectView)current).Object.Value("Position")));
+                        current.layoutController.SetLayerIndex((int)(((ObjectView)current).Object.Depth * 200 + ((ObjectView)current).Object.Value("Position")));
                         flag = true;
                     }
                 }
@@ -256,7 +256,7 @@ namespace BriroVia
                 return false;
             }
             DateTime utcNow = DateTime.UtcNow;
-            DateTime? dateTime = subject.Object.ObjectValue("BubbleDieTime") as DateTime?;
+            DateTime? dateTime = (subject.Object.ObjectValue("BubbleDieTime") as BuOT5l1Ah9xivSycQu.TimeStamp)?.ToDateTime();
             if (dateTime != null)
             {
                 TimeSpan timeSpan = utcNow.Subtract(dateTime.Value);
@@ -294,7 +294,7 @@ namespace BriroVia
                 dHObject.Vector_x = -dHObject.Vector_x;
             }
             ObjectView o = new ObjectView(dHObject);
-            subject.RoomView.AddObjectView(o);
+            subject.RoomView.AddView(o);
             return true;
         }
 

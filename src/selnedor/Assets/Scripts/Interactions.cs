@@ -210,7 +210,7 @@ namespace BriroVia
 			}
 			else
 				Object.Object.StringValue("doll", "dead_doll");
-			Object.layoutController.SetZOrder(200000);
+			Object.layoutController.SetLayerIndex(200000);
 			return true;
 		}
 		public static bool Place_doll(ObjectView doll, ObjectView house)
@@ -218,7 +218,7 @@ namespace BriroVia
 			CCPoint p = doll.GetParentNode().ConvertPointBetween(new CCPoint(doll.GetLogicalPosition().X,doll.GetLogicalPosition().Y + doll.GetDisplayRect().Size.Height / 2),house);
 			if (!CGRect.ContainsPoint(house.GetContentRect(),p))
 				return false;
-			doll.layoutController.SetZOrder((int)(200 * doll.Object.Z));
+			doll.layoutController.SetLayerIndex((int)(200 * doll.Object.Depth));
 			doll.Object.Position_state = "sleeping_doll";
 			doll.ApplyUniformScale(1);
 			return true;

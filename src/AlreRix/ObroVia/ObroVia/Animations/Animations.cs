@@ -106,7 +106,7 @@ namespace BriroVia
                         dropped.SetLogicalPosition(dropped.Object.Center);
                         dropped.Object.Center = new CCPoint(340 + PlatformHelper.NextRandom() % 20, 632 + PlatformHelper.NextRandom() % 10);
                         dropped.Object.Depth = dropped.Object.Center.Y + 5f;
-                        dropped.layoutController.SetZOrder((int)dropped.Object.Depth * 200);
+                        dropped.layoutController.SetLayerIndex((int)dropped.Object.Depth * 200);
                         dropped.UpdatePosition();
                     }
                 }
@@ -449,7 +449,7 @@ namespace BriroVia
 
             internal void HideRoomHint(bool finished)
             {
-                view.RoomView.SetFlag(ResourceDecoder.ReadResourceString(42366), false);
+                view.RoomView.GetSound(ResourceDecoder.ReadResourceString(42366), false);
             }
         }
 

@@ -119,7 +119,7 @@ namespace BriroVia
             {
                 return;
             }
-            if (view.Object.Room.GetObjectsInClass("printfoot").Count > 5)
+            if (view.Object.Room.FindObjectsByType("printfoot").Count > 5)
             {
                 return;
             }
@@ -142,18 +142,18 @@ namespace BriroVia
             image.SetValueForKey(PlatformHelper.NextRandom() % 10 > 4, "is_mirror");
             image.SetObjectForKey((object)DateTime.UtcNow, "create_time");
             var new_object = new DHObject(image, view.Object.Room);
-            view.Object.Room.AddObjects(new_object);
+            view.Object.Room.AddObject(new_object);
             float x = (int)new_object.Center.X;
             int y = (int)new_object.Center.Y;
             float rot = new_object.Value("rotation");
-            while (x < view.Object.Room.Width() - 150)
+            while (x < view.Object.Room.GetScaleFactor() - 150)
             {
                 x += new_object.Width * 1.2f;
                 var copy = new_object.Copy();
-                view.Object.Room.AddObjects(copy);
+                view.Object.Room.AddObject(copy);
                 y += PlatformHelper.NextRandom() % 20 - 10;
                 copy.Center = new CCPoint(x, y);
-                if (x > view.Object.Room.Width() / 2)
+                if (x > view.Object.Room.GetScaleFactor() / 2)
                 {
                     rot -= 0.08f;
                 }
@@ -163,7 +163,7 @@ namespace BriroVia
                 }
                 copy.ValueValue("rotation", rot);
             }
-            view.RoomView.Spill_cleared();
+            view.RoomView.SyncViewsWithLevel();
         }
 
         public static void Spraycleaner(ObjectView spray)
@@ -217,7 +217,7 @@ namespace BriroVia
                 spray.PlaySound();
                 var smoke = CreateSmokePuff(spray);
                 smoke.Vector_x = -5;
-                spray.RoomView.Add_object_temporarily(smoke).SetOpacityValue(0.85f);
+                spray.RoomView.FindViewForObject(smoke).SetOpacityValue(0.85f);
                 smoke.StringValue("class", "puff");
             }
             if (last_frame != previous_frame)
@@ -241,7 +241,7 @@ namespace BriroVia
             smoke.ApplyUniformScale(smoke.GetScaleXValue() + 0.04f);
             smoke.SetOpacityValue(smoke.GetOpacityValue() - 0.03f);
             sprite.Center = new CCPoint(sprite.Center.X + sprite.Vector_x, sprite.Center.Y + sprite.Vector_y);
-            smoke.layoutController.SetZorder((int)sprite.Depth * 200);
+            smoke.layoutController.SetLayerIndex((int)sprite.Depth * 200);
             smoke.SetLogicalPosition(sprite.Center);
         }
 
@@ -265,7 +265,7 @@ namespace BriroVia
         {
             var is_running = fan.Object.Bool("is_running");
             fan.Object.BoolValue("is_running", !is_running);
-            fan.RoomView.Post_color_event("color_running", false);
+            fan.RoomView.GetSound("color_running", false);
         }
 
         public static void Ceiling_fan(ObjectView fan)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using CocosSharp;
-using GameBase;
 using Box2D.Dynamics;
 using Box2D.Common;
 using Box2D.Dynamics.Joints;
@@ -15,7 +14,7 @@ namespace BriroVia
 			// Create a chain of objects ropeview(with weight) and create a revolute joint between then.
 			Game.Levels.PlayLayer currentRoomView = rope_start.RoomView;
 			string name = rope_end.Object.Name + "_link";
-			List<DHObject> members = rope_start.Object.Room.GetObjectsNamed(name);
+			List<DHObject> members = rope_start.Object.Room.FindObjectsByName(name);
 			string holder = null;
 			if (rope_start.Object.Held_by != null) holder = rope_start.Object.Held_by.WhereHolding(rope_start.Object);
 
@@ -75,7 +74,7 @@ namespace BriroVia
 				{
 					DHObject d = new DHObject(linkData, rope_start.Object.Room);
 					d.Hidden = true;
-					rope_start.Object.Room.AddMember(d);
+					rope_start.Object.Room.AddObject(d);
 					if (holder != null)
 					{
 						rope_start.Object.Held_by.HoldOn(d, holder);

@@ -57,11 +57,11 @@ namespace BriroVia
 				if (f.GetLogicalPosition().Y < 550f)
 				{
 					string name = f.Object.Name + ResourceDecoder.ReadResourceString(18256);
-					List<DHObject> list = f.Object.Room.GetObjectsNamed(name);
+					List<DHObject> list = f.Object.Room.FindObjectsByName(name);
 					list.Add(f.Object);
 					foreach (DHObject item in list)
 					{
-						ObjectView f2 = f.RoomView.ViewForObject(item);
+						ObjectView f2 = f.RoomView.FindViewForObject(item);
 						Box2D.Dynamics.b2Fixture fixture = f2.B2Body.FixtureList;
 						while (fixture != null)
 						{
@@ -69,14 +69,14 @@ namespace BriroVia
 							fixture = fixture.Next;
 						}
 						item.Depth = 450f;
-						f2.layoutController.SetZOrder((int)(200f * item.Depth));
+						f2.layoutController.SetLayerIndex((int)(200f * item.Depth));
 					}
 				}
 				f.Object.StopMoving();
 				f.UpdateImage();
 				f.StopBackgroundSound();
 				f.StopSound();
-				f.RoomView.PlaySound(ResourceDecoder.ReadResourceString(33904), false);
+				f.RoomView.GetSound(ResourceDecoder.ReadResourceString(33904), false);
 				return false;
 			}
 			return true;
@@ -126,7 +126,7 @@ namespace BriroVia
 			{
 				o.Object.Depth = 2000f;
 			}
-			o.layoutController.SetZOrder((int)o.Object.Depth * 200);
+			o.layoutController.SetLayerIndex((int)o.Object.Depth * 200);
 
 			if (touch.Phase() == TouchPhase.Began)
 			{
@@ -241,7 +241,7 @@ namespace BriroVia
 				o.Object.MoveToSurface(o.Object.Value(ResourceDecoder.ReadResourceString(16322)));
 				float zoneCenterY = o.Object.Center.Y;
 				o.Object.Center = imageCenter;
-				o.layoutController.SetZOrder((int)(200f * (zoneCenterY + o.Object.Height / 2f)));
+				o.layoutController.SetLayerIndex((int)(200f * (zoneCenterY + o.Object.Height / 2f)));
 				return true;
 			}
 			return false;

@@ -26,14 +26,14 @@ namespace GameOverlays
 			TextureSprite b=TextureSprite.FromTextureName(ResourceDecoder.ReadResourceString(9654));
 			PanelThree.SetPage(b,AlignMode.Center);
 			a.AddSubview(PanelThree);
-			PanelThree.AddHandler(new Action(RebuildViews),AnimationOptions.Click);
+			PanelThree.AddHandler(new Action(RebuildViews),AnimationOptions.TouchUpInside);
 			PanelThree.SetOpacityValue(0f);
 
 			PanelFour=new TouchSprite();
 			TextureSprite c=TextureSprite.FromTextureName(ResourceDecoder.ReadResourceString(9684));
 			PanelFour.SetPage(c,AlignMode.Center);
 			a.AddSubview(PanelFour);
-			PanelFour.AddHandler(new Action(ShowNextPage),AnimationOptions.Click);
+			PanelFour.AddHandler(new Action(ShowNextPage),AnimationOptions.TouchUpInside);
 			PanelFour.SetOpacityValue(0f);
 
 			PanelOne=new TouchSprite();
@@ -42,7 +42,7 @@ namespace GameOverlays
 			{
 				PanelOne.SetPage(d,AlignMode.Center);
 				a.AddSubview(PanelOne);
-				PanelOne.AddHandler(new Action(LoadNextNeighbor),AnimationOptions.Click);
+				PanelOne.AddHandler(new Action(LoadNextNeighbor),AnimationOptions.TouchUpInside);
 				PanelOne.SetOpacityValue(0f);
 			}
 
@@ -50,7 +50,7 @@ namespace GameOverlays
 			TextureSprite e=TextureSprite.FromTextureName(ResourceDecoder.ReadResourceString(9742));
 			PanelTwo.SetPage(e,AlignMode.Center);
 			a.AddSubview(PanelTwo);
-			PanelTwo.AddHandler(new Action(LoadPreviousNeighbor),AnimationOptions.Click);
+			PanelTwo.AddHandler(new Action(LoadPreviousNeighbor),AnimationOptions.TouchUpInside);
 			PanelTwo.SetOpacityValue(0f);
 			PanelTwo.SetSiblingIndex(23);
 
@@ -79,7 +79,7 @@ namespace GameOverlays
 			PanelFive.SetPage(f,AlignMode.Center);
 			a.AddSubview(PanelFive);
 			PanelFive.SetLogicalPosition(new CCPoint(160f,40f));
-			PanelFive.AddHandler(new Action(ClearSession),AnimationOptions.Click);
+			PanelFive.AddHandler(new Action(ClearSession),AnimationOptions.TouchUpInside);
 
 			if(ShouldAnimate())
 			{

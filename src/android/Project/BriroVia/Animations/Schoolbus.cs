@@ -127,8 +127,8 @@ namespace BriroVia {
 				if (os.Object.Moving)
 					return;
 
-				os.Object.Z = os.Object.Center.Y + os.Object.Height * (os as CocosSharp.CCNode).ScaleY / 2f;
-				os.layoutController.SetZOrder (200 * (int)os.Object.Z);
+				os.Object.Depth = os.Object.Center.Y + os.Object.Height * (os as CocosSharp.CCNode).ScaleY / 2f;
+				os.layoutController.SetLayerIndex (200 * (int)os.Object.Depth);
 
 				double count = AnimationPlayer.ComputeFrameDelta () / 0.02;
 				float deceleration = 0.95f;
@@ -145,7 +145,7 @@ namespace BriroVia {
 						os.Object.Vector_x = 6;
 					}
 				}
-				if (os.Object.Center.X > os.Object.Room.GetWidth ()) {
+				if (os.Object.Center.X > os.Object.Room.GetScaleFactor ()) {
 					if (DeviceReport.GetInstance ().GetAdjacentTile (os.Object.Room, 1, 0) != null) {
 						if (os.Object.Vector_x > 1 && os.GetLogicalPosition ().X > 1524f) {
 							os.Object.Vector_x = 0;

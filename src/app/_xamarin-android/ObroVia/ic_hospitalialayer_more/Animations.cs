@@ -25,8 +25,8 @@ namespace BriroVia
 
                 Init_pencil_box((ObjectView)pencil.GetParentNode());
 
-                var desktop_items = pencil.RoomView.desktop_items();
-                var pencils = desktop_items.get_items(pencil.Object.Name);
+                var desktop_items = pencil.RoomView.Level;
+                var pencils = desktop_items.FindObjectsByName(pencil.Object.Name);
 
                 var pencils_ordered = ((IEnumerable<DHObject>)pencils).OrderBy<DHObject, object>(SortKeyCache.Default.ReadSecondState).ToList();
 
@@ -35,7 +35,7 @@ namespace BriroVia
                     var top_pencil = pencils_ordered[0];
 
                     var fading = new MarkDestroyedAndFade();
-                    fading.View = pencil.RoomView.FindObjectView(top_pencil);
+                    fading.View = pencil.RoomView.FindViewForObject(top_pencil);
 
                     if (fading.View != null)
                         SceneNode.RunAnimationWithCallback(0.5, fading.FadeAndMark, fading.DestroyOnComplete);
@@ -144,7 +144,7 @@ namespace BriroVia
 
         public static void Init_stage_backdrop(ObjectView view)
         {
-            ObjectView scene_image = view.RoomView.scene_view("stage_image");
+            ObjectView scene_image = view.RoomView.FindViewByName("stage_image");
             if (scene_image == null)
                 return;
 
@@ -154,7 +154,7 @@ namespace BriroVia
             if (view.Object.Value("stage_set") == 1)
                 scene_image.SetLogicalPosition(new CCPoint(scene_image.GetLogicalPosition().X, CGRect.GetMaxY(view.GetContentRect()) - scene_image.Object.Height / 2));
 
-            scene_image = view.RoomView.scene_view("beachbackdrop");
+            scene_image = view.RoomView.FindViewByName("beachbackdrop");
             if (scene_image == null)
                 return;
 
@@ -163,7 +163,7 @@ namespace BriroVia
             if (view.Object.Value("stage_set") == 2)
                 scene_image.SetLogicalPosition(new CCPoint(scene_image.GetLogicalPosition().X, CGRect.GetMaxY(view.GetContentRect()) - scene_image.Object.Height / 2));
 
-            scene_image = view.RoomView.scene_view("beachbackdrop_winter");
+            scene_image = view.RoomView.FindViewByName("beachbackdrop_winter");
             if (scene_image == null)
                 return;
 
@@ -172,7 +172,7 @@ namespace BriroVia
             if (view.Object.Value("stage_set") == 3)
                 scene_image.SetLogicalPosition(new CCPoint(scene_image.GetLogicalPosition().X, CGRect.GetMaxY(view.GetContentRect()) - scene_image.Object.Height / 2));
 
-            scene_image = view.RoomView.scene_view("beachbackdrop_safari");
+            scene_image = view.RoomView.FindViewByName("beachbackdrop_safari");
             if (scene_image == null)
                 return;
 
@@ -186,7 +186,7 @@ namespace BriroVia
         {
             var state = new BackdropState();
             state.Header = lever;
-            state.Container = state.Header.RoomView.scene_view("stage_set");
+            state.Container = state.Header.RoomView.FindViewByName("stage_set");
 
             System.DateTime now = System.DateTime.UtcNow;
 
@@ -202,7 +202,7 @@ namespace BriroVia
 
             state.Header.Object.ObjectValue("last_moved", now);
 
-            state.Header.layoutController.SetAnchorPoint(new CCPoint(0, 1));
+            state.Header.layoutController.SetPivot(new CCPoint(0, 1));
             state.Header.SetLogicalPosition(new CCPoint(state.Header.Object.Center.X - state.Header.Object.Width / 2, state.Header.Object.Center.Y + state.Header.Object.Height / 2));
 
             SceneNode.RunAnimationCore(0.5, 0, EaseType.easeInSine, state.ShowHeader, state.StartHeaderTimer);
@@ -216,17 +216,17 @@ namespace BriroVia
 
             state.Container.Object.ValueValue("stage_set", (double)state.Stage);
 
-            state.LeftSlot = state.Container.RoomView.scene_view("stage_image");
-            state.TopSlot = state.Container.RoomView.scene_view("beachbackdrop");
-            state.RightSlot = state.Container.RoomView.scene_view("beachbackdrop_winter");
-            state.BottomSlot = state.Container.RoomView.scene_view("beachbackdrop_safari");
+            state.LeftSlot = state.Container.RoomView.FindViewByName("stage_image");
+            state.TopSlot = state.Container.RoomView.FindViewByName("beachbackdrop");
+            state.RightSlot = state.Container.RoomView.FindViewByName("beachbackdrop_winter");
+            state.BottomSlot = state.Container.RoomView.FindViewByName("beachbackdrop_safari");
 
             SceneNode.RunAnimation(1.9, state.LayoutSlots);
         }
 
         public static void Lightswitch_init(ObjectView objectView)
         {
-            var lever = objectView.RoomView.scene_view("lever");
+            var lever = objectView.RoomView.FindViewByName("lever");
             if (lever == null)
                 return;
 
@@ -238,11 +238,11 @@ namespace BriroVia
 
         public static void Lightswitch(ObjectView objectView)
         {
-            ObjectView light_switch = objectView.RoomView.scene_view("lightswitch");
+            ObjectView light_switch = objectView.RoomView.FindViewByName("lightswitch");
 
             light_switch.Object.BoolValue("on", !light_switch.Object.Bool("on"));
 
-            ObjectView lever = objectView.RoomView.scene_view("lever");
+            ObjectView lever = objectView.RoomView.FindViewByName("lever");
 
             if (lever != null)
             {
@@ -257,7 +257,7 @@ namespace BriroVia
         {
             List<string> notes = new List<string>() { "c_chord", "d_chord", "e_chord", "f_chord", "g_chord" };
 
-            piano.RoomView.find_view(notes[PlatformHelper.NextRandom() % notes.Count], false).PlaySoundWithVolume(0.35f);
+            piano.RoomView.GetSound(notes[PlatformHelper.NextRandom() % notes.Count], false).Volume = 0.35f;
         }
 
         public static void Auditorium_togglemusic(ObjectView v)
@@ -274,31 +274,31 @@ namespace BriroVia
                 music.StringValue("music", "Request");
             }
 
-            Roomsound(v.RoomView.FindObjectView(music));
+            Roomsound(v.RoomView.FindViewForObject(music));
         }
 
         public static void School_bell_init(ObjectView bell)
         {
-            var temp = bell.RoomView.scene_view("schoolbell_tongue");
+            var temp = bell.RoomView.FindViewByName("schoolbell_tongue");
             bell.AddSubview(temp);
-            temp.layoutController.SetAnchorPoint(new CCPoint(0, 0));
+            temp.layoutController.SetPivot(new CCPoint(0, 0));
             temp.SetLogicalPosition(new CCPoint(42, 8));
-            bell.layoutController.SetAnchorPoint(new CCPoint(0.5f, 0.05f));
+            bell.layoutController.SetPivot(new CCPoint(0.5f, 0.05f));
         }
 
         public static void School_bell(ObjectView bell)
         {
             var the_bell = new BellState();
-            the_bell.Bell = bell;
+            the_bell.SecondView = bell;
 
-            if (the_bell.Bell.SoundPlaying)
+            if (the_bell.SecondView.SoundPlaying)
                 return;
 
-            the_bell.Bell.PlaySound();
+            the_bell.SecondView.PlaySound();
 
-            Bother_dog(the_bell.Bell);
+            Bother_dog(the_bell.SecondView);
 
-            the_bell.TitleView = the_bell.Bell.RoomView.scene_view("schoolbell_tongue");
+            the_bell.TitleView = the_bell.SecondView.RoomView.FindViewByName("schoolbell_tongue");
 
             SceneNode.RunAnimationCore(0.04, 0, EaseType.linear, the_bell.PlayStartupSequence, the_bell.StartFadeIn);
         }

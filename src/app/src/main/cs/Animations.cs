@@ -11,7 +11,7 @@ namespace BriroVia
 		{
 			ParticleEmitter emitter = view.GetSubviewList()[0] as ParticleEmitter;
 			ObjectView bath;
-			if ((bath = view.RoomView.ObjectViewWithName(ResourceDecoder.ReadResourceString(12706))) != null)
+			if ((bath = view.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(12706))) != null)
 			{
 				if (emitter.ParentObjectView == null)
 				{
@@ -27,7 +27,7 @@ namespace BriroVia
 				{
 					emitter.Stop();
 				}
-				view.layoutController.SetDrawOrder(bath.layoutController.GetDrawOrder() - 1);
+				view.layoutController.SetLayerIndex(bath.layoutController.GetLayerIndex() - 1);
 			}
 		}
 
@@ -48,7 +48,7 @@ namespace BriroVia
 				if (door_xCurrent == doorObject.Value(ResourceDecoder.ReadResourceString(11290)) ||
 				    door_xCurrent == doorObject.Value(ResourceDecoder.ReadResourceString(11314)))
 				{
-					objectView.RoomView.PlaySample(ResourceDecoder.ReadResourceString(16146), false).Volume = soundPlayback.Volume;
+					objectView.RoomView.GetSound(ResourceDecoder.ReadResourceString(16146), false).Volume = soundPlayback.Volume;
 				}
 			}
 
@@ -62,7 +62,7 @@ namespace BriroVia
 		public static void Washing_machine_init(ObjectView view)
 		{
 			ObjectView laundry;
-			if ((laundry = view.RoomView.ObjectViewWithName(ResourceDecoder.ReadResourceString(16168))) != null)
+			if ((laundry = view.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(16168))) != null)
 			{
 				if (laundry.Object.Bool(ResourceDecoder.ReadResourceString(12150)))
 				{
@@ -95,18 +95,18 @@ namespace BriroVia
 		public static void Washing_machine(ObjectView view)
 		{
 			ObjectView laundry;
-			if ((laundry = view.RoomView.ObjectViewWithName(ResourceDecoder.ReadResourceString(16168))) != null)
+			if ((laundry = view.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(16168))) != null)
 			{
 				if (laundry.Object.Bool(ResourceDecoder.ReadResourceString(12150)))
 				{
 					laundry.Object.BoolValue(ResourceDecoder.ReadResourceString(12150), false);
 					laundry.StopAllActions();
-					laundry.RoomView.StopLoopSound();
+					laundry.RoomView.StopMusic();
 				}
 				else
 				{
 					string sound = ResourceDecoder.ReadResourceString(16200);
-					laundry.RoomView.PlayLoopSound(sound);
+					laundry.RoomView.LoadMusic(sound);
 					laundry.Object.BoolValue(ResourceDecoder.ReadResourceString(12150), true);
 					CCRepeatForever action = new CCRepeatForever(new CCRotateBy(0.1f, -90));
 					laundry.RunAction(action);
@@ -119,13 +119,13 @@ namespace BriroVia
 			objectView.Object.BoolValue(ResourceDecoder.ReadResourceString(16242), true);
 			objectView.Object.Vector_x = -5f;
 			objectView.Object.Vector_y = -5f;
-			objectView.RoomView.PlaySample(ResourceDecoder.ReadResourceString(16254), false);
+			objectView.RoomView.GetSound(ResourceDecoder.ReadResourceString(16254), false);
 		}
 
 		public static void Start_insect(ObjectView objectView)
 		{
 			ObjectView insect;
-			if ((insect = objectView.RoomView.ObjectViewWithName(ResourceDecoder.ReadResourceString(16278))) != null
+			if ((insect = objectView.RoomView.FindViewByName(ResourceDecoder.ReadResourceString(16278))) != null
 				&& !insect.Object.Bool(ResourceDecoder.ReadResourceString(16288)))
 			{
 				insect.Object.BoolValue(ResourceDecoder.ReadResourceString(16288), true);

@@ -24,7 +24,7 @@ using Resources;
 
 namespace Game.Levels
 {
-	internal class PlayLayer : SceneNode, System.IDisposable
+	internal partial class PlayLayer : SceneNode, System.IDisposable
 	{
 		protected TextureSprite ArtAssets;
 		protected Room2 CurrentLevel;
@@ -260,7 +260,7 @@ namespace Game.Levels
 			return md;
 		}
 
-		private AudioPlayer LoadSound(string music, bool ifNotPlaying)
+		public AudioPlayer LoadSound(string music, bool ifNotPlaying)
 		{
 			AudioPlayer md = null;
 			if (music == null)

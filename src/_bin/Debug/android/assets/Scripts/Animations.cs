@@ -37,7 +37,7 @@ namespace BriroVia
                 }
             }
 
-            car.RoomView.SoundWithName(ResourceDecoder.ReadResourceString(12706), true).Volume = 0f;
+            car.RoomView.GetSound(ResourceDecoder.ReadResourceString(12706), true).Volume = 0f;
 
             foreach (ObjectView part in car.GetSubviewList())
             {
@@ -67,7 +67,7 @@ namespace BriroVia
                         }
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(14804), part);
                         part.ApplyUniformScale(0.9f);
-                        part.layoutController.SetZOrder(190);
+                        part.layoutController.SetLayerIndex(190);
                         continue;
                     }
 
@@ -82,7 +82,7 @@ namespace BriroVia
                         }
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(14898), part);
                         part.ApplyUniformScale(0.9f);
-                        part.layoutController.SetZOrder(190);
+                        part.layoutController.SetLayerIndex(190);
                         continue;
                     }
 
@@ -97,7 +97,7 @@ namespace BriroVia
                         }
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(14936), part);
                         part.ApplyUniformScale(0.8f);
-                        part.layoutController.SetZOrder(170);
+                        part.layoutController.SetLayerIndex(170);
                         continue;
                     }
 
@@ -112,7 +112,7 @@ namespace BriroVia
                         }
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(14974), part);
                         part.ApplyUniformScale(0.8f);
-                        part.layoutController.SetZOrder(170);
+                        part.layoutController.SetLayerIndex(170);
                         continue;
                     }
 
@@ -127,7 +127,7 @@ namespace BriroVia
                         }
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(15018), part);
                         part.ApplyUniformScale(0.85f);
-                        part.layoutController.SetZOrder(180);
+                        part.layoutController.SetLayerIndex(180);
                         continue;
                     }
 
@@ -142,7 +142,7 @@ namespace BriroVia
                         }
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(15066), part);
                         part.ApplyUniformScale(0.85f);
-                        part.layoutController.SetZOrder(180);
+                        part.layoutController.SetLayerIndex(180);
                         continue;
                     }
 
@@ -157,7 +157,7 @@ namespace BriroVia
                         }
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(15104), part);
                         part.ApplyUniformScale(0.85f);
-                        part.layoutController.SetZOrder(181);
+                        part.layoutController.SetLayerIndex(181);
                         continue;
                     }
 
@@ -166,7 +166,7 @@ namespace BriroVia
                         part.Object.Center = new CCPoint(90, 228);
                         part.SetLogicalPosition(part.Object.Center);
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(15148), part);
-                        part.layoutController.SetZOrder(800000);
+                        part.layoutController.SetLayerIndex(800000);
                         continue;
                     }
 
@@ -175,7 +175,7 @@ namespace BriroVia
                         part.Object.Center = new CCPoint(481, 227);
                         part.SetLogicalPosition(part.Object.Center);
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(15190), part);
-                        part.layoutController.SetZOrder(800000);
+                        part.layoutController.SetLayerIndex(800000);
                         continue;
                     }
 
@@ -183,7 +183,7 @@ namespace BriroVia
                     {
                         part.Object.Center = new CCPoint(65, 127);
                         part.SetLogicalPosition(part.Object.Center);
-                        part.layoutController.SetZOrder(800000);
+                        part.layoutController.SetLayerIndex(800000);
                         continue;
                     }
 
@@ -198,7 +198,7 @@ namespace BriroVia
                     {
                         part.Object.Center = new CCPoint(34, 110);
                         part.SetLogicalPosition(part.Object.Center);
-                        part.layoutController.SetZOrder(800000);
+                        part.layoutController.SetLayerIndex(800000);
                         car.Object.TempObject(ResourceDecoder.ReadResourceString(15274), part);
                         continue;
                     }
@@ -217,26 +217,26 @@ namespace BriroVia
             ObjectView met1 = car.Object.TempObject(ResourceDecoder.ReadResourceString(15018)) as ObjectView;
             ObjectView met2 = car.Object.TempObject(ResourceDecoder.ReadResourceString(15066)) as ObjectView;
 
-            int order = body.layoutController.GetZOrder();
+            int order = body.layoutController.GetLayerIndex();
             var ccpoint = body.GetLogicalPosition();
             var scale = body.GetScaleXValue();
             body.SetLogicalPosition(exhaust2.GetLogicalPosition());
             body.ApplyUniformScale(exhaust2.GetScaleXValue());
-            body.layoutController.SetZOrder(exhaust2.layoutController.GetZOrder());
+            body.layoutController.SetLayerIndex(exhaust2.layoutController.GetLayerIndex());
 
             exhaust2.SetLogicalPosition(ccpoint);
-            exhaust2.layoutController.SetZOrder(order);
+            exhaust2.layoutController.SetLayerIndex(order);
             exhaust2.ApplyUniformScale(scale);
 
-            order = exhaust1.layoutController.GetZOrder();
+            order = exhaust1.layoutController.GetLayerIndex();
             ccpoint = exhaust1.GetLogicalPosition();
             scale = exhaust1.GetScaleXValue();
             exhaust1.SetLogicalPosition(exhaust3.GetLogicalPosition());
-            exhaust1.layoutController.SetZOrder(exhaust3.layoutController.GetZOrder());
+            exhaust1.layoutController.SetLayerIndex(exhaust3.layoutController.GetLayerIndex());
             exhaust1.ApplyUniformScale(exhaust3.GetScaleXValue());
 
             exhaust3.SetLogicalPosition(ccpoint);
-            exhaust3.layoutController.SetZOrder(order);
+            exhaust3.layoutController.SetLayerIndex(order);
             exhaust3.ApplyUniformScale(scale);
 
             met1.SetLogicalPosition(new CCPoint(met1.GetLogicalPosition().X - 20f, met1.GetLogicalPosition().Y));
@@ -273,14 +273,14 @@ namespace BriroVia
 
             CCPoint distance = tank.GetParentNode().ConvertPointBetween(tank.GetLogicalPosition(), tank.RoomView);
 
-            Box2D.Common.b2Vec2 target = new Box2D.Common.b2Vec2(distance.X / 90f, (tank.Object.Room.GetHeight() - distance.Y) / 90f);
+            Box2D.Common.b2Vec2 target = new Box2D.Common.b2Vec2(distance.X / 90f, (tank.Object.Room.GetViewHeight() - distance.Y) / 90f);
 
             joint.SetTarget(target);
         }
 
         public static void MPC_carXX(ObjectView car)
         {
-            AudioPlayer sound = car.RoomView.SoundWithName(ResourceDecoder.ReadResourceString(12706), true);
+            AudioPlayer sound = car.RoomView.GetSound(ResourceDecoder.ReadResourceString(12706), true);
 
             sound.Position = car.Object.Value(ResourceDecoder.ReadResourceString(15350));
             sound.Looping = true;

@@ -59,7 +59,7 @@ namespace BriroVia
             else
                 thing.Object.Center = new CCPoint (thing.Object.Center.X, trayView.Object.Height - 24 - thing.Object.Height / 2 + PlatformHelper.NextRandom () % 20);
 
-            thing.layoutController.SetZOrder ((int)thing.Object.Center.Y + 50);
+            thing.layoutController.SetLayerIndex((int)thing.Object.Center.Y + 50);
 
             if (thing.Object.IsType (ResourceDecoder.ReadResourceString (27922))) {
                 thing.SetRotationDegrees (-90f);
@@ -184,7 +184,7 @@ namespace BriroVia
 
         public static	Boolean  Drag_perspective_stop (ObjectView Object) {
             Object.Object.StringValue (ResourceDecoder.ReadResourceString (10754), ResourceDecoder.ReadResourceString (30158));
-            Object.layoutController.SetZOrder (200000);
+            Object.layoutController.SetLayerIndex(200000);
             return (true);
         }
 
@@ -286,7 +286,7 @@ namespace BriroVia
                 c = 0;
                 if (book.Object.IsType(ResourceDecoder.ReadResourceString (29496))) {
                     pencil.StopSound();
-                    pencil.RoomView.Notify(ResourceDecoder.ReadResourceString (30294), false);
+                    pencil.RoomView.GetSound(ResourceDecoder.ReadResourceString (30294), false);
                 }
             }
             book.Object.ValueValue(ResourceDecoder.ReadResourceString (21610), (double)c);
@@ -309,7 +309,7 @@ namespace BriroVia
                         person.Object.Position_state = ResourceDecoder.ReadResourceString (13360);
                         person.UpdateImage ();
                         person.ApplyUniformScale (0.8f);
-                        person.layoutController.SetZOrder (19800);
+                        person.layoutController.SetLayerIndex(19800);
                         person.SetRotationDegrees (-35f);
                         person.SetLogicalPosition (new CCPoint (person.GetLogicalPosition ().X, 225 + (person.GetLogicalPosition ().X - slide.GetLogicalPosition ().X) / 1.5f));
                         return (true);
@@ -326,7 +326,7 @@ namespace BriroVia
             if (person.IsTouchEnabled()) {
                 person.Object.Position_state = "";
                 person.UpdateImage ();
-                person.layoutController.SetZOrder (200000);
+                person.layoutController.SetLayerIndex(200000);
                 person.SetRotationDegrees (0f);
             }
             return (true);

@@ -7,7 +7,7 @@ namespace Imaging.FrameGrabbing
     using NativeInterop;
     using Resources;
 
-    internal class FrameGrabber
+    internal partial class FrameGrabber
     {
         private HandleRef handle;
         internal static FrameGrabber Instance;
