@@ -134,7 +134,8 @@ namespace Host
             }
         }
 
-        /// <summary>One frame of 1/60 s: the clock moves on (paused or not), the engine ticks, then Android's queued work runs.</summary>
+        /// <summary>One frame of 1/60 s: the clock moves on (paused or not), the engine ticks, then Android's queued work runs.
+        /// A frame lasts 1/60 s of real time too, as on the device: the game times drags, saves and animators by the wall clock.</summary>
         void Frame()
         {
             HostClock.Advance(FrameTime);
@@ -142,7 +143,13 @@ namespace Host
                 CCApplication.Current.RunFrame(FrameTime);
             AndroidSystem.Pump();
             CrashReports.SendPending();
+            int wait = (int)(FrameTime * 1000 - frameClock.ElapsedMilliseconds);
+            if (wait > 0)
+                System.Threading.Thread.Sleep(wait);
+            frameClock.Restart();
         }
+
+        readonly System.Diagnostics.Stopwatch frameClock = System.Diagnostics.Stopwatch.StartNew();
 
         string Frames(int count)
         {
