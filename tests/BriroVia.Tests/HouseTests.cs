@@ -177,9 +177,10 @@ namespace BriroVia.Tests
 			Do(app, Right);
 			string end = Do(app, Right);
 			Assert.Contains("\"ward.png\" at (-1024, 0) size 2048x768 visible=yes", end);
-			Assert.Contains("\"arrowright.png\" at (954, 260) size 79x80 visible=yes opacity=0", end);
-			Assert.Contains("\"ward.png\" at (-1024, 0) size 2048x768 visible=yes", Do(app, Right));
+			Assert.Contains("\"arrowright.png\" at (954, 260) size 79x80 visible=yes opacity=255", end);
+			Assert.Contains("\"playroom.png\" at (0, 0) size 1024x768 visible=yes", Do(app, Right));
 
+			Do(app, Left);
 			Do(app, Left);
 			Do(app, Left);
 			Do(app, Left);
