@@ -104,9 +104,10 @@ namespace Collections2
 			return this.array.Count > 0 ? this.array[0] : null;
 		}
 
+		// The items as they are now: a caller may destroy them (and so remove them from this list) while it walks them.
 		public IEnumerable<ValueBoxer> GetItems()
 		{
-			return this.array;
+			return this.array.ToArray();
 		}
 
 		public ValueBoxer[] ToArray()

@@ -68,7 +68,7 @@ namespace BriroVia {
 				board.RoomView.LoadSound(ResourceDecoder.ReadResourceString(14264) + i, false).TryPrepare();
 			}
 			
-			var obj = (RenderNode)(board.Object.ObjectValue(ResourceDecoder.ReadResourceString(14278)));
+			var obj = (board.Object.ObjectValue(ResourceDecoder.ReadResourceString(14278))) as RenderNode;
 			
 			if(obj == null){
 				obj = new RenderNode((int)board.Object.Width, (int)board.Object.Height);

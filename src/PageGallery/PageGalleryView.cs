@@ -72,6 +72,7 @@ namespace PageGallery
 					if (child.Object.Bool(ResourceDecoder.ReadResourceString(10802)))
 					{
 						((ObjectView)child.GetParentNode()).Drop(child);
+						child.SetLogicalPosition(child.Object.Center);
 					}
 					if (child.InteractingWith != null)
 					{

@@ -28,7 +28,7 @@ namespace StandIns
         public static string Country = "US";
 
         /// <summary>Version names of installed packages (PackageInfo.VersionName); version codes are in HostEnvironment.InstalledPackages.</summary>
-        public static readonly Dictionary<string, string> VersionNames = new Dictionary<string, string> { { HostEnvironment.AppPackage, "3.2.2" } };
+        public static readonly Dictionary<string, string> VersionNames = new Dictionary<string, string> { { HostEnvironment.AppPackage, "3.2.2.29" } };
 
         sealed class Request
         {

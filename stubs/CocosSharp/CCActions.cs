@@ -90,9 +90,10 @@ namespace CocosSharp
 
         public float Elapsed { get; private set; }
 
+        /// <summary>Its time has run, or it was stopped (an ease stops its inner action's state, which it never steps, with its own).</summary>
         public override bool IsDone
         {
-            get { return Elapsed >= Duration; }
+            get { return Elapsed >= Duration || Stopped; }
         }
 
         /// <summary>The first step does not advance time: it applies Update(0).</summary>

@@ -528,6 +528,7 @@ namespace CocosSharp
             CCAffineTransform.Concat(ref local, ref parentWorldTransform, out world);
             SortAllChildren();
             VisitRenderer(ref world);
+            CCRenderTexture.Draw(this);
             if (Children == null)
                 return;
             foreach (CCNode child in Children.Elements.AsSpan(0, Children.Count).ToArray())

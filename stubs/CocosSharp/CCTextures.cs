@@ -1,4 +1,4 @@
-// Stand-in for CocosSharp 1.6's textures and content: CCTexture2D (PNG decoded to RGBA), CCSpriteFrame(Cache), CCRenderTexture (blank), CCContentManager (content folders).
+// Stand-in for CocosSharp 1.6's textures and content: CCTexture2D (PNG decoded to RGBA), CCSpriteFrame(Cache), CCRenderTexture (blank pixels; what is drawn into it kept as text), CCContentManager (content folders).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -56,6 +56,9 @@ namespace CocosSharp
 
         /// <summary>The image name it was loaded from, or what it is (for the scene dump).</summary>
         internal string Name { get; set; }
+
+        /// <summary>A render texture's: what has been drawn into it (see CCRenderTexture); null for other textures.</summary>
+        internal List<string> Drawn { get; set; }
 
         /// <summary>Loads (once) and decodes the named image; an empty texture when it cannot be found or read.</summary>
         internal static CCTexture2D FromFile(string fileName)
@@ -208,13 +211,21 @@ namespace CocosSharp
         }
     }
 
-    /// <summary>Its texture is blank, of the size asked for: nothing is drawn into it here.</summary>
+    /// <summary>
+    /// Its texture's pixels stay blank, of the size asked for; what is drawn into it between Begin and End is kept as text
+    /// in the texture (Drawn: each image, label and shape once, in the order first drawn), which the scene dump shows.
+    /// </summary>
     public class CCRenderTexture
     {
+        // the render textures begun and not yet ended on this thread, the innermost last
+        [ThreadStatic]
+        static List<CCRenderTexture> begun;
+
         public CCRenderTexture(CCSize contentSize, CCSize textureSizeInPixels, CCSurfaceFormat colorFormat = CCSurfaceFormat.Color,
             CCDepthFormat depthFormat = CCDepthFormat.None, CCRenderTargetUsage usage = CCRenderTargetUsage.DiscardContents)
         {
             Texture = new CCTexture2D((int)textureSizeInPixels.Width, (int)textureSizeInPixels.Height) { Name = "(render texture)" };
+            Texture.Drawn = new List<string>();
             Sprite = new CCSprite(Texture);
             Sprite.ContentSize = contentSize;
         }
@@ -225,14 +236,45 @@ namespace CocosSharp
 
         public void Begin()
         {
+            (begun ?? (begun = new List<CCRenderTexture>())).Add(this);
         }
 
         public void BeginWithClear(byte r, byte g, byte b, byte a, float depth = 1, int stencil = 0)
         {
+            Texture.Drawn.Clear();
+            Begin();
         }
 
         public void End()
         {
+            if (begun != null)
+                begun.Remove(this);
+        }
+
+        /// <summary>A node visited while a render texture is begun is drawn into the innermost one.</summary>
+        internal static void Draw(CCNode node)
+        {
+            if (begun == null || begun.Count == 0)
+                return;
+            List<string> drawn = begun[begun.Count - 1].Texture.Drawn;
+            List<string> shapes = new List<string>();
+            if (node is CCDrawNode)
+                shapes.AddRange(((CCDrawNode)node).Drawn);
+            else if (node is CCLabel)
+                shapes.Add("label \"" + ((CCLabel)node).Text + "\"");
+            else if (node is CCSprite && ((CCSprite)node).Texture != null)
+            {
+                CCTexture2D texture = ((CCSprite)node).Texture;
+                if (texture.Drawn != null)
+                    shapes.AddRange(texture.Drawn);
+                else
+                    shapes.Add("image \"" + StandIns.SceneDump.NameOf(texture) + "\"");
+            }
+            foreach (string shape in shapes)
+            {
+                if (!drawn.Contains(shape))
+                    drawn.Add(shape);
+            }
         }
 
         public void ForceRender()

@@ -48,6 +48,11 @@ namespace StandIns
                 foreach (string shape in ((CCDrawNode)node).Drawn)
                     text.Append(indent).Append("  - ").Append(shape).Append('\n');
             }
+            if (node is CCSprite && ((CCSprite)node).Texture != null && ((CCSprite)node).Texture.Drawn != null)
+            {
+                foreach (string shape in ((CCSprite)node).Texture.Drawn)
+                    text.Append(indent).Append("  - ").Append(shape).Append('\n');
+            }
 
             if (node.Children == null)
                 return;
@@ -62,8 +67,16 @@ namespace StandIns
             if (node is CCLabel)
                 return ((CCLabel)node).Text;
             if (node is CCSprite && ((CCSprite)node).Texture != null)
-                return ((CCSprite)node).Texture.Name;
+                return NameOf(((CCSprite)node).Texture);
             return null;
+        }
+
+        /// <summary>The image a texture was loaded from, or what it is; a texture the game made from pixels of its own (a video frame): its size in pixels.</summary>
+        internal static string NameOf(CCTexture2D texture)
+        {
+            if (texture.Name == null && texture.XNATexture != null)
+                return string.Format(CultureInfo.InvariantCulture, "({0}x{1} pixels)", texture.PixelsWide, texture.PixelsHigh);
+            return texture.Name;
         }
     }
 }

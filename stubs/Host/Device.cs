@@ -18,7 +18,7 @@ namespace Host
     internal sealed class Device
     {
         const float FrameTime = 1f / 60f;
-        const string Commands = "frames N | tap X Y | drag X1 Y1 X2 Y2 [STEPS] | back | pause | resume | intent ACTION [KEY=VALUE...] | install PACKAGE VERSION | dialog | dump | log | quit";
+        const string Commands = "frames N | tap X Y | drag X1 Y1 X2 Y2 [STEPS] | down X Y | move X Y [STEPS] | up | back | pause | resume | intent ACTION [KEY=VALUE...] | install PACKAGE VERSION | dialog | dump | log | quit";
 
         readonly string installedList;
         readonly Dictionary<string, string> installed = new Dictionary<string, string>();
@@ -89,6 +89,12 @@ namespace Host
                         return Guard(() => Tap(Number(words[1]), Number(words[2])));
                     case "drag":
                         return Guard(() => Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]), words.Length > 5 ? int.Parse(words[5], CultureInfo.InvariantCulture) : 10));
+                    case "down":
+                        return Guard(() => Down(Number(words[1]), Number(words[2])));
+                    case "move":
+                        return Guard(() => Move(Number(words[1]), Number(words[2]), words.Length > 3 ? int.Parse(words[3], CultureInfo.InvariantCulture) : 10));
+                    case "up":
+                        return Guard(Up);
                     case "back":
                         return Guard(Back);
                     case "pause":
@@ -202,6 +208,48 @@ namespace Host
             Touch(x2, y2, HostTouchPhase.Ended);
             return "dragged " + Point(x1, y1) + " to " + Point(x2, y2) + " in " + steps + " steps";
         }
+
+        /// <summary>A finger put down and left there (the frames, dumps and logs between a down and its up see it resting).</summary>
+        string Down(float x, float y)
+        {
+            string blocked = TouchBlocked();
+            if (blocked != null)
+                return blocked;
+            if (finger != null)
+                return "a finger is already down at " + Point(finger[0], finger[1]);
+            Touch(x, y, HostTouchPhase.Began);
+            finger = new[] { x, y };
+            Frame();
+            return "finger down at " + Point(x, y);
+        }
+
+        /// <summary>The finger that is down moves to X Y in STEPS moves, a frame each, and stays down there.</summary>
+        string Move(float x, float y, int steps)
+        {
+            if (finger == null)
+                return "no finger is down";
+            float x1 = finger[0], y1 = finger[1];
+            for (int i = 1; i <= steps; i++)
+            {
+                finger = new[] { x1 + (x - x1) * i / steps, y1 + (y - y1) * i / steps };
+                Touch(finger[0], finger[1], HostTouchPhase.Moved);
+                Frame();
+            }
+            return "finger moved to " + Point(x, y) + " in " + steps + " steps";
+        }
+
+        /// <summary>The finger that is down is lifted where it is.</summary>
+        string Up()
+        {
+            if (finger == null)
+                return "no finger is down";
+            float[] at = finger;
+            finger = null;
+            Touch(at[0], at[1], HostTouchPhase.Ended);
+            return "finger up at " + Point(at[0], at[1]);
+        }
+
+        float[] finger;
 
         string Back()
         {

@@ -17,10 +17,11 @@ namespace BriroVia.Tests
 		/// <summary>
 		/// Starts the app on the given device folder (a fresh one if none) and runs its first frames; then, as the house loads on
 		/// the app's own thread in real time, more frames until a room's layer stands in the world (for at most 30 s).
+		/// sdkInt: the device's Build.VERSION.SdkInt (0: the host's default).
 		/// </summary>
-		internal static Driver Start(string dataFolder = null, int frames = 120)
+		internal static Driver Start(string dataFolder = null, int frames = 120, int sdkInt = 0)
 		{
-			var driver = new Driver(dataFolder ?? NewDataFolder());
+			var driver = new Driver(dataFolder ?? NewDataFolder(), sdkInt);
 			driver.Start();
 			driver.Run("frames " + frames);
 			var watch = System.Diagnostics.Stopwatch.StartNew();

@@ -351,7 +351,7 @@ namespace BriroVia.Tests
 			device.WaitUntil(() => device.BoolSetting("reportsent"), "the answered install report");
 			if (StandIns.ReportServer.Listening)
 			{
-				device.WaitUntil(() => device.HostLog().Contains("install report received, answered 200 OK: GET /install-report?model=Stand-in Tablet&sdk=26&version=3.2.2&installer=manual"), "the report in the host log");
+				device.WaitUntil(() => device.HostLog().Contains("install report received, answered 200 OK: GET /install-report?model=Stand-in Tablet&sdk=26&version=3.2.2.29&installer=manual"), "the report in the host log");
 			}
 
 			device.Start();

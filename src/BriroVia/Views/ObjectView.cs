@@ -218,7 +218,7 @@ namespace BriroVia
                     ObjectView fg = GetSubviewList()[i - 1] as ObjectView;
                     if (fg == null)
                         continue;
-                    result = fg.HitTestWithRadius(GetSubviewList()[i - 1].ConvertToNodeSpace(point), radius);
+                    result = fg.HitTestWithRadius(GetSubviewList()[i - 1].ConvertFromNodeSpace(point), radius);
                     if (result == null)
                         continue;
                     if (holdable || GetSceneParent().GetSceneParent() is PageGalleryView)

@@ -137,7 +137,7 @@ namespace BriroVia
 			if (subject != _interactingWith && InteractingWithAction != null)
 			{
 				RoomView?.UnregisterActiveView(this);
-				var actionName = InteractingWithAction.GetIdentifier() + "Interaction";
+				var actionName = InteractingWithAction.GetIdentifier() + "_stop";
 				var methodInfo = typeof(Interactions).GetMethod(actionName.Substring(0, 1).ToUpper() + actionName.Substring(1));
 				if (methodInfo != null)
 				{

@@ -195,7 +195,7 @@ namespace Com.Google.Android.Exoplayer2
                 SetState(Player.StateReady);
                 Update();
             }
-            else if (playback != null && playback.CompletionDue)
+            else if (playback != null && !playback.IsPlaying && playback.CompletionDue)
             {
                 playback.CompletionDue = false;
                 SetState(Player.StateEnded);

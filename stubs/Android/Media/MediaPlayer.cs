@@ -132,13 +132,13 @@ namespace Android.Media
         /// <summary>When the sound has run to its end: the next player (if set) goes on from that moment, then the completion listener hears of it.</summary>
         void IPumped.Pump()
         {
-            if (playback == null || !playback.CompletionDue)
+            if (playback == null || playback.IsPlaying || !playback.CompletionDue)
                 return;
             playback.CompletionDue = false;
             MediaEvents.Remove(this);
             if (next != null && next.playback != null)
             {
-                next.playback.Start(playback.EndedAt);
+                next.playback.Continue(playback.EndedAt);
                 MediaEvents.Add(next);
             }
             completionListener?.OnCompletion(this);

@@ -123,6 +123,8 @@ namespace Android.Media
         /// <summary>Starts or resumes the sound now, and records it (in the words Xna's SoundEffectInstance stand-in uses).</summary>
         internal void Play()
         {
+            if (IsPlaying)
+                return;
             bool resuming = Held;
             Start(HostClock.Now);
             if (!playing)
@@ -151,6 +153,7 @@ namespace Android.Media
 
         internal void SetVolume(float volume)
         {
+            volume = Math.Max(0f, Math.Min(volume, 1f));
             if (volume != Volume && IsPlaying)
                 HostLog.Write(string.Format(CultureInfo.InvariantCulture, "sound volume {0:0.##}: {1}", volume, Name));
             Volume = volume;
@@ -160,6 +163,14 @@ namespace Android.Media
         {
             startPosition = Math.Max(0, Math.Min(seconds, Length));
             startedAt = HostClock.Now;
+            HostLog.Write(string.Format(CultureInfo.InvariantCulture, "sound seek {0:0.##} s: {1}", startPosition, Name));
+        }
+
+        /// <summary>Starts at the clock time a player before it ended (a next player taking over without a gap), and records it.</summary>
+        internal void Continue(double at)
+        {
+            Start(at);
+            HostLog.Write(string.Format(CultureInfo.InvariantCulture, "sound start: {0} ({1:0.##} s, gapless, volume {2:0.##})", Name, Length, Volume));
         }
 
         void Update()

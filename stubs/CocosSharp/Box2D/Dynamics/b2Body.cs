@@ -40,6 +40,8 @@ namespace Box2D.Dynamics
         internal b2Vec2 linearVelocity;
         internal b2Vec2 force;
         internal bool awake = true;
+        // How long the body has been still (slower than the world's sleep tolerance); asleep after the world's time to sleep.
+        internal float sleepTime;
         internal bool fixedRotation;
         internal bool destroyed;
         // Where the body stood when the current step began, and whether a joint has placed it in this step.
@@ -100,6 +102,7 @@ namespace Box2D.Dynamics
             if (type != b2BodyType.b2_dynamicBody)
                 return;
             awake = true;
+            sleepTime = 0;
             this.force.x += force.x;
             this.force.y += force.y;
         }
@@ -107,6 +110,7 @@ namespace Box2D.Dynamics
         public virtual void SetAwake(bool flag)
         {
             awake = flag;
+            sleepTime = 0;
         }
 
         public virtual void SetFixedRotation(bool flag)
@@ -131,6 +135,7 @@ namespace Box2D.Dynamics
                 force = new b2Vec2(0, 0);
             }
             awake = true;
+            sleepTime = 0;
             ResetMass();
         }
 

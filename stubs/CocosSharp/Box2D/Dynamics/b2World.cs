@@ -13,6 +13,11 @@ namespace Box2D.Dynamics
         const float Slop = 0.005f;
         // Below this closing speed (m/s) nothing bounces.
         const float BounceSpeed = 1.0f;
+        // A dynamic body slower than this (m/s) for TimeToSleep seconds falls asleep: it stops moving and its contacts are not
+        // solved (no PreSolve/PostSolve) until something wakes it (a force, a new mouse-joint target, SetAwake, a contact
+        // beginning or ending).
+        const float SleepTolerance = 0.01f;
+        const float TimeToSleep = 0.5f;
 
         readonly b2Vec2 gravity;
         b2ContactListener listener;
@@ -120,8 +125,8 @@ namespace Box2D.Dynamics
         /// ApplyForce change it, LinearDamping slows it); mouse joints with a force above 0 put their body on the target;
         /// revolute and weld joints put the joined body on its partner's anchor. Then fixtures whose boxes touch are
         /// reported (Begin/End; and, unless one is a sensor, PreSolve and PostSolve with the impulse from the closing
-        /// speed), and dynamic bodies are stopped on static ones (edges, boxes) and bounce by restitution. The iteration
-        /// counts are not used.
+        /// speed; not while both bodies are asleep), and dynamic bodies are stopped on static ones (edges, boxes) and
+        /// bounce by restitution. Last, bodies that have been still long enough fall asleep. The iteration counts are not used.
         /// </summary>
         public void Step(float dt, int velocityIterations, int positionIterations)
         {
@@ -155,6 +160,27 @@ namespace Box2D.Dynamics
                     j.Solve(dt);
 
             Collide(bodies);
+
+            foreach (var b in bodies)
+            {
+                if (!b.Moves)
+                    continue;
+                float speed = (float)Math.Sqrt(b.linearVelocity.x * b.linearVelocity.x + b.linearVelocity.y * b.linearVelocity.y);
+                b.sleepTime = speed < SleepTolerance ? b.sleepTime + dt : 0;
+                if (b.sleepTime >= TimeToSleep)
+                {
+                    b.awake = false;
+                    b.linearVelocity = new b2Vec2(0, 0);
+                }
+            }
+        }
+
+        static void Wake(b2Body b)
+        {
+            if (b.type != b2BodyType.b2_dynamicBody || b.awake)
+                return;
+            b.awake = true;
+            b.sleepTime = 0;
         }
 
         void Collide(List<b2Body> bodies)
@@ -188,12 +214,16 @@ namespace Box2D.Dynamics
                 if (!stillTouching.Contains(contact))
                     EndContact(contact);
             foreach (var contact in began)
+            {
+                Wake(contact.fixtureA.Body);
+                Wake(contact.fixtureB.Body);
                 if (!contact.ended && listener != null)
                     listener.BeginContact(contact);
+            }
 
             var solid = new List<b2Contact>();
             foreach (var contact in touching)
-                if (!contact.ended && !contact.IsSensor)
+                if (!contact.ended && !contact.IsSensor && (contact.fixtureA.Body.Moves || contact.fixtureB.Body.Moves))
                     solid.Add(contact);
             foreach (var contact in solid)
             {
@@ -220,6 +250,8 @@ namespace Box2D.Dynamics
         {
             contacts.Remove((contact.fixtureA, contact.fixtureB));
             contact.ended = true;
+            Wake(contact.fixtureA.Body);
+            Wake(contact.fixtureB.Body);
             if (listener != null)
                 listener.EndContact(contact);
         }

@@ -101,7 +101,7 @@ namespace Box2D.Dynamics.Joints
         }
     }
 
-    /// <summary>While its maximum force is above 0 it puts body B's grabbed point on the target; at 0 it does nothing.</summary>
+    /// <summary>While its maximum force is above 0 it puts body B's grabbed point on the target; at 0 it does nothing. A new target wakes body B.</summary>
     public class b2MouseJoint : b2Joint
     {
         b2Vec2 target;
@@ -131,6 +131,7 @@ namespace Box2D.Dynamics.Joints
         public virtual void SetTarget(b2Vec2 target)
         {
             bodyB.awake = true;
+            bodyB.sleepTime = 0;
             this.target = target;
         }
 
