@@ -66,10 +66,13 @@ namespace StandIns
             activityTypes.AddRange(app.GetTypes().Where(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>(false) != null));
         }
 
-        /// <summary>Starts the launcher activity as the home screen does: OnCreate(null), then OnResume().</summary>
-        public static string Launch()
+        /// <summary>Starts the launcher activity as the home screen does (or a link, with extras): OnCreate(null), then OnResume().</summary>
+        public static string Launch(IDictionary<string, string> extras = null)
         {
-            string answer = Carry(new Request { Kind = "start", Intent = new Intent(ActionMain), RequestCode = -1, Target = Tuple.Create(Launcher, HostEnvironment.AppPackage) });
+            var intent = new Intent(ActionMain);
+            foreach (var extra in extras ?? new Dictionary<string, string>())
+                intent.PutExtra(extra.Key, extra.Value);
+            string answer = Carry(new Request { Kind = "start", Intent = intent, RequestCode = -1, Target = Tuple.Create(Launcher, HostEnvironment.AppPackage) });
             Pump();
             return answer;
         }

@@ -46,7 +46,7 @@ namespace Host
         public bool HasLauncher { get; private set; }
 
         /// <summary>Reads the app's manifest and launches its launcher activity, or says that there is none.</summary>
-        public string Start()
+        public string Start(string[] extras)
         {
             Assembly game = AssemblyLoadContext.GetLoadContext(typeof(Device).Assembly).LoadFromAssemblyName(new AssemblyName("BriroVia"));
             AndroidSystem.LoadManifest(game);
@@ -55,7 +55,7 @@ namespace Host
                 return "The game assembly has no launcher activity yet (no class marked [Activity(MainLauncher = true)]): nothing to launch.";
             return Guard(() =>
             {
-                string answer = AndroidSystem.Launch();
+                string answer = AndroidSystem.Launch(extras.Select(e => e.Split(new[] { '=' }, 2)).ToDictionary(e => e[0], e => e.Length > 1 ? e[1] : ""));
                 CrashReports.SendPending();
                 return answer.Replace("started", "launched");
             });

@@ -38,12 +38,13 @@ namespace Host
             get { return (bool)Call("get_HasLauncher"); }
         }
 
-        /// <summary>Launches the app; answers what was launched, or that there is nothing to launch.</summary>
-        public string Start()
+        /// <summary>Launches the app (its launch intent with the given KEY=VALUE extras, as a link gives them); answers what
+        /// was launched, or that there is nothing to launch.</summary>
+        public string Start(params string[] extras)
         {
             // the install-report stand-in records what it receives in the host log of the run started last
             StandIns.ReportServer.Receiver = line => hostLogWrite.Invoke(null, new object[] { line });
-            return (string)Call("Start");
+            return (string)Call("Start", (object)extras);
         }
 
         /// <summary>Runs one command and returns its answer.</summary>

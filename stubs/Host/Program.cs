@@ -5,20 +5,24 @@ namespace Host
 {
     public static class Program
     {
-        /// <summary>Options: --data DIR (the device's storage; also BRIROVIA_HOST_DATA), --sdk N (Build.VERSION.SdkInt, default 28).</summary>
+        /// <summary>Options: --data DIR (the device's storage; also BRIROVIA_HOST_DATA), --sdk N (Build.VERSION.SdkInt, default 28),
+        /// --extra KEY=VALUE (an extra of the launch intent, as a link gives it; repeatable).</summary>
         public static int Main(string[] args)
         {
             string data = Environment.GetEnvironmentVariable("BRIROVIA_HOST_DATA");
             int sdk = 0;
+            var extras = new System.Collections.Generic.List<string>();
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--data")
                     data = args[i + 1];
                 else if (args[i] == "--sdk")
                     sdk = int.Parse(args[i + 1]);
+                else if (args[i] == "--extra")
+                    extras.Add(args[i + 1]);
             }
             var driver = new Driver(string.IsNullOrEmpty(data) ? null : data, sdk);
-            Console.WriteLine(driver.Start());
+            Console.WriteLine(driver.Start(extras.ToArray()));
             if (!driver.HasLauncher)
                 return 0;
             string line;

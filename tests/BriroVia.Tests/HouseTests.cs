@@ -202,6 +202,28 @@ namespace BriroVia.Tests
 			Assert.Contains("\"arrowright.png\" at (260, 380) size 80x80 visible=yes opacity=0", linked);
 		}
 
+		// Job 5: a launch whose intent carries the link opens that room at that slot, straight from the menu.
+		[Fact]
+		public void ALaunchWithALinkOpensItsRoom()
+		{
+			var app = new Driver(AppRun.NewDataFolder());
+			app.Start("deep_link=room/501/101/2");
+			Assert.Contains("\"ward.png\" at (-1024, 0) size 2048x768 visible=yes", WaitFor(app, "\"ward.png\" at (-1024, 0)"));
+		}
+
+		// Job 4: an object put down slowly past the room's edge goes to the room next door, and the room with it.
+		[Fact]
+		public void AnObjectDraggedOffTheEdgeTakesThePlayerNextDoor()
+		{
+			Driver app = StartAndPlay();
+			app.Run("down 220 580");
+			app.Run("move 990 560 30");
+			app.Run("move 1018 560 10");
+			app.Run("up");
+			string ward = WaitFor(app, "\"ward.png\" at (0, 0) size 2048x768 visible=yes");
+			Assert.Contains("\"chair.png\" at (0, 520) size 80x120 visible=yes", ward);
+		}
+
 		// What job 5 rests on: the slot is optional, and an extra that is not a room link changes nothing.
 		[Fact]
 		public void OnlyARoomLinkMovesThePlayer()
