@@ -10,7 +10,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-	// Sounds, in the musicroom (500,100, below the reception; Assets/house.plist, objects 450-457): effects (the bell's tap
+	// Sounds, in the musicroom (500,100, below the reception, whose speaker plays its own music; Assets/house.plist, objects 450-457): effects (the bell's tap
 	// sound, the cupboard door's open/close sounds), looping object sounds (the alarm clock, the mixer whose hum swells while it
 	// runs) and room music (the speaker "music_selector" starts the room's track; the stereo changes it). Which player plays
 	// them depends on Build.VERSION.SdkInt, so the tests set the device's SDK level. The silent sounds in Assets/sounds/ have
@@ -147,7 +147,8 @@ namespace BriroVia.Tests
 			Assert.Contains(EffectStart(sdk, "bother_dog", "0.43"), silenced);
 		}
 
-		// Job 3: the room's music starts with the room, silent, and fades in; the stereo's music cross-fades with it; leaving
+		// Job 3: the room's music starts with the room, silent, and fades in, while the music of the room left (the reception's
+		// speaker) fades out and stops; the stereo's music cross-fades with it; leaving
 		// by a link stops the music, and on coming back the room's music goes on at the place it had reached, as if it had
 		// played on meanwhile (RoomLayer.LoadPlot, with AudioPlayback.AudioPlayer: the SDK 25 player that can seek).
 		[Fact]
@@ -161,6 +162,8 @@ namespace BriroVia.Tests
 			Assert.Contains("sound pause: sounds/music_room.ogg", started);
 			Assert.Contains("sound volume 0.5: sounds/music_room.ogg", started);
 			Assert.Contains("sound volume 1: sounds/music_room.ogg", started);
+			Assert.Contains("sound volume 0.5: sounds/music_reception.ogg", started);
+			Assert.Contains("sound stop: sounds/music_reception.ogg", started);
 			double first = Seek(started, "music_room");
 
 			double tapped = Clock(app.Run("frames 1"));
