@@ -15,7 +15,6 @@ using Collections2;
 using DictionaryTypes;
 using BuOT5l1Ah9xivSycQu;
 
-using ExtensionMethods;
 
 namespace BriroVia
 {

@@ -2,7 +2,6 @@ using System;
 using System.Numerics;
 using Android.OS;
 using CocosSharp;
-using ExtensionMethods;
 using Assets;
 using ColorPalette;
 using Display;
@@ -11,7 +10,6 @@ using Rendering;
 using Resources;
 using Scene;
 using Utilities;
-using MyExtensions = ExtensionMethods.MyExtensions;
 
 namespace BriroVia
 {

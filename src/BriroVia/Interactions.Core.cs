@@ -1,36 +1,8 @@
-using PageGallery;
-using Resources;
-using Scene;
-
 namespace BriroVia
 {
 	// The animation helpers that Interactions files create and no part declares.
 	internal partial class Interactions
 	{
-		// A bag that is full goes into the hands of the person holding it (Fs_put_in_bag).
-		private sealed class BagCallbackState
-		{
-			public BagHolder Dragged;
-			public ObjectView TargetView;
-
-			internal void Execute(bool finished)
-			{
-				ObjectView bag = Dragged.label;
-				if (bag.RoomView == null || TargetView.RoomView == null)
-				{
-					return;
-				}
-				bag.SetTouchEnabled(true);
-				bag.SetLogicalPosition(bag.RoomView.ConvertPointTo(bag.GetLogicalPosition(), bag.GetParentNode()));
-				TargetView.Drop(bag);
-				PageGalleryView.Current.TrackObject(TargetView.Object);
-				PageGalleryView.Current.MarkLayoutPending();
-				bag.Object.PlaceAtMinz(bag.GetLogicalPosition(), TargetView.Object.Depth);
-				SceneNode.RunAnimation(0.1, Dragged.ResetLabel);
-				bag.RoomView.GetSound(ResourceDecoder.ReadResourceString(34072), false);
-			}
-		}
-
 		// An empty bag goes back into its dispenser and is gone (Fs_put_bag_back).
 		private sealed class BagReturnState
 		{
@@ -49,19 +21,8 @@ namespace BriroVia
 			}
 		}
 
-		// A person over a bed lies down at its own size (Hospital_bed_hover; the _stop restores the drag size 1.1).
+		// A person over a bed lies down at its own size (Hospital_bed_hover, Hospital_room_bed_hover; their _stop restores the drag size 1.1).
 		private sealed class BedHoverState
-		{
-			public ObjectView View;
-
-			internal void Run()
-			{
-				View.ApplyUniformScale(1f);
-			}
-		}
-
-		// The same for Hospital_room_bed_hover.
-		private sealed class FadeAnimation
 		{
 			public ObjectView View;
 

@@ -227,16 +227,6 @@ namespace BriroVia
 			}
 		}
 
-		internal sealed class ResetState
-		{
-			public ObjectView Owner;
-
-			internal void Fade()
-			{
-				Owner.SetOpacityValue(1f);
-			}
-		}
-
 		internal static class Statics
 		{
 			public static string pets => ResourceDecoder.ReadResourceString(5042);

@@ -55,15 +55,5 @@ namespace BuOT5l1Ah9xivSycQu
 			TimeStamp other = obj as TimeStamp;
 			return !object.ReferenceEquals(other, null) && this.date.ToUniversalTime() == other.date.ToUniversalTime();
 		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is ValueBoxer && this.Equals((ValueBoxer)obj);
-		}
-
-		public override int GetHashCode()
-		{
-			return this.date.ToUniversalTime().GetHashCode();
-		}
 	}
 }

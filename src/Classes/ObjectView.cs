@@ -291,7 +291,7 @@ namespace BriroVia
 
 		public void Reset()
 		{
-			ResetState state = new ResetState();
+			FullFadeStep state = new FullFadeStep();
 
 			Object.Reset();
 

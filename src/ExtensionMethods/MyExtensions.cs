@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using BoxingTypes;
 using DictionaryTypes;
 using Identifiers;
 using Markers;

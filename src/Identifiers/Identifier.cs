@@ -36,15 +36,5 @@ namespace Identifiers
 			Identifier other = obj as Identifier;
 			return !object.ReferenceEquals(other, null) && this.content == other.content;
 		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is ValueBoxer && this.Equals((ValueBoxer)obj);
-		}
-
-		public override int GetHashCode()
-		{
-			return this.content == null ? 0 : this.content.GetHashCode();
-		}
 	}
 }

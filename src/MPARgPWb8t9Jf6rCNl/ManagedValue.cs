@@ -38,15 +38,5 @@ namespace MPARgPWb8t9Jf6rCNl
 			ManagedValue other = obj as ManagedValue;
 			return !object.ReferenceEquals(other, null) && this.bytes.SequenceEqual(other.bytes);
 		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is ValueBoxer && this.Equals((ValueBoxer)obj);
-		}
-
-		public override int GetHashCode()
-		{
-			return this.bytes.Length;
-		}
 	}
 }

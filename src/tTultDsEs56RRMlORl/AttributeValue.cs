@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using System.Text;
 using BoxingTypes;
@@ -131,16 +130,6 @@ namespace tTultDsEs56RRMlORl
 				return this.doubleValue == other.doubleValue;
 			}
 			return this.longValue == other.longValue;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is ValueBoxer && this.Equals((ValueBoxer)obj);
-		}
-
-		public override int GetHashCode()
-		{
-			return this.doubleValue.GetHashCode();
 		}
 	}
 }

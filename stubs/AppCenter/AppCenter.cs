@@ -107,8 +107,5 @@ namespace Microsoft.AppCenter.Crashes
 
     public class FailedToSendErrorReportEventArgs : EventArgs
     {
-        FailedToSendErrorReportEventArgs()
-        {
-        }
     }
 }

@@ -88,7 +88,6 @@ namespace CocosSharp
         public List<string> ContentSearchPaths
         {
             get { return CCContentManager.SharedContentManager.SearchPaths; }
-            set { CCContentManager.SharedContentManager.SearchPaths = value; }
         }
 
         public Android.Views.View AndroidContentView
@@ -132,7 +131,7 @@ namespace CocosSharp
             CCTouch touch;
             if (phase == HostTouchPhase.Began)
             {
-                touch = new CCTouch(finger, screen, world);
+                touch = new CCTouch(screen, world);
                 touches[finger] = touch;
             }
             else

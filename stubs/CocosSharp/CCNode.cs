@@ -312,7 +312,6 @@ namespace CocosSharp
         public virtual float PositionX
         {
             get { return position.X; }
-            set { Position = new CCPoint(value, position.Y); }
         }
 
         public virtual CCPoint AnchorPoint

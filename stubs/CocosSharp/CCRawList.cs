@@ -30,13 +30,6 @@ namespace CocosSharp
         public int Count
         {
             get { return count; }
-            set
-            {
-                EnsureCapacity(value);
-                if (value < count)
-                    Array.Clear(Elements, value, count - value);
-                count = value;
-            }
         }
 
         public T this[int index]

@@ -10,7 +10,6 @@ namespace CocosSharp
         CCTexture2D texture;
         CCRect textureRectInPixels;
         CCV3F_C4B_T2F_Quad[] quads = new CCV3F_C4B_T2F_Quad[1];
-        bool isAntialiased = true;
 
         protected bool texQuadDirty = true;
 
@@ -79,17 +78,7 @@ namespace CocosSharp
 
         public bool FlipY { get; set; }
 
-        /// <summary>The texture's setting (the sprite's own while it has no texture).</summary>
-        public bool IsAntialiased
-        {
-            get { return texture != null ? texture.IsAntialiased : isAntialiased; }
-            set
-            {
-                isAntialiased = value;
-                if (texture != null)
-                    texture.IsAntialiased = value;
-            }
-        }
+        public bool IsAntialiased { get; set; }
 
         public override CCSize ContentSize
         {
@@ -136,24 +125,21 @@ namespace CocosSharp
         float systemFontSize;
         readonly CCSize dimensions;
 
-        public CCLabel(string str, string fntFile, float size) : this(str, fntFile, size, CCSize.Zero)
+        public CCLabel(string str, string fntFile, float size) : this(str, size, CCSize.Zero)
         {
         }
 
-        public CCLabel(string str, string fntFile, CCSize dimensions, CCLabelFormat labelFormat) : this(str, fntFile, 12, dimensions)
+        public CCLabel(string str, string fntFile, CCSize dimensions, CCLabelFormat labelFormat) : this(str, 12, dimensions)
         {
         }
 
-        CCLabel(string str, string fntFile, float size, CCSize dimensions)
+        CCLabel(string str, float size, CCSize dimensions)
         {
             AnchorPoint = new CCPoint(0.5f, 0.5f);
-            FontName = fntFile;
             this.dimensions = dimensions;
             systemFontSize = size;
             Text = str;
         }
-
-        internal string FontName { get; }
 
         public virtual string Text
         {

@@ -13,11 +13,8 @@ namespace CocosSharp
 {
     public class CCGraphicsResource : IDisposable
     {
-        internal bool IsDisposed { get; private set; }
-
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 
@@ -291,7 +288,7 @@ namespace CocosSharp
             SearchPaths = new List<string>();
         }
 
-        public List<string> SearchPaths { get; internal set; }
+        public List<string> SearchPaths { get; }
 
         /// <summary>Folder under the app's assets that holds the content (CCApplication.ContentRootDirectory).</summary>
         internal string RootDirectory { get; set; } = "";

@@ -7,14 +7,11 @@ namespace CocosSharp
     /// <summary>One finger; the same object from Began to Ended. Locations are world space, *OnScreen are screen pixels (y down).</summary>
     public class CCTouch
     {
-        internal CCTouch(int id, CCPoint screen, CCPoint world)
+        internal CCTouch(CCPoint screen, CCPoint world)
         {
-            Id = id;
             LocationOnScreen = PreviousLocationOnScreen = screen;
             Location = PreviousLocation = world;
         }
-
-        internal int Id { get; }
 
         public CCPoint Location { get; private set; }
 

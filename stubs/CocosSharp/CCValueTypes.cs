@@ -70,8 +70,6 @@ namespace CocosSharp
 
     public struct CCRect
     {
-        internal static readonly CCRect Zero = new CCRect(0, 0, 0, 0);
-
         public CCPoint Origin;
         public CCSize Size;
 

@@ -3,8 +3,5 @@ namespace CocosDenshion
 {
     public sealed class CCSimpleAudioEngine
     {
-        CCSimpleAudioEngine()
-        {
-        }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in support (no real counterpart): the running scene as text, what the host's `dump` command prints in place of the screen.
-using System;
 using System.Globalization;
 using System.Text;
 using CocosSharp;

@@ -8,15 +8,10 @@ namespace Microsoft.Xna.Framework
 {
     public struct Vector2
     {
-        public float X;
-        public float Y;
     }
 
     public struct Vector3
     {
-        public float X;
-        public float Y;
-        public float Z;
     }
 
     /// <summary>Four bytes in memory: R, G, B, A.</summary>
@@ -25,28 +20,9 @@ namespace Microsoft.Xna.Framework
     {
         byte r, g, b, a;
 
-        public byte R
-        {
-            get { return r; }
-            set { r = value; }
-        }
-
-        public byte G
-        {
-            get { return g; }
-            set { g = value; }
-        }
-
-        public byte B
-        {
-            get { return b; }
-            set { b = value; }
-        }
-
         public byte A
         {
             get { return a; }
-            set { a = value; }
         }
     }
 
@@ -129,7 +105,6 @@ namespace Microsoft.Xna.Framework.Audio
     public enum SoundState
     {
         Playing,
-        Paused,
         Stopped
     }
 
@@ -138,11 +113,8 @@ namespace Microsoft.Xna.Framework.Audio
     {
         static float masterVolume = 1;
 
-        readonly byte[] buffer;
-
         public SoundEffect(byte[] buffer, int sampleRate, AudioChannels channels)
         {
-            this.buffer = buffer;
             Duration = TimeSpan.FromSeconds((double)buffer.Length / (2 * (int)channels * sampleRate));
         }
 
@@ -175,9 +147,7 @@ namespace Microsoft.Xna.Framework.Audio
         readonly SoundEffect effect;
         float volume = 1;
         bool playing;
-        bool paused;
         double startedAt;
-        double pausedAt;
 
         internal SoundEffectInstance(SoundEffect effect)
         {
@@ -203,8 +173,6 @@ namespace Microsoft.Xna.Framework.Audio
         {
             get
             {
-                if (paused)
-                    return SoundState.Paused;
                 if (playing && (IsLooped || HostClock.Now - startedAt < effect.Duration.TotalSeconds))
                     return SoundState.Playing;
                 return SoundState.Stopped;
@@ -213,13 +181,6 @@ namespace Microsoft.Xna.Framework.Audio
 
         public virtual void Play()
         {
-            if (paused)
-            {
-                paused = false;
-                startedAt += HostClock.Now - pausedAt;
-                HostLog.Write("sound resume");
-                return;
-            }
             if (State == SoundState.Playing)
                 return;
             playing = true;
@@ -228,21 +189,11 @@ namespace Microsoft.Xna.Framework.Audio
                 effect.Duration.TotalSeconds, IsLooped ? ", looped" : "", volume));
         }
 
-        public virtual void Pause()
-        {
-            if (State != SoundState.Playing)
-                return;
-            paused = true;
-            pausedAt = HostClock.Now;
-            HostLog.Write("sound pause");
-        }
-
         public virtual void Stop()
         {
             if (State == SoundState.Stopped)
                 return;
             playing = false;
-            paused = false;
             HostLog.Write("sound stop");
         }
 
@@ -296,8 +247,5 @@ namespace Microsoft.Xna.Framework.Media
     /// <summary>Only so that `using Microsoft.Xna.Framework.Media;` compiles: the game takes nothing from this namespace.</summary>
     public sealed class MediaQueue
     {
-        MediaQueue()
-        {
-        }
     }
 }

@@ -102,7 +102,7 @@ namespace BriroVia.Tests
 			Assert.DoesNotContain("the app stopped", app.Run("log"));
 		}
 
-		// Job 4 and issue 8: the towel dropped on the hook runs Interactions.Hang_towel(towel, hook) (the hook's entry, reverse):
+		// Job 4, and an interaction from the data: the towel dropped on the hook runs Interactions.Hang_towel(towel, hook) (the hook's entry, reverse):
 		// the towel hangs centred under the hook with its "hanged" image, and is not put down on the floor.
 		[Fact]
 		public void DroppingOnAnotherObjectRunsTheInteractionItsDataNames()
@@ -145,7 +145,7 @@ namespace BriroVia.Tests
 			Assert.DoesNotContain("crayon", Do(app, "frames 1", 30));
 		}
 
-		// Job 7 and issue 8: the mop's custom drag (CustomDrags.Mop) turns it to the side it is pushed and plays its sound (the
+		// Job 7, a custom drag from the data: the mop's custom drag (CustomDrags.Mop) turns it to the side it is pushed and plays its sound (the
 		// touch itself is silent); it returns false, so the mop also moves with the finger and is put down when let go.
 		[Fact]
 		public void ACustomDragRunsAsTheObjectIsTouchedMovedAndReleased()

@@ -33,7 +33,7 @@ namespace BriroVia
 
             if (!person.Object.PersonType.IsEqualToString("boy"))
             {
-                SceneNode.RunAnimation(0.3, new FadeAnimation { View = person }.Run);
+                SceneNode.RunAnimation(0.3, new BedHoverState { View = person }.Run);
             }
 
             return true;

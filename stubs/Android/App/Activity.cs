@@ -18,7 +18,6 @@ namespace Android.App
         internal int RequestCode = -1;
         internal Result ResultCode = Result.Canceled;
         internal Intent ResultData;
-        internal View ContentView;
 
         public Activity() : base(new PackageContext(null))
         {
@@ -38,7 +37,6 @@ namespace Android.App
 
         public virtual void SetContentView(View view)
         {
-            ContentView = view;
         }
 
         protected virtual void OnCreate(Bundle savedInstanceState)

@@ -64,7 +64,7 @@ namespace Android.Content
         public virtual ComponentName ResolveActivity(Android.Content.PM.PackageManager pm)
         {
             var target = StandIns.AndroidSystem.Resolve(this);
-            return target == null ? null : new ComponentName(target.Item2, target.Item1.FullName);
+            return target == null ? null : new ComponentName();
         }
 
         public override string ToString()
@@ -80,15 +80,9 @@ namespace Android.Content
 
     public sealed class ComponentName : Java.Lang.Object
     {
-        internal ComponentName(string packageName, string className)
+        internal ComponentName()
         {
-            PackageName = packageName;
-            ClassName = className;
         }
-
-        internal string PackageName { get; }
-
-        internal string ClassName { get; }
     }
 
     [Flags]

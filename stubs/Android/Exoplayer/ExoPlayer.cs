@@ -3,13 +3,11 @@ using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.Media;
-using StandIns;
 
 namespace Com.Google.Android.Exoplayer2
 {
     public abstract class Player
     {
-        public const int RepeatModeOff = 0;
         public const int RepeatModeAll = 2;
         public const int StateIdle = 1;
         public const int StateReady = 3;
@@ -32,9 +30,6 @@ namespace Com.Google.Android.Exoplayer2
 
     public class PlaybackParameters : Java.Lang.Object
     {
-        PlaybackParameters()
-        {
-        }
     }
 
     public abstract class Timeline : Java.Lang.Object
@@ -249,9 +244,6 @@ namespace Com.Google.Android.Exoplayer2.Source
 
     public class TrackGroupArray : Java.Lang.Object
     {
-        TrackGroupArray()
-        {
-        }
     }
 }
 
@@ -274,10 +266,6 @@ namespace Com.Google.Android.Exoplayer2.Trackselection
 
     public class FixedTrackSelection : Java.Lang.Object
     {
-        FixedTrackSelection()
-        {
-        }
-
         public class Factory : Java.Lang.Object, ITrackSelectionFactory
         {
             public Factory()
@@ -288,9 +276,6 @@ namespace Com.Google.Android.Exoplayer2.Trackselection
 
     public class TrackSelectionArray : Java.Lang.Object
     {
-        TrackSelectionArray()
-        {
-        }
     }
 }
 

@@ -20,10 +20,6 @@ namespace Java.Lang
     /// <summary>A Java exception as .NET sees it.</summary>
     public class Throwable : System.Exception
     {
-        public Throwable()
-        {
-        }
-
         public Throwable(string message) : base(message)
         {
         }

@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Android's Android.Media.MediaPlayer: plays an asset's sound on the host clock, with looping, volume, position, completion and a next player.
 using Android.Content;
-using StandIns;
 
 namespace Android.Media
 {

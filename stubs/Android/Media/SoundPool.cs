@@ -1,7 +1,6 @@
 // Stand-in for Xamarin.Android's Android.Media.SoundPool: loads asset sounds (done at the next pump, as Android loads them in the background) and plays streams of them on the host clock.
 using System.Collections.Generic;
 using Android.Content.Res;
-using StandIns;
 
 namespace Android.Media
 {

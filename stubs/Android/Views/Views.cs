@@ -6,7 +6,6 @@ namespace Android.Views
     public class View : Java.Lang.Object
     {
         StatusBarVisibility systemUiVisibility;
-        IOnSystemUiVisibilityChangeListener systemUiListener;
 
         public View()
         {
@@ -25,10 +24,9 @@ namespace Android.Views
             }
         }
 
-        /// <summary>Kept; the host's system bars never change by themselves, so it is not called.</summary>
+        /// <summary>The host's system bars never change by themselves, so the listener is never called.</summary>
         public virtual void SetOnSystemUiVisibilityChangeListener(IOnSystemUiVisibilityChangeListener l)
         {
-            systemUiListener = l;
         }
 
         public interface IOnSystemUiVisibilityChangeListener

@@ -62,13 +62,13 @@ namespace BriroVia
                 subject.Object.Held &&
                 subject.Object.Held_by.IsType(ResourceDecoder.ReadResourceString(5042)))
             {
-                var holder = new BagHolder();
-                holder.label = subject;
-                var state = new BagCallbackState();
-                state.Dragged = holder;
+                var holder = new FloatingLabel();
+                holder.view = subject;
+                var state = new DropContext();
+                state.label = holder;
                 subject.SetTouchEnabled(false);
-                state.TargetView = subject.RoomView.FindViewForObject(subject.Object.Held_by);
-                SceneNode.RunAnimationCore(1.5, 0, Easing.EaseType.Shake, holder.RaiseLabel, state.Execute);
+                state.target = subject.RoomView.FindViewForObject(subject.Object.Held_by);
+                SceneNode.RunAnimationCore(1.5, 0, Easing.EaseType.Shake, holder.RaiseAboveTarget, state.PlaceAndDrop);
             }
             return true;
         }

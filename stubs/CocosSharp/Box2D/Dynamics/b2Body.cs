@@ -42,7 +42,6 @@ namespace Box2D.Dynamics
         internal bool awake = true;
         // How long the body has been still (slower than the world's sleep tolerance); asleep after the world's time to sleep.
         internal float sleepTime;
-        internal bool fixedRotation;
         internal bool destroyed;
         // Where the body stood when the current step began, and whether a joint has placed it in this step.
         internal b2Vec2 stepStart;
@@ -115,7 +114,6 @@ namespace Box2D.Dynamics
 
         public virtual void SetFixedRotation(bool flag)
         {
-            fixedRotation = flag;
         }
 
         public virtual void SetTransform(b2Vec2 position, float angle)

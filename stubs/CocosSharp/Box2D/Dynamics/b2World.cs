@@ -21,7 +21,6 @@ namespace Box2D.Dynamics
 
         readonly b2Vec2 gravity;
         b2ContactListener listener;
-        bool continuousPhysics;
         b2Body bodyList;
         int fixtureCount;
         readonly List<b2Joint> joints = new List<b2Joint>();
@@ -44,7 +43,6 @@ namespace Box2D.Dynamics
 
         public void SetContinuousPhysics(bool flag)
         {
-            continuousPhysics = flag;
         }
 
         internal int NextFixtureId()

@@ -1,4 +1,4 @@
-// Stands in for the joints of CocosSharp's Box2D port (Box2D.Dynamics.Joints): mouse, revolute and weld joints kept as given; the joined body follows plainly.
+// Stands in for the joints of CocosSharp's Box2D port (Box2D.Dynamics.Joints): mouse, revolute and weld joints; the joined body follows plainly (no limits or motors).
 using Box2D.Common;
 
 namespace Box2D.Dynamics.Joints
@@ -106,7 +106,6 @@ namespace Box2D.Dynamics.Joints
     {
         b2Vec2 target;
         float maxForce;
-        readonly float frequencyHz;
         // The grabbed point in body B's frame: where the target was when the joint was made.
         readonly b2Vec2 localAnchorB;
 
@@ -114,7 +113,6 @@ namespace Box2D.Dynamics.Joints
         {
             target = def.target;
             maxForce = def.maxForce;
-            frequencyHz = def.frequencyHz;
             localAnchorB = b2Vec2.Rotate(-bodyB.angle, new b2Vec2(target.x - bodyB.position.x, target.y - bodyB.position.y));
         }
 
@@ -163,27 +161,17 @@ namespace Box2D.Dynamics.Joints
         }
     }
 
-    /// <summary>Keeps the anchors together; the follower keeps its own angle (limits and motor are kept, not simulated).</summary>
+    /// <summary>Keeps the anchors together; the follower keeps its own angle (limits and motor are not simulated).</summary>
     public class b2RevoluteJoint : b2Joint
     {
         readonly b2Vec2 localAnchorA;
         readonly b2Vec2 localAnchorB;
-        readonly bool enableLimit;
-        readonly bool enableMotor;
-        readonly float lowerAngle;
-        readonly float upperAngle;
-        readonly float maxMotorTorque;
         b2Vec2 impulse;
 
         internal b2RevoluteJoint(b2RevoluteJointDef def) : base(def)
         {
             localAnchorA = def.localAnchorA;
             localAnchorB = def.localAnchorB;
-            enableLimit = def.enableLimit;
-            enableMotor = def.enableMotor;
-            lowerAngle = def.lowerAngle;
-            upperAngle = def.upperAngle;
-            maxMotorTorque = def.maxMotorTorque;
         }
 
         /// <summary>The impulse the joint gave its follower in the last step, times inv_dt.</summary>
