@@ -644,10 +644,23 @@ namespace BriroVia.Tests
 			return value == null ? null : value.Value;
 		}
 
-		/// <summary>Waits until no load or resume is under way: the menu scene's progress indicator is gone.</summary>
+		/// <summary>
+		/// Waits until no load or resume is under way: the menu scene's progress indicator is gone and the room (the tests that
+		/// wait for this play in the start room) has come in and fills the screen, at two looks 6 frames apart. A resume hides
+		/// the indicator at once, while the room that it puts back comes in for 1.4 s more (its entrance ends 3 frames after
+		/// it fills the screen); a load that ends before then finds the director busy and shows the house it had (the game's
+		/// own race, which a user steers clear of by waiting for the room).
+		/// </summary>
 		internal void WaitUntilIdle()
 		{
-			WaitUntil(() => !App.Run("dump").Contains("TouchInput.TouchSprite at (765, 236) size 0x0 visible=yes"), "the load or resume to end");
+			var room = House.StartRoom();
+			int looks = 0;
+			WaitUntil(() =>
+			{
+				bool idle = !App.Run("dump").Contains("TouchInput.TouchSprite at (765, 236) size 0x0 visible=yes") && FillsTheScreen(room);
+				looks = idle ? looks + 1 : 0;
+				return looks == 2;
+			}, "the load or resume to end");
 		}
 
 		/// <summary>
