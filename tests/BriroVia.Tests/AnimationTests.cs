@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Host;
 using Xunit;
+using static BriroVia.Tests.AppRun;
 
 namespace BriroVia.Tests
 {
@@ -32,26 +32,7 @@ namespace BriroVia.Tests
 		// Starts the app and, from its menu, follows a link to the activity room; waits until the room fills the screen.
 		private static Driver EnterActivity()
 		{
-			Driver app = AppRun.Start();
-			WaitFor(app, "Game.Levels.PlayLayer");
-			app.Run("intent android.intent.action.MAIN deep_link=room/505/101");
-			WaitFor(app, Activity);
-			return app;
-		}
-
-		// The house loads on the app's own thread in real time: runs frames, a few milliseconds apart, until the screen shows
-		// the text (2 s at most).
-		private static string WaitFor(Driver app, string text)
-		{
-			string dump = app.Run("dump");
-			for (int i = 0; i < 200 && !dump.Contains(text); i++)
-			{
-				Thread.Sleep(10);
-				app.Run("frames 10");
-				dump = app.Run("dump");
-			}
-			Assert.Contains(text, dump);
-			return dump;
+			return Enter("room/505/101", Activity);
 		}
 
 		private static string Do(Driver app, string command, int frames = 10)

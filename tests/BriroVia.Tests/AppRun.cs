@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Host;
+using Xunit;
 
 namespace BriroVia.Tests
 {
@@ -31,6 +32,34 @@ namespace BriroVia.Tests
 				driver.Run("frames 6");
 			}
 			return driver;
+		}
+
+		/// <summary>
+		/// Starts the app and follows a link (its extra room/x/y) into a room; waits until the screen shows the room's text.
+		/// </summary>
+		internal static Driver Enter(string link, string room)
+		{
+			Driver app = Start();
+			app.Run("intent android.intent.action.MAIN deep_link=" + link);
+			WaitFor(app, room);
+			return app;
+		}
+
+		/// <summary>
+		/// The house loads and links are read on the app's own threads, in real time: runs frames, a few milliseconds apart,
+		/// until the screen shows the text (3 s at most), and returns that screen.
+		/// </summary>
+		internal static string WaitFor(Driver app, string text)
+		{
+			string dump = app.Run("dump");
+			for (int i = 0; i < 300 && !dump.Contains(text); i++)
+			{
+				System.Threading.Thread.Sleep(10);
+				app.Run("frames 10");
+				dump = app.Run("dump");
+			}
+			Assert.Contains(text, dump);
+			return dump;
 		}
 	}
 }

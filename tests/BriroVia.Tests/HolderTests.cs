@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Host;
 using Xunit;
+using static BriroVia.Tests.AppRun;
 
 namespace BriroVia.Tests
 {
@@ -34,24 +34,9 @@ namespace BriroVia.Tests
 		// Starts the app and opens the nursery through a link.
 		private static Driver EnterNursery()
 		{
-			Driver app = AppRun.Start();
-			app.Run("intent android.intent.action.MAIN deep_link=room/504/101");
-			WaitFor(app, Nursery);
+			Driver app = Enter("room/504/101", Nursery);
 			app.Run("frames 30");
 			return app;
-		}
-
-		// Runs frames, a few milliseconds apart, until the screen shows the text (2 s at most).
-		private static string WaitFor(Driver app, string text)
-		{
-			string dump = app.Run("dump");
-			for (int i = 0; i < 200 && !dump.Contains(text); i++)
-			{
-				Thread.Sleep(10);
-				app.Run("frames 10");
-				dump = app.Run("dump");
-			}
-			return dump;
 		}
 
 		// Runs a command, lets its animations finish, and answers the screen.

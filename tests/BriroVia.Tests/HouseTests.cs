@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Host;
 using Xunit;
+using static BriroVia.Tests.AppRun;
 
 namespace BriroVia.Tests
 {
@@ -37,20 +37,6 @@ namespace BriroVia.Tests
 			app.Run(Play);
 			WaitFor(app, room);
 			return app;
-		}
-
-		// The app loads the house, saves, and checks the save lock on threads of its own, in real time, while the host's frames
-		// run faster than that: this runs frames, a few milliseconds apart, until the screen shows the text (2 s at most).
-		private static string WaitFor(Driver app, string text)
-		{
-			string dump = app.Run("dump");
-			for (int i = 0; i < 200 && !dump.Contains(text); i++)
-			{
-				Thread.Sleep(10);
-				app.Run("frames 10");
-				dump = app.Run("dump");
-			}
-			return dump;
 		}
 
 		// Runs a command, lets its animations finish, and answers the screen.

@@ -4,9 +4,9 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Host;
 using Xunit;
+using static BriroVia.Tests.AppRun;
 
 namespace BriroVia.Tests
 {
@@ -42,20 +42,6 @@ namespace BriroVia.Tests
 			app.Run(Down);
 			WaitFor(app, MusicRoom);
 			return app;
-		}
-
-		// The house loads and rooms zoom in on the app's own threads in real time: frames until the screen shows the text.
-		private static string WaitFor(Driver app, string text)
-		{
-			string dump = app.Run("dump");
-			for (int i = 0; i < 300 && !dump.Contains(text); i++)
-			{
-				Thread.Sleep(10);
-				app.Run("frames 10");
-				dump = app.Run("dump");
-			}
-			Assert.Contains(text, dump);
-			return dump;
 		}
 
 		// Runs a command and some frames, and answers what the app played meanwhile.

@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Host;
 using Xunit;
+using static BriroVia.Tests.AppRun;
 
 namespace BriroVia.Tests
 {
@@ -17,26 +17,10 @@ namespace BriroVia.Tests
 		// Starts the app and follows a link into the playroom (no menu or progress indicator is left over it).
 		private static Driver EnterPlayroom()
 		{
-			Driver app = AppRun.Start();
-			WaitFor(app, "Game.Levels.PlayLayer");
-			app.Run("intent android.intent.action.MAIN deep_link=room/503/101");
-			WaitFor(app, Playroom);
+			Driver app = Enter("room/503/101", Playroom);
 			app.Run("frames 30");
 			app.Run("log");
 			return app;
-		}
-
-		// The house loads and links are read on the app's own threads, in real time: frames until the screen shows the text.
-		private static string WaitFor(Driver app, string text)
-		{
-			string dump = app.Run("dump");
-			for (int i = 0; i < 200 && !dump.Contains(text); i++)
-			{
-				Thread.Sleep(10);
-				app.Run("frames 10");
-				dump = app.Run("dump");
-			}
-			return dump;
 		}
 
 		// Runs a command, lets its animations finish, and answers the screen.
