@@ -1,12 +1,12 @@
-using System.Collections.Generic;
 using BoxingTypes;
+using Collections2;
 
 namespace Input2
 {
 	// The touches of one event (a set, as NSSet): the touch handlers take the tracker out of it; the room layer also uses it as a set of rooms.
 	public class TouchEvent
 	{
-		private readonly List<ValueBoxer> items = new List<ValueBoxer>();
+		private readonly ObjectList items = new ObjectList();
 
 		public TouchEvent()
 		{
@@ -35,20 +35,13 @@ namespace Input2
 
 		public bool Contains(ValueBoxer item)
 		{
-			foreach (ValueBoxer existing in this.items)
-			{
-				if (object.ReferenceEquals(existing, item) || (!(item is null) && item.Equals(existing)))
-				{
-					return true;
-				}
-			}
-			return false;
+			return this.items.Contains(item);
 		}
 
 		// Any one of the touches (the only one, for the events the game makes).
 		public ValueBoxer AnyObject()
 		{
-			return this.items.Count > 0 ? this.items[0] : null;
+			return this.items.FirstItem();
 		}
 
 		public ValueBoxer GetTracker()

@@ -17,14 +17,12 @@ namespace tTultDsEs56RRMlORl
 		private readonly Kind kind;
 		private readonly long longValue;
 		private readonly double doubleValue;
-		private readonly bool boolValue;
 
 		public AttributeValue(long value)
 		{
 			this.kind = Kind.Integer;
 			this.longValue = value;
 			this.doubleValue = value;
-			this.boolValue = value != 0;
 		}
 
 		public AttributeValue(int value) : this((long)value)
@@ -36,7 +34,6 @@ namespace tTultDsEs56RRMlORl
 			this.kind = Kind.Real;
 			this.doubleValue = value;
 			this.longValue = (long)value;
-			this.boolValue = value != 0;
 		}
 
 		public AttributeValue(float value) : this((double)value)
@@ -46,7 +43,6 @@ namespace tTultDsEs56RRMlORl
 		public AttributeValue(bool value)
 		{
 			this.kind = Kind.Boolean;
-			this.boolValue = value;
 			this.longValue = value ? 1 : 0;
 			this.doubleValue = this.longValue;
 		}
@@ -68,7 +64,7 @@ namespace tTultDsEs56RRMlORl
 
 		internal bool ToBool()
 		{
-			return this.boolValue;
+			return this.doubleValue != 0;
 		}
 
 		public override object Unbox()
@@ -76,7 +72,7 @@ namespace tTultDsEs56RRMlORl
 			switch (this.kind)
 			{
 				case Kind.Boolean:
-					return this.boolValue;
+					return this.ToBool();
 				case Kind.Real:
 					return this.doubleValue;
 				default:
@@ -89,7 +85,7 @@ namespace tTultDsEs56RRMlORl
 			switch (this.kind)
 			{
 				case Kind.Boolean:
-					return this.boolValue.ToString();
+					return this.ToBool().ToString();
 				case Kind.Real:
 					return this.doubleValue.ToString("R", CultureInfo.InvariantCulture);
 				default:
@@ -103,16 +99,16 @@ namespace tTultDsEs56RRMlORl
 			switch (this.kind)
 			{
 				case Kind.Boolean:
-					xml.Append(this.boolValue ? "<true/>" : "<false/>");
+					xml.Append(this.ToBool() ? "<true/>" : "<false/>");
 					break;
 				case Kind.Real:
 					xml.Append("<real>");
-					xml.Append(this.doubleValue.ToString("R", CultureInfo.InvariantCulture));
+					xml.Append(this.ToString());
 					xml.Append("</real>");
 					break;
 				default:
 					xml.Append("<integer>");
-					xml.Append(this.longValue.ToString(CultureInfo.InvariantCulture));
+					xml.Append(this.ToString());
 					xml.Append("</integer>");
 					break;
 			}

@@ -179,11 +179,6 @@ namespace App.Options
         public static void MarkDirty(DHObject obj, bool dirty)
         {
             List<DHObject> list = GetInstance().dirtyObjects;
-            if (!dirty)
-            {
-                list.Remove(obj);
-                return;
-            }
             if (!list.Contains(obj))
             {
                 list.Add(obj);

@@ -33,7 +33,7 @@ namespace BriroVia
 			sequence.Reference = toaster.Object.GetObjectOn("toast2");
 			sequence.SecondView = toaster.FindObjectView(sequence.Reference);
 
-			var toasted = toaster.Object.ObjectValue("held_by")?.Unbox() as DateTime?;
+			var toasted = toaster.Object.ObjectValue("held_by").Unbox() as DateTime?;
 
 			var temp = DateTime.UtcNow;
 

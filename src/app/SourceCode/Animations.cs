@@ -26,7 +26,7 @@ namespace BriroVia
             item.RoomView.GetSound(item.Object.String(ResourceDecoder.ReadResourceString(20232)), false);
             Canteen_init_basket(item.GetParentNode() as ObjectView);
             List<DHObject> objectlist = item.RoomView.Level.FindObjectsByName(item.Object.Name);
-            objectlist = objectlist.OrderBy(x => (x.Name, x.ObjectValue(ResourceDecoder.ReadResourceString(12386)).GetSortKey())).ToList();
+            objectlist = objectlist.OrderBy(x => (x.Name, SortKeyCache.Default.ReadSeventhState(x))).ToList();
             if (item.Object.IsType(ResourceDecoder.ReadResourceString(19108)))
             {
                 foreach (DHObject basket in new List<DHObject>(objectlist))

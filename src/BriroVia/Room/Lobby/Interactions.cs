@@ -121,7 +121,7 @@ namespace BriroVia
 			}
 			holder.Hold(tray, ResourceDecoder.ReadResourceString(20020));
 			tray.Object.Center = tray.GetLogicalPosition();
-			if (((Collections2.ObjectList)holder.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(20020))).Count() <= 2)
+			if (((Collections2.ObjectList)holder.Object.GetObjectsOn(ResourceDecoder.ReadResourceString(20020))).Count <= 2)
 			{
 				tray.PlayDropSound();
 				return true;

@@ -256,7 +256,7 @@ namespace BriroVia
                 return false;
             }
             DateTime utcNow = DateTime.UtcNow;
-            DateTime? dateTime = (subject.Object.ObjectValue("BubbleDieTime") as BuOT5l1Ah9xivSycQu.TimeStamp)?.ToDateTime();
+            DateTime? dateTime = subject.Object.ObjectValue("BubbleDieTime").Unbox() as DateTime?;
             if (dateTime != null)
             {
                 TimeSpan timeSpan = utcNow.Subtract(dateTime.Value);
