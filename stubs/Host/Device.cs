@@ -55,7 +55,7 @@ namespace Host
                 return "The game assembly has no launcher activity yet (no class marked [Activity(MainLauncher = true)]): nothing to launch.";
             return Guard(() =>
             {
-                string answer = AndroidSystem.Launch(extras.Select(e => e.Split(new[] { '=' }, 2)).ToDictionary(e => e[0], e => e.Length > 1 ? e[1] : ""));
+                string answer = AndroidSystem.Launch(Extras(extras));
                 CrashReports.SendPending();
                 return answer.Replace("started", "launched");
             });
@@ -84,15 +84,32 @@ namespace Host
                 switch (verb)
                 {
                     case "frames":
-                        return Guard(() => Frames(int.Parse(words[1], CultureInfo.InvariantCulture)));
+                    {
+                        int count = int.Parse(words[1], CultureInfo.InvariantCulture);
+                        return Guard(() => Frames(count));
+                    }
                     case "tap":
-                        return Guard(() => Tap(Number(words[1]), Number(words[2])));
+                    {
+                        float x = Number(words[1]), y = Number(words[2]);
+                        return Guard(() => Tap(x, y));
+                    }
                     case "drag":
-                        return Guard(() => Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]), words.Length > 5 ? int.Parse(words[5], CultureInfo.InvariantCulture) : 10));
+                    {
+                        float x1 = Number(words[1]), y1 = Number(words[2]), x2 = Number(words[3]), y2 = Number(words[4]);
+                        int steps = words.Length > 5 ? int.Parse(words[5], CultureInfo.InvariantCulture) : 10;
+                        return Guard(() => Drag(x1, y1, x2, y2, steps));
+                    }
                     case "down":
-                        return Guard(() => Down(Number(words[1]), Number(words[2])));
+                    {
+                        float x = Number(words[1]), y = Number(words[2]);
+                        return Guard(() => Down(x, y));
+                    }
                     case "move":
-                        return Guard(() => Move(Number(words[1]), Number(words[2]), words.Length > 3 ? int.Parse(words[3], CultureInfo.InvariantCulture) : 10));
+                    {
+                        float x = Number(words[1]), y = Number(words[2]);
+                        int steps = words.Length > 3 ? int.Parse(words[3], CultureInfo.InvariantCulture) : 10;
+                        return Guard(() => Move(x, y, steps));
+                    }
                     case "up":
                         return Guard(Up);
                     case "back":
@@ -102,15 +119,18 @@ namespace Host
                     case "resume":
                         return Guard(AndroidSystem.ReturnToApp);
                     case "intent":
-                        var extras = words.Skip(2).Select(w => w.Split(new[] { '=' }, 2)).ToDictionary(kv => kv[0], kv => kv.Length > 1 ? kv[1] : "");
-                        return Guard(() => AndroidSystem.SendIntent(words[1], extras));
+                    {
+                        string action = words[1];
+                        var extras = Extras(words.Skip(2));
+                        return Guard(() => AndroidSystem.SendIntent(action, extras));
+                    }
                     case "dialog":
                         return Guard(AndroidSystem.PressDialogButton);
                     case "dump":
                         return CCApplication.Current == null ? "no scene: the app has not started its engine" : SceneDump.Describe(CCApplication.Current);
                 }
             }
-            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is OverflowException || e is ArgumentException)
             {
                 return "cannot read '" + command + "': " + Commands;
             }
@@ -120,6 +140,12 @@ namespace Host
         static float Number(string word)
         {
             return float.Parse(word, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>KEY=VALUE words as intent extras (a word without '=' is a key with an empty value).</summary>
+        static Dictionary<string, string> Extras(IEnumerable<string> words)
+        {
+            return words.Select(w => w.Split(new[] { '=' }, 2)).ToDictionary(kv => kv[0], kv => kv.Length > 1 ? kv[1] : "");
         }
 
         /// <summary>Runs a call into the app; an exception that escapes it crashes the app, as on Android.</summary>
