@@ -66,17 +66,6 @@ namespace StandIns
             activityTypes.AddRange(app.GetTypes().Where(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>(false) != null));
         }
 
-        /// <summary>Starts the launcher activity as the home screen does (or a link, with extras): OnCreate(null), then OnResume().</summary>
-        public static string Launch(IDictionary<string, string> extras = null)
-        {
-            var intent = new Intent(ActionMain);
-            foreach (var extra in extras ?? new Dictionary<string, string>())
-                intent.PutExtra(extra.Key, extra.Value);
-            string answer = Carry(new Request { Kind = "start", Intent = intent, RequestCode = -1, Target = Tuple.Create(Launcher, HostEnvironment.AppPackage) });
-            Pump();
-            return answer;
-        }
-
         /// <summary>Sends an intent from outside the app (another app, the launcher, a link).</summary>
         public static string SendIntent(string action, IDictionary<string, string> extras)
         {
@@ -109,8 +98,7 @@ namespace StandIns
             Activity top = Top;
             if (top == null)
                 return "no activity is running";
-            if (top.Resumed)
-                Call(top, top.PerformPause);
+            Pause(top);
             Pump();
             return "paused " + Describe(top);
         }
@@ -292,6 +280,13 @@ namespace StandIns
             callback();
         }
 
+        /// <summary>Pauses the activity if it is there and resumed.</summary>
+        static void Pause(Activity activity)
+        {
+            if (activity != null && activity.Resumed)
+                Call(activity, activity.PerformPause);
+        }
+
         static string Carry(Request request)
         {
             if (request.Kind == "start")
@@ -301,9 +296,7 @@ namespace StandIns
             else if (request.Kind == "back")
             {
                 InBackground = true;
-                Activity top = Top;
-                if (top != null && top.Resumed)
-                    Call(top, top.PerformPause);
+                Pause(Top);
             }
             return null;
         }
@@ -320,8 +313,7 @@ namespace StandIns
             Activity top = Top;
             bool singleInstance = type.GetCustomAttribute<ActivityAttribute>(false).LaunchMode == Android.Content.PM.LaunchMode.SingleInstance;
             Activity running = singleInstance ? stack.FirstOrDefault(a => a.GetType() == type && a.Package == package) : null;
-            if (top != null && top.Resumed)
-                Call(top, top.PerformPause);
+            Pause(top);
             if (running != null)
             {
                 stack.Remove(running);
@@ -352,8 +344,7 @@ namespace StandIns
             if (!stack.Contains(activity))
                 return;
             bool wasTop = activity == Top;
-            if (activity.Resumed)
-                Call(activity, activity.PerformPause);
+            Pause(activity);
             stack.Remove(activity);
             HostLog.Write("activity finished: " + Describe(activity));
             Activity caller = activity.Caller;

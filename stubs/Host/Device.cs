@@ -55,7 +55,7 @@ namespace Host
                 return "The game assembly has no launcher activity yet (no class marked [Activity(MainLauncher = true)]): nothing to launch.";
             return Guard(() =>
             {
-                string answer = AndroidSystem.Launch(Extras(extras));
+                string answer = AndroidSystem.SendIntent(AndroidSystem.ActionMain, Extras(extras));
                 CrashReports.SendPending();
                 return answer.Replace("started", "launched");
             });

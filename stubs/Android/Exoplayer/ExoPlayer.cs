@@ -176,7 +176,7 @@ namespace Com.Google.Android.Exoplayer2
                 try
                 {
                     string path = source.Path();
-                    playback = new Playback(Playback.NameOf(path), Playback.LengthOf(path)) { Looping = repeatMode == Player.RepeatModeAll };
+                    playback = new Playback(path) { Looping = repeatMode == Player.RepeatModeAll };
                     playback.SetVolume(volume);
                 }
                 catch (Exception e) when (e is Java.IO.IOException || e is Java.Lang.SecurityException)
@@ -190,11 +190,8 @@ namespace Com.Google.Android.Exoplayer2
                 SetState(Player.StateReady);
                 Update();
             }
-            else if (playback != null && !playback.IsPlaying && playback.CompletionDue)
-            {
-                playback.CompletionDue = false;
+            else if (playback != null && playback.TakeCompletion())
                 SetState(Player.StateEnded);
-            }
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Android.Media
         {
             if (source == null)
                 throw new Java.Lang.IllegalStateException("prepare called in state 1");
-            playback = new Playback(Playback.NameOf(source), Playback.LengthOf(source)) { Looping = looping };
+            playback = new Playback(source) { Looping = looping };
             playback.SetVolume(volume);
         }
 
@@ -131,9 +131,8 @@ namespace Android.Media
         /// <summary>When the sound has run to its end: the next player (if set) goes on from that moment, then the completion listener hears of it.</summary>
         void IPumped.Pump()
         {
-            if (playback == null || playback.IsPlaying || !playback.CompletionDue)
+            if (playback == null || !playback.TakeCompletion())
                 return;
-            playback.CompletionDue = false;
             MediaEvents.Remove(this);
             if (next != null && next.playback != null)
             {

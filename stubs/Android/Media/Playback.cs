@@ -8,7 +8,7 @@ namespace Android.Media
 {
     /// <summary>
     /// One sound playing on StandIns.HostClock: started at a time, from a position, at a rate; it plays until its length has
-    /// run (then CompletionDue is set for the owner's next pump) unless it loops.
+    /// run (then a completion is due, for the owner's next pump to take) unless it loops.
     /// </summary>
     internal sealed class Playback
     {
@@ -18,11 +18,11 @@ namespace Android.Media
         internal readonly double Length;
         internal bool Looping;
         internal float Volume { get; private set; } = 1f;
-        internal bool CompletionDue;
         internal double EndedAt;
 
         float rate = 1f;
         bool playing;
+        bool completionDue;
         double startedAt;
         double startPosition;
 
@@ -32,8 +32,13 @@ namespace Android.Media
             Length = length;
         }
 
+        /// <summary>The sound of the file at path, named as NameOf names it; Java.IO.IOException if it is not a sound the host can read.</summary>
+        internal Playback(string path) : this(NameOf(path), LengthOf(path))
+        {
+        }
+
         /// <summary>The length in seconds of the Ogg Vorbis file at path (decoded with NVorbis); Java.IO.IOException if it is not one.</summary>
-        internal static double LengthOf(string path)
+        static double LengthOf(string path)
         {
             lock (lengths)
             {
@@ -55,7 +60,7 @@ namespace Android.Media
         }
 
         /// <summary>The asset path of a file under the assets folder, for the log; other files by their full path.</summary>
-        internal static string NameOf(string path)
+        static string NameOf(string path)
         {
             string root = System.IO.Path.GetFullPath(HostEnvironment.AssetsRoot);
             string full = System.IO.Path.GetFullPath(path);
@@ -105,7 +110,7 @@ namespace Android.Media
                 startPosition = 0;
             startedAt = at;
             playing = true;
-            CompletionDue = false;
+            completionDue = false;
         }
 
         internal void Pause()
@@ -183,7 +188,16 @@ namespace Android.Media
             playing = false;
             startPosition = Length;
             EndedAt = end;
-            CompletionDue = true;
+            completionDue = true;
+        }
+
+        /// <summary>True once after the sound has run to its end (for the owner's pump to deliver the completion).</summary>
+        internal bool TakeCompletion()
+        {
+            if (IsPlaying || !completionDue)
+                return false;
+            completionDue = false;
+            return true;
         }
     }
 

@@ -37,7 +37,7 @@ namespace Android.Media
             var stream = new Playback(sample.Name, loop < 0 ? sample.Length : sample.Length * (loop + 1))
             {
                 Looping = loop < 0,
-                Rate = System.Math.Max(0.5f, System.Math.Min(rate, 2f))
+                Rate = Clamped(rate)
             };
             stream.SetVolume((leftVolume + rightVolume) / 2);
             stream.Play();
@@ -66,7 +66,13 @@ namespace Android.Media
         {
             Playback stream;
             if (streams.TryGetValue(streamID, out stream))
-                stream.Rate = System.Math.Max(0.5f, System.Math.Min(rate, 2f));
+                stream.Rate = Clamped(rate);
+        }
+
+        /// <summary>A playback rate within what SoundPool allows (0.5 to 2).</summary>
+        static float Clamped(float rate)
+        {
+            return System.Math.Max(0.5f, System.Math.Min(rate, 2f));
         }
 
         public virtual void SetOnLoadCompleteListener(IOnLoadCompleteListener listener)
@@ -98,7 +104,7 @@ namespace Android.Media
                 int status = 0;
                 try
                 {
-                    samples[load.Key] = new Playback(Playback.NameOf(load.Value), Playback.LengthOf(load.Value));
+                    samples[load.Key] = new Playback(load.Value);
                 }
                 catch (Java.IO.IOException)
                 {

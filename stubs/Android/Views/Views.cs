@@ -70,24 +70,19 @@ namespace Android.Views
 
         public virtual void AddFlags(WindowManagerFlags f)
         {
-            attributes.Flags |= f;
         }
 
         public virtual void ClearFlags(WindowManagerFlags f)
         {
-            attributes.Flags &= ~f;
         }
 
         public virtual void SetFlags(WindowManagerFlags f, WindowManagerFlags mask)
         {
-            attributes.Flags = (attributes.Flags & ~mask) | (f & mask);
         }
     }
 
     public class WindowManagerLayoutParams : Java.Lang.Object
     {
-        internal WindowManagerFlags Flags;
-
         public LayoutInDisplayCutoutMode LayoutInDisplayCutoutMode { get; set; }
     }
 
