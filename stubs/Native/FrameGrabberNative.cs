@@ -12,18 +12,21 @@ namespace NativeInterop
     /// </summary>
     public static class FrameGrabberNative
     {
-        class Decoder
+        // A stream's size and cropping, as a sequence parameter set gives them; not changed once made, so one can be shared.
+        class Headers
         {
             public uint WidthInMbs, HeightInMbs;
             public bool Cropping;
             public uint CropLeft, CropWidth, CropTop, CropHeight;
+        }
+
+        class Decoder
+        {
+            public Headers Stream = new Headers();
+            // The last sequence parameter set read (null until one is); it becomes the stream's at the first slice after it.
+            public Headers Sps;
             public IntPtr Argb, Yuv;
             public int ArgbPixels, YuvBytes;
-            // The last sequence parameter set read; it becomes the stream's size at the first slice after it.
-            public bool SpsRead;
-            public uint SpsWidthInMbs, SpsHeightInMbs;
-            public bool SpsCropping;
-            public uint SpsCropLeft, SpsCropWidth, SpsCropTop, SpsCropHeight;
         }
 
         static Decoder Of(IntPtr handle)
@@ -40,10 +43,8 @@ namespace NativeInterop
         public static void Initialize(IntPtr decoder, int noOutputReordering)
         {
             Decoder d = Of(decoder);
-            d.WidthInMbs = d.HeightInMbs = 0;
-            d.Cropping = false;
-            d.CropLeft = d.CropWidth = d.CropTop = d.CropHeight = 0;
-            d.SpsRead = false;
+            d.Stream = new Headers();
+            d.Sps = null;
         }
 
         /// <summary>
@@ -59,8 +60,11 @@ namespace NativeInterop
             readBytes = 0;
             if (len == 0)
                 return 3;
-            byte[] b = new byte[len];
-            Marshal.Copy(byteStrm, b, 0, (int)len);
+            ReadOnlySpan<byte> b;
+            unsafe
+            {
+                b = new ReadOnlySpan<byte>((void*)byteStrm, (int)len);
+            }
 
             int start = StartCodeEnd(b, 0);
             if (start < 0)
@@ -77,36 +81,29 @@ namespace NativeInterop
             }
 
             int type = b[start] & 0x1F;
-            BitReader r = new BitReader(b, start + 1, end);
             if (type == 7)
             {
                 readBytes = taken;
-                return ReadSps(d, r) ? 0u : 3u;
+                return ReadSps(d, new BitReader(b.Slice(start, end - start).ToArray())) ? 0u : 3u;
             }
             if (type == 1 || type == 5)
             {
-                if (d.SpsRead && (d.WidthInMbs != d.SpsWidthInMbs || d.HeightInMbs != d.SpsHeightInMbs || d.WidthInMbs == 0))
+                if (d.Sps != null && (d.Stream.WidthInMbs != d.Sps.WidthInMbs || d.Stream.HeightInMbs != d.Sps.HeightInMbs || d.Stream.WidthInMbs == 0))
                 {
-                    d.WidthInMbs = d.SpsWidthInMbs;
-                    d.HeightInMbs = d.SpsHeightInMbs;
-                    d.Cropping = d.SpsCropping;
-                    d.CropLeft = d.SpsCropLeft;
-                    d.CropWidth = d.SpsCropWidth;
-                    d.CropTop = d.SpsCropTop;
-                    d.CropHeight = d.SpsCropHeight;
+                    d.Stream = d.Sps;
                     return 2;
                 }
                 readBytes = taken;
-                if (d.WidthInMbs == 0)
+                if (d.Stream.WidthInMbs == 0)
                     return 3;
-                return r.Ue() == 0 ? 1u : 0u;
+                return new BitReader(b.Slice(start, end - start).ToArray()).Ue() == 0 ? 1u : 0u;
             }
             readBytes = taken;
             return 0;
         }
 
         // The index just past the next 00 00 01 at or after from; -1 when there is none.
-        static int StartCodeEnd(byte[] b, int from)
+        static int StartCodeEnd(ReadOnlySpan<byte> b, int from)
         {
             for (int i = from; i + 2 < b.Length; i++)
             {
@@ -182,30 +179,31 @@ namespace NativeInterop
             if (r.Overrun)
                 return false;
             int heightInMbs = heightInMapUnits * (2 - frameMbsOnly);
-            d.SpsRead = true;
-            d.SpsWidthInMbs = (uint)widthInMbs;
-            d.SpsHeightInMbs = (uint)heightInMbs;
-            d.SpsCropping = cropping;
-            d.SpsCropLeft = (uint)(2 * left);
-            d.SpsCropWidth = (uint)(16 * widthInMbs - 2 * (left + right));
-            d.SpsCropTop = (uint)(2 * (2 - frameMbsOnly) * top);
-            d.SpsCropHeight = (uint)(16 * heightInMbs - 2 * (2 - frameMbsOnly) * (top + bottom));
+            d.Sps = new Headers
+            {
+                WidthInMbs = (uint)widthInMbs,
+                HeightInMbs = (uint)heightInMbs,
+                Cropping = cropping,
+                CropLeft = (uint)(2 * left),
+                CropWidth = (uint)(16 * widthInMbs - 2 * (left + right)),
+                CropTop = (uint)(2 * (2 - frameMbsOnly) * top),
+                CropHeight = (uint)(16 * heightInMbs - 2 * (2 - frameMbsOnly) * (top + bottom))
+            };
             return true;
         }
 
-        // Reads the bits of a NAL unit's payload, skipping its emulation prevention bytes (00 00 03).
+        // Reads the bits of a NAL unit's payload (the unit after its header byte), skipping its emulation prevention bytes (00 00 03).
         class BitReader
         {
             readonly byte[] b;
             readonly int end;
-            int pos, bit, zeros;
+            int pos = 1, bit, zeros;
             public bool Overrun;
 
-            public BitReader(byte[] b, int start, int end)
+            public BitReader(byte[] unit)
             {
-                this.b = b;
-                this.pos = start;
-                this.end = end;
+                b = unit;
+                end = unit.Length;
             }
 
             int Bit()
@@ -258,22 +256,22 @@ namespace NativeInterop
 
         public static uint GetWidthInBlocks(IntPtr decoder)
         {
-            return Of(decoder).WidthInMbs;
+            return Of(decoder).Stream.WidthInMbs;
         }
 
         public static uint GetHeightInBlocks(IntPtr decoder)
         {
-            return Of(decoder).HeightInMbs;
+            return Of(decoder).Stream.HeightInMbs;
         }
 
         public static void GetCropInfo(IntPtr decoder, out uint croppingFlag, out uint leftOffset, out uint width, out uint topOffset, out uint height)
         {
-            Decoder d = Of(decoder);
-            croppingFlag = d.Cropping ? 1u : 0u;
-            leftOffset = d.CropLeft;
-            width = d.CropWidth;
-            topOffset = d.CropTop;
-            height = d.CropHeight;
+            Headers h = Of(decoder).Stream;
+            croppingFlag = h.Cropping ? 1u : 0u;
+            leftOffset = h.CropLeft;
+            width = h.CropWidth;
+            topOffset = h.CropTop;
+            height = h.CropHeight;
         }
 
         /// <summary>The current frame as ARGB ints, width×height of the stream; IntPtr.Zero before the stream's headers.</summary>
@@ -281,7 +279,7 @@ namespace NativeInterop
         {
             picId = isIdrPic = numErrMbs = 0;
             Decoder d = Of(decoder);
-            int pixels = (int)(d.WidthInMbs * 16 * d.HeightInMbs * 16);
+            int pixels = (int)(d.Stream.WidthInMbs * 16 * d.Stream.HeightInMbs * 16);
             if (pixels == 0)
                 return IntPtr.Zero;
             if (d.ArgbPixels != pixels)
@@ -302,7 +300,7 @@ namespace NativeInterop
         {
             picId = isIdrPic = numErrMbs = 0;
             Decoder d = Of(decoder);
-            int luma = (int)(d.WidthInMbs * 16 * d.HeightInMbs * 16);
+            int luma = (int)(d.Stream.WidthInMbs * 16 * d.Stream.HeightInMbs * 16);
             if (luma == 0)
                 return IntPtr.Zero;
             int bytes = luma * 3 / 2;
