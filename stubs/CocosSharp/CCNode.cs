@@ -530,8 +530,12 @@ namespace CocosSharp
             CCRenderTexture.Draw(this);
             if (Children == null)
                 return;
-            foreach (CCNode child in Children.Elements.AsSpan(0, Children.Count).ToArray())
+            // nothing a visit calls adds or removes children, so the list is read in place (as the game's PlayLayer.Visit does)
+            CCNode[] elements = Children.Elements;
+            int count = Children.Count;
+            for (int i = 0; i < count; i++)
             {
+                CCNode child = elements[i];
                 if (child.Visible)
                     child.Visit(ref world);
             }
@@ -607,7 +611,7 @@ namespace CocosSharp
                     return;
                 }
             }
-            CCTimer timer = new CCTimer(this, selector, interval, repeat, delay, false);
+            CCTimer timer = new CCTimer(this, selector, interval, repeat, delay);
             timers.Add(timer);
             if (IsRunning && Application != null)
                 Application.Scheduler.Add(timer);

@@ -17,7 +17,6 @@ namespace CocosSharp
         internal readonly object Target;
         internal readonly Action<float> Selector;
         internal float Interval;
-        internal bool Paused;
         internal bool Removed;
 
         readonly bool runForever;
@@ -27,7 +26,7 @@ namespace CocosSharp
         float elapsed;
         uint timesExecuted;
 
-        internal CCTimer(object target, Action<float> selector, float interval, uint repeat, float delay, bool paused)
+        internal CCTimer(object target, Action<float> selector, float interval, uint repeat, float delay)
         {
             Target = target;
             Selector = selector;
@@ -36,7 +35,6 @@ namespace CocosSharp
             runForever = repeat == RepeatForever;
             this.delay = delay;
             useDelay = delay > 0;
-            Paused = paused;
         }
 
         /// <summary>Advances the timer; returns true once it has fired its last time.</summary>
@@ -74,9 +72,10 @@ namespace CocosSharp
         {
         }
 
+        /// <summary>Schedules a callback; the game always passes paused false, and the stand-in has no paused timers.</summary>
         public void Schedule(Action<float> selector, ICCUpdatable target, float interval, uint repeat, float delay, bool paused)
         {
-            Add(new CCTimer(target, selector, interval, repeat, delay, paused));
+            Add(new CCTimer(target, selector, interval, repeat, delay));
         }
 
         /// <summary>Removes every callback scheduled for the target (safe from inside a callback).</summary>
@@ -106,7 +105,7 @@ namespace CocosSharp
         {
             foreach (CCTimer timer in timers.ToArray())
             {
-                if (timer.Removed || timer.Paused)
+                if (timer.Removed)
                     continue;
                 if (timer.Tick(dt) && !timer.Removed)
                 {
