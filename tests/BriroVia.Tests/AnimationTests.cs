@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Host;
@@ -27,8 +26,6 @@ namespace BriroVia.Tests
 		private const string Keyboard = "tap 840 520";
 		private const string Calendar = "tap 430 160";
 
-		private static readonly Regex SpriteLine = new Regex(@"^(\s*)\S+ ""([^""]+)"" at \((-?[\d.]+), (-?[\d.]+)\) size (-?[\d.]+)x(-?[\d.]+) visible=(\w+) opacity=(\d+)");
-
 		// Starts the app and, from its menu, follows a link to the activity room; waits until the room fills the screen.
 		private static Driver EnterActivity()
 		{
@@ -48,20 +45,15 @@ namespace BriroVia.Tests
 			return dump.Split('\n').Select(l => SpriteLine.Match(l)).FirstOrDefault(m => m.Success && m.Groups[2].Value == image);
 		}
 
-		private static float Number(Match sprite, int group)
-		{
-			return float.Parse(sprite.Groups[group].Value, CultureInfo.InvariantCulture);
-		}
-
 		// The images shown in the sprites of the object view that shows the image, and in the views nested in it.
 		private static List<string> Nested(string dump, string image)
 		{
 			string[] lines = dump.Split('\n');
 			int at = Array.FindIndex(lines, l => l.Contains("\"" + image + "\""));
 			Assert.True(at > 0, image + " is not on screen");
-			int owner = lines[at - 1].Length - lines[at - 1].TrimStart().Length;
+			int owner = Indent(lines[at - 1]);
 			var images = new List<string>();
-			for (int i = at; i < lines.Length && lines[i].Length - lines[i].TrimStart().Length > owner; i++)
+			for (int i = at; i < lines.Length && Indent(lines[i]) > owner; i++)
 			{
 				Match m = SpriteLine.Match(lines[i]);
 				if (m.Success)

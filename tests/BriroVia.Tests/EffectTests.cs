@@ -25,8 +25,6 @@ namespace BriroVia.Tests
 		private const string Stove = "tap 660 620";
 		private const string Atm = "tap 85 230";
 
-		private static readonly Regex SpriteLine = new Regex(@"^\s*(\S+) ""([^""]+)"" at \((-?[\d.]+), (-?[\d.]+)\) size (-?[\d.]+)x(-?[\d.]+) visible=(\w+) opacity=(\d+)");
-
 		// Starts the app and, from its menu, follows a link to the lab; waits until the room fills the screen.
 		private static Driver EnterLab()
 		{
@@ -64,11 +62,6 @@ namespace BriroVia.Tests
 		{
 			return InLab(dump).Split('\n').Select(l => SpriteLine.Match(l))
 				.Where(m => m.Success && (m.Groups[1].Value == typeOrImage || m.Groups[2].Value == typeOrImage)).ToArray();
-		}
-
-		private static float Number(Match sprite, int group)
-		{
-			return float.Parse(sprite.Groups[group].Value, CultureInfo.InvariantCulture);
 		}
 
 		// Job 1: the emitters the handlers make send out their particles, which move and fade as their classes compute; the

@@ -39,14 +39,6 @@ namespace BriroVia.Tests
 			return app;
 		}
 
-		// Runs a command, lets its animations finish, and answers the screen.
-		private static string Do(Driver app, string command, int frames = 40)
-		{
-			app.Run(command);
-			app.Run("frames " + frames);
-			return app.Run("dump");
-		}
-
 		// The lines of the view whose sprite shows the image: the view's own line and everything drawn under it (its held
 		// things); empty when no view shows it.
 		private static string View(string dump, string image)
@@ -63,11 +55,6 @@ namespace BriroVia.Tests
 			while (end < lines.Length && lines[end].Length > 0 && Indent(lines[end]) > indent)
 				end++;
 			return string.Join("\n", lines.Skip(view).Take(end - view));
-		}
-
-		private static int Indent(string line)
-		{
-			return line.Length - line.TrimStart().Length;
 		}
 
 		private static int Count(string text, string part)
@@ -114,8 +101,8 @@ namespace BriroVia.Tests
 			Assert.Equal(3, Count(bucket, "\"rose.png\" at (83, 495) size 20x50 visible=yes"));
 			Assert.DoesNotContain("tulip.png", grown);
 
-			Do(app, BandageOnLeftArm);
-			Assert.Contains("\"bandage_arm.png\"", View(app.Run("dump"), "girl.png"));
+			string bandaged = Do(app, BandageOnLeftArm);
+			Assert.Contains("\"bandage_arm.png\"", View(bandaged, "girl.png"));
 			string gone = Room(Do(app, "drag 330 495 800 100", 60));
 			Assert.DoesNotContain("\"girl.png\"", gone);
 			Assert.True(StandsInRoom(gone, "bandage.png"));
@@ -143,7 +130,6 @@ namespace BriroVia.Tests
 			Assert.Contains("\"door_leaf.png\" at (695, 312) size 44x250 visible=yes", Do(app, OpenDoor));
 			app.Run(GirlFromChairOnDoorway);
 			string next = WaitFor(app, "\"activity.png\" at (0, 0) size 1024x768 visible=yes");
-			Assert.Contains("\"activity.png\" at (0, 0) size 1024x768 visible=yes", next);
 			string girl = View(Room(next), "girl.png");
 			Assert.Contains("- image \"cap_girl.png\"", girl);
 			Assert.Contains("\"bandage_arm.png\"", girl);

@@ -14,9 +14,8 @@ namespace BriroVia.Tests
 	// room, the garden (499,101) left of it is outdoors, the ward (501,101) right of it is two screens wide).
 	public class HouseTests
 	{
-		// Screen points (pixels, y down) of the controls: GameScene's play button, DragController.CreateControls' arrows and
-		// home button, the gallery's page button, and the mode tile (BuildHintBubble) with the selector opened below it.
-		private const string Play = "tap 300 420";
+		// Screen points (pixels, y down) of the controls (the play button is AppRun.Play): DragController.CreateControls' arrows
+		// and home button, the gallery's page button, and the mode tile (BuildHintBubble) with the selector opened below it.
 		private const string Left = "tap 29 300";
 		private const string Right = "tap 993 300";
 		private const string Home = "tap 40 40";
@@ -24,20 +23,7 @@ namespace BriroVia.Tests
 		private const string Tile = "tap 230 40";
 		private const string CupOffTile = "tap 380 107";
 
-		private const string Reception = "\"reception.png\" at (0, 0) size 1024x768 visible=yes";
 		private const string Garden = "\"garden.png\" at (0, 0) size 1024x768 visible=yes";
-
-		// Starts the app and plays once the house has loaded and the progress indicator has gone (it takes the touches while
-		// it is up), then waits until the room it enters fills the screen.
-		private static Driver StartAndPlay(string folder = null, string room = Reception)
-		{
-			Driver app = AppRun.Start(folder);
-			WaitFor(app, "Game.Levels.PlayLayer");
-			app.Run("frames 60");
-			app.Run(Play);
-			WaitFor(app, room);
-			return app;
-		}
 
 		// Runs a command, lets its animations finish, and answers the screen.
 		private static string Do(Driver app, string command, int frames = 60)
@@ -47,11 +33,6 @@ namespace BriroVia.Tests
 			return app.Run("dump");
 		}
 
-		private static string Link(string extra)
-		{
-			return "intent android.intent.action.MAIN deep_link=" + extra;
-		}
-
 		// Job 1: the launch shows the menu with the house as its thumbnail; play opens the room, home goes back.
 		[Fact]
 		public void PlayOpensTheStartRoomFromTheMenuAndHomeGoesBack()
@@ -59,7 +40,6 @@ namespace BriroVia.Tests
 			Driver app = AppRun.Start();
 			string menu = WaitFor(app, "\"reception.png\" at (569.2, 84) size 391.6x304 visible=yes");
 			app.Run("frames 60");
-			Assert.Contains("\"reception.png\" at (569.2, 84) size 391.6x304 visible=yes", menu);
 			Assert.Contains("\"arrowright.png\" at (260, 380) size 80x80 visible=yes opacity=255", menu);
 
 			string room = Do(app, Play);
@@ -139,7 +119,7 @@ namespace BriroVia.Tests
 			Driver app = StartAndPlay();
 			Assert.Contains(Garden, Do(app, Left));
 			app.Run(Link("room/7/7"));
-			Assert.Contains(Reception, WaitFor(app, Reception));
+			WaitFor(app, Reception);
 		}
 
 		// Job 4: the arrows walk to the rooms next door, and scroll a wide room half a screen at a time.
@@ -181,10 +161,8 @@ namespace BriroVia.Tests
 		public void ALinkToTheRunningAppOpensItsRoom()
 		{
 			Driver app = AppRun.Start();
-			WaitFor(app, "Game.Levels.PlayLayer");
 			app.Run(Link("room/501/101/2"));
 			string linked = WaitFor(app, "\"ward.png\" at (-1024, 0) size 2048x768 visible=yes");
-			Assert.Contains("\"ward.png\" at (-1024, 0) size 2048x768 visible=yes", linked);
 			Assert.Contains("\"arrowright.png\" at (260, 380) size 80x80 visible=yes opacity=0", linked);
 		}
 
@@ -220,7 +198,7 @@ namespace BriroVia.Tests
 			WaitFor(app, Reception);
 			Assert.Contains(Reception, Do(app, "frames 120"));
 			app.Run(Link("room/499/101"));
-			Assert.Contains(Garden, WaitFor(app, Garden));
+			WaitFor(app, Garden);
 		}
 
 		// Job 9: in an outdoor room the mode tile opens the 3x2 selector; the tile chosen there stays chosen.

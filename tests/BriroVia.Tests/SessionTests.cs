@@ -159,7 +159,7 @@ namespace BriroVia.Tests
 			Assert.Contains("Activity created", device.AppLog());
 
 			// A deep link whose room position is not a number stops the app (when the resume reads it).
-			device.App.Run("intent android.intent.action.MAIN deep_link=room/one/two");
+			device.App.Run(AppRun.Link("room/one/two"));
 			device.WaitUntil(() => device.HostLog().Contains("the app stopped: System.FormatException"), "the crash");
 			Assert.Equal("the app has crashed; start the host again", device.App.Run("frames 1"));
 			device.WaitUntil(() => !File.Exists(Path.Combine(device.Files(), "saving.lock")), "the crashed run's save");
@@ -526,8 +526,7 @@ namespace BriroVia.Tests
 
 		internal double Clock()
 		{
-			string answer = App.Run("frames 0");
-			return double.Parse(Regex.Match(answer, @"clock ([\d.]+) s").Groups[1].Value, CultureInfo.InvariantCulture);
+			return AppRun.Clock(App.Run("frames 0"));
 		}
 
 		/// <summary>Runs frames (and gives the app's threads real time) until done, for at most 30 s.</summary>
@@ -685,21 +684,14 @@ namespace BriroVia.Tests
 				{
 					continue;
 				}
-				int indent = lines[i].Length - lines[i].TrimStart().Length;
+				int indent = AppRun.Indent(lines[i]);
 				var sprites = new List<Sprite>();
-				for (int j = i + 1; j < lines.Length && lines[j].Length - lines[j].TrimStart().Length > indent; j++)
+				for (int j = i + 1; j < lines.Length && AppRun.Indent(lines[j]) > indent; j++)
 				{
 					Match m = SpriteLine.Match(lines[j]);
 					if (m.Success)
 					{
-						sprites.Add(new Sprite
-						{
-							Image = m.Groups[2].Value,
-							X = float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture),
-							Y = float.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture),
-							W = float.Parse(m.Groups[5].Value, CultureInfo.InvariantCulture),
-							H = float.Parse(m.Groups[6].Value, CultureInfo.InvariantCulture)
-						});
+						sprites.Add(SpriteOf(m));
 					}
 				}
 				if (sprites.Count > 0 && sprites[0].Image == (string)room["image"])
@@ -708,6 +700,12 @@ namespace BriroVia.Tests
 				}
 			}
 			return new List<Sprite>();
+		}
+
+		/// <summary>The sprite of a SpriteLine match: its image (group 2), top-left (3, 4) and size (5, 6).</summary>
+		static Sprite SpriteOf(Match m)
+		{
+			return new Sprite { Image = m.Groups[2].Value, X = AppRun.Number(m, 3), Y = AppRun.Number(m, 4), W = AppRun.Number(m, 5), H = AppRun.Number(m, 6) };
 		}
 
 		static bool FillsTheScreen(List<Sprite> sprites)
@@ -789,7 +787,7 @@ namespace BriroVia.Tests
 					Match m = SpriteLine.Match(line);
 					if (m.Success && m.Groups[2].Value == image && !line.Contains("opacity=0 ") && lines[i - 1].Contains("visible=yes"))
 					{
-						found = new Sprite { Image = image, X = float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture), Y = float.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture), W = float.Parse(m.Groups[5].Value, CultureInfo.InvariantCulture), H = float.Parse(m.Groups[6].Value, CultureInfo.InvariantCulture) };
+						found = SpriteOf(m);
 						return true;
 					}
 				}

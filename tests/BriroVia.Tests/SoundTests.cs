@@ -17,7 +17,6 @@ namespace BriroVia.Tests
 	// lengths of their own, so a line of the log tells which one played (the Xna player, SDK 26 and up, names none).
 	public class SoundTests
 	{
-		private const string Play = "tap 300 420";
 		private const string Down = "tap 492 740";
 		private const string Bell = "tap 225 515";
 		private const string Alarm = "tap 325 515";
@@ -28,17 +27,12 @@ namespace BriroVia.Tests
 		private const string Stereo = "tap 500 490";
 
 		private const string MusicRoom = "\"musicroom.png\" at (0, 0) size 1024x768 visible=yes";
-		private const string Reception = "\"reception.png\" at (0, 0) size 1024x768 visible=yes";
 
 		// Starts the app at an SDK level, plays, walks down from the reception to the musicroom and waits until it fills the
 		// screen (its objects take taps from then on); the log up to then is left to read.
 		private static Driver StartInMusicRoom(int sdk, string folder = null)
 		{
-			Driver app = AppRun.Start(folder, sdkInt: sdk);
-			WaitFor(app, "Game.Levels.PlayLayer");
-			app.Run("frames 60");
-			app.Run(Play);
-			WaitFor(app, Reception);
+			Driver app = StartAndPlay(folder, sdk: sdk);
 			app.Run(Down);
 			WaitFor(app, MusicRoom);
 			return app;
@@ -160,11 +154,11 @@ namespace BriroVia.Tests
 			Assert.Contains("sound start: sounds/music_disco.ogg (0.93 s, gapless, volume 1)", crossFaded);
 			Assert.DoesNotContain("sound stop: sounds/music_disco.ogg", crossFaded);
 
-			app.Run("intent android.intent.action.MAIN deep_link=room/500/101");
+			app.Run(Link("room/500/101"));
 			WaitFor(app, Reception);
 			Assert.Contains("sound stop: sounds/music_disco.ogg", app.Run("log"));
 
-			app.Run("intent android.intent.action.MAIN deep_link=room/500/100");
+			app.Run(Link("room/500/100"));
 			double back = Clock(app.Run("frames 1"));
 			WaitFor(app, MusicRoom);
 			app.Run("frames 60");
@@ -221,12 +215,6 @@ namespace BriroVia.Tests
 			MatchCollection seeks = Regex.Matches(log, @"sound seek ([\d.]+) s: sounds/" + sound + @"\.ogg");
 			Assert.NotEmpty(seeks);
 			return double.Parse(seeks[seeks.Count - 1].Groups[1].Value, CultureInfo.InvariantCulture);
-		}
-
-		// The host clock after a command that ran frames ("...; clock 12.350 s").
-		private static double Clock(string answer)
-		{
-			return double.Parse(Regex.Match(answer, @"clock ([\d.]+) s").Groups[1].Value, CultureInfo.InvariantCulture);
 		}
 	}
 }

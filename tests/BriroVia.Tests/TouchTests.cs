@@ -23,14 +23,6 @@ namespace BriroVia.Tests
 			return app;
 		}
 
-		// Runs a command, lets its animations finish, and answers the screen.
-		private static string Do(Driver app, string command, int frames = 40)
-		{
-			app.Run(command);
-			app.Run("frames " + frames);
-			return app.Run("dump");
-		}
-
 		private static string Sprite(string image, string at)
 		{
 			return "\"" + image + "\" at " + at;
