@@ -30,6 +30,7 @@ namespace Game
 		private CCActionState spin;
 		private bool isMenuShown;
 		private bool isReady;
+		private bool isLoadPending;
 
 		public GameScene()
 		{
@@ -76,6 +77,7 @@ namespace Game
 		public void StartSpinner()
 		{
 			this.ShowProgress();
+			this.isLoadPending = true;
 			if (this.spin == null)
 			{
 				this.spin = this.progress.RunAction(new CCRepeatForever(new CCRotateBy(1f, 360f)));
@@ -102,6 +104,7 @@ namespace Game
 				this.StopProgress();
 			});
 			this.isReady = true;
+			this.isLoadPending = false;
 		}
 
 		// Back from the background or a launch: when the house is ready, nothing covers it any more.
@@ -117,7 +120,8 @@ namespace Game
 			this.isReady = true;
 			// A link to a room came to the running app (ProcessLaunchExtra saved its place and set IsEnabled): once the room
 			// that the app came back to stands, the director enters the linked one as after a load (UpdateStatus).
-			if (this.director.IsEnabled)
+			// A load that has yet to show its house (HideWithTransition) enters the linked room itself.
+			if (this.director.IsEnabled && !this.isLoadPending)
 			{
 				this.rootLayer.Schedule(this.EnterLinkedRoom);
 			}
