@@ -47,7 +47,7 @@ namespace BriroVia
 			while (frame < targetFrame) {
 
 				int read;
-				var state = grabber.Decode (data, (int)offset, (int)(data.Length - (long)offset), out read);
+				var state = grabber.Feed (data, (int)offset, (int)(data.Length - (long)offset), out read);
 				offset += (uint)read;
 
 				if ((long)offset >= data.Length) {
