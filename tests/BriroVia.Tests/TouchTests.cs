@@ -101,7 +101,8 @@ namespace BriroVia.Tests
 			Assert.Contains("sound start", app.Run("log"));
 
 			app.Run("move 470 660 3");
-			Assert.Contains("sound stop", app.Run("log"));
+			// Scribble_stop stopped the pencil's sound: no sound it started is left playing.
+			Assert.EndsWith("sound stop", app.Run("log").TrimEnd());
 			app.Run("frames 30");
 			Assert.Equal("(no new log lines)", app.Run("log"));
 			app.Run("up");
