@@ -106,6 +106,8 @@ namespace BriroVia.Tests
 			string gone = Room(Do(app, "drag 330 495 800 100", 60));
 			Assert.DoesNotContain("\"girl.png\"", gone);
 			Assert.True(StandsInRoom(gone, "bandage.png"));
+			// at its place in the room, where she left it (DetachObjectView), not at its place on her arm
+			Assert.Contains("\"bandage.png\" at (794.1, 152.2)", gone);
 		}
 
 		// Job 8: a cap dropped on the girl is worn (drawn into her picture); a bandage dropped on her left arm is held there
