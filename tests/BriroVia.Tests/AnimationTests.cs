@@ -32,13 +32,6 @@ namespace BriroVia.Tests
 			return Enter("room/505/101", Activity);
 		}
 
-		private static string Do(Driver app, string command, int frames = 10)
-		{
-			app.Run(command);
-			app.Run("frames " + frames);
-			return app.Run("dump");
-		}
-
 		// The dump's line of the sprite showing the image (null if none).
 		private static Match Sprite(string dump, string image)
 		{
@@ -121,12 +114,12 @@ namespace BriroVia.Tests
 			Driver app = EnterActivity();
 			app.Run("log");
 
-			Assert.Contains("\"bed_lit.png\" at (200, 430) size 260x110 visible=yes", Do(app, Lamp));
-			Assert.Contains("\"bed.png\" at (200, 430) size 260x110 visible=yes", Do(app, Lamp));
-			Assert.Contains("\"lever.png\" at (620, 313) size 10x24 visible=yes opacity=255", Do(app, Switch));
-			Assert.Contains("\"lever.png\" at (620, 313) size 10x24 visible=yes opacity=0", Do(app, Switch));
+			Assert.Contains("\"bed_lit.png\" at (200, 430) size 260x110 visible=yes", Do(app, Lamp, 10));
+			Assert.Contains("\"bed.png\" at (200, 430) size 260x110 visible=yes", Do(app, Lamp, 10));
+			Assert.Contains("\"lever.png\" at (620, 313) size 10x24 visible=yes opacity=255", Do(app, Switch, 10));
+			Assert.Contains("\"lever.png\" at (620, 313) size 10x24 visible=yes opacity=0", Do(app, Switch, 10));
 			Assert.DoesNotContain("sound start", app.Run("log"));
-			Do(app, Keyboard);
+			Do(app, Keyboard, 10);
 			Assert.Contains("sound start", app.Run("log"));
 		}
 
@@ -139,7 +132,7 @@ namespace BriroVia.Tests
 			string room = app.Run("dump");
 			Assert.Contains("\"calendar.png\" at (400, 120) size 60x80 visible=yes opacity=255", room);
 
-			Assert.Contains("\"calendar.png\" at (400, 120) size 60x80 visible=yes opacity=255", Do(app, Calendar));
+			Assert.Contains("\"calendar.png\" at (400, 120) size 60x80 visible=yes opacity=255", Do(app, Calendar, 10));
 			Assert.DoesNotContain("error report", app.Run("log"));
 			Assert.True(FlagImages(app).Distinct().Count() >= 2, "the flag stopped after the calendar");
 		}
@@ -154,7 +147,7 @@ namespace BriroVia.Tests
 			app.Run("frames 30");
 			app.Run(Left);
 			WaitFor(app, Nursery);
-			Assert.DoesNotContain("activity.png", Do(app, "frames 30"));
+			Assert.DoesNotContain("activity.png", Do(app, "frames 30", 10));
 
 			app.Run(Right);
 			string room = WaitFor(app, Activity);

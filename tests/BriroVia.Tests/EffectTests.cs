@@ -31,12 +31,6 @@ namespace BriroVia.Tests
 			return Enter("room/506/101", Lab);
 		}
 
-		private static string Do(Driver app, string command, int frames = 10)
-		{
-			app.Run(command);
-			return After(app, frames);
-		}
-
 		// Runs the frames and answers the screen.
 		private static string After(Driver app, int frames)
 		{
@@ -94,7 +88,7 @@ namespace BriroVia.Tests
 
 			Assert.Matches(@"Shapes\.PolygonNode[^\n]*\n[^\n]*\n\s*CocosSharp\.CCDrawNode[^\n]*\n\s*- polygon \(-6,18\) \(8,18\)", InLab(after));
 			Assert.Contains("CocosSharp.CCLabel \"0\"", InLab(after));
-			Assert.Contains("CocosSharp.CCLabel \"2\"", InLab(Do(app, Atm)));
+			Assert.Contains("CocosSharp.CCLabel \"2\"", InLab(Do(app, Atm, 10)));
 
 			string board = InLab(Do(app, "drag 260 130 400 230 2", 2));
 			Assert.Contains("- segment (80,60)-(220,160) radius 3 colour (1,1,1,0.7)", board);

@@ -25,14 +25,6 @@ namespace BriroVia.Tests
 
 		private const string Garden = "\"garden.png\" at (0, 0) size 1024x768 visible=yes";
 
-		// Runs a command, lets its animations finish, and answers the screen.
-		private static string Do(Driver app, string command, int frames = 60)
-		{
-			app.Run(command);
-			app.Run("frames " + frames);
-			return app.Run("dump");
-		}
-
 		// Job 1: the launch shows the menu with the house as its thumbnail; play opens the room, home goes back.
 		[Fact]
 		public void PlayOpensTheStartRoomFromTheMenuAndHomeGoesBack()
@@ -42,11 +34,11 @@ namespace BriroVia.Tests
 			app.Run("frames 60");
 			Assert.Contains("\"arrowright.png\" at (260, 380) size 80x80 visible=yes opacity=255", menu);
 
-			string room = Do(app, Play);
+			string room = Do(app, Play, 60);
 			Assert.Contains(Reception, room);
 			Assert.Contains("\"arrowright.png\" at (260, 380) size 80x80 visible=yes opacity=0", room);
 
-			string back = Do(app, Home);
+			string back = Do(app, Home, 60);
 			Assert.Contains("\"reception.png\" at (569.2, 84) size 391.6x304 visible=yes", back);
 			Assert.Contains("\"arrowright.png\" at (260, 380) size 80x80 visible=yes opacity=255", back);
 		}
@@ -65,7 +57,7 @@ namespace BriroVia.Tests
 			// the family page: the stand-ins of the five person types
 			Assert.Equal(5, Regex.Matches(room, "\"\\(render texture\\)\" at \\([\\d.]+, [\\d.]+\\) size [\\d.]+x[\\d.]+ visible=yes opacity=255").Count);
 
-			string people = Do(app, GalleryPage);
+			string people = Do(app, GalleryPage, 60);
 			Assert.Contains("\"people.png\" at (964, 10) size 60x60", people);
 			Assert.Contains("\"(render texture)\" at (870, 5.5) size 54x135 visible=yes opacity=255", people);
 			Assert.DoesNotContain("the app stopped", app.Run("log"));
@@ -106,7 +98,7 @@ namespace BriroVia.Tests
 		{
 			string folder = AppRun.NewDataFolder();
 			Driver first = StartAndPlay(folder);
-			Assert.Contains(Garden, Do(first, Left));
+			Assert.Contains(Garden, Do(first, Left, 60));
 
 			Driver second = StartAndPlay(folder, Garden);
 			Assert.Contains(Garden, second.Run("dump"));
@@ -117,7 +109,7 @@ namespace BriroVia.Tests
 		public void APlaceThatNamesNoRoomOpensTheStartRoom()
 		{
 			Driver app = StartAndPlay();
-			Assert.Contains(Garden, Do(app, Left));
+			Assert.Contains(Garden, Do(app, Left, 60));
 			app.Run(Link("room/7/7"));
 			WaitFor(app, Reception);
 		}
@@ -127,11 +119,11 @@ namespace BriroVia.Tests
 		public void TheArrowsSwitchRoomsAndScrollTheWideRoom()
 		{
 			Driver app = StartAndPlay();
-			Assert.Contains("\"ward.png\" at (0, 0) size 2048x768 visible=yes", Do(app, Right));
-			Assert.Contains("\"ward.png\" at (-512, 0) size 2048x768 visible=yes", Do(app, Right));
-			Assert.Contains("\"ward.png\" at (0, 0) size 2048x768 visible=yes", Do(app, Left));
-			Assert.Contains(Reception, Do(app, Left));
-			Assert.Contains(Garden, Do(app, Left));
+			Assert.Contains("\"ward.png\" at (0, 0) size 2048x768 visible=yes", Do(app, Right, 60));
+			Assert.Contains("\"ward.png\" at (-512, 0) size 2048x768 visible=yes", Do(app, Right, 60));
+			Assert.Contains("\"ward.png\" at (0, 0) size 2048x768 visible=yes", Do(app, Left, 60));
+			Assert.Contains(Reception, Do(app, Left, 60));
+			Assert.Contains(Garden, Do(app, Left, 60));
 		}
 
 		// What job 4 rests on: at the end of a wide room and where no room is next door there is no arrow, and its place does nothing.
@@ -139,21 +131,21 @@ namespace BriroVia.Tests
 		public void NoArrowLeadsWhereNoRoomIsNextDoor()
 		{
 			Driver app = StartAndPlay();
-			Do(app, Right);
-			Do(app, Right);
-			string end = Do(app, Right);
+			Do(app, Right, 60);
+			Do(app, Right, 60);
+			string end = Do(app, Right, 60);
 			Assert.Contains("\"ward.png\" at (-1024, 0) size 2048x768 visible=yes", end);
 			Assert.Contains("\"arrowright.png\" at (954, 260) size 79x80 visible=yes opacity=255", end);
-			Assert.Contains("\"playroom.png\" at (0, 0) size 1024x768 visible=yes", Do(app, Right));
+			Assert.Contains("\"playroom.png\" at (0, 0) size 1024x768 visible=yes", Do(app, Right, 60));
 
-			Do(app, Left);
-			Do(app, Left);
-			Do(app, Left);
-			Do(app, Left);
-			string garden = Do(app, Left);
+			Do(app, Left, 60);
+			Do(app, Left, 60);
+			Do(app, Left, 60);
+			Do(app, Left, 60);
+			string garden = Do(app, Left, 60);
 			Assert.Contains(Garden, garden);
 			Assert.Contains("\"arrowleft.png\" at (-10, 260) size 79x80 visible=yes opacity=0", garden);
-			Assert.Contains(Garden, Do(app, Left));
+			Assert.Contains(Garden, Do(app, Left, 60));
 		}
 
 		// Job 5: a link room/x/y/slot given to the running app opens that room at that slot, straight from the menu.
@@ -196,7 +188,7 @@ namespace BriroVia.Tests
 			// the pause before the new intent takes the room away; the resume, which reads the link, brings it back
 			app.Run(Link("shop/499/101"));
 			WaitFor(app, Reception);
-			Assert.Contains(Reception, Do(app, "frames 120"));
+			Assert.Contains(Reception, Do(app, "frames 120", 60));
 			app.Run(Link("room/499/101"));
 			WaitFor(app, Garden);
 		}
@@ -208,19 +200,19 @@ namespace BriroVia.Tests
 			Driver app = StartAndPlay();
 			// indoors the tiles don't stand
 			Assert.Contains("Scene.SceneNode at (230, 37) size 0x0 visible=no opacity=0", app.Run("dump"));
-			string garden = Do(app, Left);
+			string garden = Do(app, Left, 60);
 			Assert.Contains("\"pin.png\" at (200, 10) size 60x60 visible=yes opacity=255", garden);
 
-			string selector = Do(app, Tile);
+			string selector = Do(app, Tile, 60);
 			Assert.Contains("\"pin_cup.png\" at (353, 12.7) size 54x54 visible=yes opacity=255", selector);
 			Assert.Contains("\"cup_off.png\" at (353, 80.2) size 54x54 visible=yes opacity=255", selector);
 
-			string chosen = Do(app, CupOffTile);
+			string chosen = Do(app, CupOffTile, 60);
 			Assert.Contains("\"cup_off.png\" at (200, 10) size 60x60 visible=yes opacity=255", chosen);
 			Assert.Contains("\"pin.png\" at (200, 10) size 60x60 visible=yes opacity=0", chosen);
 
-			Do(app, Right);
-			string again = Do(app, Left);
+			Do(app, Right, 60);
+			string again = Do(app, Left, 60);
 			Assert.Contains("\"cup_off.png\" at (200, 10) size 60x60 visible=yes opacity=255", again);
 			Assert.Contains("\"pin.png\" at (200, 10) size 60x60 visible=yes opacity=0", again);
 		}
