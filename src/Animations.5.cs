@@ -50,7 +50,7 @@ namespace BriroVia
 
 				if (cable != null)
 				{
-					period += (int)cable.Value(ResourceDecoder.ReadResourceString(24608));
+					if (i == 0) { period += (int)cable.Value(ResourceDecoder.ReadResourceString(24608)); }
 					if (x % period == 0)
 					{
 						pulse.SetOpacityValue(1f);
