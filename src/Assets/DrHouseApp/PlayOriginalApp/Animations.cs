@@ -236,7 +236,7 @@ namespace BriroVia
                 return;
             }
 
-            Box2D.Dynamics.Joints.b2MouseJoint j2 = needle.Object.TempObject("joint") as Box2D.Dynamics.Joints.b2MouseJoint;
+            Box2D.Dynamics.Joints.b2MouseJoint j2 = balloon.Object.TempObject("joint") as Box2D.Dynamics.Joints.b2MouseJoint;
             if (needle.Object.Held && !balloon.Object.Moving)
             {
                 j2.SetMaxForce(3000);
