@@ -48,6 +48,7 @@ namespace AudioPlayback2
 			{
 				players[i] = MediaPlayer.Create(context, res);
 				players[i].SetOnCompletionListener(this);
+				players[i].SetVolume(volume, volume);
 			}
 			players[0].SetNextMediaPlayer(players[1]);
 			players[1].SetNextMediaPlayer(players[2]);
@@ -66,6 +67,7 @@ namespace AudioPlayback2
 				players[i].SetDataSource(afd.FileDescriptor, afd.StartOffset, afd.Length);
 				players[i].Prepare();
 				players[i].SetOnCompletionListener(this);
+				players[i].SetVolume(volume, volume);
 			}
 			players[0].SetNextMediaPlayer(players[1]);
 			players[1].SetNextMediaPlayer(players[2]);
