@@ -37,6 +37,16 @@ namespace BriroVia
 			var state = new PhotocopierState ();
 			state.View = view.RoomView.FindViewByName ("Printouts");
 
+			var papers = view.Object.GetObjectsOn ("Paper") as Collections2.ObjectList;
+
+			if (papers == null || papers.Count == 0)
+				return;
+
+			var paper_view = papers [0] as DHObject;
+
+			if (paper_view == null)
+				return;
+
 			if (view.SoundPlaying)
 				return;
 			
@@ -46,7 +56,7 @@ namespace BriroVia
 			state.View.SetHidden (false);
 			state.View.SetOpacityValue (0);
 
-			var paper_view = ((Collections2.ObjectList)view.Object.GetObjectsOn ("Paper")) [0] as DHObject;
+
 
 			state.Reference = paper_view.Copy ();
 
