@@ -286,6 +286,8 @@ namespace BriroVia
             ((CCNode)tv).AnchorPoint = ((CCNode)tv).AnchorPoint;
             ((CCNode)v).ZOrder = -1000;
 
+            if (vpb == null)
+                return;
             FrameGrabber.CropRegion crop = vpb.GetCropRegion();
             if (crop.IsValid)
                 v.SetContentRect(new CGRect(0, 0, crop.Right, crop.Bottom));
