@@ -161,12 +161,12 @@ namespace BriroVia
 				return;
 			}
 			DHObject holderObject = holder.Object;
-			Collections2.ObjectList holder_elements = holderObject.GetObjectsOn("Content0") as Collections2.ObjectList;
+			List<DHObject> holder_elements = new List<DHObject>();
 			foreach (DHObject content in holderObject.GetObjectsOn("Content0") as Collections2.ObjectList)
 			{
-				if (content.Moving)
+				if (!content.Moving)
 				{
-					holder_elements.Remove(content);
+					holder_elements.Add(content);
 				}
 			}
 
