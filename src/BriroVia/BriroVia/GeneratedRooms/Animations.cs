@@ -34,7 +34,7 @@ namespace BriroVia
                     break;
                 find = p.FindObjectView(referenceChopstick);
             }
-            find.SetTouchEnabled(true);
+            find?.SetTouchEnabled(true);
 
             var chopsticks = straw.RoomView.Level.FindObjectsByName(straw.Object.Name).OrderBy(v => v.Center.Y).ToList();
             while (chopsticks.Count > 20)
@@ -173,7 +173,7 @@ namespace BriroVia
             bool flag = mug != null && mug.Value("StreamLevel") < 85f;
             if (shouldFlow != flag)
             {
-                stream.Object.BoolValue("shouldFlow", shouldFlow);
+                stream.Object.BoolValue("shouldFlow", flag);
                 Ic_slurpee(stream);
             }
             foreach (SceneNode item in stream.GetSubviewList())
@@ -221,7 +221,7 @@ namespace BriroVia
             }
 
             foreach (var c in burgers)
-                if (Addburgertochute(view.RoomView.FindViewForObject(c)))
+                if (view.RoomView.FindViewForObject(c) is ObjectView chute && Addburgertochute(chute))
                     break;
         }
 
