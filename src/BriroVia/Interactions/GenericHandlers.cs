@@ -108,6 +108,7 @@ namespace BriroVia
                         && ob.Object.Movable
                         && ob.Object.Depth <= trampoline.Object.Depth + trampoline.Object.Height
                         && ob.Object.Vector_y == 0
+                        && CGRect.GetMinX(ob.GetDisplayRect()) >= CGRect.GetMinX(trampoline.GetDisplayRect())
                         && CGRect.GetMaxX(ob.GetDisplayRect()) < CGRect.GetMaxX(trampoline.GetDisplayRect())) {
                         ob.Object.Vector_y = Object.Object.Vector_y * 180 / ob.Object.Height * (1 - Math.Abs(ob.Object.Center.X - Object.Object.Center.X) / 600);
                     }
