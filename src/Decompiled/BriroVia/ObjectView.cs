@@ -159,6 +159,11 @@ namespace BriroVia
 			{
 				return;
 			}
+			if (!disposing)
+			{
+				base.Dispose(disposing);
+				return;
+			}
 			foreach (SceneNode c in GetSubviewList())
 			{
 				if (c is ParticleEmitter)
