@@ -186,7 +186,7 @@ namespace BriroVia
 			food.Object.Held_by.Drop(food.Object);
 			fork.Hold(food, "MED");
 
-			return false;
+			return true;
 		}
 
 		public static bool Hold_tray(ObjectView trayView, ObjectView holder) {
@@ -253,7 +253,7 @@ namespace BriroVia
 
 			while (things != null && things.Count > 0) {
 				holder = things [0] as DHObject;
-				things = holder.Holding.ObjectForKey ("TrayStack") as Collections2.ObjectList;
+				things = holder.Holding != null ? holder.Holding.ObjectForKey ("TrayStack") as Collections2.ObjectList : null;
 			}
 
 			if (!ReferenceEquals (holder, trayView.Object)) {
