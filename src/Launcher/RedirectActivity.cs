@@ -58,10 +58,16 @@ namespace Launcher {
                 }
                 cutIntent.PutExtra (ResourceDecoder.ReadResourceString (6704), data);
                 PlatformHelper.LogMessage (ResourceDecoder.ReadResourceString (34930) + dataArr [1]);
+                if (cutIntent.ResolveActivity (PackageManager) != null) {
+                    StartActivity (cutIntent);
+                }
             } else {
                 Analytics.TrackEvent (ResourceDecoder.ReadResourceString (34960) + dataArr [dataArr.Length - 1]);
                 PlatformHelper.LogMessage (ResourceDecoder.ReadResourceString (34990) + dataArr [dataArr.Length - 1]);
-                PackageManager.GetLaunchIntentForPackage (dataArr [dataArr.Length - 1]);
+                var launchIntent = PackageManager.GetLaunchIntentForPackage (dataArr [dataArr.Length - 1]);
+                if (launchIntent != null) {
+                    StartActivity (launchIntent);
+                }
             }
 
             Finish();
