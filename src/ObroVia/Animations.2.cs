@@ -332,13 +332,13 @@ namespace BriroVia
 
 			bool playsound = false;
 
-			if (o.Center.X - o.Width / 2 > o.Value("leftmost_x"))
+			if (o.Center.X - o.Width / 2 < o.Value("leftmost_x"))
 			{
 				o.Vector_x = -o.Vector_x * 0.7f;
 				o.Center = new CCPoint(o.Value("leftmost_x") + o.Width / 2, o.Center.Y);
 				playsound = true;
 			}
-			else if (o.Center.X - o.Width / 2 < o.Value("rightmost_x"))
+			else if (o.Center.X - o.Width / 2 > o.Value("rightmost_x"))
 			{
 				o.Vector_x = -o.Vector_x * 0.7f;
 				o.Center = new CCPoint(o.Value("rightmost_x") + o.Width / 2, o.Center.Y);
