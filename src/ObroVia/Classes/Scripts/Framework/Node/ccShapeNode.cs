@@ -49,7 +49,7 @@ namespace Shapes
         	if ( Points == null )return;
         	
         	var c = FillColor;
-			c.A *= fillAlpha * DisplayedOpacity / 255;
+			c.A = fillAlpha * DisplayedOpacity / 255;
 
 			if(drawNode == null)
 			{
