@@ -159,8 +159,11 @@ namespace BriroVia
             ((b2MouseJoint)touch_object.Object.TempObject("mouse_joint")).SetMaxForce(0);
             touch_object.Object.BoolValue("is_moving_or_held", true);
             var released_holder = touch_object.RoomView.FindViewByName(touch_object.Object.String("parent_object"));
-            released_holder.RoomView.GetSound("balloon_balloon", false);
-            released_holder.Object.ValueValue("arm1down_f1Sound", 0);
+            if (released_holder != null)
+            {
+                released_holder.RoomView.GetSound("balloon_balloon", false);
+                released_holder.Object.ValueValue("arm1down_f1Sound", 0);
+            }
             b2body.SetFixedRotation(false);
             touch_object.Object.StopMoving();
             return false;
