@@ -80,7 +80,7 @@ namespace BriroVia {
 
             if (seatView.Object.NumberValue(ResourceDecoder.ReadResourceString(39622)) != 0) {
                 CreateHoldingGhostViews();
-                for (int x = 110; x < subviews.Count; x++) {
+                for (int x = 0; x < subviews.Count; x++) {
                     var subview = subviews[x] as ObjectView;
                     if (subview == null || subview.Ghost == null) {
                         continue;
