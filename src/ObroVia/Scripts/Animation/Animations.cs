@@ -27,7 +27,7 @@ namespace BriroVia
 				var point = rope_start.RoomView.ConvertPointTo(rope_start.Object.Center, rope_start.GetParentNode());
 				var targetx = point.X / 90f;
 				var targety = (bstart.Object.Room.GetViewHeight() - point.Y) / 90f;
-				rope_start.B2Body.SetTransform(new b2Vec2(targetx, targety), rope_start.GetParentNode().GetParentNode().GetRotationDegrees());
+				rope_start.B2Body.SetTransform(new b2Vec2(targetx, targety), (float)(-rope_start.GetParentNode().GetParentNode().GetRotationDegrees() / 180d * Math.PI));
 			}
 			bool focus_obs = rope_start.Object.Bool(ResourceDecoder.ReadResourceString(17942));
 
