@@ -400,7 +400,7 @@ namespace Scene {
         protected override void Dispose(bool disposing) {
             base.Dispose(disposing);
             UnscheduleAll();
-            foreach (SceneNode subview in subviews) {
+            foreach (SceneNode subview in new List<SceneNode>(subviews)) {
                 subview.RemoveFromSuperview();
                 subview.Dispose();
             }
@@ -1074,7 +1074,6 @@ namespace Scene {
                     var skewBack = new SkewActions.SkewAction((float) duration, node.SavedSkewX, node.SavedSkewY);
                     node.SkewTween = ApplyAnimationOptions(skew, options, skewBack);
                     node.SkewAction = node.RunAction(node.SkewTween);
-                    node.RunAction(skew);
                 }
 
                 if (node.IsOpacityAnimating) {
