@@ -129,6 +129,12 @@ namespace BriroVia
 					return BackgroundSound;
 				}
 			}
+			if (BackgroundSound != null)
+			{
+				BackgroundSound.StopClip();
+				BackgroundSound.ReleaseClip();
+				BackgroundSound = null;
+			}
 			BackgroundSoundFile = file;
 			BufferedMediaExo player = new BufferedMediaExo();
 			player.Load(file);
