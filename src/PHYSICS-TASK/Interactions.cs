@@ -84,7 +84,7 @@ partial class Interactions
 		{
 			if (sushi.Object.IsType("fish")) {
 				Collections2.ObjectList children = holder.Object.GetObjectsOn ("plateholderback") as Collections2.ObjectList;
-                for (int i = 1; i < children.Count; i++) {
+                for (int i = 0; i < children.Count; i++) {
                     if (((DHObject)children[i]).Value("fish") == sushi.Object.Value("fish")) {
                         ShrinkAnimation shrink = new ShrinkAnimation ();
                         shrink.View = sushi;
