@@ -545,6 +545,7 @@ namespace PageGallery
 		}
         public override SceneNode HitTest(CCPoint p)
         {
+			if (pageViews != null)
 			foreach (SceneNode r in pageViews[currentIndex].GetSubviewList())
 			{
 				SceneNode b = r.HitTest(r.ConvertPointTo(p, this));
