@@ -362,14 +362,12 @@ namespace SoundPlayback
         {
             fileName = Path.GetFileNameWithoutExtension(fileName) + Resources.ResourceDecoder.ReadResourceString(32186);
 
-            while (loadingFiles.ContainsKey(fileName))
+            while (!loadingFiles.TryAdd(fileName, true))
             {
                 PlatformHelper.LogMessage(fileName + Resources.ResourceDecoder.ReadResourceString(41998));
 
                 Thread.Sleep(10);
             }
-
-            loadingFiles.TryAdd(fileName, true);
 
             string cachePath = Path.Combine(new ContextWrapper(DeviceReport.CurrentActivity).CacheDir.AbsolutePath, fileName);
 
@@ -446,6 +444,9 @@ namespace SoundPlayback
 
                 memoryStream.Position = 0L;
 
+                try
+                {
+
                 using (var vorbisReader = new NVorbis.VorbisReader(memoryStream, true))
                 {
                     channels = vorbisReader.Channels;
@@ -492,8 +493,19 @@ namespace SoundPlayback
                 }
 
                 result = new SoundEffect(output, sampleRate2, channels == 1 ? AudioChannels.Mono : AudioChannels.Stereo);
+                }
+                catch
+                {
+                    bool b;
+
+                    loadingFiles.TryRemove(fileName, out b);
+
+                    return null;
+                }
             }
 
+            try
+            {
             using (var bw = new BinaryWriter(new GZipStream(
                 File.Open(cachePath + Resources.ResourceDecoder.ReadResourceString(42016),
                     FileMode.Create),
@@ -503,6 +515,10 @@ namespace SoundPlayback
                 bw.Write((uint) output.Length);
                 bw.Write((byte) channels);
                 bw.Write(output);
+            }
+            }
+            catch
+            {
             }
 
             bool b2;
