@@ -57,7 +57,7 @@ namespace BriroVia
 			}
 			if (obDict[ResourceDecoder.ReadResourceString(40262)] != null)
 			{
-				Vector_x = MyExtensions.FloatValue(obDict[ResourceDecoder.ReadResourceString(40262)]);
+				Vector_y = MyExtensions.FloatValue(obDict[ResourceDecoder.ReadResourceString(40262)]);
 			}
 			if (obDict[ResourceDecoder.ReadResourceString(40270)] != null)
 			{
