@@ -212,10 +212,10 @@ partial class Animations {
         ObjectView modelParent = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12556));
         if (percentageClosed > finalVector) {
             darkness.SetOpacityValue(percentageClosed);
-            modelParent.SetOpacityValue(percentageClosed);
+            modelParent?.SetOpacityValue(percentageClosed);
         } else {
             darkness.SetOpacityValue((float)finalVector);
-            modelParent.SetOpacityValue((float)finalVector);
+            modelParent?.SetOpacityValue((float)finalVector);
         }
     }
 
@@ -230,7 +230,7 @@ partial class Animations {
         ObjectView darkness = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12508));
         ObjectView curtainBack = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12528));
         ObjectView curtainFront = objectView.RoomView.GetViewByName(ResourceDecoder.ReadResourceString(12442));
-        if (curtainFront is null) {
+        if (darkness is null || curtainFront is null) {
             return;
         }
 
