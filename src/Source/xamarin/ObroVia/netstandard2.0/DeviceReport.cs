@@ -142,7 +142,7 @@ namespace App.Options
 			{
 				list.Insert(list.Count - 5, ResourceDecoder.ReadResourceString(37866));
 			}
-			if (IsFlagSet(ResourceDecoder.ReadResourceString(5138)))
+			if (IsFlagSet(ResourceDecoder.ReadResourceString(9516)))
 			{
 				list.Insert(list.Count - 3, ResourceDecoder.ReadResourceString(37866));
 			}
