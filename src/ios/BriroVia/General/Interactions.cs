@@ -150,9 +150,9 @@ partial class Interactions
 		newColor = view.Object.Value("GREEN");
 		newBlue = view.Object.Value("BLUE");
 		newAlpha = view.Object.Value("ALPHA");
-		var value = (float)(newRed * n__1 + o__5 * (dou * 2)) / (float)(n__1 + dou);
-		var num2 = (float)(newColor * n__1 + o__6 * (dou * 2)) / (float)(n__1 + dou);
-		var num3 = (float)(newBlue * n__1 + o__7 * (dou * 2)) / (float)(n__1 + dou);
+		var value = (float)(newRed * n__1 + o__5 * (dou * 2)) / (float)(n__1 + dou * 2);
+		var num2 = (float)(newColor * n__1 + o__6 * (dou * 2)) / (float)(n__1 + dou * 2);
+		var num3 = (float)(newBlue * n__1 + o__7 * (dou * 2)) / (float)(n__1 + dou * 2);
 		var num4 = (float)(newAlpha * n__1 + o__4 * dou) / (float)(n__1 + dou);
 		view.Object.NumberValue("RED", value);
 		view.Object.NumberValue("GREEN", num2);
