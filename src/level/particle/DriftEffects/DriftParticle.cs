@@ -31,8 +31,8 @@ namespace DriftEffects
 
         public override void Update()
         {
-            vector_y = (PlatformHelper.NextRandom() % 10) / 10;
-            vector_x += (PlatformHelper.NextRandom() % 20) / 10 - 1f;
+            vector_y = (PlatformHelper.NextRandom() % 10) / 10f;
+            vector_x += (PlatformHelper.NextRandom() % 20) / 10f - 1f;
 
             this.Position = new CocosSharp.CCPoint(this.Position.X + vector_x, this.Position.Y + vector_y);
         }
