@@ -304,10 +304,12 @@ namespace Game.Levels
 
 			foreach (string k in SoundEffects.Keys)
 			{
-				if (SoundEffects[k].Volume > 0 && v < 1)
+				float effectVolume = SoundEffects[k].Volume;
+				if (effectVolume > 0 && MuteFactor < 1)
 				{
-					SoundEffects[k].Volume = SoundEffects[k].Volume * (float)(1 - v);
+					effectVolume /= (float)(1 - MuteFactor);
 				}
+				SoundEffects[k].Volume = effectVolume * (float)(1 - v);
 			}
 
 			if (BackgroundTrack != null)
@@ -321,6 +323,7 @@ namespace Game.Levels
 				baseVolume *= (1 - MuteFactor);
 				BackgroundTrack.SetVolume((float)baseVolume);
 			}
+			MuteFactor = v;
 		}
 
 		public void AddView(SceneNode v)
@@ -551,7 +554,7 @@ namespace Game.Levels
 				(float)(o.GetContentRect().size.Width / 90.0f / 2),
 				(float)(o.GetContentRect().size.Height / 90.0f / 2));
 			bodyDef.position.Set(position.X / 90f, (Level.GetViewHeight() - position.Y) / 90f);
-			bodyDef.angle = (float)(o.Object.Rotation / 180.0 * Math.PI);
+			bodyDef.angle = (float)(-o.Object.Rotation / 180.0 * Math.PI);
 			bodyDef.userData = o;
 			b2Body body = PhysicsWorld.CreateBody(bodyDef);
 
