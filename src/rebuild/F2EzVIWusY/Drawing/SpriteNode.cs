@@ -54,6 +54,7 @@ namespace Drawing
 		[System.Runtime.CompilerServices.SpecialName]
 		public void SetContent(object a)
 		{
+			this.content = a;
 			CocosSharp.CCBlendFunc b = this.GetSprite().BlendFunc;
 			this.GetSprite().RemoveFromParent(true);
 			this.GetSprite().Dispose();
@@ -81,6 +82,11 @@ namespace Drawing
 			this.ApplyLocalOpacity(this.GetLocalOpacity());
 			this.GetSprite().IsOpacityCascaded = true;
 			this.GetSprite().Position = new CocosSharp.CCPoint(-0.5f * this.GetContentBounds().size.Width, -0.5f * this.GetContentBounds().size.Height);
+			if (this.GetContentBounds().size.Width > 0f && this.GetContentBounds().size.Height > 0f)
+			{
+				this.GetSprite().ScaleX = this.GetContentBounds().size.Width / this.GetSprite().ContentSize.Width;
+				this.GetSprite().ScaleY = this.GetContentBounds().size.Height / this.GetSprite().ContentSize.Height;
+			}
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
