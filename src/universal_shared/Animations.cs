@@ -152,8 +152,8 @@ namespace BriroVia
 
 						if (p.Object.Held && p.Object.Held_by.IsType(ResourceDecoder.ReadResourceString(5042)))
 						{
-							isHeld = p.Object.Held_by.GetObjectOn(ResourceDecoder.ReadResourceString(11360)).IsType(ResourceDecoder.ReadResourceString(26594))
-								|| p.Object.Held_by.GetObjectOn(ResourceDecoder.ReadResourceString(11380)).IsType(ResourceDecoder.ReadResourceString(26594));
+							isHeld = p.Object.Held_by.GetObjectOn(ResourceDecoder.ReadResourceString(11360))?.IsType(ResourceDecoder.ReadResourceString(26594)) == true
+								|| p.Object.Held_by.GetObjectOn(ResourceDecoder.ReadResourceString(11380))?.IsType(ResourceDecoder.ReadResourceString(26594)) == true;
 						}
 
 						if (!isHeld)
