@@ -32,6 +32,10 @@ namespace BriroVia
 			var grabber = tv.Object.TempObject (ResourceDecoder.ReadResourceString (12960)) as FrameGrabber;
 			var data = tv.Object.TempObject (ResourceDecoder.ReadResourceString (12978)) as byte[];
 			var offset = (uint)tv.Object.NumberValue (ResourceDecoder.ReadResourceString (12996));
+			if (grabber == null) {
+				node.SetHidden (true);
+				return;
+			}
 
 			var start = (tv.Object.ObjectValue (ResourceDecoder.ReadResourceString (13032)) as TimeStamp).ToDateTime ();
 			var elapsed = start.Subtract (DateTime.UtcNow);
