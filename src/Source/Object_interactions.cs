@@ -107,7 +107,7 @@ namespace BriroVia
 			food.Object.Held_by.Drop(food.Object);
 		}
 		fork.Hold(food, ResourceDecoder.ReadResourceString(32162));
-		return false;
+		return true;
 	}
     public static bool Chopsticks_eat(ObjectView person, ObjectView chopsticks)
 	{
