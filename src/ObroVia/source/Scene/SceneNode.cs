@@ -399,6 +399,9 @@ namespace Scene {
 
         protected override void Dispose(bool disposing) {
             base.Dispose(disposing);
+            if (!disposing) {
+                return;
+            }
             UnscheduleAll();
             foreach (SceneNode subview in new List<SceneNode>(subviews)) {
                 subview.RemoveFromSuperview();
