@@ -156,8 +156,11 @@ namespace BriroVia.Tests
 			Assert.DoesNotContain("BriroVia.ObjectView at (500, 465)", Room(back));
 			Assert.Contains("BriroVia.ObjectView at (897, 73) size 0x0 visible=yes opacity=255", back);
 
-			for (int i = 1; i < 9; i++)
+			for (int i = 1; i < 8; i++)
 				Do(app, GalleryPage, 2);
+			// the last page, after the groups of the flags that the house sets
+			Assert.Contains("\"misc.png\" at (964, 10) size 60x60 visible=yes", Do(app, "frames 10", 0));
+			Do(app, GalleryPage, 2);
 			string first = Do(app, "frames 10", 0);
 			Assert.Contains("\"family.png\" at (964, 10) size 60x60 visible=yes", first);
 			Assert.Contains("BriroVia.ObjectView at (909, 47.5) size 0x0 visible=yes opacity=255", first);

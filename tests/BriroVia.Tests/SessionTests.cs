@@ -146,6 +146,11 @@ namespace BriroVia.Tests
 			Assert.Contains("analytics event: RedirectDone:com.brirovia.stores", log);
 			Assert.Contains("result for the app that sent the intent: Ok, data brirovia://provider-ready", log);
 			Assert.Contains("Redirect from com.brirovia.hospital", device.AppLog());
+
+			// a relay that names a sibling and a place goes on to that sibling
+			device.App.Run("install com.brirovia.stores 1.0.0.29");
+			device.App.Run("intent com.brirovia.hospital.SETUP_PROVIDER_ACTIVITY deep_link=relay/com.brirovia.stores/com.brirovia.hospital");
+			Assert.Contains("activity started: ProviderSetup.SetupProviderActivity (com.brirovia.stores), intent com.brirovia.stores.SETUP_PROVIDER_ACTIVITY {deep_link=relay/com.brirovia.hospital}", device.App.Run("log"));
 		}
 
 		[Fact]
