@@ -1,18 +1,18 @@
 namespace HomeLayout.Scenes {
     using System;
     using System.Collections.Generic;
-    using AQ4NBcU1UbQ9kmG0j1i;
+    using BufferedMedia;
     using AnimationPlayback;
     using App.Options;
     using CocosSharp;
     using Easing;
     using Game.Levels;
-    using eXrXQwzjujsitdbf7h;
+    using GridPositions;
     using Input2;
     using Resources;
     using Scene;
     using Scheduling;
-    using BuOT5l1Ah9xivSycQu;
+    using TimeStamps;
     using Utilities;
     using Vehicles;
     

@@ -5,7 +5,7 @@ using System.Linq;
 using ExtensionMethods;
 using static ExtensionMethods.MyExtensions;
 using AnimationPlayback;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using Collections2;
 using Easing;
 using Resources;

@@ -13,7 +13,7 @@ using GameSprites;
 using Markers;
 using Collections2;
 using DictionaryTypes;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 
 
 namespace BriroVia

@@ -5,8 +5,8 @@ using Scene;
 using Resources;
 using Utilities;
 using Imaging.FrameGrabbing;
-using KVkmv5iZRTY0ft3aww;
-using BuOT5l1Ah9xivSycQu;
+using FeedStates;
+using TimeStamps;
 
 namespace BriroVia
 {

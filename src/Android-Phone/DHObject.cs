@@ -6,7 +6,7 @@ using ExtensionMethods;
 using App.Options;
 using BoxingTypes;
 using DictionaryTypes;
-using tTultDsEs56RRMlORl;
+using AttributeValues;
 using Identifiers;
 
 namespace BriroVia

@@ -1,12 +1,12 @@
 using System;
 using System.Globalization;
 using System.Text;
-using BuOT5l1Ah9xivSycQu;
-using HQxORLnTAv3CiHj7xh;
+using TimeStamps;
+using BinaryBuffers;
 using Identifiers;
 using Markers;
-using MPARgPWb8t9Jf6rCNl;
-using tTultDsEs56RRMlORl;
+using ManagedValues;
+using AttributeValues;
 
 namespace BoxingTypes
 {

@@ -1,7 +1,7 @@
 using System;
 using CocosSharp;
 using ExtensionMethods;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 
 namespace BriroVia
 {

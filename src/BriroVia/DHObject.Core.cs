@@ -9,7 +9,7 @@ using ExtensionMethods;
 using Hitboxes;
 using Identifiers;
 using Resources;
-using bmbwYSAGbBIqrwKjQmY;
+using MovingVectors;
 
 namespace BriroVia
 {

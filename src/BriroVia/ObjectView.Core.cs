@@ -44,7 +44,7 @@ namespace BriroVia
 		private string holdContext;
 
 		public b2Body B2Body { get; set; }
-		public AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo BackgroundSound { get; set; }
+		public BufferedMedia.BufferedMediaExo BackgroundSound { get; set; }
 		public string BackgroundSoundFile { get; set; }
 		public AudioPlayer sound;
 		public AudioPlayer finishingSound;

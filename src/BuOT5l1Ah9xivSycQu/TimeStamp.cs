@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Text;
 using BoxingTypes;
 
-namespace BuOT5l1Ah9xivSycQu
+namespace TimeStamps
 {
 	// A date of a property list (plist-cil's NSDate): <date>, written in UTC to the second as Apple does.
 	public class TimeStamp : ValueBoxer

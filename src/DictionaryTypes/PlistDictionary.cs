@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using BoxingTypes;
 using Markers;
-using tTultDsEs56RRMlORl;
+using AttributeValues;
 
 namespace DictionaryTypes
 {

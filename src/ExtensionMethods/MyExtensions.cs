@@ -3,7 +3,7 @@ using System.Globalization;
 using DictionaryTypes;
 using Identifiers;
 using Markers;
-using tTultDsEs56RRMlORl;
+using AttributeValues;
 
 namespace ExtensionMethods
 {

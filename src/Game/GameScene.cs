@@ -7,8 +7,8 @@ using GameOverlays;
 using Resources;
 using Scene;
 using TouchInput;
-using uMFro8A1vS5ZUhgNHu4;
-using VouKmtAWd910ZmlaoBU;
+using TouchEvents;
+using AlignModes;
 
 namespace Game
 {

@@ -10,7 +10,7 @@ using Assets;
 using Display;
 using TouchInput;
 using Vehicles;
-using VouKmtAWd910ZmlaoBU;
+using AlignModes;
 
 namespace GameOverlays
 {

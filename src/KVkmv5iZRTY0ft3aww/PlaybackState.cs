@@ -1,4 +1,4 @@
-namespace KVkmv5iZRTY0ft3aww
+namespace FeedStates
 {
 	// What FrameGrabber.Decode / Feed report after taking a piece of the video.
 	public enum PlaybackState

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using BoxingTypes;
 
-namespace MPARgPWb8t9Jf6rCNl
+namespace ManagedValues
 {
 	// Bytes of a property list (plist-cil's NSData): <data>, in base64.
 	public class ManagedValue : ValueBoxer

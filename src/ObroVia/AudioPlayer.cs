@@ -10,10 +10,10 @@ namespace AudioPlayback
 		AssetFileDescriptor descriptor;
 
 		float volume;
-		System.Action<AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo> readyCallback;
-		AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo sound;
+		System.Action<BufferedMedia.BufferedMediaExo> readyCallback;
+		BufferedMedia.BufferedMediaExo sound;
 
-		public System.Action<AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo> readyListener
+		public System.Action<BufferedMedia.BufferedMediaExo> readyListener
 		{
 			set
 			{
@@ -97,7 +97,7 @@ namespace AudioPlayback
 
 		bool missingFile;
 
-		public AudioPlayer(AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo a) : base()
+		public AudioPlayer(BufferedMedia.BufferedMediaExo a) : base()
 		{
 			Utilities.PlatformHelper.LogMessage(Resources.ResourceDecoder.ReadResourceString(41462));
 			player = new AudioPlayback2.SoundPlayer(Android.App.Application.Context);

@@ -10,7 +10,7 @@ using Resources;
 using Scene;
 using Identifiers;
 using Markers;
-using tTultDsEs56RRMlORl;
+using AttributeValues;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

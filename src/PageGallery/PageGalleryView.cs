@@ -11,8 +11,8 @@ using Resources;
 using Scene;
 using TouchInput;
 using Utilities;
-using VouKmtAWd910ZmlaoBU;
-using uMFro8A1vS5ZUhgNHu4;
+using AlignModes;
+using TouchEvents;
 
 namespace PageGallery
 {

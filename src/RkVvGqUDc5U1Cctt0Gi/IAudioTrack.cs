@@ -1,6 +1,6 @@
 using System;
 
-namespace RkVvGqUDc5U1Cctt0Gi
+namespace AudioTracks
 {
     /// <summary>
     /// A loaded sound effect that App.Playback.AudioPlayer plays: SoundEffects.SoundEffect2 (SoundPool) below Android 8,

@@ -12,7 +12,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using App.Options;
-using RkVvGqUDc5U1Cctt0Gi;
+using AudioTracks;
 
 namespace SoundPlayback
 {

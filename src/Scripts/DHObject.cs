@@ -4,13 +4,13 @@ using CocosSharp;
 using App.Options;
 using BoxingTypes;
 using Collections2;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using DictionaryTypes;
 using Engine;
 using ExtensionMethods;
 using Rendering;
 using Resources;
-using MPARgPWb8t9Jf6rCNl;
+using ManagedValues;
 using Vehicles;
 
 namespace BriroVia

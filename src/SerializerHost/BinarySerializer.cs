@@ -6,12 +6,12 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using BoxingTypes;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using Collections2;
 using DictionaryTypes;
 using Identifiers;
-using MPARgPWb8t9Jf6rCNl;
-using tTultDsEs56RRMlORl;
+using ManagedValues;
+using AttributeValues;
 
 namespace SerializerHost
 {

@@ -5,7 +5,7 @@ using Android.App;
 using Android.Media;
 using Android.OS;
 using Resources;
-using RkVvGqUDc5U1Cctt0Gi;
+using AudioTracks;
 using SoundListeners;
 using Utilities;
 

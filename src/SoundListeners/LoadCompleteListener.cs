@@ -1,5 +1,5 @@
 using Android.Media;
-using RkVvGqUDc5U1Cctt0Gi;
+using AudioTracks;
 
 namespace SoundListeners
 {

@@ -1,4 +1,4 @@
-using RkVvGqUDc5U1Cctt0Gi;
+using AudioTracks;
 
 namespace SoundPlayback
 {

@@ -1,4 +1,4 @@
-namespace VouKmtAWd910ZmlaoBU
+namespace AlignModes
 {
 	// How TouchSprite.SetPage / PageFlipper.SetPage place the page's sprite.
 	public enum AlignMode

@@ -1,4 +1,4 @@
-namespace eXrXQwzjujsitdbf7h
+namespace GridPositions
 {
 	// A room's place on the house grid (Room2.FindPosition).
 	public struct GridPosition

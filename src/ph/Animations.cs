@@ -4,7 +4,7 @@ using System.Linq;
 using CocosSharp;
 
 using App.Options;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using Resources;
 using Scene;
 using Utilities;

@@ -2,7 +2,7 @@ using System.Globalization;
 using System.Text;
 using BoxingTypes;
 
-namespace tTultDsEs56RRMlORl
+namespace AttributeValues
 {
 	// A number or a boolean of a property list (plist-cil's NSNumber): <integer>, <real>, <true/>, <false/>.
 	public class AttributeValue : ValueBoxer

@@ -1,4 +1,4 @@
-namespace uMFro8A1vS5ZUhgNHu4
+namespace TouchEvents
 {
 	// The touch events a TouchSprite calls its handlers for (UIKit's UIControlEvents names).
 	public enum AnimationOptions

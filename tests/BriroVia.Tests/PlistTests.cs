@@ -1,13 +1,13 @@
 using System;
 using System.Text;
 using BoxingTypes;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using Collections2;
 using DictionaryTypes;
 using ExtensionMethods;
 using Markers;
 using SerializerHost;
-using tTultDsEs56RRMlORl;
+using AttributeValues;
 using Xunit;
 
 namespace BriroVia.Tests

@@ -1,9 +1,9 @@
 using System;
 using BoxingTypes;
-using bmbwYSAGbBIqrwKjQmY;
+using MovingVectors;
 using Collections2;
 using ExtensionMethods;
-using HQxORLnTAv3CiHj7xh;
+using BinaryBuffers;
 
 namespace BriroVia
 {

@@ -1,14 +1,14 @@
 using System;
 using CocosSharp;
 using ExtensionMethods;
-using MPARgPWb8t9Jf6rCNl;
+using ManagedValues;
 using App.Options;
 using Utilities;
 using Resources;
 using DictionaryTypes;
 using BoxingTypes;
 using Collections2;
-using HQxORLnTAv3CiHj7xh;
+using BinaryBuffers;
 
 namespace Rendering
 {

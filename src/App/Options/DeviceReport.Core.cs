@@ -5,7 +5,7 @@ using Android.App;
 using Assets;
 using BoxingTypes;
 using BriroVia;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using CocosSharp;
 using Collections2;
 using DictionaryTypes;

@@ -14,7 +14,7 @@ using BoxingTypes;
 using DictionaryTypes;
 using Hitboxes;
 using Rendering.Points;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using Markers;
 
 namespace BriroVia

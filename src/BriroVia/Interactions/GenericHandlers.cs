@@ -5,7 +5,7 @@ using Resources;
 using Scene;
 using App.Options;
 using DictionaryTypes;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 
 namespace BriroVia
 {

@@ -2,7 +2,7 @@ namespace Imaging.FrameGrabbing
 {
     using System;
     using System.Runtime.InteropServices;
-    using KVkmv5iZRTY0ft3aww;
+    using FeedStates;
     using NativeInterop;
 
     internal partial class FrameGrabber

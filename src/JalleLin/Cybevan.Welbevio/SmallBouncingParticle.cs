@@ -1,4 +1,4 @@
-namespace p7XnZvUaKhQtWit601N
+namespace BouncingParticles
 {
     using System.Runtime.CompilerServices;
     using CocosSharp;

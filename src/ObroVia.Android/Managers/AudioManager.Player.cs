@@ -4,7 +4,7 @@ namespace App.Playback
 {
     internal class AudioPlayer : IDisposable
     {
-        private RkVvGqUDc5U1Cctt0Gi.IAudioTrack Player;
+        private AudioTracks.IAudioTrack Player;
 
         public float Volume
         {

@@ -12,7 +12,7 @@ using Resources;
 using DictionaryTypes;
 using Collections2;
 using SerializerHost;
-using tTultDsEs56RRMlORl;
+using AttributeValues;
 
 namespace App.Options
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using AQ4NBcU1UbQ9kmG0j1i;
+using BufferedMedia;
 using App.Playback;
 using AnimationPlayback;
 using Actions;
@@ -116,7 +116,7 @@ namespace BriroVia
 			return ObjectSyncVal != Object.ObjectSyncVal;
 		}
 
-		public AQ4NBcU1UbQ9kmG0j1i.BufferedMediaExo PlayBackgroundSound(string file)
+		public BufferedMedia.BufferedMediaExo PlayBackgroundSound(string file)
 		{
 			if (file == null) return null;
 			file = System.IO.Path.GetFileNameWithoutExtension(file);

@@ -1,7 +1,7 @@
 namespace BriroVia;
 
 using App.Options;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using CocosSharp;
 using ExtensionMethods;
 using Markers;

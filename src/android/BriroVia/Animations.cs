@@ -6,7 +6,7 @@ using Drawing;
 using Assets;
 using Engine;
 using App.Options;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using Collections2;
 using Resources;
 using static ExtensionMethods.MyExtensions;

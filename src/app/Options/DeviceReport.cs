@@ -12,7 +12,7 @@ using ExtensionMethods;
 using Microsoft.AppCenter.Analytics;
 using BriroVia;
 using Resources;
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using Utilities;
 using Vehicles;
 

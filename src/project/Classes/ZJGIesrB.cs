@@ -38,9 +38,9 @@ namespace GameOverlays
 
             var imageView2 = pin ? TextureSprite.FromTextureName(tape ? ResourceDecoder.ReadResourceString(9900) : cup ? ResourceDecoder.ReadResourceString(9870) : ResourceDecoder.ReadResourceString(9852)) : TextureSprite.FromTextureName(tape ? ResourceDecoder.ReadResourceString(9990) : cup ? ResourceDecoder.ReadResourceString(9950) : ResourceDecoder.ReadResourceString(9930));
 
-            botonCerrarView.SetPage(imageView2, VouKmtAWd910ZmlaoBU.AlignMode.Normal);
+            botonCerrarView.SetPage(imageView2, AlignModes.AlignMode.Normal);
             panelView.AddSubview(botonCerrarView);
-            botonCerrarView.AddSenderHandler(new Action<TouchSprite>(OnTapped), uMFro8A1vS5ZUhgNHu4.AnimationOptions.TouchUpInside);
+            botonCerrarView.AddSenderHandler(new Action<TouchSprite>(OnTapped), TouchEvents.AnimationOptions.TouchUpInside);
             botonCerrarView.SetDisplayRect(BriroVia.CGRect.Make((float)0, (float)0, imageView2.GetContentSize().Width, imageView2.GetContentSize().Height));
             botonCerrarView.SetContentRect(botonCerrarView.GetDisplayRect());
             botonCerrarView.SetLogicalPosition(new CocosSharp.CCPoint((float)0f, (float)3f));

@@ -2,7 +2,7 @@ namespace GameOverlays;
 
 using BoxingTypes;
 using Collections2;
-using bmbwYSAGbBIqrwKjQmY;
+using MovingVectors;
 using TouchPhase;
 using Scene;
 using Resources;

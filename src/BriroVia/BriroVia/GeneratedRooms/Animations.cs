@@ -1,4 +1,4 @@
-using BuOT5l1Ah9xivSycQu;
+using TimeStamps;
 using CocosSharp;
 using Utilities;
 using Engine;

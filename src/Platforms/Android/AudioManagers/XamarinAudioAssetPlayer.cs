@@ -1,5 +1,5 @@
 using System;
-using AQ4NBcU1UbQ9kmG0j1i;
+using BufferedMedia;
 using App.Options;
 using Audio;
 using Com.Google.Android.Exoplayer2;

@@ -11,7 +11,7 @@ using Hitboxes;
 using DictionaryTypes;
 using Collections2;
 using Vehicles;
-using bmbwYSAGbBIqrwKjQmY;
+using MovingVectors;
 using BoxingTypes;
 
 namespace BriroVia

@@ -54,9 +54,9 @@ namespace ButterflyEffects
 
             if (emitter.ParentObjectView.Object.NumberValue(ResourceDecoder.ReadResourceString(14790)) == 0)
             {
-                if (IdleFrames == 0 && emitter.ParentObjectView.Object.ObjectValue(ResourceDecoder.ReadResourceString(25732)) is BuOT5l1Ah9xivSycQu.TimeStamp)
+                if (IdleFrames == 0 && emitter.ParentObjectView.Object.ObjectValue(ResourceDecoder.ReadResourceString(25732)) is TimeStamps.TimeStamp)
                 {
-                    DateTime b = ((BuOT5l1Ah9xivSycQu.TimeStamp)emitter.ParentObjectView.Object.ObjectValue(ResourceDecoder.ReadResourceString(25732))).OPRUmaHhV9();
+                    DateTime b = ((TimeStamps.TimeStamp)emitter.ParentObjectView.Object.ObjectValue(ResourceDecoder.ReadResourceString(25732))).OPRUmaHhV9();
                     TimeSpan c = b.Subtract(DateTime.Now);
 
                     if (c.TotalSeconds > -10)

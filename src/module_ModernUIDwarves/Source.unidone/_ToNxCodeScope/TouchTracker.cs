@@ -109,7 +109,7 @@ namespace App.Input
 		{
 		}
 
-		internal override void ToBinary(HQxORLnTAv3CiHj7xh.BinaryBuffer a)
+		internal override void ToBinary(BinaryBuffers.BinaryBuffer a)
 		{
 		}
 

@@ -3,7 +3,7 @@ using Engine;
 using Hitboxes;
 using Resources;
 using Markers;
-using tTultDsEs56RRMlORl;
+using AttributeValues;
 using static ExtensionMethods.MyExtensions;
 
 namespace BriroVia

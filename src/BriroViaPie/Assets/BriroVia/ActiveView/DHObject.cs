@@ -13,7 +13,7 @@ using App.Options;
 using Utilities;
 using Resources;
 using DictionaryTypes;
-using tTultDsEs56RRMlORl;
+using AttributeValues;
 
 namespace BriroVia
 {

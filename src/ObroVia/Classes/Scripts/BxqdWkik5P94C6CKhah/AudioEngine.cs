@@ -4,7 +4,7 @@ using Audio;
 using Resources;
 using Utilities;
 
-namespace AQ4NBcU1UbQ9kmG0j1i
+namespace BufferedMedia
 {
 	internal class BufferedMediaExo
     {

@@ -1,5 +1,5 @@
 using System;
-using AQ4NBcU1UbQ9kmG0j1i;
+using BufferedMedia;
 
 namespace Audio
 {

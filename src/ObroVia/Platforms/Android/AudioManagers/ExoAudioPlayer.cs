@@ -1,6 +1,6 @@
 using System;
 using Android.Media;
-using AQ4NBcU1UbQ9kmG0j1i;
+using BufferedMedia;
 using Audio;
 using Resources;
 using Utilities;

@@ -1,7 +1,7 @@
 namespace GameOverlays
 {
-	using VouKmtAWd910ZmlaoBU;
-	using uMFro8A1vS5ZUhgNHu4;
+	using AlignModes;
+	using TouchEvents;
 	using App.Options;
 	using Assets;
 	using CocosSharp;

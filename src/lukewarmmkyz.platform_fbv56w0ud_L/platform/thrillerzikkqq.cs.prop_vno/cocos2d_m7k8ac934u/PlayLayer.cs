@@ -9,7 +9,7 @@ using Vehicles;
 using App.Playback;
 using Scene;
 using BriroVia;
-using AQ4NBcU1UbQ9kmG0j1i;
+using BufferedMedia;
 using Utilities;
 using AnimationPlayback;
 using Engine;

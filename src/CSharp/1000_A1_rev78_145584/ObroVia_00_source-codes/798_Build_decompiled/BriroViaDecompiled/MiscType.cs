@@ -20,7 +20,7 @@ namespace Hitboxes
 	using Rendering.Points;
 	using Rendering.Commands;
 	using Engine;
-	using HQxORLnTAv3CiHj7xh;
+	using BinaryBuffers;
 
 	class RectShape : ValueBoxer
 	{
