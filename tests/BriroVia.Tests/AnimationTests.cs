@@ -70,7 +70,7 @@ namespace BriroVia.Tests
 			return images;
 		}
 
-		// Job 2, init: on the first draw of the room Clock_init has taken the hands into the clock (their per-frame handlers turn
+		// Init: on the first draw of the room Clock_init has taken the hands into the clock (their per-frame handlers turn
 		// them to the local time), Blanket_init the blanket into the bed, and Lightswitch_init hidden the lever, the switch being on.
 		[Fact]
 		public void TheInitHandlersRunWhenTheRoomIsFirstDrawn()
@@ -91,7 +91,7 @@ namespace BriroVia.Tests
 			Assert.Contains("\"lever.png\" at (620, 313) size 10x24 visible=yes opacity=0", room);
 		}
 
-		// Job 2, per frame: Flag gives the flag a new image every 16 frames while its room is the active one; once the arrow
+		// Per frame: Flag gives the flag a new image every 16 frames while its room is the active one; once the arrow
 		// has made the room next door the active one, the flag keeps its image while its room slides away.
 		[Fact]
 		public void PerFrameHandlersRunOnlyInTheActiveRoom()
@@ -106,7 +106,7 @@ namespace BriroVia.Tests
 			WaitFor(app, Nursery);
 		}
 
-		// Job 2, tap: the lamp switches bed1's light (its image) on and off, the light switch shows and hides the lever, the
+		// Tap: the lamp switches bed1's light (its image) on and off, the light switch shows and hides the lever, the
 		// keyboard clicks.
 		[Fact]
 		public void TapHandlersRunOnATap()
@@ -123,7 +123,7 @@ namespace BriroVia.Tests
 			Assert.Contains("sound start", app.Run("log"));
 		}
 
-		// What job 2 rests on: a handler name that no Animations method has (the calendar's init, animator and tap) is
+		// A handler name that no Animations method has (the calendar's init, animator and tap) is
 		// skipped: nothing is reported, a tap does nothing, and the other objects go on animating.
 		[Fact]
 		public void AHandlerNameWithoutAMethodIsSkipped()
@@ -137,7 +137,7 @@ namespace BriroVia.Tests
 			Assert.True(FlagImages(app).Distinct().Count() >= 2, "the flag stopped after the calendar");
 		}
 
-		// What job 2 rests on: an init runs once for each view. Leaving the room disposes of its views; coming back builds new
+		// An init runs once for each view. Leaving the room disposes of its views; coming back builds new
 		// ones, and their inits run again: the hands are in the new clock, the blanket in the new bed, the lever hidden again.
 		[Fact]
 		public void TheViewsBuiltOnComingBackRunTheirInitsAgain()

@@ -58,7 +58,7 @@ namespace BriroVia.Tests
 				.Where(m => m.Success && (m.Groups[1].Value == typeOrImage || m.Groups[2].Value == typeOrImage)).ToArray();
 		}
 
-		// Job 1: the emitters the handlers make send out their particles, which move and fade as their classes compute; the
+		// The emitters the handlers make send out their particles, which move and fade as their classes compute; the
 		// ATM's text label shows the next digit on a tap, the cup's fill is a polygon, and a chalk stroke stays on the
 		// blackboard's render texture.
 		[Fact]
@@ -95,7 +95,7 @@ namespace BriroVia.Tests
 			Assert.DoesNotContain("error report", app.Run("log"));
 		}
 
-		// What job 1 rests on: an emitter that is turned off sends out no more particles, and takes away each one that falls
+		// An emitter that is turned off sends out no more particles, and takes away each one that falls
 		// out of its rect until none is left.
 		[Fact]
 		public void AnEmitterTurnedOffLetsItsLastParticlesFallAway()
@@ -110,7 +110,7 @@ namespace BriroVia.Tests
 			Assert.Empty(Sprites(After(app, 30), "Drop.DroppingParticle"));
 		}
 
-		// Job 2: the ball's Box2D body falls from where the house puts it, lands on the room's floor and stays; dragged, it
+		// The ball's Box2D body falls from where the house puts it, lands on the room's floor and stays; dragged, it
 		// follows the finger through a mouse joint; let go, it falls again, and the impact runs its collision interaction
 		// (Cradle_ball: the ball's sound, as loud as the impact is hard).
 		[Fact]
@@ -140,7 +140,7 @@ namespace BriroVia.Tests
 			return tops;
 		}
 
-		// Job 3: a tap turns the TV on: its picture (the flattened texture it shows) holds the video's frames, of the stream's
+		// A tap turns the TV on: its picture (the flattened texture it shows) holds the video's frames, of the stream's
 		// size (160x90); another tap turns it off and the picture keeps only the TV.
 		[Fact]
 		public void TheTvShowsFramesOfTheStreamsSizeWhileItIsOn()

@@ -77,7 +77,7 @@ namespace BriroVia.Tests
 			return gallery < 0 ? dump : dump.Substring(0, gallery);
 		}
 
-		// Job 6: the bucket lays out its tulips on first draw (Holders.Bucket) and hides the rose it grows more from
+		// The bucket lays out its tulips on first draw (Holders.Bucket) and hides the rose it grows more from
 		// (Holders.Stash); a tulip taken out stands in the room, and dropped on the bucket goes back in (Fs_put_in_bucket, Hold);
 		// a tap destroys the tulips and holds three roses instead (Flower_bucket: Destroy and Hold). A bandage that belongs to
 		// the room is dropped from its wearer (ObjectView.Drop, Holders.Bandages) when she goes into the gallery, and stays.
@@ -110,7 +110,7 @@ namespace BriroVia.Tests
 			Assert.Contains("\"bandage.png\" at (794.1, 152.2)", gone);
 		}
 
-		// Job 8: a cap dropped on the girl is worn (drawn into her picture); a bandage dropped on her left arm is held there
+		// A cap dropped on the girl is worn (drawn into her picture); a bandage dropped on her left arm is held there
 		// (Holders.Bandage); she sits on the chair (held by it at its seat point); a tap opens the door's leaf, and dropped on the
 		// doorway she goes through it (Interactions.Entrance) to the room on the right, with what she wears and holds.
 		[Fact]
@@ -137,7 +137,7 @@ namespace BriroVia.Tests
 			Assert.Contains("\"bandage_arm.png\"", girl);
 		}
 
-		// Job 9: the gallery's button flips to the next page (the first group: three girls); a girl dragged out of it stands in
+		// The gallery's button flips to the next page (the first group: three girls); a girl dragged out of it stands in
 		// the room and her picture in the gallery fades; dragged back over the gallery she leaves the room and her picture is
 		// full again; flipping on through all the pages comes back to the first.
 		[Fact]

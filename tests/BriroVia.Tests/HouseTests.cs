@@ -25,7 +25,7 @@ namespace BriroVia.Tests
 
 		private const string Garden = "\"garden.png\" at (0, 0) size 1024x768 visible=yes";
 
-		// Job 1: the launch shows the menu with the house as its thumbnail; play opens the room, home goes back.
+		// The launch shows the menu with the house as its thumbnail; play opens the room, home goes back.
 		[Fact]
 		public void PlayOpensTheStartRoomFromTheMenuAndHomeGoesBack()
 		{
@@ -43,7 +43,7 @@ namespace BriroVia.Tests
 			Assert.Contains("\"arrowright.png\" at (260, 380) size 80x80 visible=yes opacity=255", back);
 		}
 
-		// Job 2: the house data loads: the start room stands with its objects, and the gallery finds its people by name.
+		// The house data loads: the start room stands with its objects, and the gallery finds its people by name.
 		[Fact]
 		public void TheHouseLoadsWithTheObjectsOfTheRoomsAndThePeopleOfTheGallery()
 		{
@@ -63,7 +63,7 @@ namespace BriroVia.Tests
 			Assert.DoesNotContain("the app stopped", app.Run("log"));
 		}
 
-		// What job 2 rests on: each image the house data names ships, at the size that the size table gives it.
+		// Each image the house data names ships, at the size that the size table gives it.
 		[Fact]
 		public void EveryImageTheHouseNamesShipsAtTheSizeOfTheSizeTable()
 		{
@@ -92,7 +92,7 @@ namespace BriroVia.Tests
 			}
 		}
 
-		// Job 3: the room played last is the one entered at the next start.
+		// The room played last is the one entered at the next start.
 		[Fact]
 		public void TheNextStartEntersTheRoomPlayedLast()
 		{
@@ -104,7 +104,7 @@ namespace BriroVia.Tests
 			Assert.Contains(Garden, second.Run("dump"));
 		}
 
-		// What job 3 rests on: a place that names no room (here given by a link) falls back to the start room.
+		// A place that names no room (here given by a link) falls back to the start room.
 		[Fact]
 		public void APlaceThatNamesNoRoomOpensTheStartRoom()
 		{
@@ -114,7 +114,7 @@ namespace BriroVia.Tests
 			WaitFor(app, Reception);
 		}
 
-		// Job 4: the arrows walk to the rooms next door, and scroll a wide room half a screen at a time.
+		// The arrows walk to the rooms next door, and scroll a wide room half a screen at a time.
 		[Fact]
 		public void TheArrowsSwitchRoomsAndScrollTheWideRoom()
 		{
@@ -126,7 +126,7 @@ namespace BriroVia.Tests
 			Assert.Contains(Garden, Do(app, Left, 60));
 		}
 
-		// What job 4 rests on: at the end of a wide room and where no room is next door there is no arrow, and its place does nothing.
+		// At the end of a wide room and where no room is next door there is no arrow, and its place does nothing.
 		[Fact]
 		public void NoArrowLeadsWhereNoRoomIsNextDoor()
 		{
@@ -148,7 +148,7 @@ namespace BriroVia.Tests
 			Assert.Contains(Garden, Do(app, Left, 60));
 		}
 
-		// Job 5: a link room/x/y/slot given to the running app opens that room at that slot, straight from the menu.
+		// A link room/x/y/slot given to the running app opens that room at that slot, straight from the menu.
 		[Fact]
 		public void ALinkToTheRunningAppOpensItsRoom()
 		{
@@ -158,7 +158,7 @@ namespace BriroVia.Tests
 			Assert.Contains("\"arrowright.png\" at (260, 380) size 80x80 visible=yes opacity=0", linked);
 		}
 
-		// Job 5: a launch whose intent carries the link opens that room at that slot, straight from the menu.
+		// A launch whose intent carries the link opens that room at that slot, straight from the menu.
 		[Fact]
 		public void ALaunchWithALinkOpensItsRoom()
 		{
@@ -167,7 +167,7 @@ namespace BriroVia.Tests
 			Assert.Contains("\"ward.png\" at (-1024, 0) size 2048x768 visible=yes", WaitFor(app, "\"ward.png\" at (-1024, 0)"));
 		}
 
-		// Job 4: an object put down slowly past the room's edge goes to the room next door, and the room with it.
+		// An object put down slowly past the room's edge goes to the room next door, and the room with it.
 		[Fact]
 		public void AnObjectDraggedOffTheEdgeTakesThePlayerNextDoor()
 		{
@@ -180,7 +180,7 @@ namespace BriroVia.Tests
 			Assert.Contains("\"chair.png\" at (0, 520) size 80x120 visible=yes", ward);
 		}
 
-		// What job 5 rests on: the slot is optional, and an extra that is not a room link changes nothing.
+		// The slot is optional, and an extra that is not a room link changes nothing.
 		[Fact]
 		public void OnlyARoomLinkMovesThePlayer()
 		{
@@ -193,7 +193,7 @@ namespace BriroVia.Tests
 			WaitFor(app, Garden);
 		}
 
-		// Job 9: in an outdoor room the mode tile opens the 3x2 selector; the tile chosen there stays chosen.
+		// In an outdoor room the mode tile opens the 3x2 selector; the tile chosen there stays chosen.
 		[Fact]
 		public void TheModeTilesToggleAndKeepTheirFlags()
 		{

@@ -289,7 +289,7 @@ namespace BriroVia.Tests
 		}
 	}
 
-	// Job 6 waits out the game's save throttle (SaveToDisk skips a save within 15 s of the last save or load, on the wall
+	// Saving waits out the game's save throttle (SaveToDisk skips a save within 15 s of the last save or load, on the wall
 	// clock): its own class, so that it runs beside the others.
 	public class SessionSaveTests
 	{

@@ -60,7 +60,7 @@ namespace BriroVia.Tests
 			return "sound start: sounds/" + sound + ".ogg (" + seconds + " s, volume 0.99)";
 		}
 
-		// Job 1: a tap on an object plays its sound (ObjectView.PlaySound), a door plays its open and close sounds
+		// A tap on an object plays its sound (ObjectView.PlaySound), a door plays its open and close sounds
 		// (PlayLayer.GetSound); from Android 8 (SDK 26) through SoundPlayback.SoundPlayer, below through SoundPool.
 		[Theory]
 		[InlineData(28)]
@@ -83,7 +83,7 @@ namespace BriroVia.Tests
 			Assert.DoesNotContain("the app stopped", app.Run("log"));
 		}
 
-		// Job 2: the alarm clock's tap starts its looping sound and the next tap stops it; the mixer's hum, started silent,
+		// The alarm clock's tap starts its looping sound and the next tap stops it; the mixer's hum, started silent,
 		// swells by 0.01 a frame while the mixer runs and is silenced when it stops. The player is the one BufferedMediaExo.Load
 		// picks: from SDK 27, for a file under 100 000 bytes, App.Audio.AudioPlayer (an effect player set looping); else from
 		// SDK 18 AudioPlayback.AudioPlayer (AudioPlayback2.SoundPlayer's three MediaPlayers, handing over without a gap); below
@@ -127,7 +127,7 @@ namespace BriroVia.Tests
 			Assert.Contains(EffectStart(sdk, "bother_dog", "0.43"), silenced);
 		}
 
-		// Job 3: the room's music starts with the room, silent, and fades in, while the music of the room left (the reception's
+		// The room's music starts with the room, silent, and fades in, while the music of the room left (the reception's
 		// speaker) fades out and stops; the stereo's music cross-fades with it; leaving
 		// by a link stops the music, and on coming back the room's music goes on at the place it had reached, as if it had
 		// played on meanwhile (RoomLayer.LoadPlot, with AudioPlayback.AudioPlayer: the SDK 25 player that can seek).
@@ -171,7 +171,7 @@ namespace BriroVia.Tests
 			Assert.InRange(gone, back - tapped - 0.05, wall.Elapsed.TotalSeconds + 0.1);
 		}
 
-		// What job 1 rests on (SDK 26 and up): a sound decoded from its Ogg file is kept, as 16-bit PCM, gzipped, in the app's
+		// On SDK 26 and up a sound decoded from its Ogg file is kept, as 16-bit PCM, gzipped, in the app's
 		// cache folder (<name>.ogg.pcm: rate, byte count, channels, samples), and a kept one is played instead of decoding it.
 		[Fact]
 		public void ADecodedSoundIsCachedAndTheCacheIsPlayedNextTime()

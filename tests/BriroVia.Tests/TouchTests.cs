@@ -38,7 +38,7 @@ namespace BriroVia.Tests
 			return int.Parse(Regex.Match(view, "z=(-?\\d+)").Groups[1].Value);
 		}
 
-		// Job 1: the objects stand at their data places; movable ones fall onto the surface below (the table top, or stay in
+		// The objects stand at their data places; movable ones fall onto the surface below (the table top, or stay in
 		// the floor band), fixed ones stay where they are; the views are layered by depth (bottom edge, or the surface's depth).
 		[Fact]
 		public void ObjectsStandOnTheSurfaceBelowTheirDataPlacesLayeredByDepth()
@@ -62,7 +62,7 @@ namespace BriroVia.Tests
 			Assert.True(hook < table && table < onTable && onTable < front, string.Join(" ", hook, table, onTable, front));
 		}
 
-		// Job 3: a dragged object follows the finger (lifted above it, a little larger); let go, it is put down on the surface
+		// A dragged object follows the finger (lifted above it, a little larger); let go, it is put down on the surface
 		// below: block_b lands on block_a (a stackable surface), which stands on the table.
 		[Fact]
 		public void ADraggedObjectFollowsTheFingerAndIsPutDownOnTheSurfaceBelow()
@@ -78,7 +78,7 @@ namespace BriroVia.Tests
 			Assert.DoesNotContain("the app stopped", app.Run("log"));
 		}
 
-		// Job 4, and an interaction from the data: the towel dropped on the hook runs Interactions.Hang_towel(towel, hook) (the hook's entry, reverse):
+		// An interaction from the data: the towel dropped on the hook runs Interactions.Hang_towel(towel, hook) (the hook's entry, reverse):
 		// the towel hangs centred under the hook with its "hanged" image, and is not put down on the floor.
 		[Fact]
 		public void DroppingOnAnotherObjectRunsTheInteractionItsDataNames()
@@ -88,7 +88,7 @@ namespace BriroVia.Tests
 			Assert.Contains(Sprite("towel_hanged.png", "(690, 250) size 50x80"), hung);
 		}
 
-		// Job 4: the pencil's entry is continuous: held still on the paper, Interactions.Scribble runs every frame (the page count
+		// The pencil's entry is continuous: held still on the paper, Interactions.Scribble runs every frame (the page count
 		// grows until the pencil's sound plays); moved off the paper, Scribble_stop stops the sound and the frames run it no more.
 		[Fact]
 		public void AContinuousInteractionRunsEveryFrameWhileTheyTouchAndItsStopHandlerWhenTheyPart()
@@ -108,7 +108,7 @@ namespace BriroVia.Tests
 			app.Run("up");
 		}
 
-		// Job 5: the pencil box takes what its return_pencil_test accepts (class Pencil_box): the crayon goes in (Return_pencil: its
+		// The pencil box takes what its return_pencil_test accepts (class Pencil_box): the crayon goes in (Return_pencil: its
 		// "pencil_case" image, then it is gone); the block is refused and falls past the box onto the floor.
 		[Fact]
 		public void DroppingOnASurfaceRunsItsTestAndItsOnDropInteraction()
@@ -122,7 +122,7 @@ namespace BriroVia.Tests
 			Assert.DoesNotContain("crayon", Do(app, "frames 1", 30));
 		}
 
-		// Job 7, a custom drag from the data: the mop's custom drag (CustomDrags.Mop) turns it to the side it is pushed and plays its sound (the
+		// A custom drag from the data: the mop's custom drag (CustomDrags.Mop) turns it to the side it is pushed and plays its sound (the
 		// touch itself is silent); it returns false, so the mop also moves with the finger and is put down when let go.
 		[Fact]
 		public void ACustomDragRunsAsTheObjectIsTouchedMovedAndReleased()
