@@ -755,11 +755,11 @@ namespace Scene {
             float savedScaleX = target.ScaleX;
             float savedScaleY = target.ScaleY;
             if (target.GetRotationAngle() != 0) {
-                target.ScaleX = (float) (target.ScaleX * System.Math.Cos(target.GetRotationAngle() / 180d * 3.141592653589793));
+                target.ScaleX = (float) (target.ScaleX * System.Math.Cos(target.GetRotationAngle() / 180d * System.Math.PI));
             }
 
             if (target.GetSkewYAngle() != 0) {
-                target.ScaleY = (float) (target.ScaleY * System.Math.Cos(target.GetSkewYAngle() / 180d * 3.141592653589793));
+                target.ScaleY = (float) (target.ScaleY * System.Math.Cos(target.GetSkewYAngle() / 180d * System.Math.PI));
             }
 
             CocosSharp.CCRawList<SceneNode> targetChain = new CocosSharp.CCRawList<SceneNode>(false);
