@@ -171,27 +171,27 @@ namespace BoxingTypes
 			return new AttributeValue(value);
 		}
 
-		public static AttributeValue FwEqO31sKY(int value)
+		public static AttributeValue WrapInt(int value)
 		{
 			return new AttributeValue(value);
 		}
 
-		public static AttributeValue Fd3qnNlMMn(bool value)
+		public static AttributeValue WrapBool(bool value)
 		{
 			return new AttributeValue(value);
 		}
 
-		public static AttributeValue PtCqrK2quS(double value)
+		public static AttributeValue WrapDouble(double value)
 		{
 			return new AttributeValue(value);
 		}
 
-		public static Identifier wL0qLigkLD(string value)
+		public static Identifier WrapString(string value)
 		{
 			return new Identifier(value);
 		}
 
-		public static ManagedValue eYbqu7KJ7D(byte[] value)
+		public static ManagedValue WrapBytes(byte[] value)
 		{
 			return new ManagedValue(value);
 		}

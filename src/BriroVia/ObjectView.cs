@@ -24,7 +24,7 @@ namespace BriroVia
 			{
 				foreach (string holding in thingview.Object.Holding.Keys)
 				{
-					ValueBoxer thing = thingview.Object.Holding.lvJUN4pOGG(holding);
+					ValueBoxer thing = thingview.Object.Holding.ValueForKey(holding);
 					ObjectList keep = new ObjectList(Array.Empty<ValueBoxer>());
 
 					if (thing is DHObject)
@@ -33,7 +33,7 @@ namespace BriroVia
 					}
 					else if (thing is ObjectList)
 					{
-						keep = ((ObjectList)thing).w8fU3KpL6N();
+						keep = ((ObjectList)thing).MutableCopy();
 					}
 
 					foreach (DHObject objectBeingHeld in keep)

@@ -27,7 +27,7 @@ namespace TimeStamps
 			return this.date;
 		}
 
-		public DateTime OPRUmaHhV9()
+		public DateTime GetDate()
 		{
 			return this.date;
 		}

@@ -257,7 +257,7 @@ namespace BriroVia
             object eggsHeld = null;
             if (plate.Object.Holding != null)
             {
-                eggsHeld = plate.Object.Holding.lvJUN4pOGG(ResourceDecoder.ReadResourceString(28666));
+                eggsHeld = plate.Object.Holding.ValueForKey(ResourceDecoder.ReadResourceString(28666));
             }
             if (eggsHeld == null || (eggsHeld is ObjectList && ((ObjectList)eggsHeld).Count == 0))
             {

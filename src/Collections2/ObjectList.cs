@@ -50,7 +50,7 @@ namespace Collections2
 			this.array.Add(Wrap(value));
 		}
 
-		public void KY8UG8hoB1(object value)
+		public void AddObject(object value)
 		{
 			this.Add(value);
 		}
@@ -127,7 +127,7 @@ namespace Collections2
 			return this.Copy();
 		}
 
-		public ObjectList w8fU3KpL6N()
+		public ObjectList MutableCopy()
 		{
 			return this.Copy();
 		}

@@ -96,7 +96,7 @@ namespace DictionaryTypes
 			return this.ObjectForKey(key);
 		}
 
-		public ValueBoxer lvJUN4pOGG(string key)
+		public ValueBoxer ValueForKey(string key)
 		{
 			return this.ObjectForKey(key);
 		}
@@ -188,7 +188,7 @@ namespace DictionaryTypes
 
 		#region Property-list forms
 		// The whole XML property-list document with this dictionary as its root (plist-cil's ToXmlPropertyList).
-		public string cExqDElvDL()
+		public string ToXmlPropertyList()
 		{
 			StringBuilder xml = new StringBuilder();
 			xml.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");

@@ -54,7 +54,7 @@ namespace Input2
 			return this.AnyObject();
 		}
 
-		public ValueBoxer Se2ql2f0Oy()
+		public ValueBoxer GetTouch()
 		{
 			return this.AnyObject();
 		}

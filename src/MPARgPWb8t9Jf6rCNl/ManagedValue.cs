@@ -15,7 +15,7 @@ namespace ManagedValues
 			this.bytes = bytes;
 		}
 
-		public byte[] nK5UWTSGTk()
+		public byte[] GetBytes()
 		{
 			return this.bytes;
 		}

@@ -54,7 +54,7 @@ namespace ScrollingViews
 
 		public override void TouchesMoved(TouchEvent touchEvent)
 		{
-		    var tracker = touchEvent.Se2ql2f0Oy() as TouchTracker;
+		    var tracker = touchEvent.GetTouch() as TouchTracker;
 
 		    var dx = tracker.ConvertLocation(this).X - tracker.ConvertPreviousLocation(this).X;
 		    var dy = tracker.ConvertLocation(this).Y - tracker.ConvertPreviousLocation(this).Y;

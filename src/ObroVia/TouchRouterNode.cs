@@ -125,7 +125,7 @@ namespace TouchRouting
 
             state = new DelayedPressState();
             state.router = this;
-            state.touch = touchEvent.Se2ql2f0Oy() as TouchTracker;
+            state.touch = touchEvent.GetTouch() as TouchTracker;
 
             location = state.touch.ConvertLocation(this);
             hit = base.HitTest(location);
@@ -171,7 +171,7 @@ namespace TouchRouting
 			TouchTracker tracker;
 			SceneNode target;
 
-            tracker = touchEvent.Se2ql2f0Oy() as TouchTracker;
+            tracker = touchEvent.GetTouch() as TouchTracker;
             
 			targets.TryGetValue(tracker.Touch(), out target);
 
@@ -190,7 +190,7 @@ namespace TouchRouting
 			SceneNode target = null;
 			TouchTracker pending = null;
 
-			tracker = touchEvent.Se2ql2f0Oy() as TouchTracker;
+			tracker = touchEvent.GetTouch() as TouchTracker;
 			targets.TryGetValue(tracker.Touch(), out target);
 			trackers.TryGetValue(tracker.Touch(), out pending);
 

@@ -16,7 +16,7 @@ using AttributeValues;
 namespace SerializerHost
 {
 	// Reads a property list (plist-cil's PropertyListParser). The game's lists are XML property lists: the saves
-	// (PlistDictionary.cExqDElvDL) and the house data; binary ones are not read.
+	// (PlistDictionary.ToXmlPropertyList) and the house data; binary ones are not read.
 	public static class BinarySerializer
 	{
 		public static ValueBoxer Deserialize(byte[] bytes)
@@ -29,12 +29,12 @@ namespace SerializerHost
 			return Parse(stream);
 		}
 
-		public static ValueBoxer N9YiG09hQV(byte[] bytes)
+		public static ValueBoxer ParseBytes(byte[] bytes)
 		{
 			return Deserialize(bytes);
 		}
 
-		public static ValueBoxer X1eiKFJevL(Stream stream)
+		public static ValueBoxer ParseStream(Stream stream)
 		{
 			return Parse(stream);
 		}

@@ -1,9 +1,9 @@
 namespace MovingVectors
 {
-	// The mean velocity of a dragged object over its position trail (DHObject.MovingVector): p4jGGAXmER is x, WCyGTtMhuT is y.
+	// The mean velocity of a dragged object over its position trail (DHObject.MovingVector).
 	public class MovingVector
 	{
-		public double p4jGGAXmER;
-		public double WCyGTtMhuT;
+		public double X;
+		public double Y;
 	}
 }

@@ -60,15 +60,15 @@ namespace BriroVia.Tests
 		[Fact]
 		public void XmlPlistKeepsEveryValueThroughWriteAndRead()
 		{
-			PlistDictionary house = (PlistDictionary)BinarySerializer.X1eiKFJevL(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(House)));
+			PlistDictionary house = (PlistDictionary)BinarySerializer.ParseStream(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(House)));
 			AssertHouse(house);
 
-			// as the game saves: the dictionary's XML method, through ASCII, read back with N9YiG09hQV
-			string xml = house.cExqDElvDL();
-			PlistDictionary again = (PlistDictionary)BinarySerializer.N9YiG09hQV(Encoding.ASCII.GetBytes(xml));
+			// as the game saves: the dictionary's XML method, through ASCII, read back with ParseBytes
+			string xml = house.ToXmlPropertyList();
+			PlistDictionary again = (PlistDictionary)BinarySerializer.ParseBytes(Encoding.ASCII.GetBytes(xml));
 			AssertHouse(again);
 			Assert.True(house.Equals((ValueBoxer)again));
-			Assert.Equal(xml, again.cExqDElvDL());
+			Assert.Equal(xml, again.ToXmlPropertyList());
 		}
 	}
 }

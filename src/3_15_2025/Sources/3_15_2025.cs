@@ -52,8 +52,8 @@ namespace BriroVia
 					vx = vx + MyExtensions.FloatValue(mc[3]);
 					vy = vy + MyExtensions.FloatValue(mc[4]);
 				}
-				positionTrailVector.p4jGGAXmER = vx / positionTrail.Count;
-				positionTrailVector.WCyGTtMhuT = vy / positionTrail.Count;
+				positionTrailVector.X = vx / positionTrail.Count;
+				positionTrailVector.Y = vy / positionTrail.Count;
 				return positionTrailVector;
 			}
 		}

@@ -92,7 +92,7 @@ namespace Rendering
 				{
 					string label = report.GetLabel();
 					DeviceReport counter = DeviceReport.GetInstance();
-					long serial = counter.JspOPUbup0();
+					long serial = counter.GetTimestamp();
 					counter.SetTimestamp(serial + 1L);
 					uuid = label + serial;
 				} while (DeviceReport.FindRegisteredObject(uuid) != null);
@@ -119,9 +119,9 @@ namespace Rendering
 				return null;
 			}
 
-			if (modTexture != null && modTexture.nK5UWTSGTk() != null)
+			if (modTexture != null && modTexture.GetBytes() != null)
 			{
-				worldVisTexture.Texture.XNATexture.SetData(modTexture.nK5UWTSGTk());
+				worldVisTexture.Texture.XNATexture.SetData(modTexture.GetBytes());
 				modTexture = null;
 			}
 
@@ -225,11 +225,11 @@ namespace Rendering
 		public PlistDictionary Plist()
 		{
 			PlistDictionary nSDictionary = new PlistDictionary();
-			nSDictionary[ResourceDecoder.ReadResourceString(39930)] = wL0qLigkLD(uuid);
-			nSDictionary[ResourceDecoder.ReadResourceString(5224)] = FwEqO31sKY(Width);
-			nSDictionary[ResourceDecoder.ReadResourceString(5306)] = FwEqO31sKY(Height);
-			nSDictionary[ResourceDecoder.ReadResourceString(13894)] = Fd3qnNlMMn(GetIsVisible());
-			nSDictionary[ResourceDecoder.ReadResourceString(13906)] = Fd3qnNlMMn(isCached);
+			nSDictionary[ResourceDecoder.ReadResourceString(39930)] = WrapString(uuid);
+			nSDictionary[ResourceDecoder.ReadResourceString(5224)] = WrapInt(Width);
+			nSDictionary[ResourceDecoder.ReadResourceString(5306)] = WrapInt(Height);
+			nSDictionary[ResourceDecoder.ReadResourceString(13894)] = WrapBool(GetIsVisible());
+			nSDictionary[ResourceDecoder.ReadResourceString(13906)] = WrapBool(isCached);
 			if (isCached)
 			{
 				if (modTexture != null)
@@ -238,7 +238,7 @@ namespace Rendering
 				}
 				else if (pixelData != null)
 				{
-					nSDictionary[ResourceDecoder.ReadResourceString(40786)] = eYbqu7KJ7D(pixelData);
+					nSDictionary[ResourceDecoder.ReadResourceString(40786)] = WrapBytes(pixelData);
 				}
 			}
 			return nSDictionary;

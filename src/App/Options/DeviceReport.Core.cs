@@ -120,7 +120,7 @@ namespace App.Options
             timestamp = value;
         }
 
-        public long JspOPUbup0()
+        public long GetTimestamp()
         {
             return timestamp;
         }

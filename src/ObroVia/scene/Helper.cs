@@ -34,7 +34,7 @@ namespace App.Options
 			Utilities.PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(10056));
 			if (helper.backupRoot == null)
 			{
-				helper.backupRoot = (PlistDictionary)BinarySerializer.X1eiKFJevL(Utilities.PlatformHelper.OpenAsset(asset));
+				helper.backupRoot = (PlistDictionary)BinarySerializer.ParseStream(Utilities.PlatformHelper.OpenAsset(asset));
 			}
 			Utilities.PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(36758));
 			GetInstance().LoadRoomsFromDictionary(helper.backupRoot);
@@ -85,7 +85,7 @@ namespace App.Options
 
 			byte[] bytes = Encoding.ASCII.GetBytes(data);
 			Utilities.PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(36332));
-			PlistDictionary itemDict = (PlistDictionary)BinarySerializer.N9YiG09hQV(bytes);
+			PlistDictionary itemDict = (PlistDictionary)BinarySerializer.ParseBytes(bytes);
 			Utilities.PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(36354));
 
 			ObjectList list = itemDict[ResourceDecoder.ReadResourceString(13888)] as ObjectList;

@@ -45,11 +45,11 @@ partial class DeviceReport {
          o.Tempid = nextTempId;
          nextTempId++;
          if (o.Copyofid > 0) {
-            addedObjects.Add(new ObjectList(new ValueBoxer[] {ValueBoxer.FwEqO31sKY(o.Tempid), ValueBoxer.FwEqO31sKY(o.Copyofid), ValueBoxer.wL0qLigkLD(o.Uuid)}));
+            addedObjects.Add(new ObjectList(new ValueBoxer[] {ValueBoxer.WrapInt(o.Tempid), ValueBoxer.WrapInt(o.Copyofid), ValueBoxer.WrapString(o.Uuid)}));
             continue;
          }
-         ObjectList entry = new ObjectList(Array.Empty<ValueBoxer>()) {ValueBoxer.FwEqO31sKY(o.Tempid), o.GetStartValues()};
-         entry.KY8UG8hoB1(o.Uuid);
+         ObjectList entry = new ObjectList(Array.Empty<ValueBoxer>()) {ValueBoxer.WrapInt(o.Tempid), o.GetStartValues()};
+         entry.AddObject(o.Uuid);
          addedObjects.Add(entry);
       }
       foreach (DHObject o in dirty) {
@@ -59,13 +59,13 @@ partial class DeviceReport {
       result[ResourceDecoder.ReadResourceString(8824)] = addedObjects;
       ObjectList pendingIds = new ObjectList(report.pendingObjects.Count);
       foreach (DHObject o in new List<DHObject>(report.pendingObjects)) {
-         pendingIds.Add(ValueBoxer.FwEqO31sKY(o.ObjectId));
+         pendingIds.Add(ValueBoxer.WrapInt(o.ObjectId));
       }
       result[ResourceDecoder.ReadResourceString(13888)] = pendingIds;
-      result[ResourceDecoder.ReadResourceString(37140)] = ValueBoxer.Fd3qnNlMMn(GetIsDebugMode());
-      result[ResourceDecoder.ReadResourceString(12612)] = ValueBoxer.Fd3qnNlMMn(GetIsFullscreen());
-      result[ResourceDecoder.ReadResourceString(36652)] = ValueBoxer.Fd3qnNlMMn(GetIsOnline());
-      result[ResourceDecoder.ReadResourceString(37150)] = ValueBoxer.PtCqrK2quS(GetBrightness());
+      result[ResourceDecoder.ReadResourceString(37140)] = ValueBoxer.WrapBool(GetIsDebugMode());
+      result[ResourceDecoder.ReadResourceString(12612)] = ValueBoxer.WrapBool(GetIsFullscreen());
+      result[ResourceDecoder.ReadResourceString(36652)] = ValueBoxer.WrapBool(GetIsOnline());
+      result[ResourceDecoder.ReadResourceString(37150)] = ValueBoxer.WrapDouble(GetBrightness());
       return result;
    }
 
@@ -81,7 +81,7 @@ partial class DeviceReport {
    }
 
    public static void SaveGzipFile () {
-      string content = GetInstance().dataSource.cExqDElvDL();
+      string content = GetInstance().dataSource.ToXmlPropertyList();
       Utilities.PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(38084));
       string directory = CurrentActivity.FilesDir.AbsolutePath + ResourceDecoder.ReadResourceString(7030);
       Directory.CreateDirectory(directory);

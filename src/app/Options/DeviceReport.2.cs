@@ -45,7 +45,7 @@ namespace App.Options
             }
 
             DictionaryTypes.PlistDictionary plist = BuildPlist();
-            byte[] data = Encoding.ASCII.GetBytes(plist.cExqDElvDL());
+            byte[] data = Encoding.ASCII.GetBytes(plist.ToXmlPropertyList());
             PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(38696) + data.Length.ToString() + ResourceDecoder.ReadResourceString(38726));
             PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(38742));
             string directory = PlatformHelper.GetFilesDirectory() + ResourceDecoder.ReadResourceString(7030);
@@ -118,7 +118,7 @@ namespace App.Options
 
             byte[] bytes = Encoding.ASCII.GetBytes(content);
             PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(36332));
-            DictionaryTypes.PlistDictionary plist = (DictionaryTypes.PlistDictionary)SerializerHost.BinarySerializer.N9YiG09hQV(bytes);
+            DictionaryTypes.PlistDictionary plist = (DictionaryTypes.PlistDictionary)SerializerHost.BinarySerializer.ParseBytes(bytes);
             PlatformHelper.LogMessage(ResourceDecoder.ReadResourceString(36354));
             instance.imageCache.Clear();
             instance.sceneCache.Clear();

@@ -31,7 +31,7 @@ namespace BriroVia
             {
                 foreach (DHObject basket in new List<DHObject>(objectlist))
                 {
-                    if ((basket.Holding.lvJUN4pOGG(ResourceDecoder.ReadResourceString(19108)) as ObjectList).Count > 0)
+                    if ((basket.Holding.ValueForKey(ResourceDecoder.ReadResourceString(19108)) as ObjectList).Count > 0)
                     {
                         objectlist.Remove(basket);
                     }
@@ -129,7 +129,7 @@ namespace BriroVia
             }
             ObjectView wasHeldBy = tray.GetParentNode() as ObjectView;
             DHObject holder = wasHeldBy.Object;
-            ObjectList trayStack = (holder.GetObjectsOn(ResourceDecoder.ReadResourceString(19948)) as ObjectList).w8fU3KpL6N();
+            ObjectList trayStack = (holder.GetObjectsOn(ResourceDecoder.ReadResourceString(19948)) as ObjectList).MutableCopy();
             foreach (DHObject trayObject in holder.GetObjectsOn(ResourceDecoder.ReadResourceString(19948)) as ObjectList)
             {
                 if (trayObject.Moving)
@@ -177,7 +177,7 @@ namespace BriroVia
                 return; 
             }
             DHObject holder = wasHeldBy.Object;
-            ObjectList plateStack = (holder.GetObjectsOn(ResourceDecoder.ReadResourceString(20020)) as ObjectList).w8fU3KpL6N();
+            ObjectList plateStack = (holder.GetObjectsOn(ResourceDecoder.ReadResourceString(20020)) as ObjectList).MutableCopy();
             foreach (DHObject plateObject in holder.GetObjectsOn(ResourceDecoder.ReadResourceString(20020)) as ObjectList)
             {
                 if (plateObject.Moving)
@@ -227,7 +227,7 @@ namespace BriroVia
             cup.SetRotationDegrees(0);
             ((ObjectView)cup.GetParentNode()).PlaySound();
             DHObject holder = wasHeldBy.Object;
-            ObjectList cupStack = (holder.GetObjectsOn(ResourceDecoder.ReadResourceString(20044)) as ObjectList).w8fU3KpL6N();
+            ObjectList cupStack = (holder.GetObjectsOn(ResourceDecoder.ReadResourceString(20044)) as ObjectList).MutableCopy();
             foreach (DHObject cupObject in holder.GetObjectsOn(ResourceDecoder.ReadResourceString(20044)) as ObjectList)
             {
                 if (cupObject.Moving)

@@ -33,7 +33,7 @@ internal partial class DragController
 {
   public void HandleDrag(TouchEvent touchEvent)
   {
-    TouchTracker tracker = touchEvent.Se2ql2f0Oy() as TouchTracker;
+    TouchTracker tracker = touchEvent.GetTouch() as TouchTracker;
     SceneNode target = tracker?.Target;
     if (!(target is ObjectView))
     {
@@ -68,8 +68,8 @@ internal partial class DragController
       double sp = objectView.Object.MovingSpeed();
       if (sp != 0.0)
       {
-        objectView.Object.Vector_x = (float) (movingVector.p4jGGAXmER * sp / 60.0);
-        objectView.Object.Vector_y = (float) (movingVector.WCyGTtMhuT * sp / 60.0);
+        objectView.Object.Vector_x = (float) (movingVector.X * sp / 60.0);
+        objectView.Object.Vector_y = (float) (movingVector.Y * sp / 60.0);
       }
 
       if (((ObjectView) target).ForFetcher)

@@ -262,7 +262,7 @@ namespace BriroVia
 
             balloon.B2Body.ApplyForce(new Box2D.Common.b2Vec2(0, p), balloon.B2Body.WorldCenter);
 
-            bool t = balloon.Object.Room.GetProperties().lvJUN4pOGG("layout_allow_outside_env").BoolValue();
+            bool t = balloon.Object.Room.GetProperties().ValueForKey("layout_allow_outside_env").BoolValue();
             if (!needle.Object.Held)
             {
                 if (balloon.GetLogicalPosition().Y < 0 && !t)

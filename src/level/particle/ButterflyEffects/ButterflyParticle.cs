@@ -56,7 +56,7 @@ namespace ButterflyEffects
             {
                 if (IdleFrames == 0 && emitter.ParentObjectView.Object.ObjectValue(ResourceDecoder.ReadResourceString(25732)) is TimeStamps.TimeStamp)
                 {
-                    DateTime b = ((TimeStamps.TimeStamp)emitter.ParentObjectView.Object.ObjectValue(ResourceDecoder.ReadResourceString(25732))).OPRUmaHhV9();
+                    DateTime b = ((TimeStamps.TimeStamp)emitter.ParentObjectView.Object.ObjectValue(ResourceDecoder.ReadResourceString(25732))).GetDate();
                     TimeSpan c = b.Subtract(DateTime.Now);
 
                     if (c.TotalSeconds > -10)
