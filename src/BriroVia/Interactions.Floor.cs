@@ -30,7 +30,7 @@ namespace BriroVia
                 b = a.Holding.Find (ResourceDecoder.ReadResourceString (26980)) as ObjectList;
             while (b != null && b.Count > 0) {
                 a = b [0] as DHObject;
-                b = a.Holding != null ? a.Holding.Find (ResourceDecoder.ReadResourceString (26980)) as ObjectList : null;
+                b = a.GetObjectsOn (ResourceDecoder.ReadResourceString (26980)) as ObjectList;
             }
             if (a != trayView.Object)
                 trayView = trayView.FindObjectView (a);

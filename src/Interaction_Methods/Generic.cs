@@ -253,7 +253,7 @@ namespace BriroVia
 
 			while (things != null && things.Count > 0) {
 				holder = things [0] as DHObject;
-				things = holder.Holding != null ? holder.Holding.ObjectForKey ("TrayStack") as Collections2.ObjectList : null;
+				things = holder.GetObjectsOn ("TrayStack") as Collections2.ObjectList;
 			}
 
 			if (!ReferenceEquals (holder, trayView.Object)) {
