@@ -319,8 +319,7 @@ namespace Game.Levels
 				{
 					baseVolume /= (1 - MuteFactor);
 				}
-				MuteFactor = v;
-				baseVolume *= (1 - MuteFactor);
+				baseVolume *= (1 - v);
 				BackgroundTrack.SetVolume((float)baseVolume);
 			}
 			MuteFactor = v;
