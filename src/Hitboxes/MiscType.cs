@@ -58,7 +58,7 @@ namespace Hitboxes
                 b = false;
 				return b;
 			}
-            b = object.Equals (rect, ((RectShape)a).rect);
+            b = rect.origin.Equals (((RectShape)a).rect.origin) && rect.size.Equals (((RectShape)a).rect.size);
 			return b;
 		}
 

@@ -48,6 +48,10 @@ namespace Launcher {
 
             Intent intent = Intent;
             PlatformHelper.LogMessage (intent.GetStringExtra (ResourceDecoder.ReadResourceString (6704)));
+            if (intent.GetStringExtra (ResourceDecoder.ReadResourceString (6704)) == null) {
+                Finish();
+                return;
+            }
             var dataArr = intent.GetStringExtra (ResourceDecoder.ReadResourceString (6704)).Split ('/');
             if (dataArr.Length > 2) {
                 var cutUrl = dataArr[1] + ResourceDecoder.ReadResourceString (7544);

@@ -371,7 +371,7 @@ namespace BriroVia
 		{
 			var hunger = (float)NumberValue(ResourceDecoder.ReadResourceString(40594));
 			var d = DateTimeOffset.UtcNow;
-			var time = d.ToUnixTimeMilliseconds() - (float)NumberValue(ResourceDecoder.ReadResourceString(40576));
+			var time = (float)((d.ToUnixTimeMilliseconds() - NumberValue(ResourceDecoder.ReadResourceString(40576))) / 1000d);
 			hunger += time;
 			if (hunger > 100f)
 			{

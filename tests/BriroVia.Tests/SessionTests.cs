@@ -147,6 +147,10 @@ namespace BriroVia.Tests
 			Assert.Contains("result for the app that sent the intent: Ok, data brirovia://provider-ready", log);
 			Assert.Contains("Redirect from com.brirovia.hospital", device.AppLog());
 
+			// an intent with no link only gets the answer
+			Assert.Equal("started ProviderSetup.SetupProviderActivity (com.brirovia.hospital)", device.App.Run("intent com.brirovia.hospital.SETUP_PROVIDER_ACTIVITY"));
+			Assert.Contains("result for the app that sent the intent: Ok, data brirovia://provider-ready", device.App.Run("log"));
+
 			// a relay that names a sibling and a place goes on to that sibling
 			device.App.Run("install com.brirovia.stores 1.0.0.29");
 			device.App.Run("intent com.brirovia.hospital.SETUP_PROVIDER_ACTIVITY deep_link=relay/com.brirovia.stores/com.brirovia.hospital");
